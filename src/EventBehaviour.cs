@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 事件行为
+/// </summary>
+public abstract class EventBehaviour : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+public class FamilyDetailManager : Singleton<FamilyDetailManager>
+{
+    public FamilyDetailManager()
+    {
+
+    }
+}

@@ -1,0 +1,4 @@
+public class FamilyInvitationLetterManager : Singleton<FamilyInvitationLetterManager>, ICollectionSingleton
+{
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("UI/Resource Grid/Static Grid")]
+public class GridStaticFlag : MonoBehaviour
+{
+}

@@ -1,0 +1,3047 @@
+/// <summary>
+/// Names every localized text key as a plain int-backed enum, assigning values purely by position
+/// from VER_UPD_1 at 0 up to LANGUUAGE_KEY_ASIA_136 at 2409, 2410 members in all. No member sets an
+/// explicit value, so a key's number is simply the count of members declared before it; blank gaps
+/// and indentation in the list add nothing. Members that share a prefix mostly form unbroken runs,
+/// which lets a numbered member be reached as the first of its run plus an offset, but several
+/// prefixes are split across distant runs. The type has no methods and holds no state.
+/// </summary>
+public enum LanguageKey
+{
+    /// <summary>
+    /// default(LanguageKey), each slot of a new LanguageKey array and any unassigned LanguageKey
+    /// field all hold 0, which is VER_UPD_1, so a key that was never set reads as this member
+    /// instead of failing; the type reserves no separate value that means no key.
+    /// </summary>
+    VER_UPD_1,
+    VER_UPD_2,
+    VER_UPD_3,
+    /// <summary>
+    /// VER_UPD_TIP takes 3, between the numbered VER_UPD members and the error run, so
+    /// VER_UPD_ERR_k equals k + 3 (VER_UPD_ERR_5 is 8); VER_UPD_1 + k stays on a numbered VER_UPD
+    /// member only for k of 0 to 2, and k = 3 already gives this tip.
+    /// </summary>
+    VER_UPD_TIP,
+    /// <summary>
+    /// The five VER_UPD_ERR members run unbroken from 4 to 8, so VER_UPD_ERR_1 + (k - 1) selects
+    /// the k-th for k of 1 to 5; k = 6 yields RCHG_DSC_1 (9) without any error, because adding an
+    /// int to an enum value is not range-checked.
+    /// </summary>
+    VER_UPD_ERR_1,
+    VER_UPD_ERR_2,
+    VER_UPD_ERR_3,
+    VER_UPD_ERR_4,
+    VER_UPD_ERR_5,
+    /// <summary>
+    /// RCHG_DSC_1 to RCHG_DSC_3 hold 9, 10 and 11, and RCHG_CRD_M at 12 closes that run; a
+    /// description picked as RCHG_DSC_1 + (n - 1) reaches RCHG_CRD_M at n = 4, not a fourth
+    /// description.
+    /// </summary>
+    RCHG_DSC_1,
+    RCHG_DSC_2,
+    RCHG_DSC_3,
+    RCHG_CRD_M,
+    /// <summary>
+    /// RCHG_RES_0 and RCHG_RES_1 are numbered from zero and hold 13 and 14, so a result flag r maps
+    /// directly as RCHG_RES_0 + r; r = 2 would give FMLY_OFT_1 (15), and r = -1 would fall back
+    /// onto RCHG_CRD_M.
+    /// </summary>
+    RCHG_RES_0,
+    RCHG_RES_1,
+    /// <summary>
+    /// FMLY_OFT_1 to FMLY_OFT_3 hold 15 to 17 and are the only FMLY_ keys near the top; the larger
+    /// FMLY_CS_ run begins much later at 565, so the two groups cannot be walked as one value
+    /// range.
+    /// </summary>
+    FMLY_OFT_1,
+    FMLY_OFT_2,
+    FMLY_OFT_3,
+    /// <summary>
+    /// VIP_TIME_LEFT is 18 and VIP_PRICE is 19; they sit apart from the VIP_DES_, VIP_REWARD_ and
+    /// VIPNEW_DES_ runs further down, so selecting VIP keys by value range has to cover several
+    /// separate blocks.
+    /// </summary>
+    VIP_TIME_LEFT,
+    VIP_PRICE,
+    /// <summary>
+    /// EXCHANGE_VIP_TITLE_t holds 19 + t for t of 1 to 4, that is 20 to 23; stepping past the
+    /// fourth title with EXCHANGE_VIP_TITLE_1 + 4 lands on LANGUUAGE_KEY_1 at 24.
+    /// </summary>
+    EXCHANGE_VIP_TITLE_1,
+    EXCHANGE_VIP_TITLE_2,
+    EXCHANGE_VIP_TITLE_3,
+    EXCHANGE_VIP_TITLE_4,
+    /// <summary>
+    /// The number in a LANGUUAGE_KEY_n name is not its value: for n of 1 to 461 the value is n +
+    /// 23, so LANGUUAGE_KEY_1 is 24 and LANGUUAGE_KEY_100 is 123. A cast such as (LanguageKey)100
+    /// therefore gives LANGUUAGE_KEY_77, not LANGUUAGE_KEY_100.
+    /// </summary>
+    LANGUUAGE_KEY_1,
+    LANGUUAGE_KEY_2,
+    LANGUUAGE_KEY_3,
+    LANGUUAGE_KEY_4,
+    LANGUUAGE_KEY_5,
+    LANGUUAGE_KEY_6,
+    LANGUUAGE_KEY_7,
+    LANGUUAGE_KEY_8,
+    LANGUUAGE_KEY_9,
+    LANGUUAGE_KEY_10,
+    LANGUUAGE_KEY_11,
+    LANGUUAGE_KEY_12,
+    LANGUUAGE_KEY_13,
+    LANGUUAGE_KEY_14,
+    LANGUUAGE_KEY_15,
+    LANGUUAGE_KEY_16,
+    LANGUUAGE_KEY_17,
+    LANGUUAGE_KEY_18,
+    LANGUUAGE_KEY_19,
+    LANGUUAGE_KEY_20,
+    LANGUUAGE_KEY_21,
+    LANGUUAGE_KEY_22,
+    LANGUUAGE_KEY_23,
+    LANGUUAGE_KEY_24,
+    LANGUUAGE_KEY_25,
+    LANGUUAGE_KEY_26,
+    LANGUUAGE_KEY_27,
+    LANGUUAGE_KEY_28,
+    LANGUUAGE_KEY_29,
+    LANGUUAGE_KEY_30,
+    LANGUUAGE_KEY_31,
+    LANGUUAGE_KEY_32,
+    LANGUUAGE_KEY_33,
+    LANGUUAGE_KEY_34,
+    LANGUUAGE_KEY_35,
+    LANGUUAGE_KEY_36,
+    LANGUUAGE_KEY_37,
+    LANGUUAGE_KEY_38,
+    LANGUUAGE_KEY_39,
+    LANGUUAGE_KEY_40,
+    LANGUUAGE_KEY_41,
+    LANGUUAGE_KEY_42,
+    LANGUUAGE_KEY_43,
+    LANGUUAGE_KEY_44,
+    LANGUUAGE_KEY_45,
+    LANGUUAGE_KEY_46,
+    LANGUUAGE_KEY_47,
+    LANGUUAGE_KEY_48,
+    LANGUUAGE_KEY_49,
+    LANGUUAGE_KEY_50,
+    LANGUUAGE_KEY_51,
+    LANGUUAGE_KEY_52,
+    LANGUUAGE_KEY_53,
+    LANGUUAGE_KEY_54,
+    LANGUUAGE_KEY_55,
+    LANGUUAGE_KEY_56,
+    LANGUUAGE_KEY_57,
+    LANGUUAGE_KEY_58,
+    LANGUUAGE_KEY_59,
+    LANGUUAGE_KEY_60,
+    LANGUUAGE_KEY_61,
+    LANGUUAGE_KEY_62,
+    LANGUUAGE_KEY_63,
+    LANGUUAGE_KEY_64,
+    LANGUUAGE_KEY_65,
+    LANGUUAGE_KEY_66,
+    LANGUUAGE_KEY_67,
+    LANGUUAGE_KEY_68,
+    LANGUUAGE_KEY_69,
+    LANGUUAGE_KEY_70,
+    LANGUUAGE_KEY_71,
+    LANGUUAGE_KEY_72,
+    LANGUUAGE_KEY_73,
+    LANGUUAGE_KEY_74,
+    LANGUUAGE_KEY_75,
+    LANGUUAGE_KEY_76,
+    LANGUUAGE_KEY_77,
+    LANGUUAGE_KEY_78,
+    LANGUUAGE_KEY_79,
+    LANGUUAGE_KEY_80,
+    LANGUUAGE_KEY_81,
+    LANGUUAGE_KEY_82,
+    LANGUUAGE_KEY_83,
+    LANGUUAGE_KEY_84,
+    LANGUUAGE_KEY_85,
+    LANGUUAGE_KEY_86,
+    LANGUUAGE_KEY_87,
+    LANGUUAGE_KEY_88,
+    LANGUUAGE_KEY_89,
+    LANGUUAGE_KEY_90,
+    LANGUUAGE_KEY_91,
+    LANGUUAGE_KEY_92,
+    LANGUUAGE_KEY_93,
+    LANGUUAGE_KEY_94,
+    LANGUUAGE_KEY_95,
+    LANGUUAGE_KEY_96,
+    LANGUUAGE_KEY_97,
+    LANGUUAGE_KEY_98,
+    LANGUUAGE_KEY_99,
+    /// <summary>
+    /// Adding one member anywhere above, for example after VIP_PRICE, would raise LANGUUAGE_KEY_100
+    /// from 123 to 124 and every later member by one as well; any integer form of a key written out
+    /// or sent elsewhere before that change would afterwards decode to the neighbouring member.
+    /// </summary>
+    LANGUUAGE_KEY_100,
+    LANGUUAGE_KEY_101,
+    LANGUUAGE_KEY_102,
+    LANGUUAGE_KEY_103,
+    LANGUUAGE_KEY_104,
+    LANGUUAGE_KEY_105,
+    LANGUUAGE_KEY_106,
+    LANGUUAGE_KEY_107,
+    LANGUUAGE_KEY_108,
+    LANGUUAGE_KEY_109,
+    LANGUUAGE_KEY_110,
+    LANGUUAGE_KEY_111,
+    LANGUUAGE_KEY_112,
+    LANGUUAGE_KEY_113,
+    LANGUUAGE_KEY_114,
+    LANGUUAGE_KEY_115,
+    LANGUUAGE_KEY_116,
+    LANGUUAGE_KEY_117,
+    LANGUUAGE_KEY_118,
+    LANGUUAGE_KEY_119,
+    LANGUUAGE_KEY_120,
+    LANGUUAGE_KEY_121,
+    LANGUUAGE_KEY_122,
+    LANGUUAGE_KEY_123,
+    LANGUUAGE_KEY_124,
+    LANGUUAGE_KEY_125,
+    LANGUUAGE_KEY_126,
+    LANGUUAGE_KEY_127,
+    LANGUUAGE_KEY_128,
+    LANGUUAGE_KEY_129,
+    LANGUUAGE_KEY_130,
+    LANGUUAGE_KEY_131,
+    LANGUUAGE_KEY_132,
+    LANGUUAGE_KEY_133,
+    LANGUUAGE_KEY_134,
+    LANGUUAGE_KEY_135,
+    LANGUUAGE_KEY_136,
+    LANGUUAGE_KEY_137,
+    LANGUUAGE_KEY_138,
+    LANGUUAGE_KEY_139,
+    LANGUUAGE_KEY_140,
+    LANGUUAGE_KEY_141,
+    LANGUUAGE_KEY_142,
+    LANGUUAGE_KEY_143,
+    LANGUUAGE_KEY_144,
+    LANGUUAGE_KEY_145,
+    LANGUUAGE_KEY_146,
+    LANGUUAGE_KEY_147,
+    LANGUUAGE_KEY_148,
+    LANGUUAGE_KEY_149,
+    /// <summary>
+    /// Names survive renumbering while integers do not: LanguageKey.LANGUUAGE_KEY_150.ToString()
+    /// returns the member name, and Enum.Parse(typeof(LanguageKey), that name) returns the member
+    /// again at whatever value it now has, 173 in this layout; renaming the member breaks that
+    /// round trip instead.
+    /// </summary>
+    LANGUUAGE_KEY_150,
+    LANGUUAGE_KEY_151,
+    LANGUUAGE_KEY_152,
+    LANGUUAGE_KEY_153,
+    LANGUUAGE_KEY_154,
+    LANGUUAGE_KEY_155,
+    LANGUUAGE_KEY_156,
+    LANGUUAGE_KEY_157,
+    LANGUUAGE_KEY_158,
+    LANGUUAGE_KEY_159,
+    LANGUUAGE_KEY_160,
+    LANGUUAGE_KEY_161,
+    LANGUUAGE_KEY_162,
+    LANGUUAGE_KEY_163,
+    LANGUUAGE_KEY_164,
+    LANGUUAGE_KEY_165,
+    LANGUUAGE_KEY_166,
+    LANGUUAGE_KEY_167,
+    LANGUUAGE_KEY_168,
+    LANGUUAGE_KEY_169,
+    LANGUUAGE_KEY_170,
+    LANGUUAGE_KEY_171,
+    LANGUUAGE_KEY_172,
+    LANGUUAGE_KEY_173,
+    LANGUUAGE_KEY_174,
+    LANGUUAGE_KEY_175,
+    LANGUUAGE_KEY_176,
+    LANGUUAGE_KEY_177,
+    LANGUUAGE_KEY_178,
+    LANGUUAGE_KEY_179,
+    LANGUUAGE_KEY_180,
+    LANGUUAGE_KEY_181,
+    LANGUUAGE_KEY_182,
+    LANGUUAGE_KEY_183,
+    LANGUUAGE_KEY_184,
+    LANGUUAGE_KEY_185,
+    LANGUUAGE_KEY_186,
+    LANGUUAGE_KEY_187,
+    LANGUUAGE_KEY_188,
+    LANGUUAGE_KEY_189,
+    LANGUUAGE_KEY_190,
+    LANGUUAGE_KEY_191,
+    LANGUUAGE_KEY_192,
+    LANGUUAGE_KEY_193,
+    LANGUUAGE_KEY_194,
+    LANGUUAGE_KEY_195,
+    LANGUUAGE_KEY_196,
+    LANGUUAGE_KEY_197,
+    LANGUUAGE_KEY_198,
+    LANGUUAGE_KEY_199,
+    LANGUUAGE_KEY_200,
+    LANGUUAGE_KEY_201,
+    LANGUUAGE_KEY_202,
+    LANGUUAGE_KEY_203,
+    LANGUUAGE_KEY_204,
+    LANGUUAGE_KEY_205,
+    LANGUUAGE_KEY_206,
+    LANGUUAGE_KEY_207,
+    LANGUUAGE_KEY_208,
+    LANGUUAGE_KEY_209,
+    LANGUUAGE_KEY_210,
+    LANGUUAGE_KEY_211,
+    LANGUUAGE_KEY_212,
+    LANGUUAGE_KEY_213,
+    LANGUUAGE_KEY_214,
+    LANGUUAGE_KEY_215,
+    LANGUUAGE_KEY_216,
+    LANGUUAGE_KEY_217,
+    LANGUUAGE_KEY_218,
+    LANGUUAGE_KEY_219,
+    LANGUUAGE_KEY_220,
+    LANGUUAGE_KEY_221,
+    LANGUUAGE_KEY_222,
+    LANGUUAGE_KEY_223,
+    LANGUUAGE_KEY_224,
+    LANGUUAGE_KEY_225,
+    LANGUUAGE_KEY_226,
+    LANGUUAGE_KEY_227,
+    LANGUUAGE_KEY_228,
+    LANGUUAGE_KEY_229,
+    LANGUUAGE_KEY_230,
+    LANGUUAGE_KEY_231,
+    LANGUUAGE_KEY_232,
+    LANGUUAGE_KEY_233,
+    LANGUUAGE_KEY_234,
+    LANGUUAGE_KEY_235,
+    LANGUUAGE_KEY_236,
+    LANGUUAGE_KEY_237,
+    LANGUUAGE_KEY_238,
+    LANGUUAGE_KEY_239,
+    LANGUUAGE_KEY_240,
+    LANGUUAGE_KEY_241,
+    LANGUUAGE_KEY_242,
+    LANGUUAGE_KEY_243,
+    LANGUUAGE_KEY_244,
+    LANGUUAGE_KEY_245,
+    LANGUUAGE_KEY_246,
+    LANGUUAGE_KEY_247,
+    LANGUUAGE_KEY_248,
+    LANGUUAGE_KEY_249,
+    /// <summary>
+    /// Casting any int to LanguageKey compiles and runs even without a matching member:
+    /// (LanguageKey)273 is LANGUUAGE_KEY_250, while (LanguageKey)5000 is accepted and its
+    /// ToString() returns the digits 5000; Enum.IsDefined(typeof(LanguageKey), value) is the
+    /// standard check that a number lies on a declared member.
+    /// </summary>
+    LANGUUAGE_KEY_250,
+    LANGUUAGE_KEY_251,
+    LANGUUAGE_KEY_252,
+    LANGUUAGE_KEY_253,
+    LANGUUAGE_KEY_254,
+    LANGUUAGE_KEY_255,
+    LANGUUAGE_KEY_256,
+    LANGUUAGE_KEY_257,
+    LANGUUAGE_KEY_258,
+    LANGUUAGE_KEY_259,
+    LANGUUAGE_KEY_260,
+    LANGUUAGE_KEY_261,
+    LANGUUAGE_KEY_262,
+    LANGUUAGE_KEY_263,
+    LANGUUAGE_KEY_264,
+    LANGUUAGE_KEY_265,
+    LANGUUAGE_KEY_266,
+    LANGUUAGE_KEY_267,
+    LANGUUAGE_KEY_268,
+    LANGUUAGE_KEY_269,
+    LANGUUAGE_KEY_270,
+    LANGUUAGE_KEY_271,
+    LANGUUAGE_KEY_272,
+    LANGUUAGE_KEY_273,
+    LANGUUAGE_KEY_274,
+    LANGUUAGE_KEY_275,
+    LANGUUAGE_KEY_276,
+    LANGUUAGE_KEY_277,
+    LANGUUAGE_KEY_278,
+    LANGUUAGE_KEY_279,
+    LANGUUAGE_KEY_280,
+    LANGUUAGE_KEY_281,
+    LANGUUAGE_KEY_282,
+    LANGUUAGE_KEY_283,
+    LANGUUAGE_KEY_284,
+    LANGUUAGE_KEY_285,
+    LANGUUAGE_KEY_286,
+    LANGUUAGE_KEY_287,
+    LANGUUAGE_KEY_288,
+    LANGUUAGE_KEY_289,
+    LANGUUAGE_KEY_290,
+    LANGUUAGE_KEY_291,
+    LANGUUAGE_KEY_292,
+    LANGUUAGE_KEY_293,
+    LANGUUAGE_KEY_294,
+    LANGUUAGE_KEY_295,
+    LANGUUAGE_KEY_296,
+    LANGUUAGE_KEY_297,
+    LANGUUAGE_KEY_298,
+    LANGUUAGE_KEY_299,
+    LANGUUAGE_KEY_300,
+    LANGUUAGE_KEY_301,
+    LANGUUAGE_KEY_302,
+    LANGUUAGE_KEY_303,
+    LANGUUAGE_KEY_304,
+    LANGUUAGE_KEY_305,
+    LANGUUAGE_KEY_306,
+    LANGUUAGE_KEY_307,
+    LANGUUAGE_KEY_308,
+    LANGUUAGE_KEY_309,
+    LANGUUAGE_KEY_310,
+    LANGUUAGE_KEY_311,
+    LANGUUAGE_KEY_312,
+    LANGUUAGE_KEY_313,
+    LANGUUAGE_KEY_314,
+    LANGUUAGE_KEY_315,
+    LANGUUAGE_KEY_316,
+    LANGUUAGE_KEY_317,
+    LANGUUAGE_KEY_318,
+    LANGUUAGE_KEY_319,
+    LANGUUAGE_KEY_320,
+    LANGUUAGE_KEY_321,
+    LANGUUAGE_KEY_322,
+    LANGUUAGE_KEY_323,
+    LANGUUAGE_KEY_324,
+    LANGUUAGE_KEY_325,
+    LANGUUAGE_KEY_326,
+    LANGUUAGE_KEY_327,
+    LANGUUAGE_KEY_328,
+    LANGUUAGE_KEY_329,
+    LANGUUAGE_KEY_330,
+    LANGUUAGE_KEY_331,
+    LANGUUAGE_KEY_332,
+    LANGUUAGE_KEY_333,
+    LANGUUAGE_KEY_334,
+    LANGUUAGE_KEY_335,
+    LANGUUAGE_KEY_336,
+    LANGUUAGE_KEY_337,
+    LANGUUAGE_KEY_338,
+    LANGUUAGE_KEY_339,
+    LANGUUAGE_KEY_340,
+    LANGUUAGE_KEY_341,
+    LANGUUAGE_KEY_342,
+    LANGUUAGE_KEY_343,
+    LANGUUAGE_KEY_344,
+    LANGUUAGE_KEY_345,
+    LANGUUAGE_KEY_346,
+    LANGUUAGE_KEY_347,
+    LANGUUAGE_KEY_348,
+    LANGUUAGE_KEY_349,
+    /// <summary>
+    /// Enum.Parse matches names exactly unless ignoreCase is passed, so a differently cased
+    /// LANGUUAGE_KEY_350 string throws ArgumentException, while a numeric string such as 373 parses
+    /// by value straight to this member.
+    /// </summary>
+    LANGUUAGE_KEY_350,
+    LANGUUAGE_KEY_351,
+    LANGUUAGE_KEY_352,
+    LANGUUAGE_KEY_353,
+    LANGUUAGE_KEY_354,
+    LANGUUAGE_KEY_355,
+    LANGUUAGE_KEY_356,
+    LANGUUAGE_KEY_357,
+    LANGUUAGE_KEY_358,
+    LANGUUAGE_KEY_359,
+    LANGUUAGE_KEY_360,
+    LANGUUAGE_KEY_361,
+    LANGUUAGE_KEY_362,
+    LANGUUAGE_KEY_363,
+    LANGUUAGE_KEY_364,
+    LANGUUAGE_KEY_365,
+    LANGUUAGE_KEY_366,
+    LANGUUAGE_KEY_367,
+    LANGUUAGE_KEY_368,
+    LANGUUAGE_KEY_369,
+    LANGUUAGE_KEY_370,
+    LANGUUAGE_KEY_371,
+    LANGUUAGE_KEY_372,
+    LANGUUAGE_KEY_373,
+    LANGUUAGE_KEY_374,
+    LANGUUAGE_KEY_375,
+    LANGUUAGE_KEY_376,
+    LANGUUAGE_KEY_377,
+    LANGUUAGE_KEY_378,
+    LANGUUAGE_KEY_379,
+    LANGUUAGE_KEY_380,
+    LANGUUAGE_KEY_381,
+    LANGUUAGE_KEY_382,
+    LANGUUAGE_KEY_383,
+    LANGUUAGE_KEY_384,
+    LANGUUAGE_KEY_385,
+    LANGUUAGE_KEY_386,
+    LANGUUAGE_KEY_387,
+    LANGUUAGE_KEY_388,
+    LANGUUAGE_KEY_389,
+    LANGUUAGE_KEY_390,
+    LANGUUAGE_KEY_391,
+    LANGUUAGE_KEY_392,
+    LANGUUAGE_KEY_393,
+    LANGUUAGE_KEY_394,
+    LANGUUAGE_KEY_395,
+    LANGUUAGE_KEY_396,
+    LANGUUAGE_KEY_397,
+    LANGUUAGE_KEY_398,
+    LANGUUAGE_KEY_399,
+    LANGUUAGE_KEY_400,
+    LANGUUAGE_KEY_401,
+    LANGUUAGE_KEY_402,
+    LANGUUAGE_KEY_403,
+    LANGUUAGE_KEY_404,
+    LANGUUAGE_KEY_405,
+    LANGUUAGE_KEY_406,
+    LANGUUAGE_KEY_407,
+    LANGUUAGE_KEY_408,
+    LANGUUAGE_KEY_409,
+    LANGUUAGE_KEY_410,
+    LANGUUAGE_KEY_411,
+    LANGUUAGE_KEY_412,
+    LANGUUAGE_KEY_413,
+    LANGUUAGE_KEY_414,
+    LANGUUAGE_KEY_415,
+    LANGUUAGE_KEY_416,
+    LANGUUAGE_KEY_417,
+    LANGUUAGE_KEY_418,
+    LANGUUAGE_KEY_419,
+    LANGUUAGE_KEY_420,
+    LANGUUAGE_KEY_421,
+    LANGUUAGE_KEY_422,
+    LANGUUAGE_KEY_423,
+    LANGUUAGE_KEY_424,
+    LANGUUAGE_KEY_425,
+    LANGUUAGE_KEY_426,
+    LANGUUAGE_KEY_427,
+    LANGUUAGE_KEY_428,
+    LANGUUAGE_KEY_429,
+    LANGUUAGE_KEY_430,
+    LANGUUAGE_KEY_431,
+    LANGUUAGE_KEY_432,
+    LANGUUAGE_KEY_433,
+    LANGUUAGE_KEY_434,
+    LANGUUAGE_KEY_435,
+    LANGUUAGE_KEY_436,
+    LANGUUAGE_KEY_437,
+    LANGUUAGE_KEY_438,
+    LANGUUAGE_KEY_439,
+    LANGUUAGE_KEY_440,
+    LANGUUAGE_KEY_441,
+    LANGUUAGE_KEY_442,
+    LANGUUAGE_KEY_443,
+    LANGUUAGE_KEY_444,
+    LANGUUAGE_KEY_445,
+    LANGUUAGE_KEY_446,
+    LANGUUAGE_KEY_447,
+    LANGUUAGE_KEY_448,
+    LANGUUAGE_KEY_449,
+    LANGUUAGE_KEY_450,
+    LANGUUAGE_KEY_451,
+    LANGUUAGE_KEY_452,
+    LANGUUAGE_KEY_453,
+    LANGUUAGE_KEY_454,
+    LANGUUAGE_KEY_455,
+    LANGUUAGE_KEY_456,
+    LANGUUAGE_KEY_457,
+    LANGUUAGE_KEY_458,
+    LANGUUAGE_KEY_459,
+    LANGUUAGE_KEY_460,
+    /// <summary>
+    /// LANGUUAGE_KEY_461 at 484 ends the numbered run, and 484 = 461 + 23 shows the offset holds to
+    /// the last member; VIP_DES_NUM_1 takes the next value, 485.
+    /// </summary>
+    LANGUUAGE_KEY_461,
+
+	/// <summary>
+	/// VIP_DES_NUM_1 to VIP_DES_NUM_4 hold 485 to 488, so VIP_DES_NUM_1 + (t - 1) picks tier t for
+	/// t of 1 to 4.
+	/// </summary>
+	VIP_DES_NUM_1,
+	VIP_DES_NUM_2,
+	VIP_DES_NUM_3,
+	VIP_DES_NUM_4,
+	/// <summary>
+	/// VIP_DES_NUM_UC follows at 489, so VIP_DES_NUM_1 + 4 reaches it; the UC description block
+	/// below likewise comes fifth after the four numbered tiers, so the two sets are declared in
+	/// the same order.
+	/// </summary>
+	VIP_DES_NUM_UC,
+
+    /// <summary>
+    /// Each VIP_DES_ block has exactly fifteen members, so VIP_DES_t_nn equals 490 + 15 * (t - 1) +
+    /// (nn - 1) for t of 1 to 4, with the UC block acting as t = 5; VIP_DES_1_01 is 490 and
+    /// VIP_DES_1_15 is 504. The formula holds only while every block keeps fifteen entries.
+    /// </summary>
+    VIP_DES_1_01,
+    VIP_DES_1_02,
+    VIP_DES_1_03,
+    VIP_DES_1_04,
+    VIP_DES_1_05,
+    VIP_DES_1_06,
+    VIP_DES_1_07,
+    VIP_DES_1_08,
+    VIP_DES_1_09,
+    VIP_DES_1_10,
+    VIP_DES_1_11,
+    VIP_DES_1_12,
+    VIP_DES_1_13,
+    VIP_DES_1_14,
+    /// <summary>
+    /// VIP_DES_1_15 at 504 is the last of tier 1; VIP_DES_1_01 + 15 gives VIP_DES_2_01 (505), so
+    /// stepping by the suffix alone crosses into the next tier without any error.
+    /// </summary>
+    VIP_DES_1_15,
+    
+    /// <summary>
+    /// Tier 2 spans 505 to 519; by the block formula VIP_DES_2_08 is 490 + 15 + 7 = 512.
+    /// </summary>
+    VIP_DES_2_01,
+    VIP_DES_2_02,
+    VIP_DES_2_03,
+    VIP_DES_2_04,
+    VIP_DES_2_05,
+    VIP_DES_2_06,
+    VIP_DES_2_07,
+    VIP_DES_2_08,
+    VIP_DES_2_09,
+    VIP_DES_2_10,
+    VIP_DES_2_11,
+    VIP_DES_2_12,
+    VIP_DES_2_13,
+    VIP_DES_2_14,
+    VIP_DES_2_15,
+
+    /// <summary>
+    /// Tier 3 spans 520 to 534; as a worked case VIP_DES_3_07 is 490 + 30 + 6 = 526.
+    /// </summary>
+    VIP_DES_3_01,
+    VIP_DES_3_02,
+    VIP_DES_3_03,
+    VIP_DES_3_04,
+    VIP_DES_3_05,
+    VIP_DES_3_06,
+    VIP_DES_3_07,
+    VIP_DES_3_08,
+    VIP_DES_3_09,
+    VIP_DES_3_10,
+    VIP_DES_3_11,
+    VIP_DES_3_12,
+    VIP_DES_3_13,
+    VIP_DES_3_14,
+    VIP_DES_3_15,
+
+    /// <summary>
+    /// Tier 4 spans 535 to 549, ending at VIP_DES_4_15, which is 490 + 45 + 14 = 549.
+    /// </summary>
+    VIP_DES_4_01,
+    VIP_DES_4_02,
+    VIP_DES_4_03,
+    VIP_DES_4_04,
+    VIP_DES_4_05,
+    VIP_DES_4_06,
+    VIP_DES_4_07,
+    VIP_DES_4_08,
+    VIP_DES_4_09,
+    VIP_DES_4_10,
+    VIP_DES_4_11,
+    VIP_DES_4_12,
+    VIP_DES_4_13,
+    VIP_DES_4_14,
+    VIP_DES_4_15,
+
+    /// <summary>
+    /// The UC block spans 550 to 564 and fits the block formula with t = 5: VIP_DES_UC_01 is 490 +
+    /// 60 = 550 and VIP_DES_UC_15 is 564.
+    /// </summary>
+    VIP_DES_UC_01,
+    VIP_DES_UC_02,
+    VIP_DES_UC_03,
+    VIP_DES_UC_04,
+    VIP_DES_UC_05,
+    VIP_DES_UC_06,
+    VIP_DES_UC_07,
+    VIP_DES_UC_08,
+    VIP_DES_UC_09,
+    VIP_DES_UC_10,
+    VIP_DES_UC_11,
+    VIP_DES_UC_12,
+    VIP_DES_UC_13,
+    VIP_DES_UC_14,
+    VIP_DES_UC_15,
+
+    /// <summary>
+    /// FMLY_CS_n equals n + 564 for n of 1 to 106, so FMLY_CS_1 is 565 and FMLY_CS_50 is 614. These
+    /// values already exceed 255: converting a variable holding FMLY_CS_1 to byte in the default
+    /// unchecked context gives 53, so narrowing keys to a byte loses them from here on.
+    /// </summary>
+    FMLY_CS_1,
+    FMLY_CS_2,
+    FMLY_CS_3,
+    FMLY_CS_4,
+    FMLY_CS_5,
+    FMLY_CS_6,
+    FMLY_CS_7,
+    FMLY_CS_8,
+    FMLY_CS_9,
+    FMLY_CS_10,
+    FMLY_CS_11,
+    FMLY_CS_12,
+    FMLY_CS_13,
+    FMLY_CS_14,
+    FMLY_CS_15,
+    FMLY_CS_16,
+    FMLY_CS_17,
+    FMLY_CS_18,
+    FMLY_CS_19,
+    FMLY_CS_20,
+    FMLY_CS_21,
+    FMLY_CS_22,
+    FMLY_CS_23,
+    FMLY_CS_24,
+    FMLY_CS_25,
+    FMLY_CS_26,
+    FMLY_CS_27,
+    FMLY_CS_28,
+    FMLY_CS_29,
+    FMLY_CS_30,
+    FMLY_CS_31,
+    FMLY_CS_32,
+    FMLY_CS_33,
+    FMLY_CS_34,
+    FMLY_CS_35,
+    FMLY_CS_36,
+    FMLY_CS_37,
+    FMLY_CS_38,
+    FMLY_CS_39,
+    FMLY_CS_40,
+    FMLY_CS_41,
+    FMLY_CS_42,
+    FMLY_CS_43,
+    FMLY_CS_44,
+    FMLY_CS_45,
+    FMLY_CS_46,
+    FMLY_CS_47,
+    FMLY_CS_48,
+    FMLY_CS_49,
+    FMLY_CS_50,
+    FMLY_CS_51,
+    /// <summary>
+    /// Because values start at 0 and never skip, Enum.GetValues(typeof(LanguageKey)) returns the
+    /// members with each one at the index equal to its value; FMLY_CS_52 sits at index 616 of that
+    /// array.
+    /// </summary>
+    FMLY_CS_52,
+    FMLY_CS_53,
+    FMLY_CS_54,
+    FMLY_CS_55,
+    FMLY_CS_56,
+    FMLY_CS_57,
+    FMLY_CS_58,
+    FMLY_CS_59,
+    FMLY_CS_60,
+    FMLY_CS_61,
+    FMLY_CS_62,
+    FMLY_CS_63,
+    FMLY_CS_64,
+    FMLY_CS_65,
+    FMLY_CS_66,
+    FMLY_CS_67,
+    FMLY_CS_68,
+    FMLY_CS_69,
+    FMLY_CS_70,
+    FMLY_CS_71,
+    FMLY_CS_72,
+    FMLY_CS_73,
+    FMLY_CS_74,
+    FMLY_CS_75,
+    FMLY_CS_76,
+    FMLY_CS_77,
+    FMLY_CS_78,
+    FMLY_CS_79,
+    FMLY_CS_80,
+    FMLY_CS_81,
+    FMLY_CS_82,
+    FMLY_CS_83,
+    FMLY_CS_84,
+    FMLY_CS_85,
+    FMLY_CS_86,
+    FMLY_CS_87,
+    FMLY_CS_88,
+    FMLY_CS_89,
+    FMLY_CS_90,
+    FMLY_CS_91,
+    FMLY_CS_92,
+    FMLY_CS_93,
+    FMLY_CS_94,
+    FMLY_CS_95,
+    FMLY_CS_96,
+    FMLY_CS_97,
+    FMLY_CS_98,
+    FMLY_CS_99,
+    FMLY_CS_100,
+    FMLY_CS_101,
+    FMLY_CS_102,
+    FMLY_CS_103,
+    FMLY_CS_104,
+    FMLY_CS_105,
+    /// <summary>
+    /// FMLY_CS_106 at 670 closes the run; FMLY_CS_1 + 106 gives VIP_REWARD_1_1 (671), the member
+    /// declared straight after.
+    /// </summary>
+    FMLY_CS_106,
+	/// <summary>
+	/// VIP_REWARD_t_k equals 671 + 3 * (t - 1) + (k - 1) for tier t of 1 to 4 and k of 1 to 3;
+	/// VIP_REWARD_2_3 is 671 + 3 + 2 = 676 and VIP_REWARD_4_3 is 682, while t = 5 in the formula
+	/// lands on VIPNEW_DES_00 (683).
+	/// </summary>
+	VIP_REWARD_1_1,
+	VIP_REWARD_1_2,
+	VIP_REWARD_1_3,
+	VIP_REWARD_2_1,
+	VIP_REWARD_2_2,
+	VIP_REWARD_2_3,
+	VIP_REWARD_3_1,
+	VIP_REWARD_3_2,
+	VIP_REWARD_3_3,
+	VIP_REWARD_4_1,
+	VIP_REWARD_4_2,
+	VIP_REWARD_4_3,
+
+    /// <summary>
+    /// VIPNEW_DES_ suffixes start at 00, so VIPNEW_DES_nn equals 683 + nn, running 683 to 695,
+    /// whereas the VIP_DES_ blocks above start their suffixes at 01; offset arithmetic needs a
+    /// different adjustment for each family.
+    /// </summary>
+    VIPNEW_DES_00,
+VIPNEW_DES_01,
+VIPNEW_DES_02,
+VIPNEW_DES_03,
+VIPNEW_DES_04,
+VIPNEW_DES_05,
+VIPNEW_DES_06,
+VIPNEW_DES_07,
+VIPNEW_DES_08,
+VIPNEW_DES_09,
+VIPNEW_DES_10,
+VIPNEW_DES_11,
+VIPNEW_DES_12,
+/// <summary>
+/// DAILYTASK_DES_00 is 696 and DAILYTASK_ERR_00 to DAILYTASK_ERR_06 are 697 to 703, so an error
+/// code e of 0 to 6 maps as DAILYTASK_ERR_00 + e. DAILYTASK_SWEEP shares the prefix but sits at
+/// 792, well outside this run.
+/// </summary>
+DAILYTASK_DES_00,
+DAILYTASK_ERR_00,
+DAILYTASK_ERR_01,
+DAILYTASK_ERR_02,
+DAILYTASK_ERR_03,
+DAILYTASK_ERR_04,
+DAILYTASK_ERR_05,
+DAILYTASK_ERR_06,
+/// <summary>
+/// COMPOSE_TIME_FMT starts the COMPOSE_ run at 704, with COMPOSE_REFRESH 705 and COMPOSE_COMPLETE
+/// 706; COMPOSE_TALK_00 to COMPOSE_TALK_04 take 707 to 711 and COMPOSE_DES_00 to COMPOSE_DES_02
+/// take 712 to 714.
+/// </summary>
+COMPOSE_TIME_FMT,
+COMPOSE_REFRESH,
+COMPOSE_COMPLETE,
+COMPOSE_TALK_00,
+COMPOSE_TALK_01,
+COMPOSE_TALK_02,
+COMPOSE_TALK_03,
+COMPOSE_TALK_04,
+COMPOSE_DES_00,
+COMPOSE_DES_01,
+COMPOSE_DES_02,
+/// <summary>
+/// COMPOSE_ERR_00 to COMPOSE_ERR_12 hold 715 to 727, so COMPOSE_ERR_00 + e covers codes 0 to 12; e
+/// = 13 gives ACHIEVE_ERR_00 (728).
+/// </summary>
+COMPOSE_ERR_00,
+COMPOSE_ERR_01,
+COMPOSE_ERR_02,
+COMPOSE_ERR_03,
+COMPOSE_ERR_04,
+COMPOSE_ERR_05,
+COMPOSE_ERR_06,
+COMPOSE_ERR_07,
+COMPOSE_ERR_08,
+COMPOSE_ERR_09,
+COMPOSE_ERR_10,
+COMPOSE_ERR_11,
+COMPOSE_ERR_12,
+/// <summary>
+/// ACHIEVE_ERR_00 to ACHIEVE_ERR_02 are 728 to 730, and the two ACHIEVE_TIP_ members follow at 731
+/// and 732.
+/// </summary>
+ACHIEVE_ERR_00,
+ACHIEVE_ERR_01,
+ACHIEVE_ERR_02,
+ACHIEVE_TIP_00,
+ACHIEVE_TIP_01,
+/// <summary>
+/// The RIFT_ run spans 733 to 745: two TIP, two PK and two DES members, then RIFT_ERR_00 to
+/// RIFT_ERR_06 at 739 to 745. The RIFT_STATIS_ and RIFT_UI_ keys sit far away, at 2211 to 2214.
+/// </summary>
+RIFT_TIP_00,
+RIFT_TIP_01,
+RIFT_PK_00,
+RIFT_PK_01,
+RIFT_DES_00,
+RIFT_DES_01,
+RIFT_ERR_00,
+RIFT_ERR_01,
+RIFT_ERR_02,
+RIFT_ERR_03,
+RIFT_ERR_04,
+RIFT_ERR_05,
+RIFT_ERR_06,
+/// <summary>
+/// ENERGY_DES_0, ENERGY_ERR_0, ENERGY_STATIS and ENERGY_MARRY hold 746 to 749; other ENERGY_ keys
+/// such as ENERGY_NOT_ENOUGH (823) and ENERGY_TIPS (828) are declared elsewhere, so the prefix
+/// alone does not mark a contiguous range.
+/// </summary>
+ENERGY_DES_0,
+ENERGY_ERR_0,
+ENERGY_STATIS,
+ENERGY_MARRY,
+/// <summary>
+/// TEASE_SUC_0 and TEASE_SUC_1 are 750 and 751 with zero-based suffixes, while TEASE_ERR_1 to
+/// TEASE_ERR_3 at 752 to 754 start from one, so TEASE_ERR_1 + (e - 1) is the matching step for an
+/// error number e of 1 to 3.
+/// </summary>
+TEASE_SUC_0,
+TEASE_SUC_1,
+TEASE_ERR_1,
+TEASE_ERR_2,
+TEASE_ERR_3,
+/// <summary>
+/// PLAYER_INFO_SEX1 to PLAYER_INFO_SEX3 are 755 to 757 and PLAYER_INFO_SEX_NAME1 to
+/// PLAYER_INFO_SEX_NAME3 are 758 to 760, so each SEX_NAME member sits exactly 3 above its SEX
+/// counterpart; a member inserted between the two triples would change that distance.
+/// </summary>
+PLAYER_INFO_SEX1,
+PLAYER_INFO_SEX2,
+PLAYER_INFO_SEX3,
+PLAYER_INFO_SEX_NAME1,
+PLAYER_INFO_SEX_NAME2,
+PLAYER_INFO_SEX_NAME3,
+/// <summary>
+/// SOCIAL_INFO_ keys fill 761 to 769: three voice-sign tips, one voice-sign error, one photo tip,
+/// three photo errors and the distance error, in that order.
+/// </summary>
+SOCIAL_INFO_VOICE_SIGN_TIP1,
+SOCIAL_INFO_VOICE_SIGN_TIP2,
+SOCIAL_INFO_VOICE_SIGN_TIP3,
+SOCIAL_INFO_VOICE_SIGN_ERR1,
+SOCIAL_INFO_PHOTO_TIP1,
+SOCIAL_INFO_PHOTO_ERR1,
+SOCIAL_INFO_PHOTO_ERR2,
+SOCIAL_INFO_PHOTO_ERR3,
+SOCIAL_INFO_DISTANCE_ERROR1,
+/// <summary>
+/// DISCONNECT_TIP stands alone at 770, between the SOCIAL_INFO_ and STAR_ runs.
+/// </summary>
+DISCONNECT_TIP,
+/// <summary>
+/// The STAR_ run opens at 771 with STAR_GETSTAR, STAR_CURRANK, STAR_RANKUP and STAR_PER, then
+/// STAR_ERROR1 to STAR_ERROR5 at 775 to 779.
+/// </summary>
+STAR_GETSTAR,
+STAR_CURRANK,
+STAR_RANKUP,
+STAR_PER,
+STAR_ERROR1,
+STAR_ERROR2,
+STAR_ERROR3,
+STAR_ERROR4,
+STAR_ERROR5,
+/// <summary>
+/// STAR_ERROR_KEY1 to STAR_ERROR_KEY4 are 780 to 783, five above STAR_ERROR1 to STAR_ERROR4; that
+/// distance pairs them only for k of 1 to 4, because STAR_ERROR5 + 5 is STAR_Q1 (784).
+/// </summary>
+STAR_ERROR_KEY1,
+STAR_ERROR_KEY2,
+STAR_ERROR_KEY3,
+STAR_ERROR_KEY4,
+/// <summary>
+/// STAR_Q1 to STAR_Q6 hold 784 to 789, so STAR_Q1 + (q - 1) selects q for 1 to 6; STAR_FORCE_GB and
+/// STAR_FORCE_MB follow at 790 and 791.
+/// </summary>
+STAR_Q1,
+STAR_Q2,
+STAR_Q3,
+STAR_Q4,
+STAR_Q5,
+STAR_Q6,
+STAR_FORCE_GB,
+STAR_FORCE_MB,
+
+/// <summary>
+/// DAILYTASK_SWEEP is 792 and splits the STAR_FORCE_ keys: STAR_FORCE_MB is 791 while
+/// STAR_FORCE_TITLE resumes at 793, so the STAR_FORCE_ members are not one contiguous block.
+/// </summary>
+DAILYTASK_SWEEP,
+
+STAR_FORCE_TITLE,
+STAR_FORCE_TITLE_TOP,
+/// <summary>
+/// SYSTEM_OPEN_TIP1 is 795, with STAR_FORCE_TITLE_TOP just before it at 794 and GET_CLEAN_DES_0
+/// next at 796.
+/// </summary>
+SYSTEM_OPEN_TIP1,
+
+GET_CLEAN_DES_0,
+GET_CLEAN_DES_1,
+GET_CLEAN_TITLE_0,
+/// <summary>
+/// TUITU_BUY_ERROR_0 to TUITU_BUY_ERROR_5 hold 799 to 804 with zero-based suffixes, so
+/// TUITU_BUY_ERROR_0 + e covers e of 0 to 5, and e = 6 yields STAR_UP_1 (805).
+/// </summary>
+TUITU_BUY_ERROR_0,
+TUITU_BUY_ERROR_1,
+TUITU_BUY_ERROR_2,
+TUITU_BUY_ERROR_3,
+TUITU_BUY_ERROR_4,
+TUITU_BUY_ERROR_5,
+/// <summary>
+/// STAR_UP_1 to STAR_UP_6 hold 805 to 810, far from the other STAR_ keys, so STAR_UP_1 + (n - 1)
+/// picks step n of 1 to 6.
+/// </summary>
+STAR_UP_1,
+STAR_UP_2,
+STAR_UP_3,
+STAR_UP_4,
+STAR_UP_5,
+STAR_UP_6,
+/// <summary>
+/// BEYONDBUYTIMES (811), BUYSUCCESS (812), NOTMONEY (813) and PRAY_NOT_ENOUGH (814) are single keys
+/// with no numbered siblings; PRAY_COST, which shares a prefix with the last, is declared later at
+/// 829.
+/// </summary>
+BEYONDBUYTIMES,
+BUYSUCCESS,
+NOTMONEY,
+PRAY_NOT_ENOUGH,
+STAR_FORCE_NEED_GB,
+STAR_RANK_HELP_RANK_ONLIST,
+/// <summary>
+/// APP_STORE_LBS_OPEN_HINT and APP_STORE_LBS_OPEN_BTN_TIP are 817 and 818; the
+/// RECHARGE_APP_STORE_TIP keys sit separately at 850 to 858.
+/// </summary>
+APP_STORE_LBS_OPEN_HINT,
+APP_STORE_LBS_OPEN_BTN_TIP,
+SETPURCHASE_PROMPT,
+ONLY_VIP_CAN_DO,
+SHOP_BILL_00,
+SHOP_BILL_01,
+/// <summary>
+/// ENERGY_NOT_ENOUGH (823), ENERGY_NOT_ENOUGH_CAN_NOT_CLEAN (824) and
+/// ENERGY_NOT_ENOUGH_CAN_NOT_GET_REWARD (825) are three distinct keys; Enum.Parse matches only
+/// whole names, so the shorter name never resolves to either longer one.
+/// </summary>
+ENERGY_NOT_ENOUGH,
+ENERGY_NOT_ENOUGH_CAN_NOT_CLEAN,
+ENERGY_NOT_ENOUGH_CAN_NOT_GET_REWARD,
+VIP_ACCUMULATED_TOPUP,
+LEVELUP_GETSTAR,
+ENERGY_TIPS,
+PRAY_COST,
+/// <summary>
+/// CREATE_ROOM_COLOR is 830, NET_BUSY_00 831 and SIGN_COLOR_ERROR 832, three consecutive values.
+/// </summary>
+CREATE_ROOM_COLOR,
+
+NET_BUSY_00,
+
+SIGN_COLOR_ERROR,
+/// <summary>
+/// ACTIVITY_DIALOG_REWARD_1 and _2 are 833 and 834; EXCHANGE_DIALOG_NOTICE_1 to
+/// EXCHANGE_DIALOG_NOTICE_6 follow at 835 to 840 and the two button tips at 841 and 842.
+/// </summary>
+ACTIVITY_DIALOG_REWARD_1,
+ACTIVITY_DIALOG_REWARD_2,
+EXCHANGE_DIALOG_NOTICE_1,
+EXCHANGE_DIALOG_NOTICE_2,
+EXCHANGE_DIALOG_NOTICE_3,
+EXCHANGE_DIALOG_NOTICE_4,
+EXCHANGE_DIALOG_NOTICE_5,
+EXCHANGE_DIALOG_NOTICE_6,
+EXCHANGE_DIALOG_BUTTON_TIP1,
+EXCHANGE_DIALOG_BUTTON_TIP2,
+/// <summary>
+/// The plain and UC reward tips differ in count, three at 843 to 845 against four at 846 to 849, so
+/// no single offset maps one set onto the other.
+/// </summary>
+EXCHANGE_DIALOG_REWARD_TIP1,
+EXCHANGE_DIALOG_REWARD_TIP2,
+EXCHANGE_DIALOG_REWARD_TIP3,
+EXCHANGE_DIALOG_REWARD_UC_TIP1,
+EXCHANGE_DIALOG_REWARD_UC_TIP2,
+EXCHANGE_DIALOG_REWARD_UC_TIP3,
+EXCHANGE_DIALOG_REWARD_UC_TIP4,
+/// <summary>
+/// RECHARGE_APP_STORE_TIP1 to TIP9 hold 850 to 858 and RECHARGE_DIALOG_TIP1 to TIP3 hold 859 to
+/// 861, so RECHARGE_APP_STORE_TIP1 + 9 already reaches the first dialog tip.
+/// </summary>
+RECHARGE_APP_STORE_TIP1,
+RECHARGE_APP_STORE_TIP2,
+RECHARGE_APP_STORE_TIP3,
+RECHARGE_APP_STORE_TIP4,
+RECHARGE_APP_STORE_TIP5,
+RECHARGE_APP_STORE_TIP6,
+RECHARGE_APP_STORE_TIP7,
+RECHARGE_APP_STORE_TIP8,
+RECHARGE_APP_STORE_TIP9,
+RECHARGE_DIALOG_TIP1,
+RECHARGE_DIALOG_TIP2,
+RECHARGE_DIALOG_TIP3,
+/// <summary>
+/// STATE_FAMILY_ keys fill 862 to 871; the numbered sign-ack tips are 867 to 869, the single
+/// donate-ack tip is 870 and the transfer tip is 871.
+/// </summary>
+STATE_FAMILY_CREATE_ERROR,
+STATE_FAMILY_CHANGE_ANNOUNCEMENT_ERROR,
+STATE_FAMILY_CHANGE_MEDAL_TIP,
+STATE_FAMILY_MONEY_NO_ENOUGH,
+STATE_FAMILY_ALTER_MEDAL_ERROR,
+STATE_FAMILY_SIGN_ACK_TIP1,
+STATE_FAMILY_SIGN_ACK_TIP2,
+STATE_FAMILY_SIGN_ACK_TIP3,
+STATE_FAMILY_DONATE_ACK_TIP1,
+STATE_FAMILY_TRANSFER_DLG_TIP,
+/// <summary>
+/// The STATE_SHOP_ keys start at 872 and run without a break to STATE_SHOP_SHOW_ALL_FINISH_TIP at
+/// 955, each sub-group taking consecutive values in declaration order.
+/// </summary>
+STATE_SHOP_CART_PURCHASE_TIP,
+STATE_SHOP_CART_ENTRY_TIP1,
+STATE_SHOP_CART_ENTRY_TIP2,
+STATE_SHOP_CART_PURCHASE_SELECTED_TIP,
+STATE_SHOP_PRESENT_ERROR1, 
+STATE_SHOP_PRESENT_ERROR2, 
+STATE_SHOP_EXIT_TIP1, 
+/// <summary>
+/// STATE_SHOP_SH_BUY_ITEM_ACK_TIP1 to TIP16 hold 879 to 894, so TIPk is 878 + k.
+/// </summary>
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP1, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP2, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP3, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP4, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP5, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP6, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP7, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP8, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP9, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP10, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP11, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP12, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP13, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP14, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP15, 
+STATE_SHOP_SH_BUY_ITEM_ACK_TIP16, 
+/// <summary>
+/// The seven VIP tips here hold 895 to 901, directly after the sixteen plain purchase tips, so the
+/// k-th of them is 894 + k.
+/// </summary>
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP1, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP2, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP3, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP4, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP5, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP6, 
+STATE_SHOP_SH_BUG_ITEM_ACK_VIP_TIP7, 
+/// <summary>
+/// STATE_SHOP_SH_SEND_ITEM_ACK_TIP1 to TIP14 hold 902 to 915, that is 901 + k for TIPk.
+/// </summary>
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP1, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP2, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP3, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP4, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP5, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP6, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP7, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP8, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP9, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP10, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP11, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP12, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP13, 
+STATE_SHOP_SH_SEND_ITEM_ACK_TIP14, 
+/// <summary>
+/// STATE_SHOP_SH_BILL_ACK_TIP1 to TIP10 hold 916 to 925; STATE_LOBBY_SH_BILL_ACK_TIP, with a
+/// similar name, is a separate key at 1892.
+/// </summary>
+STATE_SHOP_SH_BILL_ACK_TIP1, 
+STATE_SHOP_SH_BILL_ACK_TIP2, 
+STATE_SHOP_SH_BILL_ACK_TIP3, 
+STATE_SHOP_SH_BILL_ACK_TIP4, 
+STATE_SHOP_SH_BILL_ACK_TIP5, 
+STATE_SHOP_SH_BILL_ACK_TIP6, 
+STATE_SHOP_SH_BILL_ACK_TIP7, 
+STATE_SHOP_SH_BILL_ACK_TIP8, 
+STATE_SHOP_SH_BILL_ACK_TIP9, 
+STATE_SHOP_SH_BILL_ACK_TIP10, 
+/// <summary>
+/// STATE_SHOP_SH_BATCH_BUY_TIP1 to TIP10 hold 926 to 935 and the six batch VIP tips 936 to 941; the
+/// plain purchase tips number sixteen against ten here, so the two families cannot share one offset
+/// table.
+/// </summary>
+STATE_SHOP_SH_BATCH_BUY_TIP1, 
+STATE_SHOP_SH_BATCH_BUY_TIP2, 
+STATE_SHOP_SH_BATCH_BUY_TIP3, 
+STATE_SHOP_SH_BATCH_BUY_TIP4, 
+STATE_SHOP_SH_BATCH_BUY_TIP5, 
+STATE_SHOP_SH_BATCH_BUY_TIP6, 
+STATE_SHOP_SH_BATCH_BUY_TIP7, 
+STATE_SHOP_SH_BATCH_BUY_TIP8, 
+STATE_SHOP_SH_BATCH_BUY_TIP9, 
+STATE_SHOP_SH_BATCH_BUY_TIP10, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP1, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP2, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP3, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP4, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP5, 
+STATE_SHOP_SH_BATCH_BUY_VIP_TIP6, 
+/// <summary>
+/// The eleven 3DAY notices hold 942 to 952, so NOTICEk is 941 + k, and STATE_SHOP_CART_CLICK_TIP1
+/// follows at 953.
+/// </summary>
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE1, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE2, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE3, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE4, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE5, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE6, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE7, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE8, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE9, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE10, 
+STATE_SHOP_SH_BUY_ITEM_3DAY_ACK_NOTICE11, 
+STATE_SHOP_CART_CLICK_TIP1, 
+STATE_SHOP_CART_CLICK_TIP2, 
+STATE_SHOP_SHOW_ALL_FINISH_TIP, 
+/// <summary>
+/// ACTIVITY_TASK_INFO_REWRD_TIP1 and TIP2 are 956 and 957; TASK_GET_PRIZE_ACK_TIP1 to TIP6 follow
+/// at 958 to 963 and TASK_MANAGER_REWARD_TIP1 to TIP6 at 964 to 969, six apart pair by pair.
+/// </summary>
+ACTIVITY_TASK_INFO_REWRD_TIP1, 
+ACTIVITY_TASK_INFO_REWRD_TIP2, 
+TASK_GET_PRIZE_ACK_TIP1, 
+TASK_GET_PRIZE_ACK_TIP2, 
+TASK_GET_PRIZE_ACK_TIP3, 
+TASK_GET_PRIZE_ACK_TIP4, 
+TASK_GET_PRIZE_ACK_TIP5, 
+TASK_GET_PRIZE_ACK_TIP6, 
+TASK_MANAGER_REWARD_TIP1, 
+TASK_MANAGER_REWARD_TIP2, 
+TASK_MANAGER_REWARD_TIP3, 
+TASK_MANAGER_REWARD_TIP4, 
+TASK_MANAGER_REWARD_TIP5, 
+TASK_MANAGER_REWARD_TIP6, 
+/// <summary>
+/// CHANNEL_MANAGER_STATE_1 to _3 are 970 to 972, so a state s of 1 to 3 maps as
+/// CHANNEL_MANAGER_STATE_1 + (s - 1); s = 0 would give TASK_MANAGER_REWARD_TIP6 (969).
+/// </summary>
+CHANNEL_MANAGER_STATE_1, 
+CHANNEL_MANAGER_STATE_2, 
+CHANNEL_MANAGER_STATE_3, 
+/// <summary>
+/// CHECK_MONTH_MANAGER_ keys hold 973 to 976; the CHECK_MONTH_DLG_ keys are declared far later, at
+/// 1658 to 1660.
+/// </summary>
+CHECK_MONTH_MANAGER_CHECKED, 
+CHECK_MONTH_MANAGER_CHECKED_TICK, 
+CHECK_MONTH_MANAGER_REWARD_TIME_TIP1, 
+CHECK_MONTH_MANAGER_REWARD_TIME_TIP2, 
+/// <summary>
+/// FAMILY_MEMBER_MANAGER_OFFLINE_TIME_TIP1 to TIP3 hold 977 to 979, and the PLAYER_INFO_MANGER_
+/// region keys begin right after at 980.
+/// </summary>
+FAMILY_MEMBER_MANAGER_OFFLINE_TIME_TIP1, 
+FAMILY_MEMBER_MANAGER_OFFLINE_TIME_TIP2, 
+FAMILY_MEMBER_MANAGER_OFFLINE_TIME_TIP3, 
+/// <summary>
+/// PLAYER_INFO_MANGER_PROVINCE_TIP1 to TIP32 hold 980 to 1011, so TIPk is 979 + k. The type records
+/// no link between a PROVINCE_TIP member and the city groups below, which follow in their own order
+/// and sizes.
+/// </summary>
+PLAYER_INFO_MANGER_PROVINCE_TIP1, 
+PLAYER_INFO_MANGER_PROVINCE_TIP2, 
+PLAYER_INFO_MANGER_PROVINCE_TIP3, 
+PLAYER_INFO_MANGER_PROVINCE_TIP4, 
+PLAYER_INFO_MANGER_PROVINCE_TIP5, 
+PLAYER_INFO_MANGER_PROVINCE_TIP6, 
+PLAYER_INFO_MANGER_PROVINCE_TIP7, 
+PLAYER_INFO_MANGER_PROVINCE_TIP8, 
+PLAYER_INFO_MANGER_PROVINCE_TIP9, 
+PLAYER_INFO_MANGER_PROVINCE_TIP10, 
+PLAYER_INFO_MANGER_PROVINCE_TIP11, 
+PLAYER_INFO_MANGER_PROVINCE_TIP12, 
+PLAYER_INFO_MANGER_PROVINCE_TIP13, 
+PLAYER_INFO_MANGER_PROVINCE_TIP14, 
+PLAYER_INFO_MANGER_PROVINCE_TIP15, 
+PLAYER_INFO_MANGER_PROVINCE_TIP16, 
+PLAYER_INFO_MANGER_PROVINCE_TIP17, 
+PLAYER_INFO_MANGER_PROVINCE_TIP18, 
+PLAYER_INFO_MANGER_PROVINCE_TIP19, 
+PLAYER_INFO_MANGER_PROVINCE_TIP20, 
+PLAYER_INFO_MANGER_PROVINCE_TIP21, 
+PLAYER_INFO_MANGER_PROVINCE_TIP22, 
+PLAYER_INFO_MANGER_PROVINCE_TIP23, 
+PLAYER_INFO_MANGER_PROVINCE_TIP24, 
+PLAYER_INFO_MANGER_PROVINCE_TIP25, 
+PLAYER_INFO_MANGER_PROVINCE_TIP26, 
+PLAYER_INFO_MANGER_PROVINCE_TIP27, 
+PLAYER_INFO_MANGER_PROVINCE_TIP28, 
+PLAYER_INFO_MANGER_PROVINCE_TIP29, 
+PLAYER_INFO_MANGER_PROVINCE_TIP30, 
+PLAYER_INFO_MANGER_PROVINCE_TIP31, 
+PLAYER_INFO_MANGER_PROVINCE_TIP32, 
+/// <summary>
+/// The four MUNICIPALITY members hold 1012 to 1015 and form a single group, not one group per entry
+/// like the city runs that follow.
+/// </summary>
+PLAYER_INFO_MANGER_CITY_MUNICIPALITY_1, 
+PLAYER_INFO_MANGER_CITY_MUNICIPALITY_2, 
+PLAYER_INFO_MANGER_CITY_MUNICIPALITY_3, 
+PLAYER_INFO_MANGER_CITY_MUNICIPALITY_4, 
+/// <summary>
+/// Each city group is a run of its own size placed back to back, so group-plus-offset lookups have
+/// to stay within the group: ANHUI_CITY_1 is 1016 and ANHUI_CITY_17 is 1032, and ANHUI_CITY_1 + 17
+/// yields FUJIAN_CITY_1 (1033) with no error.
+/// </summary>
+PLAYER_INFO_MANGER_ANHUI_CITY_1, 
+PLAYER_INFO_MANGER_ANHUI_CITY_2, 
+PLAYER_INFO_MANGER_ANHUI_CITY_3, 
+PLAYER_INFO_MANGER_ANHUI_CITY_4, 
+PLAYER_INFO_MANGER_ANHUI_CITY_5, 
+PLAYER_INFO_MANGER_ANHUI_CITY_6, 
+PLAYER_INFO_MANGER_ANHUI_CITY_7, 
+PLAYER_INFO_MANGER_ANHUI_CITY_8, 
+PLAYER_INFO_MANGER_ANHUI_CITY_9, 
+PLAYER_INFO_MANGER_ANHUI_CITY_10, 
+PLAYER_INFO_MANGER_ANHUI_CITY_11, 
+PLAYER_INFO_MANGER_ANHUI_CITY_12, 
+PLAYER_INFO_MANGER_ANHUI_CITY_13, 
+PLAYER_INFO_MANGER_ANHUI_CITY_14, 
+PLAYER_INFO_MANGER_ANHUI_CITY_15, 
+PLAYER_INFO_MANGER_ANHUI_CITY_16, 
+PLAYER_INFO_MANGER_ANHUI_CITY_17, 
+/// <summary>
+/// FUJIAN spans 1033 to 1042, ten members.
+/// </summary>
+PLAYER_INFO_MANGER_FUJIAN_CITY_1, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_2, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_3, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_4, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_5, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_6, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_7, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_8, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_9, 
+PLAYER_INFO_MANGER_FUJIAN_CITY_10, 
+/// <summary>
+/// GANSU spans 1043 to 1057, fifteen members.
+/// </summary>
+PLAYER_INFO_MANGER_GANSU_CITY_1, 
+PLAYER_INFO_MANGER_GANSU_CITY_2, 
+PLAYER_INFO_MANGER_GANSU_CITY_3, 
+PLAYER_INFO_MANGER_GANSU_CITY_4, 
+PLAYER_INFO_MANGER_GANSU_CITY_5, 
+PLAYER_INFO_MANGER_GANSU_CITY_6, 
+PLAYER_INFO_MANGER_GANSU_CITY_7, 
+PLAYER_INFO_MANGER_GANSU_CITY_8, 
+PLAYER_INFO_MANGER_GANSU_CITY_9, 
+PLAYER_INFO_MANGER_GANSU_CITY_10, 
+PLAYER_INFO_MANGER_GANSU_CITY_11, 
+PLAYER_INFO_MANGER_GANSU_CITY_12, 
+PLAYER_INFO_MANGER_GANSU_CITY_13, 
+PLAYER_INFO_MANGER_GANSU_CITY_14, 
+PLAYER_INFO_MANGER_GANSU_CITY_15, 
+/// <summary>
+/// GUANGDONG is the largest of these city groups at 22 members, 1058 to 1079.
+/// </summary>
+PLAYER_INFO_MANGER_GUANGDONG_CITY_1, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_2, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_3, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_4, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_5, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_6, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_7, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_8, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_9, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_10, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_11, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_12, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_13, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_14, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_15, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_16, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_17, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_18, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_19, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_20, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_21, 
+PLAYER_INFO_MANGER_GUANGDONG_CITY_22, 
+/// <summary>
+/// GUANGXI spans 1080 to 1094 (15), and GUIZHOU follows at 1095 to 1104 (10).
+/// </summary>
+PLAYER_INFO_MANGER_GUANGXI_CITY_1, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_2, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_3, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_4, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_5, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_6, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_7, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_8, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_9, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_10, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_11, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_12, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_13, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_14, 
+PLAYER_INFO_MANGER_GUANGXI_CITY_15, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_1, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_2, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_3, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_4, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_5, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_6, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_7, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_8, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_9, 
+PLAYER_INFO_MANGER_GUIZHOU_CITY_10, 
+/// <summary>
+/// HAINAN has only three members, 1105 to 1107, so HAINAN_CITY_1 + 3 is already HEBEI_CITY_1
+/// (1108).
+/// </summary>
+PLAYER_INFO_MANGER_HAINAN_CITY_1, 
+PLAYER_INFO_MANGER_HAINAN_CITY_2, 
+PLAYER_INFO_MANGER_HAINAN_CITY_3, 
+PLAYER_INFO_MANGER_HEBEI_CITY_1, 
+PLAYER_INFO_MANGER_HEBEI_CITY_2, 
+PLAYER_INFO_MANGER_HEBEI_CITY_3, 
+PLAYER_INFO_MANGER_HEBEI_CITY_4, 
+PLAYER_INFO_MANGER_HEBEI_CITY_5, 
+PLAYER_INFO_MANGER_HEBEI_CITY_6, 
+PLAYER_INFO_MANGER_HEBEI_CITY_7, 
+PLAYER_INFO_MANGER_HEBEI_CITY_8, 
+PLAYER_INFO_MANGER_HEBEI_CITY_9, 
+PLAYER_INFO_MANGER_HEBEI_CITY_10, 
+PLAYER_INFO_MANGER_HEBEI_CITY_11, 
+PLAYER_INFO_MANGER_HEBEI_CITY_12, 
+/// <summary>
+/// HENAN spans 1120 to 1138, nineteen members, after HEBEI at 1108 to 1119.
+/// </summary>
+PLAYER_INFO_MANGER_HENAN_CITY_1, 
+PLAYER_INFO_MANGER_HENAN_CITY_2, 
+PLAYER_INFO_MANGER_HENAN_CITY_3, 
+PLAYER_INFO_MANGER_HENAN_CITY_4, 
+PLAYER_INFO_MANGER_HENAN_CITY_5, 
+PLAYER_INFO_MANGER_HENAN_CITY_6, 
+PLAYER_INFO_MANGER_HENAN_CITY_7, 
+PLAYER_INFO_MANGER_HENAN_CITY_8, 
+PLAYER_INFO_MANGER_HENAN_CITY_9, 
+PLAYER_INFO_MANGER_HENAN_CITY_10, 
+PLAYER_INFO_MANGER_HENAN_CITY_11, 
+PLAYER_INFO_MANGER_HENAN_CITY_12, 
+PLAYER_INFO_MANGER_HENAN_CITY_13, 
+PLAYER_INFO_MANGER_HENAN_CITY_14, 
+PLAYER_INFO_MANGER_HENAN_CITY_15, 
+PLAYER_INFO_MANGER_HENAN_CITY_16, 
+PLAYER_INFO_MANGER_HENAN_CITY_17, 
+PLAYER_INFO_MANGER_HENAN_CITY_18, 
+PLAYER_INFO_MANGER_HENAN_CITY_19, 
+/// <summary>
+/// HEILONGJIANG, 1139 to 1152, is declared after HENAN, so the groups are not in strict
+/// alphabetical order; any code walking them in sequence follows declaration order, not spelling.
+/// </summary>
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_1, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_2, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_3, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_4, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_5, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_6, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_7, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_8, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_9, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_10, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_11, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_12, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_13, 
+PLAYER_INFO_MANGER_HEILONGJIANG_CITY_14, 
+/// <summary>
+/// HUBEI spans 1153 to 1170 (18) and HUNAN 1171 to 1185 (15).
+/// </summary>
+PLAYER_INFO_MANGER_HUBEI_CITY_1, 
+PLAYER_INFO_MANGER_HUBEI_CITY_2, 
+PLAYER_INFO_MANGER_HUBEI_CITY_3, 
+PLAYER_INFO_MANGER_HUBEI_CITY_4, 
+PLAYER_INFO_MANGER_HUBEI_CITY_5, 
+PLAYER_INFO_MANGER_HUBEI_CITY_6, 
+PLAYER_INFO_MANGER_HUBEI_CITY_7, 
+PLAYER_INFO_MANGER_HUBEI_CITY_8, 
+PLAYER_INFO_MANGER_HUBEI_CITY_9, 
+PLAYER_INFO_MANGER_HUBEI_CITY_10, 
+PLAYER_INFO_MANGER_HUBEI_CITY_11, 
+PLAYER_INFO_MANGER_HUBEI_CITY_12, 
+PLAYER_INFO_MANGER_HUBEI_CITY_13, 
+PLAYER_INFO_MANGER_HUBEI_CITY_14, 
+PLAYER_INFO_MANGER_HUBEI_CITY_15, 
+PLAYER_INFO_MANGER_HUBEI_CITY_16, 
+PLAYER_INFO_MANGER_HUBEI_CITY_17, 
+PLAYER_INFO_MANGER_HUBEI_CITY_18, 
+PLAYER_INFO_MANGER_HUNAN_CITY_1, 
+PLAYER_INFO_MANGER_HUNAN_CITY_2, 
+PLAYER_INFO_MANGER_HUNAN_CITY_3, 
+PLAYER_INFO_MANGER_HUNAN_CITY_4, 
+PLAYER_INFO_MANGER_HUNAN_CITY_5, 
+PLAYER_INFO_MANGER_HUNAN_CITY_6, 
+PLAYER_INFO_MANGER_HUNAN_CITY_7, 
+PLAYER_INFO_MANGER_HUNAN_CITY_8, 
+PLAYER_INFO_MANGER_HUNAN_CITY_9, 
+PLAYER_INFO_MANGER_HUNAN_CITY_10, 
+PLAYER_INFO_MANGER_HUNAN_CITY_11, 
+PLAYER_INFO_MANGER_HUNAN_CITY_12, 
+PLAYER_INFO_MANGER_HUNAN_CITY_13, 
+PLAYER_INFO_MANGER_HUNAN_CITY_14, 
+PLAYER_INFO_MANGER_HUNAN_CITY_15, 
+/// <summary>
+/// JILIN spans 1186 to 1195 (10), then JIANGSU 1196 to 1209 (14) and JIANGXI 1210 to 1221 (12).
+/// </summary>
+PLAYER_INFO_MANGER_JILIN_CITY_1, 
+PLAYER_INFO_MANGER_JILIN_CITY_2, 
+PLAYER_INFO_MANGER_JILIN_CITY_3, 
+PLAYER_INFO_MANGER_JILIN_CITY_4, 
+PLAYER_INFO_MANGER_JILIN_CITY_5, 
+PLAYER_INFO_MANGER_JILIN_CITY_6, 
+PLAYER_INFO_MANGER_JILIN_CITY_7, 
+PLAYER_INFO_MANGER_JILIN_CITY_8, 
+PLAYER_INFO_MANGER_JILIN_CITY_9, 
+PLAYER_INFO_MANGER_JILIN_CITY_10, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_1, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_2, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_3, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_4, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_5, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_6, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_7, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_8, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_9, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_10, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_11, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_12, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_13, 
+PLAYER_INFO_MANGER_JIANGSU_CITY_14, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_1, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_2, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_3, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_4, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_5, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_6, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_7, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_8, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_9, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_10, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_11, 
+PLAYER_INFO_MANGER_JIANGXI_CITY_12, 
+/// <summary>
+/// LIAONING spans 1222 to 1236 (15), then NEIMENG 1237 to 1249 (13).
+/// </summary>
+PLAYER_INFO_MANGER_LIAONING_CITY_1, 
+PLAYER_INFO_MANGER_LIAONING_CITY_2, 
+PLAYER_INFO_MANGER_LIAONING_CITY_3, 
+PLAYER_INFO_MANGER_LIAONING_CITY_4, 
+PLAYER_INFO_MANGER_LIAONING_CITY_5, 
+PLAYER_INFO_MANGER_LIAONING_CITY_6, 
+PLAYER_INFO_MANGER_LIAONING_CITY_7, 
+PLAYER_INFO_MANGER_LIAONING_CITY_8, 
+PLAYER_INFO_MANGER_LIAONING_CITY_9, 
+PLAYER_INFO_MANGER_LIAONING_CITY_10, 
+PLAYER_INFO_MANGER_LIAONING_CITY_11, 
+PLAYER_INFO_MANGER_LIAONING_CITY_12, 
+PLAYER_INFO_MANGER_LIAONING_CITY_13, 
+PLAYER_INFO_MANGER_LIAONING_CITY_14, 
+PLAYER_INFO_MANGER_LIAONING_CITY_15, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_1, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_2, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_3, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_4, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_5, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_6, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_7, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_8, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_9, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_10, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_11, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_12, 
+PLAYER_INFO_MANGER_NEIMENG_CITY_13, 
+/// <summary>
+/// NINGXIA spans 1250 to 1256 (7) and QINGHAI 1257 to 1265 (9).
+/// </summary>
+PLAYER_INFO_MANGER_NINGXIA_CITY_1, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_2, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_3, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_4, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_5, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_6, 
+PLAYER_INFO_MANGER_NINGXIA_CITY_7, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_1, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_2, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_3, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_4, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_5, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_6, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_7, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_8, 
+PLAYER_INFO_MANGER_QINGHAI_CITY_9, 
+/// <summary>
+/// SHANDONG spans 1266 to 1283, eighteen members.
+/// </summary>
+PLAYER_INFO_MANGER_SHANDONG_CITY_1, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_2, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_3, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_4, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_5, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_6, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_7, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_8, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_9, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_10, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_11, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_12, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_13, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_14, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_15, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_16, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_17, 
+PLAYER_INFO_MANGER_SHANDONG_CITY_18, 
+/// <summary>
+/// SHANXI (1284 to 1295, 12 members) and SHAANXI (1296 to 1306, 11 members) are separate groups
+/// whose names differ by one letter; each has its own count, so an index valid for one may overrun
+/// the other.
+/// </summary>
+PLAYER_INFO_MANGER_SHANXI_CITY_1, 
+PLAYER_INFO_MANGER_SHANXI_CITY_2, 
+PLAYER_INFO_MANGER_SHANXI_CITY_3, 
+PLAYER_INFO_MANGER_SHANXI_CITY_4, 
+PLAYER_INFO_MANGER_SHANXI_CITY_5, 
+PLAYER_INFO_MANGER_SHANXI_CITY_6, 
+PLAYER_INFO_MANGER_SHANXI_CITY_7, 
+PLAYER_INFO_MANGER_SHANXI_CITY_8, 
+PLAYER_INFO_MANGER_SHANXI_CITY_9, 
+PLAYER_INFO_MANGER_SHANXI_CITY_10, 
+PLAYER_INFO_MANGER_SHANXI_CITY_11, 
+PLAYER_INFO_MANGER_SHANXI_CITY_12, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_1, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_2, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_3, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_4, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_5, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_6, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_7, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_8, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_9, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_10, 
+PLAYER_INFO_MANGER_SHAANXI_CITY_11, 
+/// <summary>
+/// SICHUAN spans 1307 to 1327, twenty-one members.
+/// </summary>
+PLAYER_INFO_MANGER_SICHUAN_CITY_1, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_2, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_3, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_4, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_5, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_6, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_7, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_8, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_9, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_10, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_11, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_12, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_13, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_14, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_15, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_16, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_17, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_18, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_19, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_20, 
+PLAYER_INFO_MANGER_SICHUAN_CITY_21, 
+/// <summary>
+/// XIZANG spans 1328 to 1335 (8) and XINJIANG 1336 to 1350 (15).
+/// </summary>
+PLAYER_INFO_MANGER_XIZANG_CITY_1, 
+PLAYER_INFO_MANGER_XIZANG_CITY_2, 
+PLAYER_INFO_MANGER_XIZANG_CITY_3, 
+PLAYER_INFO_MANGER_XIZANG_CITY_4, 
+PLAYER_INFO_MANGER_XIZANG_CITY_5, 
+PLAYER_INFO_MANGER_XIZANG_CITY_6, 
+PLAYER_INFO_MANGER_XIZANG_CITY_7, 
+PLAYER_INFO_MANGER_XIZANG_CITY_8, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_1, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_2, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_3, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_4, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_5, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_6, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_7, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_8, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_9, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_10, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_11, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_12, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_13, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_14, 
+PLAYER_INFO_MANGER_XINJIANG_CITY_15, 
+/// <summary>
+/// YUNNAN spans 1351 to 1367, seventeen members.
+/// </summary>
+PLAYER_INFO_MANGER_YUNNAN_CITY_1, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_2, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_3, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_4, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_5, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_6, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_7, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_8, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_9, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_10, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_11, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_12, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_13, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_14, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_15, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_16, 
+PLAYER_INFO_MANGER_YUNNAN_CITY_17, 
+/// <summary>
+/// ZHEJIANG ends the province city groups at 1368 to 1379, and 1379 + 1 is
+/// PLAYER_INFO_MANGER_CONSTELLATION_1.
+/// </summary>
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_1, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_2, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_3, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_4, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_5, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_6, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_7, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_8, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_9, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_10, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_11, 
+PLAYER_INFO_MANGER_ZHEJIANG_CITY_12, 
+
+/// <summary>
+/// CONSTELLATION_k is 1379 + k for k of 1 to 12, that is 1380 to 1391; an index of 13 would fall
+/// onto COUNTRY_TIP1 (1392).
+/// </summary>
+PLAYER_INFO_MANGER_CONSTELLATION_1,
+PLAYER_INFO_MANGER_CONSTELLATION_2,
+PLAYER_INFO_MANGER_CONSTELLATION_3,
+PLAYER_INFO_MANGER_CONSTELLATION_4,
+PLAYER_INFO_MANGER_CONSTELLATION_5,
+PLAYER_INFO_MANGER_CONSTELLATION_6,
+PLAYER_INFO_MANGER_CONSTELLATION_7,
+PLAYER_INFO_MANGER_CONSTELLATION_8,
+PLAYER_INFO_MANGER_CONSTELLATION_9,
+PLAYER_INFO_MANGER_CONSTELLATION_10,
+PLAYER_INFO_MANGER_CONSTELLATION_11,
+PLAYER_INFO_MANGER_CONSTELLATION_12,
+
+/// <summary>
+/// COUNTRY_TIP1 to TIP7 hold 1392 to 1398, and the country city groups after them come in the order
+/// SINGAPORE, MALAYSIA, THAILAND, INDONESIA, PHILIPPINES, VIETNAM.
+/// </summary>
+PLAYER_INFO_MANGER_COUNTRY_TIP1,
+PLAYER_INFO_MANGER_COUNTRY_TIP2,
+PLAYER_INFO_MANGER_COUNTRY_TIP3,
+PLAYER_INFO_MANGER_COUNTRY_TIP4,
+PLAYER_INFO_MANGER_COUNTRY_TIP5,
+PLAYER_INFO_MANGER_COUNTRY_TIP6,
+PLAYER_INFO_MANGER_COUNTRY_TIP7,
+
+/// <summary>
+/// SINGAPORE has one member at 1399; MALAYSIA_CITY_1 to _17 follow at 1400 to 1416.
+/// </summary>
+PLAYER_INFO_MANGER_SINGAPORE_CITY_1,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_1,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_2,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_3,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_4,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_5,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_6,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_7,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_8,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_9,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_10,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_11,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_12,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_13,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_14,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_15,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_16,
+PLAYER_INFO_MANGER_MALAYSIA_CITY_17,
+
+/// <summary>
+/// THAILAND spans 1417 to 1492, seventy-six members, so THAILAND_CITY_k is 1416 + k.
+/// </summary>
+PLAYER_INFO_MANGER_THAILAND_CITY_1, 
+PLAYER_INFO_MANGER_THAILAND_CITY_2, 
+PLAYER_INFO_MANGER_THAILAND_CITY_3, 
+PLAYER_INFO_MANGER_THAILAND_CITY_4, 
+PLAYER_INFO_MANGER_THAILAND_CITY_5, 
+PLAYER_INFO_MANGER_THAILAND_CITY_6, 
+PLAYER_INFO_MANGER_THAILAND_CITY_7, 
+PLAYER_INFO_MANGER_THAILAND_CITY_8, 
+PLAYER_INFO_MANGER_THAILAND_CITY_9, 
+PLAYER_INFO_MANGER_THAILAND_CITY_10, 
+PLAYER_INFO_MANGER_THAILAND_CITY_11, 
+PLAYER_INFO_MANGER_THAILAND_CITY_12, 
+PLAYER_INFO_MANGER_THAILAND_CITY_13, 
+PLAYER_INFO_MANGER_THAILAND_CITY_14, 
+PLAYER_INFO_MANGER_THAILAND_CITY_15, 
+PLAYER_INFO_MANGER_THAILAND_CITY_16, 
+PLAYER_INFO_MANGER_THAILAND_CITY_17, 
+PLAYER_INFO_MANGER_THAILAND_CITY_18, 
+PLAYER_INFO_MANGER_THAILAND_CITY_19, 
+PLAYER_INFO_MANGER_THAILAND_CITY_20, 
+PLAYER_INFO_MANGER_THAILAND_CITY_21, 
+PLAYER_INFO_MANGER_THAILAND_CITY_22, 
+PLAYER_INFO_MANGER_THAILAND_CITY_23, 
+PLAYER_INFO_MANGER_THAILAND_CITY_24, 
+PLAYER_INFO_MANGER_THAILAND_CITY_25, 
+PLAYER_INFO_MANGER_THAILAND_CITY_26, 
+PLAYER_INFO_MANGER_THAILAND_CITY_27, 
+PLAYER_INFO_MANGER_THAILAND_CITY_28, 
+PLAYER_INFO_MANGER_THAILAND_CITY_29, 
+PLAYER_INFO_MANGER_THAILAND_CITY_30, 
+PLAYER_INFO_MANGER_THAILAND_CITY_31, 
+PLAYER_INFO_MANGER_THAILAND_CITY_32, 
+PLAYER_INFO_MANGER_THAILAND_CITY_33, 
+PLAYER_INFO_MANGER_THAILAND_CITY_34, 
+PLAYER_INFO_MANGER_THAILAND_CITY_35, 
+PLAYER_INFO_MANGER_THAILAND_CITY_36, 
+PLAYER_INFO_MANGER_THAILAND_CITY_37, 
+PLAYER_INFO_MANGER_THAILAND_CITY_38, 
+PLAYER_INFO_MANGER_THAILAND_CITY_39, 
+PLAYER_INFO_MANGER_THAILAND_CITY_40, 
+PLAYER_INFO_MANGER_THAILAND_CITY_41, 
+PLAYER_INFO_MANGER_THAILAND_CITY_42, 
+PLAYER_INFO_MANGER_THAILAND_CITY_43, 
+PLAYER_INFO_MANGER_THAILAND_CITY_44, 
+PLAYER_INFO_MANGER_THAILAND_CITY_45, 
+PLAYER_INFO_MANGER_THAILAND_CITY_46, 
+PLAYER_INFO_MANGER_THAILAND_CITY_47, 
+PLAYER_INFO_MANGER_THAILAND_CITY_48, 
+PLAYER_INFO_MANGER_THAILAND_CITY_49, 
+PLAYER_INFO_MANGER_THAILAND_CITY_50, 
+PLAYER_INFO_MANGER_THAILAND_CITY_51, 
+PLAYER_INFO_MANGER_THAILAND_CITY_52, 
+PLAYER_INFO_MANGER_THAILAND_CITY_53, 
+PLAYER_INFO_MANGER_THAILAND_CITY_54, 
+PLAYER_INFO_MANGER_THAILAND_CITY_55, 
+PLAYER_INFO_MANGER_THAILAND_CITY_56, 
+PLAYER_INFO_MANGER_THAILAND_CITY_57, 
+PLAYER_INFO_MANGER_THAILAND_CITY_58, 
+PLAYER_INFO_MANGER_THAILAND_CITY_59, 
+PLAYER_INFO_MANGER_THAILAND_CITY_60, 
+PLAYER_INFO_MANGER_THAILAND_CITY_61, 
+PLAYER_INFO_MANGER_THAILAND_CITY_62, 
+PLAYER_INFO_MANGER_THAILAND_CITY_63, 
+PLAYER_INFO_MANGER_THAILAND_CITY_64, 
+PLAYER_INFO_MANGER_THAILAND_CITY_65, 
+PLAYER_INFO_MANGER_THAILAND_CITY_66, 
+PLAYER_INFO_MANGER_THAILAND_CITY_67, 
+PLAYER_INFO_MANGER_THAILAND_CITY_68, 
+PLAYER_INFO_MANGER_THAILAND_CITY_69, 
+PLAYER_INFO_MANGER_THAILAND_CITY_70, 
+PLAYER_INFO_MANGER_THAILAND_CITY_71, 
+PLAYER_INFO_MANGER_THAILAND_CITY_72, 
+PLAYER_INFO_MANGER_THAILAND_CITY_73, 
+PLAYER_INFO_MANGER_THAILAND_CITY_74, 
+PLAYER_INFO_MANGER_THAILAND_CITY_75, 
+PLAYER_INFO_MANGER_THAILAND_CITY_76, 
+
+/// <summary>
+/// INDONESIA spans 1493 to 1526, thirty-four members.
+/// </summary>
+PLAYER_INFO_MANGER_INDONESIA_CITY_1,
+PLAYER_INFO_MANGER_INDONESIA_CITY_2,
+PLAYER_INFO_MANGER_INDONESIA_CITY_3,
+PLAYER_INFO_MANGER_INDONESIA_CITY_4,
+PLAYER_INFO_MANGER_INDONESIA_CITY_5,
+PLAYER_INFO_MANGER_INDONESIA_CITY_6,
+PLAYER_INFO_MANGER_INDONESIA_CITY_7,
+PLAYER_INFO_MANGER_INDONESIA_CITY_8,
+PLAYER_INFO_MANGER_INDONESIA_CITY_9,
+PLAYER_INFO_MANGER_INDONESIA_CITY_10,
+PLAYER_INFO_MANGER_INDONESIA_CITY_11,
+PLAYER_INFO_MANGER_INDONESIA_CITY_12,
+PLAYER_INFO_MANGER_INDONESIA_CITY_13,
+PLAYER_INFO_MANGER_INDONESIA_CITY_14,
+PLAYER_INFO_MANGER_INDONESIA_CITY_15,
+PLAYER_INFO_MANGER_INDONESIA_CITY_16,
+PLAYER_INFO_MANGER_INDONESIA_CITY_17,
+PLAYER_INFO_MANGER_INDONESIA_CITY_18,
+PLAYER_INFO_MANGER_INDONESIA_CITY_19,
+PLAYER_INFO_MANGER_INDONESIA_CITY_20,
+PLAYER_INFO_MANGER_INDONESIA_CITY_21,
+PLAYER_INFO_MANGER_INDONESIA_CITY_22,
+PLAYER_INFO_MANGER_INDONESIA_CITY_23,
+PLAYER_INFO_MANGER_INDONESIA_CITY_24,
+PLAYER_INFO_MANGER_INDONESIA_CITY_25,
+PLAYER_INFO_MANGER_INDONESIA_CITY_26,
+PLAYER_INFO_MANGER_INDONESIA_CITY_27,
+PLAYER_INFO_MANGER_INDONESIA_CITY_28,
+PLAYER_INFO_MANGER_INDONESIA_CITY_29,
+PLAYER_INFO_MANGER_INDONESIA_CITY_30,
+PLAYER_INFO_MANGER_INDONESIA_CITY_31,
+PLAYER_INFO_MANGER_INDONESIA_CITY_32,
+PLAYER_INFO_MANGER_INDONESIA_CITY_33,
+PLAYER_INFO_MANGER_INDONESIA_CITY_34,
+
+/// <summary>
+/// PHILIPPINES spans 1527 to 1543, seventeen members.
+/// </summary>
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_1,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_2,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_3,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_4,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_5,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_6,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_7,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_8,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_9,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_10,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_11,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_12,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_13,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_14,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_15,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_16,
+PLAYER_INFO_MANGER_PHILIPPINES_CITY_17,
+
+/// <summary>
+/// VIETNAM spans 1544 to 1606 (63) and ends the region keys; VIETNAM_CITY_63 + 1 is
+/// RANK_MANAGER_FIRST_THREE_NAME_1 (1607).
+/// </summary>
+PLAYER_INFO_MANGER_VIETNAM_CITY_1,
+PLAYER_INFO_MANGER_VIETNAM_CITY_2,
+PLAYER_INFO_MANGER_VIETNAM_CITY_3,
+PLAYER_INFO_MANGER_VIETNAM_CITY_4,
+PLAYER_INFO_MANGER_VIETNAM_CITY_5,
+PLAYER_INFO_MANGER_VIETNAM_CITY_6,
+PLAYER_INFO_MANGER_VIETNAM_CITY_7,
+PLAYER_INFO_MANGER_VIETNAM_CITY_8,
+PLAYER_INFO_MANGER_VIETNAM_CITY_9,
+PLAYER_INFO_MANGER_VIETNAM_CITY_10,
+PLAYER_INFO_MANGER_VIETNAM_CITY_11,
+PLAYER_INFO_MANGER_VIETNAM_CITY_12,
+PLAYER_INFO_MANGER_VIETNAM_CITY_13,
+PLAYER_INFO_MANGER_VIETNAM_CITY_14,
+PLAYER_INFO_MANGER_VIETNAM_CITY_15,
+PLAYER_INFO_MANGER_VIETNAM_CITY_16,
+PLAYER_INFO_MANGER_VIETNAM_CITY_17,
+PLAYER_INFO_MANGER_VIETNAM_CITY_18,
+PLAYER_INFO_MANGER_VIETNAM_CITY_19,
+PLAYER_INFO_MANGER_VIETNAM_CITY_20,
+PLAYER_INFO_MANGER_VIETNAM_CITY_21,
+PLAYER_INFO_MANGER_VIETNAM_CITY_22,
+PLAYER_INFO_MANGER_VIETNAM_CITY_23,
+PLAYER_INFO_MANGER_VIETNAM_CITY_24,
+PLAYER_INFO_MANGER_VIETNAM_CITY_25,
+PLAYER_INFO_MANGER_VIETNAM_CITY_26,
+PLAYER_INFO_MANGER_VIETNAM_CITY_27,
+PLAYER_INFO_MANGER_VIETNAM_CITY_28,
+PLAYER_INFO_MANGER_VIETNAM_CITY_29,
+PLAYER_INFO_MANGER_VIETNAM_CITY_30,
+PLAYER_INFO_MANGER_VIETNAM_CITY_31,
+PLAYER_INFO_MANGER_VIETNAM_CITY_32,
+PLAYER_INFO_MANGER_VIETNAM_CITY_33,
+PLAYER_INFO_MANGER_VIETNAM_CITY_34,
+PLAYER_INFO_MANGER_VIETNAM_CITY_35,
+PLAYER_INFO_MANGER_VIETNAM_CITY_36,
+PLAYER_INFO_MANGER_VIETNAM_CITY_37,
+PLAYER_INFO_MANGER_VIETNAM_CITY_38,
+PLAYER_INFO_MANGER_VIETNAM_CITY_39,
+PLAYER_INFO_MANGER_VIETNAM_CITY_40,
+PLAYER_INFO_MANGER_VIETNAM_CITY_41,
+PLAYER_INFO_MANGER_VIETNAM_CITY_42,
+PLAYER_INFO_MANGER_VIETNAM_CITY_43,
+PLAYER_INFO_MANGER_VIETNAM_CITY_44,
+PLAYER_INFO_MANGER_VIETNAM_CITY_45,
+PLAYER_INFO_MANGER_VIETNAM_CITY_46,
+PLAYER_INFO_MANGER_VIETNAM_CITY_47,
+PLAYER_INFO_MANGER_VIETNAM_CITY_48,
+PLAYER_INFO_MANGER_VIETNAM_CITY_49,
+PLAYER_INFO_MANGER_VIETNAM_CITY_50,
+PLAYER_INFO_MANGER_VIETNAM_CITY_51,
+PLAYER_INFO_MANGER_VIETNAM_CITY_52,
+PLAYER_INFO_MANGER_VIETNAM_CITY_53,
+PLAYER_INFO_MANGER_VIETNAM_CITY_54,
+PLAYER_INFO_MANGER_VIETNAM_CITY_55,
+PLAYER_INFO_MANGER_VIETNAM_CITY_56,
+PLAYER_INFO_MANGER_VIETNAM_CITY_57,
+PLAYER_INFO_MANGER_VIETNAM_CITY_58,
+PLAYER_INFO_MANGER_VIETNAM_CITY_59,
+PLAYER_INFO_MANGER_VIETNAM_CITY_60,
+PLAYER_INFO_MANGER_VIETNAM_CITY_61,
+PLAYER_INFO_MANGER_VIETNAM_CITY_62,
+PLAYER_INFO_MANGER_VIETNAM_CITY_63,
+
+
+/// <summary>
+/// RANK_MANAGER_FIRST_THREE_NAME_1 to _3 hold 1607 to 1609, so a rank r of 1 to 3 maps as NAME_1 +
+/// (r - 1); r = 4 gives SHOP_INFO_MANAGER_EXP_WORD_1 (1610).
+/// </summary>
+RANK_MANAGER_FIRST_THREE_NAME_1,
+RANK_MANAGER_FIRST_THREE_NAME_2,
+RANK_MANAGER_FIRST_THREE_NAME_3,
+
+SHOP_INFO_MANAGER_EXP_WORD_1, 
+SHOP_INFO_MANAGER_EXP_WORD_2, 
+SHOP_INFO_MANAGER_EXP_WORD_3, 
+
+
+/// <summary>
+/// SHOP_MANAGER_FORMAT is 1613, the three LIMIT keys 1614 to 1616 and the five DEDUCTIONS tips 1617
+/// to 1621.
+/// </summary>
+SHOP_MANAGER_FORMAT, 
+SHOP_MANAGER_LIMIT_1, 
+SHOP_MANAGER_LIMIT_2, 
+SHOP_MANAGER_LIMIT_3, 
+SHOP_MANAGER_DEDUCTIONS_TIP1, 
+SHOP_MANAGER_DEDUCTIONS_TIP2, 
+SHOP_MANAGER_DEDUCTIONS_TIP3, 
+SHOP_MANAGER_DEDUCTIONS_TIP4, 
+SHOP_MANAGER_DEDUCTIONS_TIP5, 
+
+/// <summary>
+/// TALENT_MANAGER_SPRITE_1 to _9 hold 1622 to 1630; VIP_MANAGER_REWARD_1 and _2 follow at 1631 and
+/// 1632.
+/// </summary>
+TALENT_MANAGER_SPRITE_1,
+TALENT_MANAGER_SPRITE_2,
+TALENT_MANAGER_SPRITE_3,
+TALENT_MANAGER_SPRITE_4,
+TALENT_MANAGER_SPRITE_5,
+TALENT_MANAGER_SPRITE_6,
+TALENT_MANAGER_SPRITE_7,
+TALENT_MANAGER_SPRITE_8,
+TALENT_MANAGER_SPRITE_9,
+
+VIP_MANAGER_REWARD_1,
+VIP_MANAGER_REWARD_2,
+
+/// <summary>
+/// From ACTIVITY_DLG_PRIZE_GET_ACK_TIP1 at 1633 the list runs unbroken to
+/// PANEL_NOTICE_TIP_AVATAR_SHOP_TIP at 2391, so each key in this stretch sits exactly one above the
+/// key declared before it.
+/// </summary>
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP1, 
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP2, 
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP3, 
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP4, 
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP5, 
+ACTIVITY_DLG_PRIZE_GET_ACK_TIP6, 
+/// <summary>
+/// The six CABINET_DLG_DBL_CLICK_ACK tips hold 1639 to 1644, and CHANNEL_DLG_CHANNELSEL_ACK_TIP1 is
+/// 1645.
+/// </summary>
+CABINET_DLG_DBL_CLICK_ACK_TIP1, 
+CABINET_DLG_DBL_CLICK_ACK_TIP2, 
+CABINET_DLG_DBL_CLICK_ACK_TIP3, 
+CABINET_DLG_DBL_CLICK_ACK_TIP4, 
+CABINET_DLG_DBL_CLICK_ACK_TIP5, 
+CABINET_DLG_DBL_CLICK_ACK_TIP6, 
+CHANNEL_DLG_CHANNELSEL_ACK_TIP1, 
+/// <summary>
+/// CHECKIN_DLG_ keys span 1646 to 1657; the six EVERYDAY_SIGN_ADD tips are 1652 to 1657.
+/// </summary>
+CHECKIN_DLG_FILLUP_TIP1, 
+CHECKIN_DLG_FILLUP_TIP2, 
+CHECKIN_DLG_FILLUP_TIP3, 
+CHECKIN_DLG_SIGN_INFO_ACK_TIP1, 
+CHECKIN_DLG_SIGN_INFO_ACK_TIP2, 
+CHECKIN_DLG_EVERYDAY_SIGN_ACK_TIP, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP1, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP2, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP3, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP4, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP5, 
+CHECKIN_DLG_EVERYDAY_SIGN_ADD_ACK_TIP6, 
+CHECK_MONTH_DLG_GIFT_GET_INGO_ACK_TIP, 
+CHECK_MONTH_DLG_GIFT_GET_REWARD_ACK_TIP1, 
+CHECK_MONTH_DLG_GIFT_GET_REWARD_ACK_TIP2, 
+CYCLE_TEXT_TIP1, 
+CYCLE_TEXT_TIP2, 
+CYCLE_TEXT_TIP3, 
+CYCLE_TEXT_TIP4, 
+ENERGY_LOGIC_GET_ENERGY_VALUE_ACK_TIP, 
+ENERGY_LOGIC_BUTTON_ADD_TIP1, 
+ENERGY_LOGIC_BUTTON_ADD_TIP2, 
+GAME_STATIS_TWEEN_EXT_CLICK_TIP1, 
+GAME_STATIS_TWEEN_EXT_CLICK_TIP2, 
+GAME_STATIS_TWEEN_EXT_CLICK_TIP3, 
+GAME_STATIS_TWEEN_EXT_CLICK_TIP4, 
+LOTTERY_DLG_START_TIP, 
+LOTTERY_DLG_START_PRIZE_BY_TICKET_TIP, 
+LOTTERY_DLG_LOTTERY_LOAD_PRIZE_INFO_ACK_TIP1, 
+LOTTERY_DLG_LOTTERY_LOAD_PRIZE_INFO_ACK_TIP2, 
+LOTTERY_DLG_REFRESH_PRIZE_ACK_TIP, 
+LOTTERY_DLG_GET_PRIZE_ACK_TIP1, 
+LOTTERY_DLG_GET_PRIZE_ACK_TIP2, 
+/// <summary>
+/// MAIL_DLG_SH_PAYBILL_ACK_TIP1 to TIP7 hold 1679 to 1685 and NEWMAIL_DLG_SH_PAYBILL_ACK_TIP1 to
+/// TIP8 hold 1701 to 1708, so TIPk in the two sets is 22 apart for k of 1 to 7, and the NEWMAIL
+/// TIP8 has no partner at that distance.
+/// </summary>
+MAIL_DLG_SH_PAYBILL_ACK_TIP1, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP2, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP3, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP4, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP5, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP6, 
+MAIL_DLG_SH_PAYBILL_ACK_TIP7, 
+MAIL_DLG_DEL_ALL_MAIL_TIP, 
+MAIL_DLG_RETRUN_MAIL_CONTENT_TIP, 
+MAIL_DLG_DELETE_MAIL_CONTENT_TIP, 
+MAIL_DLG_ML_MAILREAD_ACK_TIP1, 
+MAIL_DLG_ML_MAILREAD_ACK_TIP2, 
+MAIL_DLG_ML_MAILDELETEALL_ACK_TIP, 
+/// <summary>
+/// MAIL_DLG_MG_MRGACP_ACK_TIP1 to TIP7 (1692 to 1698) and NEWMAIL_DLG_MG_MRGACP_ACK_TIP1 to TIP7
+/// (1710 to 1716) both have seven members, 18 apart; STATE_MARRY_MG_MRGACP_ACK has six, starting at
+/// 1942.
+/// </summary>
+MAIL_DLG_MG_MRGACP_ACK_TIP1, 
+MAIL_DLG_MG_MRGACP_ACK_TIP2, 
+MAIL_DLG_MG_MRGACP_ACK_TIP3, 
+MAIL_DLG_MG_MRGACP_ACK_TIP4, 
+MAIL_DLG_MG_MRGACP_ACK_TIP5, 
+MAIL_DLG_MG_MRGACP_ACK_TIP6, 
+MAIL_DLG_MG_MRGACP_ACK_TIP7, 
+NEWMAIL_DLG_ML_MAILREAD_ACK_TIP1, 
+NEWMAIL_DLG_ML_MAILREAD_ACK_TIP2, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP1, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP2, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP3, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP4, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP5, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP6, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP7, 
+NEWMAIL_DLG_SH_PAYBILL_ACK_TIP8, 
+NEWMAIL_DLG_ML_MAILDELETE_ACK_TIP, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP1, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP2, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP3, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP4, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP5, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP6, 
+NEWMAIL_DLG_MG_MRGACP_ACK_TIP7, 
+NEWMAIL_DLG_DEL_MAIL_TIP, 
+NEWMAIL_DLG_DEL_ALL_MAIL_TIP, 
+/// <summary>
+/// NIU_DAN_LOGIC_ keys span 1719 to 1735; the four START tips are 1719 to 1722 and the six
+/// REQUEST_AGAIN_CALL_BACK tips 1724 to 1729.
+/// </summary>
+NIU_DAN_LOGIC_START_TIP1, 
+NIU_DAN_LOGIC_START_TIP2, 
+NIU_DAN_LOGIC_START_TIP3,
+NIU_DAN_LOGIC_START_TIP4,
+NIU_DAN_LOGIC_AGAIN_FRONT_ONE_TIP,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP1,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP2,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP3,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP4,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP5,
+NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP6,
+NIU_DAN_LOGIC_FORMAT_TIP1,
+NIU_DAN_LOGIC_FORMAT_TIP2,
+NIU_DAN_LOGIC_SHOW_TIME,
+NIU_DAN_LOGIC_AGAIN_LABEL_MONEY_SPRITE,
+NIU_DAN_LOGIC_LEFT_BUTTON_HELP_VIP_SPRITE1,
+NIU_DAN_LOGIC_LEFT_BUTTON_HELP_VIP_SPRITE2,
+PANEL_STAR_FORCE_SPRITE1, 
+PANEL_STAR_FORCE_SPRITE2, 
+/// <summary>
+/// PANEL_VIP_NAME1 to NAME5 hold 1738 to 1742, five names, the same count as VIP_DES_NUM_1 through
+/// VIP_DES_NUM_UC, yet 1253 values away from them (1738 against 485).
+/// </summary>
+PANEL_VIP_NAME1, 
+PANEL_VIP_NAME2, 
+PANEL_VIP_NAME3, 
+PANEL_VIP_NAME4, 
+PANEL_VIP_NAME5, 
+PANEL_VIP_XG_APP_STORE_PAY_ACK_TIP1, 
+PANEL_VIP_XG_APP_STORE_PAY_ACK_TIP2, 
+PANEL_VIP_XG_APP_STORE_PAY_ACK_TIP3, 
+/// <summary>
+/// PANEL_VIP_GET_VIP_INFO_ACK_TIP1 to TIP8 hold 1746 to 1753, and the two SPRITE keys follow at
+/// 1754 and 1755.
+/// </summary>
+PANEL_VIP_GET_VIP_INFO_ACK_TIP1, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP2, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP3, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP4, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP5, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP6, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP7, 
+PANEL_VIP_GET_VIP_INFO_ACK_TIP8, 
+PANEL_VIP_GET_VIP_INFO_ACK_SPRITE1, 
+PANEL_VIP_GET_VIP_INFO_ACK_SPRITE2, 
+PANEL_VIP_TOP_UP_TOP1, 
+PANEL_VIP_TOP_UP_TOP2, 
+PANEL_VIP_GW_REFRESH_TOKEN_ACK_TIP, 
+PANEL_VIP_XG_PAY_ORDER_CHECK_ACK_TIP, 
+PANEL_VIP_SC_CLICK_TIP, 
+PANEL_VIP_UC_VIP_SPECIFIC_REWARD_REQ_TIP1, 
+PANEL_VIP_UC_VIP_SPECIFIC_REWARD_REQ_TIP2, 
+PANEL_VIP_UC_VIP_SPECIFIC_REWARD_REQ_TIP3, 
+PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP1, 
+PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP2, 
+PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP3, 
+PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4, 
+PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP5, 
+/// <summary>
+/// The eight PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK tips hold 1769 to 1776.
+/// </summary>
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP1, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP3, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP4, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP5, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP6, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP7, 
+PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP8, 
+PANEL_VIP_NEW_INFO_TIP1, 
+PANEL_VIP_NEW_INFO_TIP2, 
+PANEL_VIP_NEW_INFO_TIP3, 
+PANEL_VIP_NEW_INFO_TIP4, 
+PANEL_VIP_NEW_INFO_TIP5, 
+PANEL_VIP_NEW_SPRITE_1, 
+PANEL_VIP_NEW_SPRITE_2, 
+/// <summary>
+/// PLAYER_INFO_USERDETAIL_ACK_TIP1 is 1784; these PLAYER_INFO_ keys are far in value from
+/// PLAYER_INFO_SEX1 at 755 even though the prefix matches.
+/// </summary>
+PLAYER_INFO_USERDETAIL_ACK_TIP1, 
+PLAYER_INFO_USERDETAIL_ACK_TIP2, 
+PLAYER_INFO_USERDETAIL_ACK_TIP3, 
+PLAYER_INFO_XG_SEND_FLOWER_ACK_TIP, 
+PLAYER_INFO_CHANNEL_SEL_TIP, 
+PLAYER_INFO_GW_CHANNELSEL_ACK_TIP, 
+PLAYER_INFO_OPEN_PANEL_LIST_VIEW_TIP, 
+PLAYER_INFO_FRIEND_APPLY_REFUSE_ACK_TIP1, 
+PLAYER_INFO_FRIEND_APPLY_REFUSE_ACK_TIP2, 
+PLAYER_INFO_CLOSE_PANEL_EDIT_TIP, 
+PLAYER_LIST_OPEN_USER_INFO_DLG_TIP1, 
+PLAYER_LIST_OPEN_USER_INFO_DLG_TIP2, 
+PLAYER_LIST_OPEN_USER_INFO_DLG_TIP3, 
+PLAYER_LIST_XG_SEND_FLOWER_ACK_TIP1, 
+PLAYER_LIST_XG_SEND_FLOWER_ACK_TIP2, 
+/// <summary>
+/// ROOM_CHAT_DLG_ keys span 1799 to 1813, ending with ROOM_CHAT_DLG_OPEN_FAMILY_TIP.
+/// </summary>
+ROOM_CHAT_DLG_SEND_CHAT_CONTENT_TIP, 
+ROOM_CHAT_DLG_SEND_WORD_TIP1, 
+ROOM_CHAT_DLG_SEND_WORD_TIP2, 
+ROOM_CHAT_DLG_SEND_WORD_TIP3, 
+ROOM_CHAT_DLG_XG_CHATT_OFFLINE_RES_ACK_TIP1, 
+ROOM_CHAT_DLG_XG_CHATT_OFFLINE_RES_ACK_TIP2, 
+ROOM_CHAT_DLG_CHAT_TIP1, 
+ROOM_CHAT_DLG_CHAT_TIP2, 
+ROOM_CHAT_DLG_CHAT_TIP3, 
+ROOM_CHAT_DLG_PUBLIC_CHAT_TIP1, 
+ROOM_CHAT_DLG_PUBLIC_CHAT_TIP2, 
+ROOM_CHAT_DLG_XG_OFFLINE_MESSAGE_ACK_TIP1, 
+ROOM_CHAT_DLG_XG_OFFLINE_MESSAGE_ACK_TIP2, 
+ROOM_CHAT_DLG_XG_OFFLINE_MESSAGE_ACK_TIP3, 
+ROOM_CHAT_DLG_OPEN_FAMILY_TIP, 
+/// <summary>
+/// SAO_DANG_LOGIC_NUM_1 to NUM_10 hold 1814 to 1823, so NUM_1 + (n - 1) covers n of 1 to 10 and n =
+/// 11 gives SAO_DANG_LOGIC_TIP1 (1824); the three GENERATE_NUM keys sit apart at 1827 to 1829.
+/// </summary>
+SAO_DANG_LOGIC_NUM_1,
+SAO_DANG_LOGIC_NUM_2,
+SAO_DANG_LOGIC_NUM_3,
+SAO_DANG_LOGIC_NUM_4,
+SAO_DANG_LOGIC_NUM_5,
+SAO_DANG_LOGIC_NUM_6,
+SAO_DANG_LOGIC_NUM_7,
+SAO_DANG_LOGIC_NUM_8,
+SAO_DANG_LOGIC_NUM_9,
+SAO_DANG_LOGIC_NUM_10,
+SAO_DANG_LOGIC_TIP1,
+SAO_DANG_LOGIC_TIP2,
+SAO_DANG_LOGIC_TIP3,
+SAO_DANG_LOGIC_GENERATE_NUM_1,
+SAO_DANG_LOGIC_GENERATE_NUM_2,
+SAO_DANG_LOGIC_GENERATE_NUM_3,
+SAO_DANG_LOGIC_START_TIP,
+SAO_DANG_LOGIC_CLEAN_NUMBER_ACK_TIP1,
+SAO_DANG_LOGIC_CLEAN_NUMBER_ACK_TIP2,
+SAO_DANG_LOGIC_CLEAN_NUMBER_ACK_TIP3,
+SAO_DANG_LOGIC_CLEAN_START_ACK_TIP1,
+SAO_DANG_LOGIC_CLEAN_START_ACK_TIP2,
+SAO_DANG_LOGIC_CLEAN_START_ACK_TIP3,
+SAO_DANG_LOGIC_SAO_DANG_RETURN_TIP,
+/// <summary>
+/// SEVEN_GIFT_DLG_ keys span 1838 to 1851, the three DES keys taking 1838 to 1840.
+/// </summary>
+SEVEN_GIFT_DLG_DES_1,
+SEVEN_GIFT_DLG_DES_2,
+SEVEN_GIFT_DLG_DES_3,
+SEVEN_GIFT_DLG_RESIGN_TIP,
+SEVEN_GIFT_DLG_SEVEN_DAY_SIGN_ACK_TIP1,
+SEVEN_GIFT_DLG_SEVEN_DAY_SIGN_ACK_TIP2,
+SEVEN_GIFT_DLG_SEVEN_DAY_SIGN_ACK_TIP3,
+SEVEN_GIFT_DLG_SEVEN_DAY_ADD_SIGN_ACK_TIP1,
+SEVEN_GIFT_DLG_SEVEN_DAY_ADD_SIGN_ACK_TIP2,
+SEVEN_GIFT_DLG_SEVEN_DAY_ADD_SIGN_ACK_TIP3,
+SEVEN_GIFT_DLG_SEVEN_DAY_ADD_SIGN_ACK_TIP4,
+SEVEN_GIFT_DLG_SEVEN_DAY_GET_REWARD_ACK_TIP1,
+SEVEN_GIFT_DLG_SEVEN_DAY_GET_REWARD_ACK_TIP2,
+SEVEN_GIFT_DLG_SEVEN_DAY_GET_REWARD_ACK_TIP3, 
+SHARE_SDK_MANGER_TIP1, 
+STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1, 
+STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP2, 
+/// <summary>
+/// STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP1 to TIP11 (1855 to 1865) and
+/// STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP1 to TIP11 (1879 to 1889) are the same size and 24 apart, so
+/// TIPk in the first set plus 24 is TIPk in the second for every k of 1 to 11.
+/// </summary>
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP1, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP2, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP3, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP4, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP5, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP6, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP7, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP8, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP9, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP10, 
+STATE_COMMUNITY_HALL_GET_TYPE_PRIZE_ACK_TIP11, 
+STATE_COMMUNITY_HALL_OTHER_SET_HEAD_ACK_TIP, 
+STATE_GAME_TRADITION_NEW_PLAY_SHOW_SKIP_TIP, 
+STATE_GARDEN_XG_SEND_FLOWER_ACK_TIP1, 
+STATE_GARDEN_XG_SEND_FLOWER_ACK_TIP2, 
+/// <summary>
+/// STATE_LOBBY_ROOM_NAME_1 to _4 hold 1870 to 1873.
+/// </summary>
+STATE_LOBBY_ROOM_NAME_1, 
+STATE_LOBBY_ROOM_NAME_2, 
+STATE_LOBBY_ROOM_NAME_3, 
+STATE_LOBBY_ROOM_NAME_4, 
+STATE_LOBBY_ROOMCREATEOK_ACK_TIP, 
+STATE_LOBBY_ENTER_INVITE_ROOM_TIP, 
+STATE_LOBBY_COPY_NAME_TIP, 
+STATE_LOBBY_CHECK_FIRST_PAY_ACK_TIP1, 
+STATE_LOBBY_CHECK_FIRST_PAY_ACK_TIP2, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP1, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP2, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP3, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP4, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP5, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP6, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP7, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP8, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP9, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP10, 
+STATE_LOBBY_GET_TYPE_PRIZE_ACK_TIP11, 
+STATE_LOBBY_ACTIVATE_VIP_TIP, 
+STATE_LOBBY_EXPRESSION_CLICK_TIP, 
+STATE_LOBBY_SH_BILL_ACK_TIP, 
+STATE_LOBBY_EXPRESSION_CHAT_CLICK_TIP, 
+/// <summary>
+/// STATE_LOBBY_FAMILY_INVITE_ACK_TIP1 to TIP10 hold 1894 to 1903.
+/// </summary>
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP1, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP2, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP3, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP4, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP5, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP6, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP7, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP8, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP9, 
+STATE_LOBBY_FAMILY_INVITE_ACK_TIP10, 
+STATE_LOBBY_SEL_GW_CHANNELSEL_ACK_TIP1, 
+STATE_LOBBY_SEL_GW_CHANNELSEL_ACK_TIP2, 
+/// <summary>
+/// STATE_LOGIN_ keys span 1906 to 1918.
+/// </summary>
+STATE_LOGIN_QUIT_TIP, 
+STATE_LOGIN_LOGIN_ACK_TIP1, 
+STATE_LOGIN_LOGIN_ACK_TIP2, 
+STATE_LOGIN_GW_CHANNELSEL_ACK_TIP1, 
+STATE_LOGIN_GW_CHANNELSEL_ACK_TIP2, 
+STATE_LOGIN_GW_CHANNELSEL_ACK_TIP3, 
+STATE_LOGIN_START_GAME_TIP, 
+STATE_LOGIN_REGISTER_OK_TIP1, 
+STATE_LOGIN_REGISTER_OK_TIP2, 
+STATE_LOGIN_LOGIN_OK_TIP, 
+STATE_LOGIN_SHOW_WAIT_TIP, 
+STATE_LOGIN_SHOW_SUCCESS_TIP, 
+STATE_LOGIN_SHOW_FAIL_TIP, 
+/// <summary>
+/// STATE_MARRY_COUPLE_RING_NAME_1 to _15 hold 1919 to 1933, so NAME_1 + (r - 1) selects ring r of 1
+/// to 15, and r = 16 yields STATE_MARRY_MG_MRGAPP_ACK_TIP1 (1934).
+/// </summary>
+STATE_MARRY_COUPLE_RING_NAME_1, 
+STATE_MARRY_COUPLE_RING_NAME_2, 
+STATE_MARRY_COUPLE_RING_NAME_3, 
+STATE_MARRY_COUPLE_RING_NAME_4, 
+STATE_MARRY_COUPLE_RING_NAME_5, 
+STATE_MARRY_COUPLE_RING_NAME_6, 
+STATE_MARRY_COUPLE_RING_NAME_7, 
+STATE_MARRY_COUPLE_RING_NAME_8, 
+STATE_MARRY_COUPLE_RING_NAME_9, 
+STATE_MARRY_COUPLE_RING_NAME_10, 
+STATE_MARRY_COUPLE_RING_NAME_11, 
+STATE_MARRY_COUPLE_RING_NAME_12, 
+STATE_MARRY_COUPLE_RING_NAME_13, 
+STATE_MARRY_COUPLE_RING_NAME_14, 
+STATE_MARRY_COUPLE_RING_NAME_15, 
+STATE_MARRY_MG_MRGAPP_ACK_TIP1, 
+STATE_MARRY_MG_MRGAPP_ACK_TIP2, 
+STATE_MARRY_MG_MRGAPP_ACK_TIP3, 
+STATE_MARRY_MG_MRGAPP_ACK_TIP4, 
+/// <summary>
+/// STATE_MARRY_DIV_MARRY_TIP is 1938, with _1 and _2 after it at 1939 and 1940; because the
+/// unsuffixed member comes first, DIV_MARRY_TIP + n gives DIV_MARRY_TIP_n for n of 1 and 2.
+/// </summary>
+STATE_MARRY_DIV_MARRY_TIP, 
+STATE_MARRY_DIV_MARRY_TIP_1, 
+STATE_MARRY_DIV_MARRY_TIP_2, 
+STATE_MARRY_MG_MRGDIV_ACK_TIP, 
+STATE_MARRY_MG_MRGACP_ACK_TIP1, 
+STATE_MARRY_MG_MRGACP_ACK_TIP2, 
+STATE_MARRY_MG_MRGACP_ACK_TIP3, 
+STATE_MARRY_MG_MRGACP_ACK_TIP4, 
+STATE_MARRY_MG_MRGACP_ACK_TIP5, 
+STATE_MARRY_MG_MRGACP_ACK_TIP6, 
+STATE_MARRY_CHANGERING_REQ_TIP, 
+STATE_MARRY_MG_CHANGERING_ACK_TIP1, 
+STATE_MARRY_MG_CHANGERING_ACK_TIP2, 
+STATE_MARRY_MG_CHANGERING_ACK_TIP3, 
+STATE_MARRY_MG_ESCAPE_ACK_TIP, 
+STATE_MARRY_PAY_MARRY_FREE_TIP, 
+/// <summary>
+/// STATE_MARRY_PARASE_MARRY_ROOM_TIP (1954) and its _1 variant (1955) follow the same
+/// unsuffixed-first order.
+/// </summary>
+STATE_MARRY_PARASE_MARRY_ROOM_TIP, 
+STATE_MARRY_PARASE_MARRY_ROOM_TIP_1, 
+STATE_MARRY_ROOMCREATEOK_ACK_TIP1, 
+STATE_MARRY_ROOMCREATEOK_ACK_TIP2, 
+STATE_MARRY_ROOMCREATEOK_ACK_TIP3, 
+STATE_MARRY_ROOMCREATEOK_ACK_TIP4, 
+STATE_MARRY_INTO_BEFORE_ACK_TIP, 
+STATE_MARRY_GW_CHANNELSEL_ACK_TIP, 
+/// <summary>
+/// STATE_NEW_PLAYER_ keys span 1962 to 1973, with the eight FRIENDADD tips at 1966 to 1973.
+/// </summary>
+STATE_NEW_PLAYER_CHAR_CREAT_ACK_TIP1, 
+STATE_NEW_PLAYER_CHAR_CREAT_ACK_TIP2, 
+STATE_NEW_PLAYER_GW_GET_RAND_FRIEND_ACK_SPRITE_NAME1, 
+STATE_NEW_PLAYER_GW_GET_RAND_FRIEND_ACK_SPRITE_NAME2, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP1, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP2, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP3, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP4, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP5, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP6, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP7, 
+STATE_NEW_PLAYER_GW_FRIENDADD_ACK_TIP8, 
+STATE_ROOM_START_TIP1, 
+STATE_ROOM_START_TIP2, 
+/// <summary>
+/// STATE_ROOM_INTO_ACK_SPRITE_NAME1 to NAME3 hold 1976 to 1978 and NAME3_01 is 1979, so
+/// SPRITE_NAME1 + 3 gives NAME3_01 rather than a fourth plain name.
+/// </summary>
+STATE_ROOM_INTO_ACK_SPRITE_NAME1, 
+STATE_ROOM_INTO_ACK_SPRITE_NAME2, 
+STATE_ROOM_INTO_ACK_SPRITE_NAME3, 
+STATE_ROOM_INTO_ACK_SPRITE_NAME3_01, 
+STATE_ROOM_INTO_ACK_TIP1, 
+STATE_ROOM_INTO_ACK_TIP2, 
+STATE_ROOM_INTO_ACK_TIP3, 
+STATE_ROOM_INTO_ACK_TIP4, 
+/// <summary>
+/// STATE_ROOM_SENCE_NAME_1 to _7 hold 1984 to 1990, but _8 to _10 are declared much later at 2215
+/// to 2217; STATE_ROOM_SENCE_NAME_1 + 7 therefore gives STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP1
+/// (1991), not _8, and a scene index above 7 needs a separate base.
+/// </summary>
+STATE_ROOM_SENCE_NAME_1, 
+STATE_ROOM_SENCE_NAME_2, 
+STATE_ROOM_SENCE_NAME_3, 
+STATE_ROOM_SENCE_NAME_4, 
+STATE_ROOM_SENCE_NAME_5, 
+STATE_ROOM_SENCE_NAME_6, 
+STATE_ROOM_SENCE_NAME_7, 
+STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP1, 
+STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP2, 
+STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP3, 
+STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP4, 
+STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP5, 
+STATE_ROOM_GX_SONG_STAR_PRIZE_ACK_TIP, 
+STATE_ROOM_PARSE_GET_BUTTON_TIP1, 
+STATE_ROOM_PARSE_GET_BUTTON_TIP2, 
+STATE_ROOM_RM_LEVEL_INFO_BROADCAST_ACK_TIP, 
+STATE_ROOM_SWITCH_CLICK_TIP1, 
+STATE_ROOM_SWITCH_CLICK_TIP2, 
+/// <summary>
+/// STATE_ROOM_CHANGE_STATE_ACK_TIP1 to TIP5 hold 2002 to 2006 and STATE_ROOM_MG_MRGAPP_ACK_TIP1 to
+/// TIP4 hold 2007 to 2010, the same four-tip size as STATE_MARRY_MG_MRGAPP_ACK at 1934 to 1937.
+/// </summary>
+STATE_ROOM_CHANGE_STATE_ACK_TIP1, 
+STATE_ROOM_CHANGE_STATE_ACK_TIP2, 
+STATE_ROOM_CHANGE_STATE_ACK_TIP3, 
+STATE_ROOM_CHANGE_STATE_ACK_TIP4, 
+STATE_ROOM_CHANGE_STATE_ACK_TIP5, 
+STATE_ROOM_MG_MRGAPP_ACK_TIP1, 
+STATE_ROOM_MG_MRGAPP_ACK_TIP2, 
+STATE_ROOM_MG_MRGAPP_ACK_TIP3, 
+STATE_ROOM_MG_MRGAPP_ACK_TIP4, 
+STATE_STATIS_GX_ALLEND_ACK_TIP1, 
+/// <summary>
+/// STATE_STATIS_TASK_GET_LIST_ACK_TIP1 to TIP8 hold 2012 to 2019, and
+/// STATE_TASK_TASK_GET_REWARD_ACK_TIP1 to TIP4 hold 2020 to 2023.
+/// </summary>
+STATE_STATIS_TASK_GET_LIST_ACK_TIP1, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP2, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP3, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP4, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP5, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP6, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP7, 
+STATE_STATIS_TASK_GET_LIST_ACK_TIP8, 
+STATE_TASK_TASK_GET_REWARD_ACK_TIP1, 
+STATE_TASK_TASK_GET_REWARD_ACK_TIP2, 
+STATE_TASK_TASK_GET_REWARD_ACK_TIP3, 
+STATE_TASK_TASK_GET_REWARD_ACK_TIP4, 
+/// <summary>
+/// STATE_UPDATE_START_TIP1 to TIP16 hold 2024 to 2039, far from the VER_UPD_ keys at 0 to 8.
+/// </summary>
+STATE_UPDATE_START_TIP1, 
+STATE_UPDATE_START_TIP2, 
+STATE_UPDATE_START_TIP3, 
+STATE_UPDATE_START_TIP4, 
+STATE_UPDATE_START_TIP5, 
+STATE_UPDATE_START_TIP6, 
+STATE_UPDATE_START_TIP7, 
+STATE_UPDATE_START_TIP8, 
+STATE_UPDATE_START_TIP9, 
+STATE_UPDATE_START_TIP10, 
+STATE_UPDATE_START_TIP11, 
+STATE_UPDATE_START_TIP12, 
+STATE_UPDATE_START_TIP13, 
+STATE_UPDATE_START_TIP14, 
+STATE_UPDATE_START_TIP15, 
+STATE_UPDATE_START_TIP16, 
+TOOL_DLG_HO_DELCLICK_TIP1, 
+TOOL_DLG_HO_DELCLICK_TIP2, 
+TOOL_DLG_HO_DELCLICK_TIP3, 
+/// <summary>
+/// XU_YUAN_LOGIC_ keys span 2043 to 2050, the five START tips being 2043 to 2047.
+/// </summary>
+XU_YUAN_LOGIC_START_TIP1,
+XU_YUAN_LOGIC_START_TIP2,
+XU_YUAN_LOGIC_START_TIP3,
+XU_YUAN_LOGIC_START_TIP4,
+XU_YUAN_LOGIC_START_TIP5,
+XU_YUAN_LOGIC_SHOW_XU_YUAN_CHI_PANEL_TIP,
+XU_YUAN_LOGIC_MORE_XU_YUAN_CLICK_TIP,
+XU_YUAN_LOGIC_OK_BUTTON_CLICK_TIP,
+/// <summary>
+/// The SCENE_NEW_DANCER_ panel tips take 2051 to 2057 one after another; the panel numbers in the
+/// names jump from 4 to 6 to 8, but the values do not, so PANEL6 is 2056 and PANEL8 is 2057.
+/// </summary>
+SCENE_NEW_DANCER_PANEL1_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANEL1_BUTTON_NEXT_TIP2,
+SCENE_NEW_DANCER_PANEL2_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANEL3_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANEL4_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANEL6_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANEL8_BUTTON_NEXT_TIP1,
+SCENE_NEW_DANCER_PANELGAMEPLAY_4_TIP1,
+SCENE_NEW_DANCER_PANELGAMEPLAY_4_TIP2,
+SCENE_NEW_DANCER_PANELNOTICE_CANCEL,
+SCENE_NEW_DANCER_PANELNOTICE_OK,
+SCENE_SHOPPING_MALL_PANELNEXTPICTURE_BUTTON_KNOW_TIP,
+SCENE_COMMUNITY_HALL_PANELANNOUNCE_BUTTON_GOTO_STATE_TIP,
+SCENE_COMMUNITY_HALL_PANELANNOUNCE_TIP,
+SCENE_COMMUNITY_HALL_PANELINVITE_BUTTON_ACCEPT,
+SCENE_COMMUNITY_HALL_PANELINVITE_BUTTON_REFUSED,
+SCENE_COMMUNITY_HALL_PANELINVITE_STATIC,
+/// <summary>
+/// SCENE_COMPOSE_ keys span 2068 to 2077, far from the COMPOSE_ run at 704 to 727.
+/// </summary>
+SCENE_COMPOSE_CAMERA_1_HEAD_TUJIAN,
+SCENE_COMPOSE_CAMERA_1_LEFT_XIACISHUAXIN,
+SCENE_COMPOSE_CAMERA_1_MID_HUOJIA_COST_MIAOSU,
+SCENE_COMPOSE_CAMERA_1_MID_PRODUCT_EXCHANGE,
+SCENE_COMPOSE_CAMERA_1_MID_NOCONSUME_MIAOSU,
+SCENE_COMPOSE_CAMERA_1_MID_COMPLETE_YIJIANWANCHENG,
+SCENE_COMPOSE_CAMERA_1_MID_COMPLETE_CAIFENGXUYAO,
+SCENE_COMPOSE_CAMERA_3_COMPLETECONDITION_BUTTON_LINGQU,
+SCENE_COMPOSE_NEWDIALOG_BUTTON_NOW,
+SCENE_COMPOSE_COMPOSEOPEN_REWARD_TIP,
+/// <summary>
+/// SCENE_FAMILY_MAIN_ keys span 2078 to 2097; the FAMILIES_COLUMS tips are 2080 to 2084 and the
+/// MEMBERSHIP_COLUMNS tips 2093 to 2097, five each.
+/// </summary>
+SCENE_FAMILY_MAIN_FAMILIES_ENTER,
+SCENE_FAMILY_MAIN_FAMILIES_CREATE,
+SCENE_FAMILY_MAIN_FAMILIES_COLUMS_TIP1,
+SCENE_FAMILY_MAIN_FAMILIES_COLUMS_TIP2,
+SCENE_FAMILY_MAIN_FAMILIES_COLUMS_TIP3,
+SCENE_FAMILY_MAIN_FAMILIES_COLUMS_TIP4,
+SCENE_FAMILY_MAIN_FAMILIES_COLUMS_TIP5,
+SCENE_FAMILY_MAIN_ENTER_ENTER,
+SCENE_FAMILY_MAIN_BG_GOLD_TIP,
+SCENE_FAMILY_MAIN_MY_FAMILY_SIGN_TIP1,
+SCENE_FAMILY_MAIN_MY_FAMILY_SIGN_TIP2,
+SCENE_FAMILY_MAIN_MY_FAMILY_ARPU,
+SCENE_FAMILY_MAIN_MY_FAMILY_APPLY,
+SCENE_FAMILY_MAIN_MY_FAMILY_MANAGEMENT,
+SCENE_FAMILY_MAIN_MY_FAMILY_QUIT,
+SCENE_FAMILY_MAIN_MEMBERSHIP_COLUMNS_TIP1,
+SCENE_FAMILY_MAIN_MEMBERSHIP_COLUMNS_TIP2,
+SCENE_FAMILY_MAIN_MEMBERSHIP_COLUMNS_TIP3,
+SCENE_FAMILY_MAIN_MEMBERSHIP_COLUMNS_TIP4,
+SCENE_FAMILY_MAIN_MEMBERSHIP_COLUMNS_TIP5,
+/// <summary>
+/// SCENE_GARDEN_ keys span 2098 to 2110.
+/// </summary>
+SCENE_GARDEN_PANEL_HELP_TIP,
+SCENE_GARDEN_PLAYER_LIST_RADIO_CHECK_ALL,
+SCENE_GARDEN_PLAYER_LIST_RADIO_CHECK_FRIEND,
+SCENE_GARDEN_PLAYER_LIST_RADIO_CHECK_NEAR,
+SCENE_GARDEN_PLAYER_LIST_TITLE_TIP1,
+SCENE_GARDEN_PLAYER_LIST_TITLE_TIP2,
+SCENE_GARDEN_PLAYER_LIST_TITLE_TIP3,
+SCENE_GARDEN_PLAYER_LIST_TITLE_TIP4,
+SCENE_GARDEN_PANEL_SEED_TIP1,
+SCENE_GARDEN_PANEL_SEED_TIP2,
+SCENE_GARDEN_PANEL_SEED_BUTTON_OK,
+SCENE_GARDEN_PANEL_SEED_STATIC_TIP,
+SCENE_GARDEN_PANEL_SEED_BUTTON_SEND,
+PANEL_INFO_TOP_LEFT_TIPSDLG_TIP,
+/// <summary>
+/// DANCE_STATIS_ keys hold 2112 to 2120 and the DANCE_UI_ keys 2121 to 2123.
+/// </summary>
+DANCE_STATIS_BASE_STATIS_STAR_TIP,
+DANCE_STATIS_GAME_STATIS_SCORE_TIP,
+DANCE_STATIS_GAME_STATIS_DAOJU_TIP,
+DANCE_STATIS_GAME_STATIS_JIACHENG_TIP1,
+DANCE_STATIS_GAME_STATIS_JIACHENG_TIP2,
+DANCE_STATIS_GAME_STATIS_JIANGLI_TIP1,
+DANCE_STATIS_GAME_STATIS_JIANGLI_TIP2,
+DANCE_STATIS_GAME_STATIS_TILI_TIP,
+DANCE_STATIS_GAME_STATIS_TONGXINZHI_TIP,
+DANCE_UI_MARRY_CONDITION_TIP,
+DANCE_UI_PANEL_BASE_CHECKBOX_TIP1,
+DANCE_UI_PANEL_BASE_CHECKBOX_TIP2,
+/// <summary>
+/// SCENE_LOBBY_ keys run from 2124 to 2172, the longest SCENE_ block, with
+/// SCENE_LOBBY_BUTTON_TYPE_TIP1 to TIP7 at 2165 to 2171.
+/// </summary>
+SCENE_LOBBY_PLAYER_DIALOG_STATIC_TIP1,
+SCENE_LOBBY_PLAYER_DIALOG_STATIC_TIP2,
+SCENE_LOBBY_PLAYER_DIALOG_STATIC_TIP3,
+SCENE_LOBBY_PLAYER_DIALOG_TYPEFRAMES_TIP1,
+SCENE_LOBBY_PLAYER_DIALOG_TYPEFRAMES_TIP2,
+SCENE_LOBBY_PLAYER_DIALOG_TYPEFRAMES_TIP3,
+SCENE_LOBBY_REMINDER_TIP,
+SCENE_LOBBY_STATIC_T1_NAME,
+SCENE_LOBBY_TYPE_FRAMES_TIP1,
+SCENE_LOBBY_TYPE_FRAMES_TIP2,
+SCENE_LOBBY_TYPE_FRAMES_TIP3,
+SCENE_LOBBY_TYPE_FRAMES_TIP4,
+SCENE_LOBBY_RADIO_CHECK1,
+SCENE_LOBBY_RADIO_CHECK2,
+SCENE_LOBBY_CREATE_ROOM_STATIC_TIP1,
+SCENE_LOBBY_CREATE_ROOM_STATIC_TIP2,
+SCENE_LOBBY_LABA_SEND_TIP,
+SCENE_LOBBY_LABA_GAMEOBJECT_TIP1,
+SCENE_LOBBY_LABA_GAMEOBJECT_TIP2,
+SCENE_LOBBY_LABA_GAMEOBJECT_TIP3,
+SCENE_LOBBY_LABA_GAMEOBJECT_TIP4,
+SCENE_LOBBY_LABA_GAMEOBJECT_TIP5,
+SCENE_LOBBY_STATIC_TIP1,
+SCENE_LOBBY_STATIC_TIP2,
+SCENE_LOBBY_STATIC_TIP3,
+SCENE_LOBBY_STATIC_TIP4,
+SCENE_LOBBY_STATIC_TIP5,
+SCENE_LOBBY_ROOM_PWD_TIP1,
+SCENE_LOBBY_ROOM_PWD_TIP2,
+SCENE_LOBBY_PANELSEED_TIP1,
+SCENE_LOBBY_PANELSEED_TIP2,
+SCENE_LOBBY_PANELSEED_STATIC_1,
+SCENE_LOBBY_PANELSEED_STATIC_2,
+SCENE_LOBBY_PANELSEED_STATIC_3,
+SCENE_LOBBY_TASKONLINE_GET,
+SCENE_LOBBY_TASKONLINE_GETREWARD,
+SCENE_LOBBY_PROMPT_TIP,
+SCENE_LOBBY_STRENGGB_TIP,
+SCENE_LOBBY_STRENGMB_TIP,
+SCENE_LOBBY_CABINET_CHECK_TIP1,
+SCENE_LOBBY_CABINET_CHECK_TIP2,
+SCENE_LOBBY_BUTTON_TYPE_TIP1,
+SCENE_LOBBY_BUTTON_TYPE_TIP2,
+SCENE_LOBBY_BUTTON_TYPE_TIP3,
+SCENE_LOBBY_BUTTON_TYPE_TIP4,
+SCENE_LOBBY_BUTTON_TYPE_TIP5,
+SCENE_LOBBY_BUTTON_TYPE_TIP6,
+SCENE_LOBBY_BUTTON_TYPE_TIP7,
+SCENE_LOBBY_TOOL_STATIC_TIP,
+/// <summary>
+/// SCENE_MARRY_ keys span 2173 to 2189.
+/// </summary>
+SCENE_MARRY_DOUBLE_REMOVE,
+SCENE_MARRY_DOUBLE_REMOVE_QUICK,
+SCENE_MARRY_UPDATE,
+SCENE_MARRY_STATIC_TIP1,
+SCENE_MARRY_STATIC_TIP2,
+SCENE_MARRY_STATIC_TIP3,
+SCENE_MARRY_MARRY,
+SCENE_MARRY_MY_MARRY_ENTER,
+SCENE_MARRY_ESCAPE,
+SCENE_MARRY_START,
+SCENE_MARRY_MY_MARRY_TIP1,
+SCENE_MARRY_MY_MARRY_TIP2,
+SCENE_MARRY_MY_MARRY_TIP3,
+SCENE_MARRY_RING_UP_UP,
+SCENE_MARRY_RING_UP_TIP1,
+SCENE_MARRY_RING_UP_TIP2,
+SCENE_MARRY_TITLE_COIN,
+/// <summary>
+/// SCENE_NEW_PLAYER_ keys hold 2190 to 2194.
+/// </summary>
+SCENE_NEW_PLAYER_FIRST_NEXT,
+SCENE_NEW_PLAYER_FIRST_TIP,
+SCENE_NEW_PLAYER_SECOND_TIP,
+SCENE_NEW_PLAYER_SUB_NEXT,
+SCENE_NEW_PLAYER_SUB_INPUT,
+/// <summary>
+/// SCENE_RANK_CENTER_BACK_TIP1 to TIP6 hold 2195 to 2200 and TITLE_TIP1 to TITLE_TIP10 hold 2201 to
+/// 2210, so BACK_TIPk + 6 is TITLE_TIPk only for k of 1 to 6; titles 7 to 10 have no back tip at
+/// that distance.
+/// </summary>
+SCENE_RANK_CENTER_BACK_TIP1,
+SCENE_RANK_CENTER_BACK_TIP2,
+SCENE_RANK_CENTER_BACK_TIP3,
+SCENE_RANK_CENTER_BACK_TIP4,
+SCENE_RANK_CENTER_BACK_TIP5,
+SCENE_RANK_CENTER_BACK_TIP6,
+SCENE_RANK_CENTER_TITLE_TIP1,
+SCENE_RANK_CENTER_TITLE_TIP2,
+SCENE_RANK_CENTER_TITLE_TIP3,
+SCENE_RANK_CENTER_TITLE_TIP4,
+SCENE_RANK_CENTER_TITLE_TIP5,
+SCENE_RANK_CENTER_TITLE_TIP6,
+SCENE_RANK_CENTER_TITLE_TIP7,
+SCENE_RANK_CENTER_TITLE_TIP8,
+SCENE_RANK_CENTER_TITLE_TIP9,
+SCENE_RANK_CENTER_TITLE_TIP10,
+/// <summary>
+/// RIFT_STATIS_ and RIFT_UI_ keys hold 2211 to 2214, far from the RIFT_ run at 733 to 745.
+/// </summary>
+RIFT_STATIS_DESCRIBE_TXT_AGAIN,
+RIFT_STATIS_DESCRIBE_ZAICITIAOZHAN,
+RIFT_STATIS_TITLE_TOUCH,
+RIFT_UI_JINDU_TARGET_TIP,
+/// <summary>
+/// STATE_ROOM_SENCE_NAME_8 to _10 hold 2215 to 2217 and continue the scene names whose first seven
+/// end at 1990; stepping through all ten by value means jumping from 1990 to 2215.
+/// </summary>
+STATE_ROOM_SENCE_NAME_8,
+STATE_ROOM_SENCE_NAME_9,
+STATE_ROOM_SENCE_NAME_10,
+STATE_ROOM_LOOK_ON_LIST_SWITCH_LOOK_ON,
+/// <summary>
+/// The STATE_ROOM_SONG_BASE_ check tips hold 2219 to 2222 and the get tips 2223 to 2225.
+/// </summary>
+STATE_ROOM_SONG_BASE_CHECK_TIP1,
+STATE_ROOM_SONG_BASE_CHECK_TIP2,
+STATE_ROOM_SONG_BASE_CHECK_TIP3,
+STATE_ROOM_SONG_BASE_CHECK_TIP4,
+STATE_ROOM_SONG_BASE_GET_TIP1,
+STATE_ROOM_SONG_BASE_GET_TIP2,
+STATE_ROOM_SONG_BASE_GET_TIP3,
+STATE_ROOM_STATIC_TNAME,
+STATE_TALENT_TALENTLIST_BACK_TNAME,
+/// <summary>
+/// STATE_TALENT_LIST_RADIO_TIP1 to TIP5 hold 2228 to 2232.
+/// </summary>
+STATE_TALENT_LIST_RADIO_TIP1,
+STATE_TALENT_LIST_RADIO_TIP2,
+STATE_TALENT_LIST_RADIO_TIP3,
+STATE_TALENT_LIST_RADIO_TIP4,
+STATE_TALENT_LIST_RADIO_TIP5,
+CONDITION_DESCRIPTION,
+ACHIEVEMENT_SYSTEM_DESCRIPTION,
+REWARD_TITLE,
+/// <summary>
+/// The DAILY_TASK_ keys, spelled with the extra underscore, hold 2236 to 2239, while the DAILYTASK_
+/// keys sit at 696 to 703 and 792, so finding every daily-task key by name needs both spellings.
+/// </summary>
+DAILY_TASK_LIGNQU_CHONGZHI,
+DAILY_TASK_IN_PROGRESS_QIANWANG,
+DAILY_TASK_ZHIJIEWANCHENG_WANCHENG,
+DAILY_TASK_REWARD_JIANGLI,
+PANEL_CLEAN_SAODANGJIANGLI_DIYICHANG,
+PANEL_CLEAN_SAODANGJIANGLI_JINBI,
+/// <summary>
+/// The digits in PANEL_CONFIRM_TANKKUANGDIBAN_BUTTON_AGAIN_123 and its GOTO_456 neighbour are part
+/// of the names only; their values are 2242 and 2243.
+/// </summary>
+PANEL_CONFIRM_TANKKUANGDIBAN_BUTTON_AGAIN_123,
+PANEL_CONFIRM_TANKKUANGDIBAN_BUTTON_GOTO_456,
+PANEL_CONFIRM_XUNWENNEIRONG_QUEDINGHUAFEI,
+PANEL_CONFIRM_XUNWENNEIRONG_SAODANGCISHU,
+PANEL_DAILY_RENWU_HUODONG,
+PANEL_COMPOSE_OPEN_REWARDTIP,
+ACHIEVE_DIALOG_MAIN_YETOU_WODECHENGJIU,
+ACHIEVE_DIALOG2_COLLECTION_TYPE_ACHIEVEMENT,
+/// <summary>
+/// The PANEL_ANNOUNCEMENT_ through PANEL_CREATE_ keys fill 2250 to 2266.
+/// </summary>
+PANEL_ANNOUNCEMENT_INPUT_TIP1,
+PANEL_ANNOUNCEMENT_INPUT_TIP2,
+PANEL_APPLY_APPLY_LABEL,
+PANEL_APPLY_BUTTONS_ENTER,
+PANEL_APPLY_LABEL_TIP1,
+PANEL_APPLY_LABEL_TIP2,
+PANEL_APPLY_LABEL_TIP3,
+PANEL_APPLY_LABEL_TIP4,
+PANEL_APPLY_TITLE_APPLY,
+PANEL_ARPU_ARPUS_GOLD_DESCRIPTION,
+PANEL_ARPU_ARPUS_GOLD_TITLE,
+PANEL_ARPU_ARPUS_GOLD_INCOME,
+PANEL_ARPU_ARPUS_DIAMOND_TWEEN_INCOME,
+PANEL_CREATE_INPUTS_NAME,
+PANEL_CREATE_INSIGNIA,
+PANEL_CREATE_LABELS_COST,
+PANEL_CREATE_LABELS_INSIGNIA,
+/// <summary>
+/// PANEL_FAMILY_MEMBERSHIP_COLUMNS_TIP1 to TIP4 (2267 to 2270) and
+/// PANEL_FAMILYTRANFER_MEMBERSHIP_COLUMNS_TIP1 to TIP4 (2272 to 2275) are 5 apart, with
+/// PANEL_FAMILY_TITLE taking 2271 between them.
+/// </summary>
+PANEL_FAMILY_MEMBERSHIP_COLUMNS_TIP1,
+PANEL_FAMILY_MEMBERSHIP_COLUMNS_TIP2,
+PANEL_FAMILY_MEMBERSHIP_COLUMNS_TIP3,
+PANEL_FAMILY_MEMBERSHIP_COLUMNS_TIP4,
+PANEL_FAMILY_TITLE,
+PANEL_FAMILYTRANFER_MEMBERSHIP_COLUMNS_TIP1,
+PANEL_FAMILYTRANFER_MEMBERSHIP_COLUMNS_TIP2,
+PANEL_FAMILYTRANFER_MEMBERSHIP_COLUMNS_TIP3,
+PANEL_FAMILYTRANFER_MEMBERSHIP_COLUMNS_TIP4,
+PANEL_FAMILYTRANFER_TITLE,
+PANEL_INSIGNIA_COST,
+PANEL_INVITE_APPLY,
+PANEL_INVITE_TITLE,
+PANEL_LETTER_BUTTONS_AUTO_APPROVE_1,
+PANEL_LETTER_BUTTONS_AUTO_APPROVE_2,
+PANEL_LETTER_BUTTONS_REFUSE,
+PANEL_LETTER_BUTTONS_APPROVE,
+PANEL_LETTER_MEMBERSHIP_REFUSE,
+PANEL_LETTER_MEMBERSHIP_APPROVE,
+/// <summary>
+/// PANEL_MANAGEMENT_COLUMNS_TIP1 to TIP5 hold 2286 to 2290 and the four MEMBERSHIP action keys 2291
+/// to 2294.
+/// </summary>
+PANEL_MANAGEMENT_COLUMNS_TIP1,
+PANEL_MANAGEMENT_COLUMNS_TIP2,
+PANEL_MANAGEMENT_COLUMNS_TIP3,
+PANEL_MANAGEMENT_COLUMNS_TIP4,
+PANEL_MANAGEMENT_COLUMNS_TIP5,
+PANEL_MANAGEMENT_MEMBERSHIP_DEMOTE,
+PANEL_MANAGEMENT_MEMBERSHIP_PROMOTE,
+PANEL_MANAGEMENT_MEMBERSHIP_EJECT,
+PANEL_MANAGEMENT_MEMBERSHIP_TRANSFER,
+MEMBER_MANAGEMENT_CONTENT_TRANSFERCANCEL,
+MEMBER_MANAGEMENT_CONTENT_TIME,
+ITEM_SENCE_DIF_LABEL,
+ITEM_STUDY_ISMOST_TIP1,
+ITEM_STUDY_ISMOST_TIP2,
+ITEM_STUDY_NOTMOST_BUTTONSTUDY,
+LOOK_ON_LIST_PLAYER_KICKOUT,
+LOOK_ON_LIST_PLAYER_VIEW,
+NIU_DAN_PANEL_AGAIN_FRONT_ONE,
+NIU_DAN_PANEL_YES_FRONT_ONE,
+NIU_DAN_PANEL_MASK_SPECIAL_TIP,
+/// <summary>
+/// The PANEL_VIP_ keys here hold 2306 to 2310, separate from the earlier PANEL_VIP_ run at 1738 to
+/// 1783.
+/// </summary>
+PANEL_VIP_CHECK_BOX_VIP,
+PANEL_VIP_UCVIP_STATIC_TIP1,
+PANEL_VIP_UCVIP_STATIC_TIP2,
+PANEL_VIP_VIP_DES1,
+PANEL_VIP_VIP_DES2,
+PANEL_CHANNEL_TIP1,
+PANEL_ENERGY_TIPS_DLG,
+PANEL_ENTER_SHOP_LABEL,
+/// <summary>
+/// PANEL_INFO_PANELINFO_ keys span 2314 to 2342, with the nine BASE tips at 2321 to 2329 and the
+/// six RANK tips at 2331 to 2336.
+/// </summary>
+PANEL_INFO_PANELINFO_LIST,
+PANEL_INFO_PANELINFO_RECORD,
+PANEL_INFO_PANELINFO_BASE,
+PANEL_INFO_PANELINFO_BUSSINESSCARD,
+PANEL_INFO_PANELINFO_RANK,
+PANEL_INFO_PANELINFO_VOICE_SIGN,
+PANEL_INFO_PANELINFO_TNAME,
+PANEL_INFO_PANELINFO_BASE_TIP1,
+PANEL_INFO_PANELINFO_BASE_TIP2,
+PANEL_INFO_PANELINFO_BASE_TIP3,
+PANEL_INFO_PANELINFO_BASE_TIP4,
+PANEL_INFO_PANELINFO_BASE_TIP5,
+PANEL_INFO_PANELINFO_BASE_TIP6,
+PANEL_INFO_PANELINFO_BASE_TIP7,
+PANEL_INFO_PANELINFO_BASE_TIP8,
+PANEL_INFO_PANELINFO_BASE_TIP9,
+PANEL_INFO_PANELINFO_COUPLE_LABEL,
+PANEL_INFO_PANELINFO_RANK_TIP1,
+PANEL_INFO_PANELINFO_RANK_TIP2,
+PANEL_INFO_PANELINFO_RANK_TIP3,
+PANEL_INFO_PANELINFO_RANK_TIP4,
+PANEL_INFO_PANELINFO_RANK_TIP5,
+PANEL_INFO_PANELINFO_RANK_TIP6,
+PANEL_INFO_PANELINFO_VOICE_SIGN_TIP,
+PANEL_INFO_PANELINFO_PANELLIST_INFO,
+PANEL_INFO_PANELINFO_PANELLIST_TNAME,
+PANEL_INFO_PANELINFO_PANELLIST_ALLDEL,
+PANEL_INFO_PANELINFO_PANELLIST_FRIENDADD,
+PANEL_INFO_PANELINFO_PANELLIST_RECOMMEND,
+PANEL_INFO_LIST_PANELINFO_BASE_TIP1,
+PANEL_INFO_LIST_PANELINFO_BASE_TIP2,
+PANEL_INFO_LIST_PANELINFO_BASE_TIP3,
+PANEL_INFO_LIST_PANELCOUPLE_LABEL,
+PANEL_MONTH_PANELREWARD_VIP,
+PANEL_MONTH_PANELREWARD_VIP_LABEL,
+/// <summary>
+/// The three VIP_RECHARGE_BUTTON_TOPUP_ keys hold 2349 to 2351.
+/// </summary>
+VIP_RECHARGE_BUTTON_TOPUP_CHONGZHI,
+VIP_RECHARGE_BUTTON_TOPUP_CHENGWEI,
+VIP_RECHARGE_BUTTON_TOPUP_ZUHEBAN_CHONGZHI,
+XUYUAN_PANEL_LIANXUDLG_CONTENT_TOPLABEL,
+XUYUAN_PANEL_RECORDLIST_HUODE,
+PANEL_RECHARGE_T1NAME,
+PANEL_VIP_RECHARGE_VIP_TEQUAN,
+/// <summary>
+/// The PANEL_SEVENGIFT_PANELDRAG_ members are declared in the alphabetical order of their words,
+/// not day order: FIVE 2356, FOUR 2357, ONE 2358, SEVEN 2359, SIX 2360, THREE 2361, TWO 2362.
+/// PANELDRAG_ONE + 1 therefore gives PANELDRAG_SEVEN, so a day number cannot simply be added to a
+/// base here.
+/// </summary>
+PANEL_SEVENGIFT_PANELDRAG_FIVE,
+PANEL_SEVENGIFT_PANELDRAG_FOUR,
+PANEL_SEVENGIFT_PANELDRAG_ONE,
+PANEL_SEVENGIFT_PANELDRAG_SEVEN,
+PANEL_SEVENGIFT_PANELDRAG_SIX,
+PANEL_SEVENGIFT_PANELDRAG_THREE,
+PANEL_SEVENGIFT_PANELDRAG_TWO,
+PANEL_SEVENGIFT_RESIGN,
+PANEL_SEVENGIFT_SIGNIN, 
+/// <summary>
+/// ITEM_DELETELABEL is 2365, and ITEM_COSTMONEY and ITEM_COSTMONEY1 are 2366 and 2367.
+/// </summary>
+ITEM_DELETELABEL,
+ITEM_COSTMONEY, 
+ITEM_COSTMONEY1, 
+PANEL_CART_T1NAME,
+PANEL_CART_PURCHASE_CHOOSELABEL,
+PANEL_CART_TIP,
+PANEL_NOTICE_VIP_LABEL,
+PANEL_PRESENT_CONTAINER_INPUT_PLAYER_PLAYERLABEL,
+PANEL_PRESENT_CONTAINER_INPUT_PLAYER_ENTER_PALEYRLABEL,
+PANEL_PRESENT_TITLE_LABEL,
+PANEL_PRESENT_PRODUCTS_LABEL,
+PANEL_PURCHASE_BUTTONCART_LABEL,
+PANEL_PURCHASE_BUTTONOTHER_OTHERS,
+PANEL_EXCHANGE_DRAG_ACTIVATION_EXCHANGE,
+PANEL_QUICK_ENTER_ENTERLABEL,
+PANEL_QUICK_INPUT_LABEL_VALUE,
+PANEL_QUICK_INPUT_MODELABEL,
+PANEL_QUICK_INPUT_NOLABEL,
+PANEL_QUICK_POPUPLIST_LABEL_VALUE,
+LEVEL_UP_ITEM_TIP,
+/// <summary>
+/// PANEL_STAR_EFT_1234_1_GETSART to the _3_RANKUP key hold 2385 to 2387; the digits in these names
+/// do not give the values.
+/// </summary>
+PANEL_STAR_EFT_1234_1_GETSART,
+PANEL_STAR_EFT_1234_2_CURRANK,
+PANEL_STAR_EFT_1234_3_RANKUP,
+PANEL_SYSTEM_OPEN_ITEM_TIP,
+PANEL_NOTICE_TIP_UNUSE_LABEL,
+PANEL_NOTICE_TIP_USE_LABEL,
+PANEL_NOTICE_TIP_AVATAR_SHOP_TIP,
+
+/// <summary>
+/// GAME_START_ERROR_2 is 2392 and GET_REWARD_NEW_GUIDE 2393, so DATE_ERROR takes 2394.
+/// </summary>
+GAME_START_ERROR_2,
+GET_REWARD_NEW_GUIDE,
+
+
+    DATE_ERROR,
+    WEDDING_DIVORCE_NOTICE,
+    ROOM_READY_TIP,
+	/// <summary>
+	/// MENU_BUTTON_TV_LIVE is 2397 and LANGUUAGE_KEY_ASIA_111 follows at 2398.
+	/// </summary>
+	MENU_BUTTON_TV_LIVE,
+    LANGUUAGE_KEY_ASIA_111,
+	/// <summary>
+	/// LANGUUAGE_KEY_990, _991, _996, _998 and _999 hold 2399 to 2403 in a row, so the gaps between
+	/// their name numbers leave no gaps in value; the n + 23 rule of the early LANGUUAGE_KEY_ run
+	/// would put 990 at 1013, which is PLAYER_INFO_MANGER_CITY_MUNICIPALITY_2, so that rule does
+	/// not extend here.
+	/// </summary>
+	LANGUUAGE_KEY_990 ,
+	LANGUUAGE_KEY_991 ,
+	LANGUUAGE_KEY_996 ,
+	LANGUUAGE_KEY_998 ,
+	LANGUUAGE_KEY_999 ,
+	/// <summary>
+	/// LANGUUAGE_KEY_ASIA_123 to ASIA_125 are 2404 to 2406, and OBB_UPDATE_NOTICE follows at 2407.
+	/// </summary>
+	LANGUUAGE_KEY_ASIA_123,
+	LANGUUAGE_KEY_ASIA_124,
+	LANGUUAGE_KEY_ASIA_125,
+	OBB_UPDATE_NOTICE,
+
+	/// <summary>
+	/// LANGUUAGE_KEY_ASIA_135 is 2408, one below the final member.
+	/// </summary>
+	LANGUUAGE_KEY_ASIA_135,
+	/// <summary>
+	/// As the last member this one carries no trailing comma, so a member appended below it needs a
+	/// comma added here; appending after it is also the only place where a new member leaves every
+	/// existing value unchanged.
+	/// </summary>
+	LANGUUAGE_KEY_ASIA_136
+}

@@ -1,0 +1,4 @@
+public class NormalStateManager : StateManager<NormalStateManager>
+{
+    
+}

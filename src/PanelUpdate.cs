@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PanelUpdate : MonoBehaviour {
+
+    void Start() {
+
+    }
+
+    void CloseUpdate() {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+using System.Collections;
+
+
+public class PlayerPhotoFullDlg : EventBehaviour 
+{
+#region flag
+    public bool isShare = false;
+    public bool isLoadPhotoFinish = false;
+    public bool isStartLoad = false;
+    public bool isLandscape = false;
+    public GameObject photo;
+    public GameObject CloseBtn;
+
+    // Use this for initialization
+    void Start () 
+    {
+    }
+    // Update is called once per frame
+    void Update () 
+    {
+        if(!PopupMask.selected)
+            return;
+		ClosePopup();    
+        
+    }
+    void ClosePopup()
+    {
+    }
+    IEnumerator loadPhoto()
+    {
+        string pathName = "file:///" + Application.persistentDataPath + "/" + "Screenshot.png";
+		
+        using (WWW www = new WWW(pathName))
+        {
+            yield return www;
+		    if(www.error == null)
+		    {
+                int photoW = 0;
+                int photoH = 0;
+                if(www.texture.width > www.texture.height)
+                {
+                    isLandscape = true;
+                    if(Screen.width >= www.texture.width)
+                    {
+                        photoW = www.texture.width;
+                        photoH = www.texture.height;
+                    }
+                    else
+                    {
+                        photoW = Screen.width;
+                        photoH = (int)(Screen.width * (float)((float)www.texture.height / (float)www.texture.width));
+                    }
+                }
+                else
+                {
+                    if(Screen.width >= www.texture.height)
+                    {
+                        photoW = www.texture.width;
+                        photoH = www.texture.height;
+                    }
+                    else
+                    {
+                        photoH = Screen.width;
+                        photoW = (int)(Screen.width * (float)((float)www.texture.height / (float)www.texture.width));
+                    }
+                }
+                photo.transform.localScale = new Vector3(photoW,photoH,1);
+                photo.GetComponent<UITexture>().mainTexture = www.texture;
+                isLoadPhotoFinish = true;
+
+                if(transform.parent.parent.Find("PanelWaiting") != null)
+                {
+                    transform.parent.parent.Find("PanelWaiting").gameObject.SetActive(false);
+                }
+                 
+                if(!isLandscape)
+                {
+                    photo.transform.localEulerAngles = new Vector3(0,0,3f*30); 
+                }
+                
+                
+                CloseBtn.SetActive(true);
+			    
+		    }
+		}
+    }
+#endregion
+
+}

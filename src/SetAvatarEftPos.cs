@@ -1,0 +1,19 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class SetAvatarEftPos : MonoBehaviour {
+    public GameObject boneRoot;
+    public GameObject go;
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        if (boneRoot != null && go != null)
+        {
+            go.transform.TransformPoint(boneRoot.transform.InverseTransformPoint(boneRoot.transform.GetChild(0).localPosition));
+        }
+	}
+}
