@@ -1220,10 +1220,14 @@ public class UserMgr
 
     public void ReadLanguages(MonoBehaviour monoBehaviour)
     {
+        Singleton<AssetManager<TextAsset>>.instance.folder = "Data";
+        Singleton<AssetManager<TextAsset>>.instance.LoadAsset(monoBehaviour, "Language", OnTextLoadFinish);
 	}
 
     private void OnTextLoadFinish(TextAsset asset, object[] args)
     {
+        if (asset != null)
+            DSLanguageStream = asset.bytes;
     }
 
     public void UnloadLanguages()

@@ -1,0 +1,4 @@
+// Marks Singleton<T>.
+public interface ISingleton
+{
+}

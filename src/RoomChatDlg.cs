@@ -1,0 +1,138 @@
+using UnityEngine;
+
+/// <summary>
+/// Chat panel of the room: text lines in html containers, room text chat and voice messages.
+/// </summary>
+public class RoomChatDlg : MonoBehaviour
+{
+    public enum ChatType
+    {
+        Current = 0,    // the room's own channel
+    }
+
+    /// <summary>Longest voice message in seconds.</summary>
+    private const int MAX_RECORD_SEC = 10;
+
+    public HtmlContainer[] chatContainers;      // one per ChatType
+    public HtmlContainer publicChatContainer;   // lines of every channel
+    public UICheckbox[] chatTypeFrames;         // channel tabs
+    public UICheckbox[] chatTypeWords;          // tab captions
+    public UISprite chatSignal;                 // "new private message" mark
+    public UIInput InputText;
+    public UISprite recordingLoudness;          // level meter shown while recording
+    public AudioSource voiceSource;
+
+    private bool _recording;
+    private bool _inited;
+
+    /// <summary>
+    /// Prepares the containers; StateRoom calls it before the panel was ever shown.
+    /// </summary>
+    public void Awake()
+    {
+        if (_inited) return;
+        _inited = true;
+        foreach (HtmlContainer container in chatContainers)
+        {
+            if (container != null && container.htmlParse == null)
+                container.htmlParse = HtmlWord.ParseSimpleLine;
+        }
+        if (publicChatContainer != null && publicChatContainer.htmlParse == null)
+            publicChatContainer.htmlParse = HtmlWord.ParseSimpleLine;
+    }
+
+    /// <summary>
+    /// Adds a line "nick content" to the channel's container and to the public one.
+    /// vip, colour and flag go to the containers' parser as they are.
+    /// </summary>
+    public void Chat(ChatType type, string nick, string content, int vip, int colour, int flag)
+    {
+        string line = nick + content;
+        HtmlContainer container = chatContainers[(int)type];
+        if (container != null)
+            container.AddElement(vip, colour, flag, line, false);
+        if (publicChatContainer != null && publicChatContainer != container)
+            publicChatContainer.AddElement(vip, colour, flag, line, false);
+    }
+
+    /// <summary>Opens the panel (sent as a message by StateRoom).</summary>
+    void Inital()
+    {
+        Awake();
+        if (chatSignal != null)
+            chatSignal.enabled = false;
+        PopupMask.popupCount++;
+    }
+
+    void CloseChatDlg()
+    {
+        gameObject.SetActive(false);
+        ResetPopupMask();
+    }
+
+    /// <summary>
+    /// Sends the typed text to the room (1000/7) and clears the box; the room echoes it back to everyone.
+    /// </summary>
+    public void SendPublicChatContent(UIInput input)
+    {
+        if (input == null || string.IsNullOrEmpty(input.text) || input.text.Trim().Length == 0)
+            return;
+        Singleton<ClientSocket>.instance.SendMessage(1000, (int)RM_BASE.RM_CHATT_REQ, input.text);
+        input.text = string.Empty;
+    }
+
+    /// <summary>Starts a line addressed to that player.</summary>
+    public void SetPlayer(string nick)
+    {
+        if (string.IsNullOrEmpty(nick) || InputText == null) return;
+        InputText.text = "@" + nick + " ";
+    }
+
+    /// <summary>A nickname in a chat line was touched.</summary>
+    public void OnIconTouch(string touchPlayer)
+    {
+        SetPlayer(touchPlayer);
+    }
+
+    public void ResetPopupMask()
+    {
+        if (PopupMask.popupCount > 0)
+            PopupMask.popupCount--;
+    }
+
+    /// <summary>
+    /// Voice button: pressed starts recording, released sends the recording to the room's upload path.
+    /// </summary>
+    public void OnPress(bool pressed)
+    {
+        if (pressed)
+        {
+            Singleton<VoiceChatManager>.instance.RecordStart(MAX_RECORD_SEC);
+            _recording = true;
+            return;
+        }
+        if (!_recording) return;
+        _recording = false;
+        byte[] data = Singleton<VoiceChatManager>.instance.RecordEnd();
+        if (data == null) return;
+        string fileName = UserMgr.getInstance.UserIndex + "$" + Time.time + ".txt";
+        Singleton<VoiceChatManager>.instance.Upload_Request(data, UserMgr.getInstance.strUploadPath, fileName);
+    }
+
+    /// <summary>Plays a received voice message.</summary>
+    public void RecordPlay(int index)
+    {
+        VoiceChatManager.Record record = Singleton<VoiceChatManager>.instance[index];
+        if (record == null || record.state != VoiceChatManager.RecordState.Success || voiceSource == null)
+            return;
+        voiceSource.clip = record.audioClip;
+        voiceSource.Play();
+    }
+
+    /// <summary>Moves the level meter while recording.</summary>
+    public void UpdateRecordingLoudness()
+    {
+        if (recordingLoudness == null) return;
+        recordingLoudness.alpha = _recording ? Singleton<VoiceChatManager>.instance.loudnessRatio : 0f;
+    }
+}

@@ -1,0 +1,43 @@
+// Game-server stand-in: connection upkeep (keep-alive, time sync), the payment query and the player's money and level.
+using System;
+
+namespace GameServer
+{
+    static class HandlersSystem
+    {
+        // 151 EH_ALIVE_ACK: the client's answer to the 150 push (NetControl.MSG_ALIVE_REQ). Nothing to send.
+        [Handles(151)]
+        static void AliveAck(Session s, Reader r) { }
+
+        // 617 GW_CLIENT_NEED_ACTIVE_REQ: sent every 5 s by ForNetConnect; no reply is expected.
+        [Handles(617)]
+        static void ClientActive(Session s, Reader r) { }
+
+        // 835 XG_SYNC_TIME_REQ: -
+        // 836 XG_SYNC_TIME_ACK: i64 server time in milliseconds since 1970-01-01 UTC (NetControl hands it to TimeUtils).
+        [Handles(835)]
+        static void SyncTime(Session s, Reader r)
+        {
+            s.Send(new Writer(836).I64((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds));
+        }
+
+        // 5064 PAY_INFO_REQ: i32 money (0 right after login; the amount while a recharge is pending)
+        // 5065: i32 result; this stand-in never confirms a payment, so it is always 1 (nothing paid) and carries no
+        //   more fields (memberCash, increase and transactionId follow only a 0).
+        [Handles(5064)]
+        static void PayInfo(Session s, Reader r)
+        {
+            r.I32();
+            s.Send(new Writer(5065).I32(1));
+        }
+
+        // 813 XG_GET_NOW_MB_REQ: -
+        // 814: i32 diamonds (MCash), i32 gold (GCash), i32 level, from the logged-in account.
+        [Handles(813)]
+        static void Money(Session s, Reader r)
+        {
+            if (s.Account == null) { Program.Log(s.Name + " 813 before login, not answered"); return; }
+            s.Send(new Writer(814).I32(s.Account.Diamond).I32(s.Account.Gold).I32(s.Account.Level));
+        }
+    }
+}

@@ -1,0 +1,88 @@
+// Player stand-in: does the Unity player's part and no more. It loads the first scene (StateUpdate), runs frames on
+// the real clock and reads one command a line from a script file or standard input:
+//   type <object path> <text>   puts text into that object's UIInput
+//   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
+//   wait <seconds>              runs frames for that long
+//   show                        prints the scene name and the text of every active label
+//   quit                        stops
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+
+static class Program
+{
+    static Stopwatch clock = Stopwatch.StartNew();
+    static double last;
+
+    static int Main(string[] args)
+    {
+        TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        Application.LoadLevel("StateUpdate");
+        Frames(0.5);
+        string line;
+        while (!Application.quitRequested && (line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            string[] words = line.Split(new[] { ' ' }, 2);
+            string rest = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "wait": Frames(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "show": Show(); break;
+                case "quit": return 0;
+                case "click":
+                    GameObject target = GameObject.Find(rest);
+                    if (target == null) Console.WriteLine("no object " + rest);
+                    else { UICamera.Tap(target); Frames(0.1); }
+                    break;
+                case "type":
+                    string text;
+                    GameObject field = FindPrefix(rest, out text);
+                    if (field == null || field.GetComponent<UIInput>() == null) Console.WriteLine("no input in " + rest);
+                    else { field.GetComponent<UIInput>().text = text; Frames(0.1); }
+                    break;
+                default: Console.WriteLine("unknown command " + words[0]); break;
+            }
+        }
+        return 0;
+    }
+
+    // Runs frames on the real clock for the given time.
+    static void Frames(double seconds)
+    {
+        double end = clock.Elapsed.TotalSeconds + seconds;
+        do
+        {
+            System.Threading.Thread.Sleep(15);
+            double now = clock.Elapsed.TotalSeconds;
+            Host.Frame((float)(now - last));
+            last = now;
+        } while (clock.Elapsed.TotalSeconds < end && !Application.quitRequested);
+    }
+
+    // The longest leading part of the line that names an object is its path; the rest is the text.
+    static GameObject FindPrefix(string line, out string text)
+    {
+        string[] words = line.Split(' ');
+        for (int n = words.Length - 1; n > 0; n--)
+        {
+            GameObject go = GameObject.Find(string.Join(" ", words, 0, n));
+            if (go != null) { text = string.Join(" ", words, n, words.Length - n); return go; }
+        }
+        text = "";
+        return null;
+    }
+
+    static void Show()
+    {
+        Console.WriteLine("scene: " + Application.loadedLevelName);
+        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+        {
+            if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text))
+                Console.WriteLine("  [" + label.name + "] " + label.text);
+        }
+    }
+}

@@ -1,0 +1,103 @@
+// Engine stand-in (Unity 4 UnityEngine): the phone's side: Java bridge (AndroidJavaClass/Object), web cameras.
+using System;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// No Java runs here. Each call is logged and answered with the type's default, except a few
+    /// plain device facts: external storage is mounted at $GAME_DATA/sdcard, and java.io.File
+    /// objects answer their path. Object-typed answers are new stand-in objects, so chained calls go on.
+    /// </summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        readonly string m_ClassName;
+        readonly object[] m_Args;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            m_ClassName = className;
+            m_Args = args ?? new object[0];
+            Debug.Log("[AndroidJava] new " + className + "(" + Join(m_Args) + ")");
+        }
+
+        static string Join(object[] args) { return string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString()).ToArray()); }
+
+        static string SdCard
+        {
+            get { string p = Path.Combine(Application.GameDataRoot, "sdcard"); Directory.CreateDirectory(p); return p; }
+        }
+
+        object Answer(string member, object[] args, Type type)
+        {
+            Debug.Log("[AndroidJava] " + m_ClassName + "." + member + "(" + Join(args) + ")");
+            if (m_ClassName == "android.os.Environment")
+            {
+                switch (member)
+                {
+                    case "getExternalStorageState":
+                    case "MEDIA_MOUNTED": return "mounted";
+                    case "DIRECTORY_DCIM": return "DCIM";
+                    case "getExternalStorageDirectory": return new AndroidJavaObject("java.io.File", SdCard);
+                    case "getExternalStoragePublicDirectory":
+                        return new AndroidJavaObject("java.io.File", Path.Combine(SdCard, Convert.ToString(args[0])));
+                }
+            }
+            if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
+            if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
+            if (type == typeof(void)) return null;
+            return type.IsValueType ? Activator.CreateInstance(type) : null;
+        }
+
+        static T As<T>(object o) { return o is T ? (T)o : default(T); }
+
+        public void Call(string methodName, params object[] args) { Answer(methodName, args, typeof(void)); }
+        public T Call<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args, typeof(T))); }
+        public void CallStatic(string methodName, params object[] args) { Answer(methodName, args, typeof(void)); }
+        public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Answer(methodName, args, typeof(T))); }
+        public T Get<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
+        public T GetStatic<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    public struct WebCamDevice
+    {
+        public string name { get; internal set; }
+        public bool isFrontFacing { get; internal set; }
+    }
+
+    /// <summary>A phone's two cameras, both showing a blank picture.</summary>
+    public class WebCamTexture : Texture
+    {
+        public static WebCamDevice[] devices
+        {
+            get
+            {
+                return new[] { new WebCamDevice { name = "Camera 0" }, new WebCamDevice { name = "Camera 1", isFrontFacing = true } };
+            }
+        }
+
+        public string deviceName { get; set; }
+        public float requestedFPS { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
+        {
+            this.deviceName = deviceName;
+            m_Width = requestedWidth;
+            m_Height = requestedHeight;
+            this.requestedFPS = requestedFPS;
+        }
+
+        public void Play() { isPlaying = true; }
+        public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; }
+        public Color[] GetPixels() { return new Color[m_Width * m_Height]; }
+    }
+}

@@ -1,0 +1,28 @@
+// Engine stand-in (Unity 4 UnityEngine): Input with no keyboard, mouse or touch input (the host drives screens through NGUI).
+namespace UnityEngine
+{
+    public enum KeyCode { None = 0, Escape = 27, A = 97, D = 100, S = 115, W = 119 }
+
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return false; }
+        public static bool anyKeyDown { get { return false; } }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+        public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
+    }
+}
