@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class BackpackManager : Singleton<BackpackManager>, ICollectionSingleton
 {
+    public enum BackpackBigType : byte { transaction = 1 }  // bigType 0 avatar parts, 1 tools (smallType a ToolPart)
+    public enum BackpackSmallType { flower = (int)ToolPart.Flower }
     public class BackpackInformation
     {
         public int itemCode;

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections;
-using ClubEvent = GameCore.LogicControl.ClubEvent;
-using ClubUIEvent = GameCore.LogicControl.ClubUIEvent;
-using DanceEvent = GameCore.LogicControl.DanceEvent;
-using DanceControl = GameCore.LogicControl.DanceControl;
+//using ClubEvent = GameCore.LogicControl.ClubEvent;
+//using ClubUIEvent = GameCore.LogicControl.ClubUIEvent;
+//using DanceEvent = GameCore.LogicControl.DanceEvent;
+//using DanceControl = GameCore.LogicControl.DanceControl;
 using MyJSON;
 
 public class ClubGameUI : MonoBehaviour {

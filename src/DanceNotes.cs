@@ -139,7 +139,7 @@ public partial class DanceNotes : EventBehaviour {
       }
     }
     for (int i = 0; i < Math.Abs(curPas.pasLvl); ++i) {
-      var newNote = Resource.LoadGameObject(asset, _noteGroup.gameObject);
+      var newNote = Resource.LoadGameObject(asset, _noteGroup.gameObject, false);
       newNote.name = "Note:" + i;
       newNote.transform.GetChild(0).GetComponent<UISprite>().spriteName = noteSpriteNames[curPas.notes[i]];
       UISpriteAnimation spriteAni = newNote.transform.GetChild(1).GetComponent<UISpriteAnimation>();

@@ -459,7 +459,7 @@ public class DanceRole : MonoBehaviour
 	/// <param name="time"></param>
 	/// <param name="dt"></param>
 	/// <param name="isLoop"></param>
-	public void PlayDanceMotion(string path, string danceMotion, float time, float dt, bool isLoop = false)
+	public void PlayDanceMotion(string path, string danceMotion, float time = 0f, float dt = 0f, bool isLoop = false)
 	{
 		if (enabled)
 		{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using DanceEvent = GameCore.LogicControl.DanceEvent;
-using DanceControl = GameCore.LogicControl.DanceControl;
+//using DanceEvent = GameCore.LogicControl.DanceEvent;
+//using DanceControl = GameCore.LogicControl.DanceControl;
 using MyJSON;
 
 public class DanceUI : MonoBehaviour {

@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// 事件行为
 /// </summary>
-public abstract class EventBehaviour : MonoBehaviour
+public abstract partial class EventBehaviour : MonoBehaviour
 {
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class ModelLocator{
+    public enum ROOM_TYPE : byte { STAR, TEAM_MODE, WW }
     public bool isLoadingLevel;
     private int _SongIndex;
     private int _GameScore;

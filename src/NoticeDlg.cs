@@ -201,7 +201,7 @@ public class NoticeDlg : MonoBehaviour
         {
             ShowCloseBtn(true);
         }
-        else if (state == NoticeDlgState.STATE_OK)
+        else if (state == NoticeDlgState.STATE_OK_ONLY)
         {
             ShowCloseBtn(false);
         }

@@ -214,7 +214,7 @@ public class PicCutController : MonoBehaviour
             }
             if (!string.IsNullOrEmpty(oldFile))
             {
-                PictureChatManager.DeleteFile(serPath + oldFile);
+                SocialInfoManager.DeleteFile(serPath + oldFile);
             }
             
         }

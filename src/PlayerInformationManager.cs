@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class PlayerInformationManager : Singleton<PlayerInformationManager>, ICollectionSingleton
 {
-    public enum PlayerType : byte { Friend, Near, All, Room, Recently, Close }
+    public enum PlayerType : byte { Friend, Near, All, Room, Recently, Close, None, teammate }
     public enum State : byte { Offline, Online }
     //当前协议
     [HideInInspector]

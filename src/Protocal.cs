@@ -67,7 +67,8 @@ public enum CHAT_CHANNEL
     Room,
     Family,
     Lover,
-    Whisper
+    Whisper,
+    System
 }
 internal enum CLEAN_BASE
 {

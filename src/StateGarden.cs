@@ -1045,8 +1045,8 @@ public class StateGarden : EventBehaviour
 			}
 		}
 		this.playerNick.stringContents = list2;
-		this.playerGender.byContents = list;
-		this.playerLevel.usContents = list3;
+		this.playerGender.byteContents = list;
+		this.playerLevel.ushortContents = list3;
 		this.playerGBCharm.intContents = list4;
 		this.playerMBCharm.intContents = list5;
 		this.backpackGridPlayer.refreshCount = list5.Count;

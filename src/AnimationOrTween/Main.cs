@@ -268,6 +268,7 @@ internal enum SH_BASE
 
 } //enum SH_BASE
 
+#if MAIN_COPIES // GW_BASE and AV_BASE are built from Protocal.cs
 internal enum GW_BASE
 {
     CG_SYNREQ,					// 06-00 网关同步
@@ -276,6 +277,7 @@ internal enum GW_BASE
     WG_ECHOREQ,					// 06-03 网关延迟
 
 } //enum	GW_BASE
+#endif
 
 internal enum RK_BASE
 {
@@ -309,6 +311,7 @@ internal enum RK_BASE
     RK_STARFASHION_ACK,   //明星秀排行
 } //enum	RK_BASE
 
+#if MAIN_COPIES
 internal enum AV_BASE
 {
     AV_GIVE_ROOMOUT_REQ,        // 21-00 让房间委托请求
@@ -345,6 +348,7 @@ internal enum AV_BASE
 
     AV_BASE_COUNT,
 }
+#endif
 
 internal enum OTHER_BASE
 {
@@ -551,6 +555,9 @@ internal enum MatchMotionFlag
     SameSexEndLeft,
     SameSexEndRight,
     DifferentSexEndMotion,
+    BackMaleToMale,
+    BackMaleToFemale,
+    BackFemaleToMale,
 };
 
 internal enum RoleEvent
@@ -641,6 +648,7 @@ public enum State
     StateAchievement,	// 成绩
     StateClubGame,		// 舞会小游戏场景
     _Last,
+    StateNone = -1,
 };
 
 public enum ToolPart

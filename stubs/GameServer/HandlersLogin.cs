@@ -69,7 +69,7 @@ namespace GameServer
             w.I32((int)code);
             if (code == Code.SUCCESS)
             {
-                if (a == null) a = State.NewAccount("guest_" + State.Accounts.Count, "", device, true);
+                if (a == null) a = State.NewAccount(null, "", device, true);
                 State.Login(s, a);
                 w.Str(a.UserId).I32(Settings.Int("config-version")).I32(Settings.Int("game-version")).U8(a.FirstInit);
             }

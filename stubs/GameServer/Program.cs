@@ -145,6 +145,8 @@ namespace GameServer
                 foreach (var k in Settings.Known) Console.WriteLine("  --" + k[0] + " (" + k[1] + "): " + k[2]);
                 return 0;
             }
+            try { Log("data " + Settings.DataDir); }
+            catch (DirectoryNotFoundException e) { Console.Error.WriteLine(e.Message); return 2; }
             State = new State(Settings);
             Directory.CreateDirectory(Settings.SaveDir);
             if (Settings["patchlist"].Length > 0) WritePatchlist(Settings["patchlist"]);
@@ -153,7 +155,7 @@ namespace GameServer
             http.Start();
             var tcp = new TcpServer(Settings, State);
             tcp.Start();
-            Log("data " + Settings.DataDir + ", SaveDir " + Settings.SaveDir + (Settings["state"].Length > 0 ? ", state " + Settings["state"] : ""));
+            Log("SaveDir " + Settings.SaveDir + (Settings["state"].Length > 0 ? ", state " + Settings["state"] : ""));
             Log("TCP 127.0.0.1:" + Settings["tcp-port"] + ", HTTP 127.0.0.1:" + Settings["http-port"] + " (Ctrl+C stops)");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             return 0;

@@ -7,16 +7,16 @@ using LitJson;
 
 namespace GameServer
 {
-    /// <summary>Result codes the client switches on (its MSGSTATEG2C); SUCCESS is 0 as every screen expects.</summary>
+    /// <summary>Result codes the client switches on: the numbering of its MSGSTATEG2C (src/LoginIds.cs).</summary>
     public enum Code
     {
-        SUCCESS = 0,
-        ID_ERROR, PSWD_ERROR, FORBIDDEN, FREEZE, ILLEGAL, GENDER_ERROR, NEW_PLAYER_ERROR, WRONG_CHANNEL, PERMITION_EXPIRE,
-        EXIST, LOAD_FAILED, PLAYER_NUM_FULL, CHANNEL_ERROR, FOCUS_ERROR, PENDING_ERROR, STARTUP_ERROR, START_UP_ERROR,
-        BAN, DISABLED
+        SUCCESS = 0, EXIST = 1, LOAD_FAILED = 2, PLAYER_NUM_FULL = 3, CHANNEL_ERROR = 4, FOCUS_ERROR = 5,
+        PENDING_ERROR = 6, STARTUP_ERROR = 7, ID_ERROR = 8, PSWD_ERROR = 9, FORBIDDEN = 10, FREEZE = 11, ILLEGAL = 12,
+        GENDER_ERROR = 13, NEW_PLAYER_ERROR = 14, WRONG_CHANNEL = 15, PERMITION_EXPIRE = 16, START_UP_ERROR = 17,
+        BAN = 18, DISABLED = 19
     }
 
-    public class Account
+    public partial class Account
     {
         public string Name = "", Password = "", UserId = "", DeviceId = "";
         public string Status = "";          // "", "banned" or "frozen"
@@ -30,7 +30,7 @@ namespace GameServer
         public string Name;
     }
 
-    public class State
+    public partial class State
     {
         readonly Settings settings;
         readonly string file;
@@ -75,6 +75,7 @@ namespace GameServer
                 FirstInit = settings.Int("new-first-init"), NewPlayerStep = settings.Int("new-player-step"),
                 Gold = settings.Int("new-gold"), Diamond = settings.Int("new-diamond"),
             };
+            if (a.Name == null) a.Name = "guest_" + a.UserId;   // a guest is known by its device, not by a name
             Accounts.Add(a);
             Save();
             return a;

@@ -80,7 +80,7 @@ namespace GameServer
     }
 
     /// <summary>One client connection and the player logged in on it.</summary>
-    public class Session
+    public partial class Session
     {
         public readonly int Id;
         readonly TcpClient client;

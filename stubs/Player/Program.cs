@@ -81,8 +81,8 @@ static class Program
         Console.WriteLine("scene: " + Application.loadedLevelName);
         foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
         {
-            if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.text))
-                Console.WriteLine("  [" + label.name + "] " + label.text);
+            if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.processedText))
+                Console.WriteLine("  [" + label.name + "] " + label.processedText);
         }
     }
 }

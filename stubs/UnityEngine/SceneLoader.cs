@@ -20,6 +20,7 @@ namespace UnityEngine
     internal static class SceneLoader
     {
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+        static readonly List<GameObject> s_Placeholders = new List<GameObject>();
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         static bool s_LoadedReferences;
 
@@ -41,6 +42,7 @@ namespace UnityEngine
         {
             GameObject go = null;
             Host.Build(delegate { go = new GameObject(name); });
+            s_Placeholders.Add(go);
             return go;
         }
 
@@ -58,8 +60,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in s_Prefabs.Values) Host.Kill(go);
+            // Templates handed out before read as destroyed, so caches of them load afresh.
+            foreach (GameObject go in s_Prefabs.Values.Concat(s_Placeholders)) Host.Kill(go);
             s_Prefabs.Clear();
+            s_Placeholders.Clear();
         }
 
         /// <summary>A type by simple or full name, from the engine and every assembly that uses it.</summary>
@@ -285,6 +289,7 @@ namespace UnityEngine
                         {
                             Array grown = Array.CreateInstance(et, index + 1);
                             Array.Copy(array, grown, array.Length);
+                            for (int k = array.Length; k < grown.Length; k++) grown.SetValue(Element(et), k);
                             array = grown;
                         }
                         array.SetValue(Put(array.GetValue(index), et, steps, i + 1, raw), index);
@@ -293,7 +298,7 @@ namespace UnityEngine
                     var list = cur as IList;
                     if (list == null) throw new FormatException(cur.GetType().Name + " is not a list or array");
                     Type lt = cur.GetType().IsGenericType ? cur.GetType().GetGenericArguments()[0] : typeof(object);
-                    while (list.Count <= index) list.Add(lt.IsValueType ? Activator.CreateInstance(lt) : null);
+                    while (list.Count <= index) list.Add(Element(lt));
                     list[index] = Put(list[index], lt, steps, i + 1, raw);
                     return list;
                 }
@@ -401,6 +406,12 @@ namespace UnityEngine
                 }
             }
 
+            /// <summary>A new list or array slot, as Unity would load it: a value, "", a made [Serializable] object, or null.</summary>
+            static object Element(Type t)
+            {
+                return t.IsValueType ? Activator.CreateInstance(t) : Blank(t);
+            }
+
             static object Blank(Type t)
             {
                 if (t == typeof(string)) return "";
@@ -418,7 +429,6 @@ namespace UnityEngine
                 if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
                     GameObject go = New(name, owner);
-                    m_Made.Remove(go);
                     go.m_Active = false;
                     if (t == typeof(GameObject)) return go;
                     if (t == typeof(Transform)) return go.transform;

@@ -1,0 +1,219 @@
+using UnityEngine;
+using System;
+using System.IO;
+using System.Collections;
+using ICSharpCode.SharpZipLib.Zip;
+
+/// <summary>
+/// 第一个场景：取配置(DownLoadHttp)、解压配置表、资源更新(VersionUpdate)，完成后进入登录
+/// </summary>
+public class StateUpdate : EventBehaviour
+{
+    public static StateUpdate instance = null;
+
+    public VersionUpdate versionUpdate;
+    public GameObject PanelNotice;
+    public UILabel LabelTip;
+    public UISlider ProgressBar;
+
+    //ServerErorr.txt：0 语言，1 版本比对中，2 确定退出，3 资源载入失败
+    private string[] languages;
+
+    void Awake()
+    {
+        instance = this;
+        NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
+        //登录前没有连接，不做断线检测
+        ModelLocator.getInstance.CurState = State.StateNone;
+        //每次进入都重新取配置
+        UserMgr.getInstance.HttpTxt = string.Empty;
+        UserMgr.getInstance.DownLoadConfig = false;
+
+        DownLoadHttp.onLanguageDownloadFinish = OnLanguageDownloadFinish;
+        versionUpdate.onNewStep = OnNewStep;
+        versionUpdate.onMakeSure = OnMakeSure;
+    }
+
+    void Start()
+    {
+        StartCoroutine(UpdateFlow());
+    }
+
+    void Update()
+    {
+        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
+        {
+            NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
+            NoticeDlg.instance.ShowNoticeDialog(languages != null ? languages[2] : UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP]);
+            PanelNotice.SendMessage("SetFunctionName", "ExitGame");
+        }
+        if (versionUpdate.updateStep > 0 && versionUpdate.updateStep < 4)
+        {
+            ProgressBar.sliderValue = versionUpdate.progress;
+        }
+    }
+
+    void OnDestroy()
+    {
+        DownLoadHttp.onLanguageDownloadFinish = null;
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    IEnumerator UpdateFlow()
+    {
+        //等待配置JSON和配置表zip；网络错误的提示框按确定后重试
+        while (UserMgr.getInstance.httpError || !UserMgr.getInstance.DownLoadConfig)
+        {
+            if (NoticeDlg.instance != null && NoticeDlg.instance.result == 0)
+            {
+                Retry();
+                yield break;
+            }
+            yield return 1;
+        }
+
+        if (!LoadConfig())
+        {
+            ShowFailure(-3);
+            yield break;
+        }
+
+        UserMgr.getInstance.ReadPatch();
+        if (!versionUpdate.UpdateAsset())
+        {
+            ShowFailure(-4);
+            yield break;
+        }
+        while (versionUpdate.updateStep >= 0 && versionUpdate.updateStep < 4)
+        {
+            yield return 1;
+        }
+        if (versionUpdate.updateStep < 0)
+        {
+            ShowFailure(versionUpdate.updateStep);
+            yield break;
+        }
+
+        Singleton<LogManager>.instance.DebugLog("CheckAssetVersion:Finish " + SingletonBehaviour<AssetUpdate>.instance.version);
+        Preload.PreloadScene(State.StateLogin);
+    }
+
+    /// <summary>
+    /// 新下载的配置表zip解压到GameConfig目录，然后把每张表交给它的管理器
+    /// </summary>
+    bool LoadConfig()
+    {
+        string configDir = Application.persistentDataPath + "/GameConfig";
+        try
+        {
+            if (UserMgr.getInstance.isNeedUnzipConfig)
+            {
+                string zipPath = Application.persistentDataPath + "/GameConfigZip" + UserMgr.getInstance.ConfigZipVerion + ".zip";
+                Directory.CreateDirectory(configDir);
+                using (var inputStream = new ZipInputStream(File.OpenRead(zipPath)))
+                {
+                    ZipEntry entry;
+                    while ((entry = inputStream.GetNextEntry()) != null)
+                    {
+                        string fileName = Path.GetFileName(entry.Name);
+                        if (!entry.IsFile || fileName != entry.Name)
+                        {
+                            continue;
+                        }
+                        using (FileStream fileStream = File.Create(configDir + "/" + fileName))
+                        {
+                            inputStream.CopyTo(fileStream);
+                        }
+                    }
+                }
+                File.WriteAllText(Application.persistentDataPath + "/ConfigVersionZipBig.txt", UserMgr.getInstance.ConfigZipVerion.ToString());
+                File.Delete(zipPath);
+                UserMgr.getInstance.isNeedUnzipConfig = false;
+            }
+
+            if (Directory.Exists(configDir))
+            {
+                foreach (string file in Directory.GetFiles(configDir, "*.bytes"))
+                {
+                    SetTable(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+                }
+            }
+            return true;
+        }
+        catch (Exception e)
+        {
+            Singleton<LogManager>.instance.DebugLogException(e);
+            return false;
+        }
+    }
+
+    void SetTable(string name, byte[] bytes)
+    {
+        switch (name)
+        {
+            case "Item": Singleton<ItemInformationManager>.instance.streamReader = bytes; break;
+            case "Shop": Singleton<ShopInformationManager>.instance.streamReader = bytes; break;
+            case "Music": Singleton<MusicInfoManager>.instance.streamReader = bytes; break;
+            case "ComboScore": Singleton<ComboScoreManager>.instance.streamReader = bytes; break;
+            case "SystemOpen": Singleton<SystemOpenManager>.instance.streamReader = bytes; break;
+            case "Exp": Singleton<ExpMangager>.instance.streamReader = bytes; break;
+            case "VIPNew": Singleton<VIPNewManager>.instance.streamReader = bytes; break;
+        }
+    }
+
+    void OnLanguageDownloadFinish(string[] texts)
+    {
+        languages = texts;
+        if (versionUpdate.updateStep == 0)
+        {
+            LabelTip.text = languages[1];
+        }
+    }
+
+    void OnNewStep(int step)
+    {
+        //1 拷贝 2 下载 3 解压
+        if (step > 0 && step < 4)
+        {
+            LabelTip.text = UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_1 + (step - 1)];
+            ProgressBar.gameObject.SetActive(true);
+        }
+    }
+
+    void OnMakeSure(long length)
+    {
+        NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
+        NoticeDlg.instance.ShowNoticeDialog(string.Format("{0} {1:0.00}MB", UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_TIP], length / 1048576f));
+        PanelNotice.SendMessage("SetFunctionName", "ConfirmUpdate");
+        PanelNotice.SendMessage("SetCloseFunName", "ExitGame");
+    }
+
+    void ConfirmUpdate()
+    {
+        PanelNotice.SendMessage("SetCloseFunName", string.Empty);
+        versionUpdate.makeSure = false;
+    }
+
+    //-1 超时 -2 下载失败 -3 拷贝/解压失败 -4 没有版本
+    void ShowFailure(int code)
+    {
+        Singleton<LogManager>.instance.DebugLogError("UpdateFailure:" + code);
+        NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
+        NoticeDlg.instance.ShowNoticeDialog(UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_ERR_1 + (-code - 1)], NoticeDlgState.STATE_OK_ONLY);
+        PanelNotice.SendMessage("SetFunctionName", "Retry");
+    }
+
+    //重新进入更新场景
+    void Retry()
+    {
+        Preload.PreloadScene(State.StateUpdate);
+    }
+
+    void ExitGame()
+    {
+        Application.Quit();
+    }
+}
