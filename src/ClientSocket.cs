@@ -370,6 +370,8 @@ public class ClientSocket : Singleton<ClientSocket>
             {
                 _socket.Close();
                 _socket = null;
+                // 旧socket上未完成的接收用的是这个参数，新连接另建一个
+                _recieveAsyncEventArgs = null;
             }
         }
     }
@@ -471,6 +473,7 @@ public class ClientSocket : Singleton<ClientSocket>
     /// <param name="e">事件参数</param>
     void RecieveCompleted(object sender, SocketAsyncEventArgs e)
     {
+        if (e != _recieveAsyncEventArgs) { return; } // 已关闭的旧连接
         try
         {
             if (e.SocketError != SocketError.Success || e.BytesTransferred == 0)

@@ -122,3 +122,20 @@ public class StateRoomData
     /// <summary>1 when the song was picked for the start button, 0 when picked on entering (retried on failure).</summary>
     public int selectMusicFlag;
 }
+
+/// <summary>
+/// Room kinds as LookPlayerInformationManager names them, compared with the byte ModelLocator._byRoomType:
+/// the same numbers as ModelLocator.ROOM_TYPE (4 dancers, the 2-dancer wedding room, 4 dancers).
+/// </summary>
+public static class RoomType
+{
+    public const byte Holdem = 0;
+    public const byte Doudizhu = 1;
+    public const byte Niuniu = 2;
+}
+
+/// <summary>An item's smallType modulo this is its avatar part (the siblings use % 100).</summary>
+public enum SMALL_ITEM_BASE_VALUE
+{
+    SMALL_ITEM_BASE_VALUE = 100,
+}

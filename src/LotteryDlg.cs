@@ -252,6 +252,7 @@ public class LotteryDlg : EventBehaviour
     void GetMaterialReq()
     {
         PanelWaiting.SetActive(true);
+        Singleton<ClientSocket>.instance.SendMessage(2200, (int)LOTTERY_BASE.LOTTERY_LOAD_PRIZE_INFO_REQ);
     }
 
     void MSG_LOTTERY_LOAD_PRIZE_INFO_ACK(Message msg)
@@ -395,6 +396,7 @@ public class LotteryDlg : EventBehaviour
     void MSG_LOTTERY_REFRESH_PRIZE_REQ(byte byRefreshType)
     {
         PanelWaiting.SetActive(true);
+        Singleton<ClientSocket>.instance.SendMessage(2200, (int)LOTTERY_BASE.LOTTERY_REFRESH_PRIZE_REQ, byRefreshType);
     }
 
     void MSG_LOTTERY_REFRESH_PRIZE_ACK(Message msg)
@@ -471,6 +473,7 @@ public class LotteryDlg : EventBehaviour
     void MSG_LOTTERY_GET_PRIZE_REQ()
     {
         PanelWaiting.SetActive(true);
+        Singleton<ClientSocket>.instance.SendMessage(2200, (int)LOTTERY_BASE.LOTTERY_GET_PRIZE_REQ);
         if(Singleton<TaskManager>.instance[7] != null 
             && Singleton<TaskManager>.instance[7].state == TaskManager.TaskState.Incompleted
             && ModelLocator.getInstance.GetByState(11) == 1

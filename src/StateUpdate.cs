@@ -22,6 +22,8 @@ public class StateUpdate : EventBehaviour
     void Awake()
     {
         instance = this;
+        //登录日志(LoginLog)写在这里
+        Singleton<LoginLog>.instance.logFile = Application.persistentDataPath + "/LoginLog.txt";
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         //登录前没有连接，不做断线检测
         ModelLocator.getInstance.CurState = State.StateNone;
@@ -98,6 +100,8 @@ public class StateUpdate : EventBehaviour
         }
 
         Singleton<LogManager>.instance.DebugLog("CheckAssetVersion:Finish " + SingletonBehaviour<AssetUpdate>.instance.version);
+        //StateNone 不能作为 PreState(AssetUpdate.LoadDependencies 按它取下标)
+        ModelLocator.getInstance.CurState = State.StateUpdate;
         Preload.PreloadScene(State.StateLogin);
     }
 
@@ -206,10 +210,10 @@ public class StateUpdate : EventBehaviour
         PanelNotice.SendMessage("SetFunctionName", "Retry");
     }
 
-    //重新进入更新场景
+    //重新进入更新场景(登录前还没有载入提示，不经过 StatePreLoad)
     void Retry()
     {
-        Preload.PreloadScene(State.StateUpdate);
+        Application.LoadLevel("StateUpdate");
     }
 
     void ExitGame()

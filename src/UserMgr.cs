@@ -1248,7 +1248,7 @@ public class UserMgr
 	
     public string filterProcess(string src)
     {
-        return src;
+        return sensitivefliter.filterProcess(src);
     }
 
     public void UnloadSensitive()

@@ -63,7 +63,7 @@ public class DanceTests
     [InlineData(1.45f, 1)]   // -0.05: perfect is open below 0
     [InlineData(1.70f, 1)]   // +0.20
     [InlineData(1.80f, 2)]   // +0.30
-    [InlineData(1.00f, 3)]   // -0.50
+    [InlineData(1.95f, 3)]   // +0.45
     [InlineData(0.50f, 4)]   // -1.00: outside every window
     public void GradeFollowsTimingWindows(float at, int grade)
     {

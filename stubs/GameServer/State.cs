@@ -127,6 +127,7 @@ namespace GameServer
         public void Logout(Session s)
         {
             Online.Remove(s);
+            Unseat(s);
             s.Planet = s.Channel = 0;
         }
 

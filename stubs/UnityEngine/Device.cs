@@ -47,6 +47,7 @@ namespace UnityEngine
             if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
             if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
             if (type == typeof(void)) return null;
+            if (type == typeof(string)) return "";   // a Java String answer is never null (LoginLog splits it)
             return type.IsValueType ? Activator.CreateInstance(type) : null;
         }
 

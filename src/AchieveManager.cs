@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The player's achievements from ACHIEVEMENT_GET_INFO (4300), grouped by the type in the
+/// achievement table, and claiming their rewards (4302).
+/// Info reply: i32 n, n x {i32 id, u8 state, i32 progress}; reward reply: i32 result, i32 id.
+/// </summary>
+public class AchieveManager : Singleton<AchieveManager>
+{
+    private const int major_protocol = 4300;
+
+    public enum AchieveState : byte
+    {
+        InProgress = 0,
+        Completed = 1,
+        Rewarded = 2,
+    }
+
+    public class AchieveType
+    {
+        public List<int> achievementIDs = new List<int>();
+    }
+
+    /// <summary>Type the dialog opens with; 0xff lets the player choose.</summary>
+    public int defalutTypeOpening = 0xff;
+    public int selectedType;
+
+    private Dictionary<int, AchieveType> _types = new Dictionary<int, AchieveType>();
+    private Dictionary<int, AchieveState> _states = new Dictionary<int, AchieveState>();
+    private Dictionary<int, int> _progress = new Dictionary<int, int>();
+
+    public AchieveType this[int type]
+    {
+        get
+        {
+            AchieveType achieveType;
+            return _types.TryGetValue(type, out achieveType) ? achieveType : null;
+        }
+    }
+
+    public int achievementCount
+    {
+        get { return _states.Count; }
+    }
+
+    public void Clear()
+    {
+        _types.Clear();
+        _states.Clear();
+        _progress.Clear();
+    }
+
+    public void OnAchievementGetInfoReq()
+    {
+        Singleton<ClientSocket>.instance.SendMessage(major_protocol, (int)ACHIEVEMENT_BASE.ACHIEVEMENT_GET_INFO_REQ);
+    }
+
+    public void OnAchievementGetInfoAck(Message message)
+    {
+        message.Clear();
+        Clear();
+        int count = 0;
+        message.Pop(ref count);
+        for (int i = 0; i < count; i++)
+        {
+            int id = 0;
+            byte state = 0;
+            int progress = 0;
+            message.Pop(ref id).Pop(ref state).Pop(ref progress);
+
+            AchieveInformationManager.AchieveInformation info = Singleton<AchieveInformationManager>.instance[id];
+            int type = info == null ? 0 : info.type;
+            if (!_types.ContainsKey(type)) _types.Add(type, new AchieveType());
+            if (!_states.ContainsKey(id)) _types[type].achievementIDs.Add(id);
+            _states[id] = (AchieveState)state;
+            _progress[id] = progress;
+        }
+    }
+
+    /// <summary>Claims the first completed, unclaimed achievement of the selected type.</summary>
+    public void OnAchievementGetRewardReq()
+    {
+        AchieveType achieveType = this[selectedType];
+        if (achieveType == null) return;
+        foreach (int id in achieveType.achievementIDs)
+        {
+            if (_states[id] != AchieveState.Completed) continue;
+            Singleton<ClientSocket>.instance.SendMessage(major_protocol, (int)ACHIEVEMENT_BASE.ACHIEVEMENT_GET_REWARD_REQ, id);
+            return;
+        }
+    }
+
+    /// <summary>Result 0 marks the achievement claimed and asks for the new money (700/113).</summary>
+    public void OnAchievementGetRewardAck(Message message)
+    {
+        message.Clear();
+        int result = 0;
+        int id = 0;
+        message.Pop(ref result).Pop(ref id);
+        if (result != 0 || !_states.ContainsKey(id)) return;
+        _states[id] = AchieveState.Rewarded;
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);
+    }
+}

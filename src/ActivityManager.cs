@@ -1,0 +1,4 @@
+/// <summary>Holds the screen that receives activity replies.</summary>
+public class ActivityManager : StateManager<ActivityManager>
+{
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// The wardrobe (backpack) panel. OnStart asks the server for the items and shows those of the
+/// chosen quality (ModelLocator.cabineQuality); a double click equips or uses the selected item.
+/// </summary>
+public class CabinetDlg : MonoBehaviour
+{
+    public GridIntContents backpackContents;    // item codes shown in the grid
+
+    UIResourceGrid backpackGrid
+    {
+        get { return backpackContents == null ? null : backpackContents.GetComponent<UIResourceGrid>(); }
+    }
+
+    /// <summary>Opens the panel; requestItems asks the server for the wardrobe again.</summary>
+    public void OnStart(bool requestItems)
+    {
+        Singleton<BackpackManager>.instance.state = gameObject;
+        Singleton<BackpackManager>.instance.IsOpenBackpack = true;
+        if (requestItems)
+        {
+            Singleton<BackpackManager>.instance.OnHoWardrobeItemReq();
+        }
+        SelectType();
+    }
+
+    /// <summary>HO_WARDROBE_ITEM_ACK: store the items and show them.</summary>
+    void OnHoWardrobeItemAck(Message msg)
+    {
+        Singleton<BackpackManager>.instance.OnHoWardrobeItemAck(msg);
+        SelectType();
+    }
+
+    /// <summary>Shows the items of the quality picked in CabinetAndToolsCheck (0 = all).</summary>
+    void SelectType()
+    {
+        if (backpackContents == null) return;
+        backpackContents.intContents = Singleton<BackpackManager>.instance.ToolsGetParts(ModelLocator.getInstance.cabineQuality);
+        backpackGrid.refreshCount = 0;
+        backpackGrid.refreshCount = backpackContents.intContents.Count;
+    }
+
+    void OnItemDoubleClick()
+    {
+        object item = backpackContents.selectedItem;
+        if (item != null)
+        {
+            Singleton<BackpackManager>.instance.OnHoDblClickReq((int)item);
+        }
+    }
+
+    public void CloseCabinetDlg()
+    {
+        Singleton<BackpackManager>.instance.IsOpenBackpack = false;
+        if (backpackGrid != null) backpackGrid.refreshCount = 0;
+        gameObject.SetActive(false);
+        if (transform.parent != null) transform.parent.gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,206 @@
+// Game-server stand-in: the dance round (GX 1200): song, map and mode choice, ready, start, loading done, the
+// judgements, the end and the results. Replies are laid out as StateRoom.5/.7 (MSG_GX_SELMUSIC_ACK, MSG_GX_SELMAP_ACK,
+// MSG_GX_READY_ACK, MSG_GX_START_ACK, MSG_GX_SONG_STAR_INFO_ACK, MSG_GX_SONG_STAR_PRIZE_ACK, MSG_GX_SELMODE_ACK),
+// StateGame / DanceNetwork (MSG_GX_FINISHLOADING_ACK, MSG_GX_PLAYING_ACK, MSG_GX_END_ACK) and StateStatis
+// (MSG_GX_ALLEND_ACK) pop them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public partial class Account
+    {
+        public readonly Dictionary<int, byte> BestStars = new Dictionary<int, byte>();   // song id -> best stars (0-3)
+        public readonly List<int> StarPrizes = new List<int>();                          // song-star prizes taken
+        public int TotalStars { get { return BestStars.Values.Sum(v => v); } }
+    }
+
+    static class HandlersGame
+    {
+        const int NotesStart = 8;                        // seconds from loading done to the first notes
+        static readonly int[] Points = { 100, 80, 50, 20, 0 };   // per note, by grade (0 best .. 4 miss)
+
+        static bool IsMaster(Session s) { return s.Room != null && s.Room.SlotOf(s) == s.Room.Master; }
+        static void ToRoom(Session s, Writer w) { foreach (Session o in s.Room.Members) o.Send(w); }
+
+        // 1200 GX_SELMUSIC_REQ: i32 songId, u8 danceMode (level), u8 randType (SongType), u8 bpm
+        // 1201 to the room: i32 ret (0 ok, 1 not the master, 2 no such song); 0 -> i32 songId, u8 level, u8 randType
+        [Handles(1200)]
+        static void SelectMusic(Session s, Reader r)
+        {
+            int song = r.I32(); byte level = r.U8(), rand = r.U8();
+            if (s.Room == null) return;
+            int ret = !IsMaster(s) ? 1 : song <= 0 ? 2 : 0;
+            if (ret != 0) { s.Send(new Writer(1201).I32(ret)); return; }
+            s.Room.SongId = song; s.Room.Level = level; s.Room.MusicRand = rand;
+            ToRoom(s, new Writer(1201).I32(0).I32(song).U8(level).U8(rand));
+        }
+
+        // 1202 GX_SELMAP_REQ: i32 sceneIdx, i32 randFlag
+        // 1203 to the room: i32 ret (0 ok, 1 not the master or no such scene); 0 -> i32 mapId, u8 randFlag
+        [Handles(1202)]
+        static void SelectMap(Session s, Reader r)
+        {
+            int map = r.I32(), rand = r.I32();
+            if (s.Room == null) return;
+            if (!IsMaster(s) || map < 0 || map > 5) { s.Send(new Writer(1203).I32(1)); return; }
+            s.Room.MapId = map; s.Room.MapRand = (byte)rand;
+            ToRoom(s, new Writer(1203).I32(0).I32(map).U8(rand));
+        }
+
+        // 1221 GX_SELMODE_REQ: u8 gameMode (0 classic, 1 beat)
+        // 1222: i32 ret (0 ok, 1 not the master, 2 unknown mode, 3 the round runs); 0 -> u8 gameMode
+        [Handles(1221)]
+        static void SelectMode(Session s, Reader r)
+        {
+            int mode = r.U8();
+            if (s.Room == null) return;
+            int ret = !IsMaster(s) ? 1 : mode > 1 ? 2 : s.Room.Playing ? 3 : 0;
+            if (ret != 0) { s.Send(new Writer(1222).I32(ret)); return; }
+            s.Room.GameMode = (byte)mode;
+            ToRoom(s, new Writer(1222).I32(0).U8(mode));
+        }
+
+        // 1204 GX_READY_REQ: -  (toggles)
+        // 1205 to the room: u8 slot, u8 state (1 ready, 0 not)
+        [Handles(1204)]
+        static void Ready(Session s, Reader r)
+        {
+            if (s.Room == null) return;
+            int slot = s.Room.SlotOf(s);
+            s.Room.Ready[slot] = !s.Room.Ready[slot];
+            ToRoom(s, new Writer(1205).U8(slot).U8(s.Room.Ready[slot] ? 1 : 0));
+        }
+
+        // 1206 GX_START_REQ: -
+        // 1207 to the room: i32 ret (0 go, 1 a dancer is not ready, 2 not the master), u8 actNum (dance set 0-2).
+        [Handles(1206)]
+        static void Start(Session s, Reader r)
+        {
+            Room room = s.Room;
+            if (room == null) return;
+            int ret = !IsMaster(s) ? 2
+                : Enumerable.Range(0, 4).Any(i => room.Slot[i] != null && i != room.Master && !room.Ready[i]) ? 1 : 0;
+            int act = room.SongId % 3;
+            if (ret != 0) { s.Send(new Writer(1207).I32(ret).U8(act)); return; }
+            room.Playing = true;
+            room.Rounds.Clear();
+            for (int i = 0; i < 4; i++) if (room.Slot[i] != null) room.Rounds[room.Slot[i]] = new Round();
+            ToRoom(s, new Writer(1207).I32(0).U8(act));
+        }
+
+        // 801 XG_LEVEL_DISCOUNT_INFO_REQ: -   -> 802: u8 charmDiscount, i32 endTime, u8 skillDiscount, i32 endTime
+        // (no discount runs on this server: 0s)
+        [Handles(801)]
+        static void Discount(Session s, Reader r)
+        {
+            s.Send(new Writer(802).U8(0).I32(0).U8(0).I32(0));
+        }
+
+        // 1213 GX_FINISHLOADING_REQ: -
+        // 1214: i32 startTime (seconds to the first notes), u8 actNum, i32 notesNum (notes per phrase)
+        [Handles(1213)]
+        static void FinishLoading(Session s, Reader r)
+        {
+            if (s.Room == null) return;
+            s.Send(new Writer(1214).I32(NotesStart).U8(s.Room.SongId % 3).I32(4));
+        }
+
+        // 1208 GX_PLAYING_REQ: u8 grade (0 best .. 4 miss), u16 combo, u8 notes, u8 beatBonus
+        // 1209 to the room: str nick, u8 grade, i32 score (the dancer's total so far), u8 beatBonus
+        [Handles(1208)]
+        static void Playing(Session s, Reader r)
+        {
+            int grade = r.U8(), combo = r.U16(), notes = r.U8(), bonus = r.U8();
+            Round round;
+            if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round) || round.Ended) return;
+            grade = Math.Min(grade, 4);
+            round.Score += Math.Max(notes, 1) * Points[grade] + bonus;
+            switch (grade) { case 0: round.Perfect++; break; case 1: round.Cool++; break; case 2: round.Great++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
+            round.MaxCombo = Math.Max(round.MaxCombo, combo);
+            ToRoom(s, new Writer(1209).Str(s.Account.Name).U8(grade).I32(round.Score).U8(bonus));
+        }
+
+        // 1210 GX_END_REQ: -
+        // 1211 to the sender (no payload); once every dancer has ended, GX_ALLEND_ACK (1212) to the room.
+        [Handles(1210)]
+        static void End(Session s, Reader r)
+        {
+            Room room = s.Room;
+            Round round;
+            if (room == null || !room.Rounds.TryGetValue(s, out round)) return;
+            round.Ended = true;
+            s.Send(new Writer(1211));
+            if (room.Rounds.Values.All(x => x.Ended)) AllEnd(room);
+        }
+
+        // 1212: i32 n, n x {i32 userIdx, str headTime, str nick, i32 score, u8 rank, i32 good, i32 perfect, i32 heart,
+        //   i32 energy, i32 vip, i32 vipExtraExp, i32 vipAddHeart, str expText, i32 miss, i32 vipExtraGold, i32 cool,
+        //   str goldText, i32 rewards (none), u8 skillSkin, u8 nowStar, i32 skillBuff, i32 addGold, i32 addExp,
+        //   u8 grade (enumPGrade), i32 maxCombo}, u8 isFail (1 when I scored nothing).
+        // Gold and exp go to the accounts; the song's stars are kept for the song-star panel.
+        static void AllEnd(Room room)
+        {
+            var ranked = room.Rounds.Where(p => room.SlotOf(p.Key) >= 0).OrderByDescending(p => p.Value.Score).ToList();
+            var rows = new List<Action<Writer>>();
+            for (int i = 0; i < ranked.Count; i++)
+            {
+                Account a = ranked[i].Key.Account;
+                Round x = ranked[i].Value;
+                int rank = i + 1;
+                int n = Math.Max(x.Perfect + x.Cool + x.Great + x.Bad + x.Miss, 1);
+                int gold = x.Score / 100 + (ranked.Count - i) * 5, exp = x.Score / 50 + 10;
+                // grade by the share of perfect/cool notes: S >= 90%, A2 >= 80, A >= 70, B2 >= 60, B >= 50, C >= 30, D
+                int share = (x.Perfect + x.Cool) * 100 / n;
+                int grade = share >= 90 ? 0 : share >= 80 ? 1 : share >= 70 ? 2 : share >= 60 ? 3 : share >= 50 ? 4 : share >= 30 ? 5 : 6;
+                byte stars = (byte)(share >= 90 ? 3 : share >= 70 ? 2 : share >= 50 ? 1 : 0);
+                byte best;
+                a.BestStars.TryGetValue(room.SongId, out best);
+                a.BestStars[room.SongId] = Math.Max(best, stars);
+                a.Gold += gold; a.Exp += exp;
+                rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.Name).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
+                    .I32(0).I32(0).I32(a.Vip).I32(0).I32(0).Str("").I32(x.Miss).I32(0).I32(x.Cool).Str("").I32(0)
+                    .U8(0).U8(stars).I32(0).I32(gold).I32(exp).U8(grade).I32(x.MaxCombo));
+            }
+            room.Playing = false;
+            for (int i = 0; i < Room.Seats; i++) room.Ready[i] = false;
+            foreach (var p in ranked)
+            {
+                var w = new Writer(1212).I32(rows.Count);
+                foreach (var row in rows) row(w);
+                p.Key.Send(w.U8(p.Value.Score == 0 ? 1 : 0));
+            }
+        }
+
+        // 1217 GX_SONG_STAR_INFO_REQ: -
+        // 1218: i32 n, n x {i32 songId, u8 stars, i32 star (same)}, i32 card (total stars), i32 m, m x {i32 gold, u8 age}
+        //   (the prizes taken: m x {prize id as gold, 1})
+        [Handles(1217)]
+        static void SongStarInfo(Session s, Reader r)
+        {
+            Account a = s.Account;
+            if (a == null) return;
+            var w = new Writer(1218).I32(a.BestStars.Count);
+            foreach (var p in a.BestStars) w.I32(p.Key).U8(p.Value).I32(p.Value);
+            w.I32(a.TotalStars).I32(a.StarPrizes.Count);
+            foreach (int id in a.StarPrizes) w.I32(id).U8(1);
+            s.Send(w);
+        }
+
+        // 1219 GX_SONG_STAR_PRIZE_REQ: i32 id (1..3, needing 20 / 40 / 60 stars)
+        // 1220: i32 ret (0 ok, 1 too few stars, 2 already taken, 3 no such prize); 0 -> u8 id. The prize: 100 x id gold.
+        [Handles(1219)]
+        static void SongStarPrize(Session s, Reader r)
+        {
+            int id = r.I32();
+            Account a = s.Account;
+            if (a == null) return;
+            int need = id * 20;
+            int ret = id < 1 || id > 3 ? 3 : a.StarPrizes.Contains(id) ? 2 : a.TotalStars < need ? 1 : 0;
+            var w = new Writer(1220).I32(ret);
+            if (ret == 0) { a.StarPrizes.Add(id); a.Gold += 100 * id; w.U8(id); }
+            s.Send(w);
+        }
+    }
+}

@@ -1,0 +1,439 @@
+// Game-server stand-in: social requests (jobs 48-63): room chat and horns, player lists, friends, flowers, mail,
+// marriage answers, mentor info, profiles and the avatar picture. Reply layouts are the ones the client's handlers pop
+// (RoomChatDlg/StateRoom, CycleText, PlayerList, PlayerInformationManagerNew, MailDlg, PartnerDlg, PicCutController,
+// SocialInfoManager). Result codes other than 0 are the stand-in's own choice among the codes each handler knows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    static class HandlersSocial
+    {
+        static State State { get { return Program.State; } }
+
+        static bool LoggedIn(Session s, int id)
+        {
+            if (s.Account != null) return true;
+            Program.Log(s.Name + " " + id + " before login, not answered");
+            return false;
+        }
+
+        static string Nick(Session s) { return s.Account.Name; }
+
+        // ---- chat and horns ----
+
+        // 1007 RM_CHATT_REQ: str text. 1008 to everyone on the planet, the sender too: str nick, u8 relax, str text.
+        [Handles(1007)]
+        static void RoomChat(Session s, Reader r)
+        {
+            string text = r.Str();
+            if (!LoggedIn(s, 1007) || text.Trim().Length == 0) return;
+            foreach (Session o in State.ChatMates(s)) o.Send(new Writer(1008).Str(Nick(s)).U8(0).Str(text));
+        }
+
+        // 1016 RM_TALK_PATH_REQ: -. 1017: str folder the room's voice messages are uploaded to.
+        [Handles(1016)]
+        static void TalkPath(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1016)) return;
+            s.Send(new Writer(1017).Str("RoomVoice/" + s.Planet));
+        }
+
+        // 735 XG_XIAOLABA_REQ: str text. 736 to the planet: i32 0, str nick, str text; an empty text: i32 1 to the sender.
+        [Handles(735)]
+        static void SmallHorn(Session s, Reader r)
+        {
+            string text = r.Str();
+            if (!LoggedIn(s, 735)) return;
+            if (text.Trim().Length == 0) { s.Send(new Writer(736).I32(1)); return; }
+            foreach (Session o in State.ChatMates(s)) o.Send(new Writer(736).I32(0).Str(Nick(s)).Str(text));
+        }
+
+        // 737 XG_DALABA_REQ: str text (already filtered by the client). 738 to every online player:
+        //   i32 0, str nick, u8 type, u8 vip, u8 sex, str text; then 825 XG_DALABA_OK_ACK i32 0 to the sender.
+        //   An empty text: 738 i32 1 and 825 i32 1 to the sender only.
+        [Handles(737)]
+        static void BigHorn(Session s, Reader r)
+        {
+            string text = r.Str();
+            if (!LoggedIn(s, 737)) return;
+            Account a = s.Account;
+            if (text.Trim().Length == 0)
+            {
+                s.Send(new Writer(738).I32(1));
+                s.Send(new Writer(825).I32(1));
+                return;
+            }
+            foreach (Session o in State.Online.Where(o => o.Account != null && !o.Closed).ToList())
+                o.Send(new Writer(738).I32(0).Str(a.Name).U8(0).U8(a.Vip).U8(a.Sex).Str(text));
+            s.Send(new Writer(825).I32(0));
+        }
+
+        // ---- player lists ----
+
+        static IEnumerable<Account> OthersOnline(Session s)
+        {
+            return State.ChatMates(s).Select(o => o.Account).Where(a => a != s.Account).Distinct();
+        }
+
+        // 712 XG_USERLIST_REQ: -. 713: i32 n, u8 more (0 = last page), n x {str nick, u16 level, u8 sex, u8 vip,
+        //   u8 vipNew, i32 userIndex, str headTime}: the other players of the planet.
+        [Handles(712)]
+        static void UserList(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 712)) return;
+            List<Account> list = OthersOnline(s).ToList();
+            var w = new Writer(713).I32(list.Count).U8(0);
+            foreach (Account a in list) w.Str(a.Name).U16(a.Level).U8(a.Sex).U8(a.Vip).U8(a.Vip).I32(a.UserIndex).Str(a.HeadTime);
+            s.Send(w);
+        }
+
+        // 721 XG_FRIENDLIST_REQ: -. 722: i32 0, i32 n, n x {i32 userIndex, str nick, u8 sex, u16 level, u8 online,
+        //   u8 vip, u8 vipNew}.
+        [Handles(721)]
+        static void FriendList(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 721)) return;
+            List<Account> list = s.Account.Friends.Select(State.FindNick).Where(a => a != null).ToList();
+            var w = new Writer(722).I32(0).I32(list.Count);
+            foreach (Account a in list)
+                w.I32(a.UserIndex).Str(a.Name).U8(a.Sex).U16(a.Level).U8(State.SessionOf(a) != null ? 1 : 0).U8(a.Vip).U8(a.Vip);
+            s.Send(w);
+        }
+
+        // 788 XG_SEARCH_AROUND_REQ: -. 789 (PlayerInformationManagerNew's layout): i32 n, n x {str nick, u8 sex,
+        //   u16 level, i32 distance, i32 charm, u8 vip, u8 vipNew, i32 userIndex, str headTime}.
+        [Handles(788)]
+        static void Around(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 788)) return;
+            List<Account> list = OthersOnline(s).ToList();
+            var w = new Writer(789).I32(list.Count);
+            foreach (Account a in list)
+                w.Str(a.Name).U8(a.Sex).U16(a.Level).I32(0).I32(a.Charm).U8(a.Vip).U8(a.Vip).I32(a.UserIndex).Str(a.HeadTime);
+            s.Send(w);
+        }
+
+        // 5044 RECOMMEND_FRIEND_LIST_REQ: -. 5045: i32 n, n x {i32 userIndex, str headTime, str nick, u8 sex,
+        //   f32 lat, f32 lon, i32 vip, i32 vipNew}: online players who are not yet friends.
+        [Handles(5044)]
+        static void Recommend(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 5044)) return;
+            List<Account> list = State.Online.Select(o => o.Account)
+                .Where(a => a != null && a != s.Account && !s.Account.Friends.Contains(a.Name)).Distinct().ToList();
+            var w = new Writer(5045).I32(list.Count);
+            foreach (Account a in list) w.I32(a.UserIndex).Str(a.HeadTime).Str(a.Name).U8(a.Sex).F32(0).F32(0).I32(a.Vip).I32(a.Vip);
+            s.Send(w);
+        }
+
+        // 5022 XG_FRIEND_APPLY_LIST_REQ: -. 5023: i32 0, i32 n, n x {i32 userIndex, str nick, u8 sex, i32 level,
+        //   u8 vip, u8 vipNew, str headTime}: who added me while I have not added them.
+        [Handles(5022)]
+        static void ApplyList(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 5022)) return;
+            List<Account> list = s.Account.FriendApplies.Select(State.FindNick).Where(a => a != null).ToList();
+            var w = new Writer(5023).I32(0).I32(list.Count);
+            foreach (Account a in list) w.I32(a.UserIndex).Str(a.Name).U8(a.Sex).I32(a.Level).U8(a.Vip).U8(a.Vip).Str(a.HeadTime);
+            s.Send(w);
+        }
+
+        // 5034 OTHER_GET_HEAD_REQ: i32 userIndex. 5035: i32 0, i32 userIndex, str nick, str headTime; unknown: i32 1.
+        [Handles(5034)]
+        static void GetHead(Session s, Reader r)
+        {
+            int index = r.I32();
+            if (!LoggedIn(s, 5034)) return;
+            Account a = State.Accounts.FirstOrDefault(x => x.UserIndex == index);
+            if (a == null) { s.Send(new Writer(5035).I32(1)); return; }
+            s.Send(new Writer(5035).I32(0).I32(a.UserIndex).Str(a.Name).Str(a.HeadTime));
+        }
+
+        // ---- friends ----
+
+        // 723 XG_FRIENDADD_REQ: str nick. 724: str nick, i32 ret: 0 added, 1 no such player, 2 already a friend,
+        //   3 oneself. The other player gets an "add friend" mail (flag 4) and an entry in the apply list.
+        [Handles(723)]
+        static void FriendAdd(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 723)) return;
+            Account me = s.Account, other = State.FindNick(nick);
+            int ret = other == null ? 1 : me.Friends.Contains(nick) ? 2 : other == me ? 3 : 0;
+            if (ret == 0)
+            {
+                me.Friends.Add(nick);
+                me.FriendApplies.Remove(nick);
+                if (!other.Friends.Contains(me.Name) && !other.FriendApplies.Contains(me.Name))
+                {
+                    other.FriendApplies.Add(me.Name);
+                    Mail m = State.Post(other, me.Name, "Friend request", me.Name + " added you as a friend.");
+                    m.Flag = 4;
+                    m.FriendNick = me.Name;
+                }
+            }
+            s.Send(new Writer(724).Str(nick).I32(ret));
+        }
+
+        // 725 XG_FRIENDDEL_REQ: str nick. 726: str nick, i32 ret: 0 removed, 1 not a friend.
+        [Handles(725)]
+        static void FriendDel(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 725)) return;
+            s.Send(new Writer(726).Str(nick).I32(s.Account.Friends.Remove(nick) ? 0 : 1));
+        }
+
+        // ---- flowers ----
+
+        // 784 XG_SEND_FLOWER_REQ: str nick, i32 itemCode, i32 count. 785 to the sender: str nick, i32 itemCode,
+        //   i32 count, i32 ret: 0 sent, 1 no such player, 2 no count. Sent to another player they arrive as a gift
+        //   mail with the flowers attached; sent to oneself (dressing up) they only add charm.
+        [Handles(784)]
+        static void SendFlower(Session s, Reader r)
+        {
+            string nick = r.Str();
+            int item = r.I32(), count = r.I32();
+            if (!LoggedIn(s, 784)) return;
+            Account to = State.FindNick(nick);
+            int ret = to == null ? 1 : count <= 0 ? 2 : 0;
+            if (ret == 0)
+            {
+                to.Charm += count;
+                if (to != s.Account)
+                {
+                    Mail m = State.Post(to, s.Account.Name, "Flowers", s.Account.Name + " sent you " + count + " flowers.");
+                    m.ItemCode = item;
+                    m.Count = (short)count;
+                }
+            }
+            s.Send(new Writer(785).Str(nick).I32(item).I32(count).I32(ret));
+        }
+
+        // ---- mail (MailDlg's layouts) ----
+
+        // 1800 ML_MAILLIST_REQ: -. 1801: i32 n, u8 more (0 = last), n x {i32 index, str sender, str title, str date,
+        //   i32 itemCode (int.MaxValue = none or taken), u8 read}.
+        [Handles(1800)]
+        static void MailList(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1800)) return;
+            List<Mail> mails = s.Account.Mails;
+            var w = new Writer(1801).I32(mails.Count).U8(0);
+            foreach (Mail m in mails)
+                w.I32(m.Index).Str(m.From).Str(m.Title).Str(m.Date).I32(m.Taken ? int.MaxValue : m.ItemCode).U8(m.Read ? 1 : 0);
+            s.Send(w);
+        }
+
+        static Mail FindMail(Session s, int index)
+        {
+            return s.Account.Mails.FirstOrDefault(m => m.Index == index);
+        }
+
+        // 1802 ML_MAILREAD_REQ: i32 index. 1803: i32 index, i32 res (0, or 1 no such mail); 0 -> str body,
+        //   i32 itemCode, i16 count, str friendNick, u8 flag, (itemCode != int.MaxValue) str avatar, u16 itemSid.
+        [Handles(1802)]
+        static void MailRead(Session s, Reader r)
+        {
+            int index = r.I32();
+            if (!LoggedIn(s, 1802)) return;
+            Mail m = FindMail(s, index);
+            var w = new Writer(1803).I32(index).I32(m == null ? 1 : 0);
+            if (m != null)
+            {
+                m.Read = true;
+                int item = m.Taken ? int.MaxValue : m.ItemCode;
+                w.Str(m.Body).I32(item).I16(m.Count).Str(m.FriendNick).U8(m.Flag);
+                if (item != int.MaxValue) w.Str("").U16(0);
+            }
+            s.Send(w);
+        }
+
+        // 1804 ML_MAILPOST_REQ: str to, str title, str body. 1805: i32 res: 0 sent, 1 no such player, 2 to oneself,
+        //   3 empty title.
+        [Handles(1804)]
+        static void MailPost(Session s, Reader r)
+        {
+            string to = r.Str(), title = r.Str(), body = r.Str();
+            if (!LoggedIn(s, 1804)) return;
+            Account a = State.FindNick(to);
+            int res = a == null ? 1 : a == s.Account ? 2 : title.Trim().Length == 0 ? 3 : 0;
+            if (res == 0) State.Post(a, s.Account.Name, title, body);
+            s.Send(new Writer(1805).I32(res));
+        }
+
+        // 1806 ML_MAILDELETE_REQ: i32 index. 1807: i32 index, i32 res: 0 deleted, 1 no such mail, 2 attachment not taken.
+        [Handles(1806)]
+        static void MailDelete(Session s, Reader r)
+        {
+            int index = r.I32();
+            if (!LoggedIn(s, 1806)) return;
+            Mail m = FindMail(s, index);
+            int res = m == null ? 1 : m.ItemCode != int.MaxValue && !m.Taken ? 2 : 0;
+            if (res == 0) s.Account.Mails.Remove(m);
+            s.Send(new Writer(1807).I32(index).I32(res));
+        }
+
+        // 1808 ML_MAILDELETEALL_REQ: -. 1809: i32 number deleted; mails with an attachment not yet taken stay.
+        [Handles(1808)]
+        static void MailDeleteAll(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1808)) return;
+            int n = s.Account.Mails.RemoveAll(m => m.ItemCode == int.MaxValue || m.Taken);
+            s.Send(new Writer(1809).I32(n));
+        }
+
+        // 1810 ML_MAILGETATTACH_REQ: i32 index. 1811: i32 index, i32 res: 0 taken, 1 no such mail, 2 no attachment,
+        //   3 already taken. A taken attachment is added to the account's items.
+        [Handles(1810)]
+        static void MailAttachment(Session s, Reader r)
+        {
+            int index = r.I32();
+            if (!LoggedIn(s, 1810)) return;
+            Mail m = FindMail(s, index);
+            int res = m == null ? 1 : m.ItemCode == int.MaxValue ? 2 : m.Taken ? 3 : 0;
+            if (res == 0)
+            {
+                m.Taken = true;
+                int have;
+                s.Account.MailItems.TryGetValue(m.ItemCode, out have);
+                s.Account.MailItems[m.ItemCode] = have + Math.Max(1, (int)m.Count);
+            }
+            s.Send(new Writer(1811).I32(index).I32(res));
+        }
+
+        // 1812 ML_MAILSTATE_REQ: -. 1813: i32 0, i32 unread mails, i32 achievements, u8 new tasks, i32 mail gold,
+        //   u8 check-in, u8 mod, i32 daily tasks not done (the counters of other areas are 0 here).
+        [Handles(1812)]
+        static void MailState(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1812)) return;
+            s.Send(new Writer(1813).I32(0).I32(s.Account.Mails.Count(m => !m.Read)).I32(0).U8(0).I32(0).U8(0).U8(0).I32(0));
+        }
+
+        // ---- marriage ----
+
+        // 3004 MG_MRGACP_REQ: str couple, u8 op (0 accept a proposal, 1 agree to a divorce), u8 agree[, i32 mail].
+        // 3005: i32 res, str nick, u8 srcState, u8 dstState. res 1: no proposal from that player / not my couple.
+        [Handles(3004)]
+        static void MarryAnswer(Session s, Reader r)
+        {
+            string couple = r.Str();
+            byte op = r.U8(), agree = r.U8();
+            if (!LoggedIn(s, 3004)) return;
+            Account me = s.Account, other = State.FindNick(couple);
+            var w = new Writer(3005);
+            if (other == null || (op == 0 ? !me.ProposalsFrom.Contains(couple) : me.CoupleNick != couple))
+            {
+                s.Send(w.I32(1).Str(couple).U8(me.CoupleState).U8(me.CoupleState));
+                return;
+            }
+            if (op == 0) me.ProposalsFrom.Remove(couple);
+            if (agree == 1)
+            {
+                bool marry = op == 0;
+                me.CoupleNick = other.CoupleNick = marry ? couple : "";
+                if (marry) other.CoupleNick = me.Name;
+                me.CoupleState = other.CoupleState = (byte)(marry ? 1 : 0);
+            }
+            // MailDlg reads (0,1) as "now married" and (1,1) as "divorce agreed"; a refusal changes nothing.
+            s.Send(w.I32(0).Str(couple).U8(op).U8(agree));
+        }
+
+        // 3002 MG_MRGDIV_REQ: i32 1. 3003: i32 res (0, or 1 not married), u8 state after.
+        [Handles(3002)]
+        static void Divorce(Session s, Reader r)
+        {
+            r.I32();
+            if (!LoggedIn(s, 3002)) return;
+            Account me = s.Account, other = State.FindNick(me.CoupleNick);
+            if (me.CoupleState == 0) { s.Send(new Writer(3003).I32(1).U8(0)); return; }
+            if (other != null) { other.CoupleState = 0; other.CoupleNick = ""; }
+            me.CoupleState = 0;
+            me.CoupleNick = "";
+            s.Send(new Writer(3003).I32(0).U8(0));
+        }
+
+        // ---- family and mentor ----
+
+        // 5512 FAMILY_GET_MEMBER_LIST_REQ: i32 family. 5513: i32 res; this stand-in keeps no families, so 1.
+        [Handles(5512)]
+        static void FamilyMembers(Session s, Reader r)
+        {
+            r.I32();
+            if (!LoggedIn(s, 5512)) return;
+            s.Send(new Writer(5513).I32(1));
+        }
+
+        // 733 XG_BRING_INFO_REQ: -. 734: str master, str apprentice, i32 x6 (times left, exp and gold): nobody here
+        //   has a mentor or an apprentice.
+        [Handles(733)]
+        static void BringInfo(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 733)) return;
+            s.Send(new Writer(734).Str("").Str("").I32(0).I32(0).I32(0).I32(0).I32(0).I32(0));
+        }
+
+        // 731 XG_CANCEL_BRING_REQ: -. 732: str nick, i32 flag (1: no mentor relation to cancel).
+        [Handles(731)]
+        static void CancelBring(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 731)) return;
+            s.Send(new Writer(732).Str("").I32(1));
+        }
+
+        // ---- profile and pictures ----
+
+        // 709 XG_USERDETAIL_REQ: str nick. 710 (StateRoom's MSG_XG_USERDETAIL_ACK): i32 res (1: no such player);
+        //   0 -> i32 userIndex, str sid, str nick, u8 sex, u8 vip, u8 city, i32 gm, str x5, u8, u16 level, i32 exp,
+        //   i32 gold, i32 score, i32 diamonds, i32 ranking, i32 fun, i32 cup, i32, u8, str coupleNick, u16 x6, i32 x2,
+        //   u8, i32 x6, i32 n (0), u8 isFriend, u8, u8, u16, u16, i32 charm.
+        [Handles(709)]
+        static void UserDetail(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 709)) return;
+            Account a = State.FindNick(nick);
+            var w = new Writer(710).I32(a == null ? 1 : 0);
+            if (a != null)
+            {
+                w.I32(a.UserIndex).Str(a.UserId).Str(a.Name).U8(a.Sex).U8(a.Vip).U8(0).I32(0);
+                for (int i = 0; i < 5; i++) w.Str("");
+                w.U8(0).U16(a.Level).I32(0).I32(a.Gold).I32(0).I32(a.Diamond).I32(0).I32(0).I32(0).I32(0);
+                w.U8(a.CoupleState).Str(a.CoupleNick);
+                for (int i = 0; i < 6; i++) w.U16(0);
+                w.I32(0).I32(0).U8(0);
+                for (int i = 0; i < 6; i++) w.I32(0);
+                w.I32(0);
+                w.U8(s.Account.Friends.Contains(a.Name) ? 1 : 0).U8(0).U8(0).U16(0).U16(0).I32(a.Charm);
+            }
+            s.Send(w);
+        }
+
+        // 5032 OTHER_SET_HEAD_REQ: str file (the uploaded avatar's name). 5033: i32 0, str old file, str head time
+        //   (the new name, which the client keeps as its cached icon's name).
+        [Handles(5032)]
+        static void SetHead(Session s, Reader r)
+        {
+            string file = r.Str();
+            if (!LoggedIn(s, 5032)) return;
+            string old = s.Account.HeadFile;
+            s.Account.HeadFile = s.Account.HeadTime = file;
+            s.Send(new Writer(5033).I32(0).Str(old == file ? "" : old).Str(file));
+        }
+
+        // 5062 UPLOAD_PHOTO_FINISH_REQ: str file, u8 ok. 5063 (SocialInfoManager.MSG_OTHER_UPLOAD_PHOTO_ACK):
+        //   i32 0, str file, str time; an upload that failed (ok 0): i32 1.
+        [Handles(5062)]
+        static void PhotoUploaded(Session s, Reader r)
+        {
+            string file = r.Str();
+            byte ok = r.U8();
+            if (!LoggedIn(s, 5062)) return;
+            if (ok == 0) { s.Send(new Writer(5063).I32(1)); return; }
+            s.Send(new Writer(5063).I32(0).Str(file).Str(DateTime.Now.ToString("yyyyMMddHHmmss")));
+        }
+    }
+}

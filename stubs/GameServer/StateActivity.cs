@@ -1,0 +1,226 @@
+// Game-server stand-in: the player's activity state (monthly check-in, seven-day gift, daily and main tasks,
+// achievements, rankings, new-player guide) and the rules the replies are computed by.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace GameServer
+{
+    public partial class Account
+    {
+        public readonly Dictionary<string, int> CheckIns = new Dictionary<string, int>(); // "yyyy-MM-dd" -> 1 signed, 2 VIP part too
+        public DateTime SevenStart;                                  // day 1 of the seven-day gift (first asked)
+        public readonly bool[] SevenSigned = new bool[8];            // [1..7]
+        public bool SevenClaimed;
+        public readonly Dictionary<int, string> DailyReceived = new Dictionary<int, string>(); // daily task -> day received
+        public readonly Dictionary<int, byte> Tasks = new Dictionary<int, byte>();              // main task -> TaskState
+        public readonly HashSet<int> AchievementsClaimed = new HashSet<int>();
+        public readonly byte[] GuideFlags = new byte[64];            // ModelLocator's byState flags (700/98)
+        public int GuideBig, GuideSmall, GuideId;
+        public int SongStars, Spent, StarFashion;
+    }
+
+    public partial class State
+    {
+        public const int RankPage = 10;        // rows of one ranking page (RankManager)
+        public const int StarRankPage = 50;    // rows of one star-fashion page (PanelStarDlg pages by 50)
+        public const int ResignCost = 100;     // gold for a missed seven-day sign
+        public const int DailyBuyCost = 10;    // diamonds for finishing a daily task at once
+
+        /// <summary>The server's date; check-in and the seven-day gift go by it.</summary>
+        public static Func<DateTime> Today = () => DateTime.Now.Date;
+
+        static string Key(DateTime d) { return d.ToString("yyyy-MM-dd"); }
+
+        // --- monthly check-in: status of a day 0 not signed, 1 signed, 2 signed and the VIP part taken ---
+        public int CheckInStatus(Account a, DateTime day)
+        {
+            int s;
+            return a.CheckIns.TryGetValue(Key(day), out s) ? s : 0;
+        }
+
+        /// <summary>0 signed; 1 refused (not today, or already signed; a VIP may sign a second time).</summary>
+        public int CheckIn(Account a, int year, int month, int day)
+        {
+            DateTime today = Today();
+            if (year != today.Year || month != today.Month || day != today.Day) return 1;
+            int s = CheckInStatus(a, today);
+            if (s == 0 || (s == 1 && a.Vip > 0))
+            {
+                a.CheckIns[Key(today)] = s + 1;
+                return 0;
+            }
+            return 1;
+        }
+
+        // --- seven-day gift: day d of the gift is the d-th day since it was first asked for ---
+        public enum Seven { CanNotSign = 0, CanSign = 1, Signed = 2, CanResign = 3 }
+
+        public int SevenDay(Account a)
+        {
+            if (a.SevenStart == default(DateTime)) a.SevenStart = Today();
+            return (int)(Today() - a.SevenStart).TotalDays + 1;
+        }
+
+        public Seven SevenState(Account a, int day)
+        {
+            int now = SevenDay(a);
+            return a.SevenSigned[day] ? Seven.Signed : day == now ? Seven.CanSign : day < now ? Seven.CanResign : Seven.CanNotSign;
+        }
+
+        /// <summary>0 signed; 1 already signed; 2 that day has not come; 3 that day is past (re-sign it).</summary>
+        public int SevenSign(Account a, int day)
+        {
+            if (day < 1 || day > 7) return 2;
+            switch (SevenState(a, day))
+            {
+                case Seven.Signed: return 1;
+                case Seven.CanNotSign: return 2;
+                case Seven.CanResign: return 3;
+            }
+            a.SevenSigned[day] = true;
+            return 0;
+        }
+
+        /// <summary>0 signed for the cost; 1 already signed; 2 not a past day; 3 not enough gold.</summary>
+        public int SevenResign(Account a, int day)
+        {
+            if (day < 1 || day > 7) return 2;
+            Seven s = SevenState(a, day);
+            if (s == Seven.Signed) return 1;
+            if (s != Seven.CanResign) return 2;
+            if (a.Gold < ResignCost) return 3;
+            a.Gold -= ResignCost;
+            a.SevenSigned[day] = true;
+            return 0;
+        }
+
+        /// <summary>0 claimed; 1 not all seven days signed; 2 already claimed.</summary>
+        public int SevenClaim(Account a)
+        {
+            if (a.SevenClaimed) return 2;
+            for (int d = 1; d <= 7; d++) if (!a.SevenSigned[d]) return 1;
+            a.SevenClaimed = true;
+            return 0;
+        }
+
+        // --- daily tasks (DailyTaskManager.TaskState: 1 in progress, 2 completed, 3 received), all of today ---
+        public class DailyTask { public int Id, Gold; public Func<Account, State, bool> Done; }
+        public static readonly DailyTask[] DailyTasks =
+        {
+            new DailyTask { Id = 101, Gold = 100, Done = (a, s) => true },                                   // log in
+            new DailyTask { Id = 102, Gold = 100, Done = (a, s) => s.CheckInStatus(a, Today()) > 0 },       // check in
+            new DailyTask { Id = 103, Gold = 200, Done = (a, s) => a.SevenSigned.Count(x => x) > 0 },       // seven-day gift
+        };
+
+        public byte DailyState(Account a, DailyTask t)
+        {
+            string day;
+            if (a.DailyReceived.TryGetValue(t.Id, out day) && day == Key(Today())) return 3;
+            return (byte)(t.Done(a, this) ? 2 : 1);
+        }
+
+        /// <summary>0 received (gold given); 1 not completed; 2 already received; 3 no such task.</summary>
+        public int DailyClaim(Account a, int id, bool buy)
+        {
+            DailyTask t = DailyTasks.FirstOrDefault(x => x.Id == id);
+            if (t == null) return 3;
+            byte s = DailyState(a, t);
+            if (s == 3) return 2;
+            if (buy) { if (s == 2) return 1; if (a.Diamond < DailyBuyCost) return 4; a.Diamond -= DailyBuyCost; }
+            else if (s != 2) return 1;
+            a.DailyReceived[t.Id] = Key(Today());
+            a.Gold += t.Gold;
+            return 0;
+        }
+
+        // --- main and story tasks from the client's own Task table (src/Data/Task.csv) ---
+        // Columns used here: 0 id, 3 condition (this stand-in's: "login" or "checkin"), 4 level, 22 gold, 23 diamonds.
+        List<string[]> taskTable;
+        public List<string[]> TaskTable
+        {
+            get
+            {
+                if (taskTable != null) return taskTable;
+                taskTable = new List<string[]>();
+                string file = Path.Combine(settings.DataDir, "Task.csv");
+                if (File.Exists(file))
+                    foreach (string line in File.ReadAllLines(file).Skip(1))
+                        if (line.Length > 0 && !line.StartsWith("//")) taskTable.Add(line.Split(','));
+                return taskTable;
+            }
+        }
+
+        string[] TaskRow(int id) { return TaskTable.FirstOrDefault(r => r[0] == id.ToString()); }
+
+        /// <summary>TaskState: 0 can accept, 1 accepted, 2 done (reward waiting), 3 rewarded.</summary>
+        public byte TaskState(Account a, int id)
+        {
+            byte s;
+            if (!a.Tasks.TryGetValue(id, out s)) s = 0;
+            if (s == 1)
+            {
+                string cond = TaskRow(id)[3];
+                if (cond == "login" || (cond == "checkin" && CheckInStatus(a, Today()) > 0)) a.Tasks[id] = s = 2;
+            }
+            return s;
+        }
+
+        /// <summary>0 accepted; 1 not acceptable now; 2 level too low.</summary>
+        public int TaskAccept(Account a, int id)
+        {
+            string[] row = TaskRow(id);
+            if (row == null || TaskState(a, id) != 0) return 1;
+            if (a.Level < int.Parse(row[4])) return 2;
+            a.Tasks[id] = 1;
+            return 0;
+        }
+
+        /// <summary>0 rewarded (gold and diamonds of the table given); 1 not done.</summary>
+        public int TaskReward(Account a, int id)
+        {
+            string[] row = TaskRow(id);
+            if (row == null || TaskState(a, id) != 2) return 1;
+            a.Tasks[id] = 3;
+            a.Gold += int.Parse(row[22]);
+            a.Diamond += int.Parse(row[23]);
+            return 0;
+        }
+
+        // --- achievements: progress counted from the state; state 0 in progress, 1 can claim, 2 claimed ---
+        public class Achievement { public int Id, Goal, Gold; public Func<Account, int> Progress; }
+        public static readonly Achievement[] Achievements =
+        {
+            new Achievement { Id = 1, Goal = 1, Gold = 50, Progress = a => a.CheckIns.Count },
+            new Achievement { Id = 2, Goal = 7, Gold = 300, Progress = a => a.SevenSigned.Count(x => x) },
+            new Achievement { Id = 3, Goal = 1, Gold = 50, Progress = a => a.Tasks.Count(t => t.Value == 3) },
+        };
+
+        public byte AchievementState(Account a, Achievement x)
+        {
+            return (byte)(a.AchievementsClaimed.Contains(x.Id) ? 2 : x.Progress(a) >= x.Goal ? 1 : 0);
+        }
+
+        /// <summary>0 claimed; 1 not reached; 2 already claimed; 3 no such achievement.</summary>
+        public int AchievementClaim(Account a, int id)
+        {
+            Achievement x = Achievements.FirstOrDefault(y => y.Id == id);
+            if (x == null) return 3;
+            byte s = AchievementState(a, x);
+            if (s != 1) return s == 2 ? 2 : 1;
+            a.AchievementsClaimed.Add(id);
+            a.Gold += x.Gold;
+            return 0;
+        }
+
+        // --- rankings over all accounts, best first (ties by name) ---
+        public List<Account> Ranked(Func<Account, int> value)
+        {
+            return Accounts.Where(a => !a.Guest).OrderByDescending(value).ThenBy(a => a.Name, StringComparer.Ordinal).ToList();
+        }
+
+        /// <summary>Last page index for n rows (0 when empty).</summary>
+        public static int MaxPage(int n, int pageSize) { return n == 0 ? 0 : (n - 1) / pageSize; }
+    }
+}

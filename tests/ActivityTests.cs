@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Jobs 26-34 and 81-96 (activities, local data, shared UI): the rules the jobs rest on through the game's own code,
+// and the activity replies of the game-server stand-in (stubs/GameServer, started as a process) as the client pops them.
+[Collection("engine")]
+public class ActivityTests
+{
+    static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+    static string DataFile(string name)
+    {
+        var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Data"))) dir = dir.Parent;
+        return Path.Combine(dir.FullName, "src", "Data", name);
+    }
+
+    // Job 32: level from exp follows the 80-level table; past its end there is no level.
+    [Fact]
+    public void LevelAndExpFollowTheTable()
+    {
+        ModelLocator m = ModelLocator.getInstance;
+        Assert.Equal(1, m.GetLevel(0));
+        Assert.Equal(1, m.GetLevel(99));
+        Assert.Equal(2, m.GetLevel(100));
+        Assert.Equal(-1, m.GetLevel(6000000));
+        Assert.Equal(400, m.GetExp(2));
+        Assert.Equal(0.5f, m.GetExpProgress(2, 250));
+    }
+
+    // Job 32: one energy point comes back every 6 minutes while below the VIP level's cap, none at the cap.
+    [Fact]
+    public void EnergyRegainsOnePointPerSixMinutesBelowTheVipCap()
+    {
+        Singleton<VIPNewManager>.instance.streamReader = DataTests_Pack("VIPNew.tsv");
+        UserMgr u = UserMgr.getInstance;
+        u.byVIP = 0;
+        FieldInfo last = typeof(UserMgr).GetField("_lastUpdateEnergyTime", Any);
+        u.byEnergy = 5;
+        last.SetValue(u, (long)last.GetValue(u) - 360001);
+        Assert.Equal(6, u.byEnergy);
+        Assert.Equal(6, u.byEnergy);           // the clock moved on by one period only
+        int cap = Singleton<VIPNewManager>.instance[0].power;
+        u.byEnergy = cap;
+        last.SetValue(u, (long)last.GetValue(u) - 3600000);
+        Assert.Equal(cap, u.byEnergy);
+    }
+
+    // Job 29: a listed word is masked, by WordSearch and by UserMgr.filterProcess (chat, mail, loudspeaker).
+    [Fact]
+    public void SensitiveWordIsMasked()
+    {
+        Assert.Equal("so ***!", new WordSearch("bad|evil").Filter("so bad!"));
+        Assert.Equal("", new WordSearch("bad").Filter(""));
+        var filter = new SensitiveFilter();
+        typeof(SensitiveFilter).GetField("ws", Any).SetValue(filter, new WordSearch("evil"));
+        typeof(UserMgr).GetField("sensitivefliter", Any).SetValue(UserMgr.getInstance, filter);
+        Assert.Equal("an **** plan", UserMgr.getInstance.filterProcess("an evil plan"));
+    }
+
+    // Job 27: the Task table is read by row id, the header line and "//" rows left out (StateTask reads it).
+    [Fact]
+    public void TaskTableIsReadByIdSkippingCommentRows()
+    {
+        TaskText reader = new GameObject("TaskText").AddComponent<TaskText>();
+        reader.importCSVStreamReader(File.ReadAllText(DataFile("Task.csv")) + "//9,9\n");
+        SortedDictionary<int, string[]> info = TaskMgr.getInstance._discreteInfo;
+        Assert.Equal("First check-in", info[2002][2]);
+        Assert.Equal("200", info[2002][22]);
+        Assert.False(info.ContainsKey(9));
+    }
+
+    // Job 31: the account name and password written to UserInfo.txt come back.
+    [Fact]
+    public void UserInfoRoundTripsThroughTheLocalFile()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName()));
+        Host.Reset();
+        Directory.CreateDirectory(Application.persistentDataPath);
+        UserMgr u = UserMgr.getInstance;
+        u.username = "alice";
+        u.Password = "pw1";                   // the setter writes UserInfo.txt
+        u.username = "";
+        u.ReadUserInfo();
+        Assert.Equal("alice", u.UserID);
+        Assert.Equal("pw1", u.Password);
+    }
+
+    // Jobs 81-90 on the server side: today's check-in, the seven-day gift, tasks, achievements, ranking and guide
+    // replies, popped as CheckMonthDlg, SevenGiftDlg, StateTask, StateTalent and the guide handlers pop them.
+    [Fact]
+    public void ActivityRepliesFollowTheServersDateAndState()
+    {
+        using (var s = new Server())
+        {
+            Message m = s.Ask(5028);
+            int y = 0, mo = 0, d = 0; byte vip = 0, status = 9;
+            m.Pop(ref y).Pop(ref mo).Pop(ref d).Pop(ref vip).Pop(ref status);
+            Assert.Equal(DateTime.Now.Date, new DateTime(y, mo, d));
+            Assert.Equal(0, status);
+            Assert.Equal(0, s.AskInt(5030, y, mo, d));          // checked in
+            Assert.Equal(1, s.AskInt(5030, y, mo, d));          // once a day
+            Assert.Equal(1, s.AskInt(5030, y, mo, d - 1 == 0 ? 28 : d - 1));   // only today
+            s.Ask(5028).Pop(ref y).Pop(ref mo).Pop(ref d).Pop(ref vip).Pop(ref status);
+            Assert.Equal(1, status);
+
+            Assert.Equal(0, s.AskInt(5008, 1));                 // day 1 is today
+            Assert.Equal(1, s.AskInt(5008, 1));
+            Assert.Equal(2, s.AskInt(5008, 2));                 // day 2 has not come
+            Assert.Equal(1, s.AskInt(5012));                    // not all seven signed
+
+            Message tasks = s.Ask(4000);
+            byte n = 0; int id = 0, progress = 0; byte state = 9;
+            tasks.Pop(ref n).Pop(ref id).Pop(ref progress).Pop(ref state);
+            Assert.Equal(3, n);
+            Assert.Equal(2001, id);
+            Assert.Equal(0, state);
+            byte res = 9;
+            s.Ask(4002, 2001).Pop(ref id).Pop(ref res);
+            Assert.Equal(0, res);
+            s.Ask(4004, 2001).Pop(ref id).Pop(ref res);
+            Assert.Equal(0, res);                               // a "login" task is done once accepted
+            s.Ask(4002, 2003).Pop(ref id).Pop(ref res);
+            Assert.Equal(2, res);                               // level 10 needed
+
+            Assert.Equal(0, s.AskInt(4010, 102));               // daily "check in" is done
+            Assert.Equal(2, s.AskInt(4010, 102));
+            Assert.Equal(0, s.AskInt(4302, 1));                 // achievement "check in once"
+            Assert.Equal(1, s.AskInt(4302, 2));                 // seven days not signed
+
+            Message talent = s.Ask(2024);
+            int r = 9; string first = string.Empty, second = string.Empty; byte len = 0; int rank = 0;
+            talent.Pop(ref r).Pop(ref first).Pop(ref len).Pop(ref rank).Pop(ref second);
+            Assert.Equal(new[] { "alice", "bob" }, new[] { first, second });
+
+            byte flag = 0; int ok = 9;
+            s.Ask(798, 24).Pop(ref flag).Pop(ref ok);
+            Assert.Equal(new object[] { (byte)24, 0 }, new object[] { flag, ok });
+        }
+    }
+
+    // Job 86: a ranking is paged by 10 from the accounts, best first, the last page index sent as maxPage.
+    [Fact]
+    public void RankingPagesComeFromTheAccounts()
+    {
+        using (var s = new Server(12))
+        {
+            int page = 0, max = 0, count = 0, rank = 0;
+            string nick = string.Empty;
+            s.Ask(2000, 1).Pop(ref page).Pop(ref max).Pop(ref count).Pop(ref rank).Pop(ref nick);
+            Assert.Equal(new[] { 1, 1, 4, 11 }, new[] { page, max, count, rank });
+        }
+    }
+
+    static byte[] DataTests_Pack(string name)
+    {
+        return (byte[])typeof(DataTests).GetMethod("Pack", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { name });
+    }
+
+    /// <summary>The game-server stand-in as a process, logged in as alice over a bare socket.</summary>
+    sealed class Server : IDisposable
+    {
+        readonly Process p;
+        readonly TcpClient c;
+        readonly NetworkStream s;
+        byte counter;
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public Server(int extraAccounts = 0)
+        {
+            int port = FreePort(), http = FreePort();
+            string exe = null;
+            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null && exe == null; d = d.Parent)
+                foreach (string x in new[] { "GameServer/bin/Debug/net48/GameServer.exe", "stubs/GameServer/bin/Debug/net48/GameServer.exe" })
+                    if (File.Exists(Path.Combine(d.FullName, x))) exe = Path.Combine(d.FullName, x);
+            var args = new StringBuilder("\"" + exe + "\" --tcp-port " + port + " --http-port " + http + " --alive-seconds 600 --account alice:a1 --account bob:b2");
+            for (int i = 0; i < extraAccounts; i++) args.Append(" --account p" + i + ":x");
+            p = Process.Start(new ProcessStartInfo("mono", args.ToString()) { UseShellExecute = false, RedirectStandardOutput = true });
+            for (int i = 0; ; i++)
+            {
+                try { c = new TcpClient("127.0.0.1", port); break; }
+                catch (SocketException) { if (i > 100) throw; Thread.Sleep(50); }
+            }
+            s = c.GetStream();
+            s.ReadTimeout = 5000;
+            Send(602, "alice", "a1", 2, 5, "app", "alice", "dev");
+            Wait(612);
+        }
+
+        void Send(int protocol, params object[] fields)
+        {
+            Message m = new Message(protocol, 0);
+            foreach (object f in fields) m.Push(f);
+            m.PushEnd(false);
+            byte[] b = (byte[])m.message.Clone();
+            b[b.Length - 1] = counter++;
+            s.Write(b, 0, b.Length);
+        }
+
+        Message Wait(int protocol)
+        {
+            while (true)
+            {
+                byte[] head = Read(4);
+                byte[] rest = Read(BitConverter.ToInt32(head, 0) - 4);
+                if (BitConverter.ToInt32(rest, 0) == protocol) return new Message(rest.Length + 4, rest).Clear();
+            }
+        }
+
+        byte[] Read(int n)
+        {
+            var b = new byte[n];
+            for (int got = 0; got < n;) got += s.Read(b, got, n - got);
+            return b;
+        }
+
+        public Message Ask(int protocol, params object[] fields) { Send(protocol, fields); return Wait(protocol + 1); }
+        public int AskInt(int protocol, params object[] fields) { int v = -1; Ask(protocol, fields).Pop(ref v); return v; }
+
+        public void Dispose()
+        {
+            c.Close();
+            if (!p.HasExited) p.Kill();
+        }
+    }
+}

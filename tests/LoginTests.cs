@@ -1,0 +1,321 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Jobs 10-25 (server, account and channel; network services) and the start, from the first scene: the Player's part
+// (StateUpdate loaded, frames run, taps) against the game-server stand-in started as a process on free ports, with
+// the code's fixed HTTP hosts reaching it as the proxy.
+[Collection("engine")]
+public class LoginTests : IDisposable
+{
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+    const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+    Process server;
+    int tcpPort, httpPort;
+    string gameData;
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return p;
+    }
+
+    static string Src([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+    {
+        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(here)), "src");
+    }
+
+    static string ServerExe()
+    {
+        string slot = Environment.GetEnvironmentVariable("SLOT");
+        if (!string.IsNullOrEmpty(slot) && File.Exists(Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe")))
+            return Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe");
+        string root = Path.GetDirectoryName(Src());
+        foreach (string c in new[] { "Release", "Debug" })
+        {
+            string p = Path.Combine(root, "stubs/GameServer/bin/" + c + "/net48/GameServer.exe");
+            if (File.Exists(p)) return p;
+        }
+        throw new FileNotFoundException("GameServer.exe not built (dotnet build Game.sln)");
+    }
+
+    static void Copy(string from, string to)
+    {
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(to, f.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
+    }
+
+    // A fresh install (the APK's StreamingAssets), the server writing its patchlist there, a fresh engine.
+    void Start(string serverArgs = "")
+    {
+        gameData = Path.Combine(Path.GetTempPath(), "login-" + Path.GetRandomFileName());
+        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        Copy(Path.Combine(Src(), "Data/StreamingAssets"), Path.Combine(gameData, "data/StreamingAssets"));
+        tcpPort = FreePort();
+        httpPort = FreePort();
+        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
+            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src(), "Data")
+            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\" " + serverArgs) { UseShellExecute = false, RedirectStandardOutput = true });
+        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
+        Thread.Sleep(300);
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
+        Singleton<ClientSocket>.instance.Close();
+        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
+        UserMgr.getInstance.isbolt = true;
+        Host.Reset();
+        Host.SceneDir = Path.Combine(Src(), "Scenes");
+        ModelLocator.getInstance.isLoadingLevel = false;
+    }
+
+    public void Dispose()
+    {
+        Singleton<ClientSocket>.instance.Close();
+        WebRequest.DefaultWebProxy = null;
+        if (server != null && !server.HasExited) server.Kill();
+    }
+
+    // Runs frames until done; the update's download question is answered OK, as a player would.
+    static bool Until(Func<bool> done, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
+            Thread.Sleep(5);
+            Host.Frame(1 / 30f);
+        }
+        return true;
+    }
+
+    static void Run(double seconds) { Until(() => false, seconds); }
+
+    static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Run(0.3); }
+
+    static void Type(string path, string text) { GameObject.Find(path).GetComponent<UIInput>().text = text; }
+
+    static bool Shows(string text)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>()
+            .Any(l => l.gameObject.activeInHierarchy && l.text == text);
+    }
+
+    // From StateUpdate to the login screen (jobs 1-3 on the way).
+    void ToLoginScreen(string serverArgs = "")
+    {
+        Start(serverArgs);
+        Application.LoadLevel("StateUpdate");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
+        Run(0.5);
+    }
+
+    void LogIn(string user, string password)
+    {
+        Tap(Login);
+        Type(Change + "UserNameLogin", user);
+        Type(Change + "PasswordLogin", password);
+        Tap(Change + "BtnOK");
+    }
+
+    // Jobs 12 and 15: alice logs in with her password; the server's 612 takes her into a channel and to the hub.
+    [Fact]
+    public void PasswordLoginEntersChannelAndReachesHub()
+    {
+        ToLoginScreen();
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.CurState);
+        Assert.StartsWith("1_", UserMgr.getInstance.UserID);
+    }
+
+    // Job 12: a wrong password is refused by the server and the login screen shows the notice.
+    [Fact]
+    public void WrongPasswordShowsNotice()
+    {
+        ToLoginScreen();
+        LogIn("alice", "wrong12");
+        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_177]), 5));
+        Assert.Equal("StateLogin", Application.loadedLevelName);
+    }
+
+    // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
+    [Fact]
+    public void MaintenanceShowsBillboardAndReturnsToUpdate()
+    {
+        ToLoginScreen("--maintenance 1 --billboard \"Back at six.\"");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Shows("Back at six."), 5));
+        Assert.False(Singleton<ClientSocket>.instance.IsConnected());
+        Tap("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateUpdate"));
+    }
+
+    // Job 10: the server list comes from the patchlist; the recommended entry is the one connected to.
+    [Fact]
+    public void ServerListGivesTheAddressConnectedTo()
+    {
+        ToLoginScreen("--servers \"North,South\" --status 60,90");
+        Assert.Equal("127.0.0.1", Msg.address);
+        Assert.Equal(tcpPort, Msg.port);
+        Assert.True(Shows("North"));
+        Assert.Equal("South", UserMgr.getInstance.ReadPatchInfo(1).name);
+        Assert.Equal(3, UserMgr.getInstance.ServerStatus[1]);
+    }
+
+    // Job 11: a new account is registered and logged in at once.
+    [Fact]
+    public void RegisterLogsTheNewAccountIn()
+    {
+        ToLoginScreen();
+        Tap(Login);
+        Tap(Change + "BtnRegist");
+        Type("UI Root (2D)/Camera/Anchor/PanelLogin/UserName", "bob01");
+        Type("UI Root (2D)/Camera/Anchor/PanelLogin/Password", "secret2");
+        Tap("UI Root (2D)/Camera/Anchor/PanelLogin/BtnOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.Equal("secret2", UserMgr.getInstance.Password);
+    }
+
+    // Job 13: the channel SDK's sign-in callback only enables the buttons; with no SDK nothing connects by itself.
+    [Fact]
+    public void SdkSignInCallbackEnablesLoginButNeverLogsIn()
+    {
+        ToLoginScreen();
+        GameObject.Find(Login).GetComponent<Collider>().enabled = false;
+        SingletonBehaviour<PlatformListener>.instance.OnLoginSuccess("{}");
+        Run(1);
+        Assert.True(GameObject.Find(Login).GetComponent<Collider>().enabled);
+        Assert.False(Singleton<ClientSocket>.instance.IsConnected());
+    }
+
+    // Job 14: try play as a guest: the server makes a guest account and the toast says so.
+    [Fact]
+    public void TryPlayMakesGuestAccount()
+    {
+        ToLoginScreen();
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnTryPlay");
+        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_193]), 5));
+    }
+
+    // Job 17: the platform's logout while in the hub takes the player back to the login screen.
+    [Fact]
+    public void PlatformLogoutReturnsToLogin()
+    {
+        ToLoginScreen();
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        SingletonBehaviour<PlatformListener>.instance.OnLogoutSuccess("{}");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin"));
+        Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
+    }
+
+    // Job 20: while the waiting panel is on, a request stays pending until the scene's handler gets its reply.
+    [Fact]
+    public void RequestKeepsWaitingStateUntilReplyHandled()
+    {
+        ToLoginScreen();
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.ConnectAsyncUntilSuccess(Msg.address, Msg.port);
+        Assert.True(Until(client.IsConnected, 5));
+        GlobalManager.waitingOpen = true;
+        try
+        {
+            client.SendMessage(600, 2, "alice", "wrong12", 2, 5, "", "alice", "");
+            Assert.Contains(602, client.requestList);
+            Run(0.1);
+            Assert.True(client.waitingState);
+            Assert.True(Until(() => !client.waitingState, 5));
+        }
+        finally { GlobalManager.waitingOpen = false; }
+    }
+
+    // Job 21: the server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.
+    [Fact]
+    public void KeepAliveAnswersAndHeartbeats()
+    {
+        Start();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Application.LoadLevel("StateUpdate");
+        Run(0.2);
+        UserMgr.getInstance.isbolt = false;
+        Singleton<ClientSocket>.instance.ConnectAsyncUntilSuccess("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+            NetworkStream s = peer.GetStream();
+            s.Write(new byte[] { 8, 0, 0, 0, 150, 0, 0, 0 }, 0, 8);
+            var seen = new System.Collections.Generic.List<int>();
+            var reader = new Thread(() =>
+            {
+                var b = new byte[4096];
+                try { for (int n; (n = s.Read(b, 0, 9)) > 0;) if (n == 9) seen.Add(BitConverter.ToInt32(b, 4)); } catch (IOException) { }
+            }) { IsBackground = true };
+            reader.Start();
+            Run(6);
+            Assert.Contains(151, seen);
+            Assert.Contains(617, seen);
+        }
+        listener.Stop();
+    }
+
+    // Jobs 19 and 22: the in-game debug server (Server.cs) answers a connected ClientSocket with its own frames.
+    [Fact]
+    public void DebugServerAnswersClientSocket()
+    {
+        Start();
+        int port = FreePort();
+        var go = new GameObject("Server");
+        go.SetActive(false);
+        Server debug = go.AddComponent<Server>();
+        debug.address = "127.0.0.1";
+        debug.port = port;
+        go.SetActive(true);
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.ConnectAsync("127.0.0.1", port);
+        Assert.True(Until(client.IsConnected, 5));
+        client.SendMessage(700, 23, "bob");
+        Message reply = null;
+        Assert.True(Until(() => (reply = client.message) != null, 5));
+        Assert.True(reply.protocol > 0);
+    }
+
+    // Job 23: the HTTP text fetch gets the stand-in's ServerStatus through the proxy, and a failure for a closed port.
+    [Fact]
+    public void HttpTextFetchReturnsBodyOrFailure()
+    {
+        Start();
+        string body = null;
+        Exception error = null;
+        Singleton<HttpSocket>.instance.Request(Singleton<Config>.instance.updateURL + "ServerStatus", t => body = t).Join(10000);
+        Assert.Equal("1", body);
+        WebRequest.DefaultWebProxy = null;
+        Singleton<HttpSocket>.instance.Request("http://127.0.0.1:" + FreePort() + "/x", t => { }, e => error = e).Join(10000);
+        Assert.NotNull(error);
+    }
+
+    // Job 24: the connect is written to the login log the start scene set up.
+    [Fact]
+    public void LoginLogRecordsTheServerConnect()
+    {
+        ToLoginScreen();
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        string log = File.ReadAllText(Application.persistentDataPath + "/LoginLog.txt");
+        Assert.Contains("] ServerIP:127.0.0.1\r\n", log);
+        Assert.Contains("] Login Server Success!\r\n", log);
+    }
+}
