@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The player's achievements from ACHIEVEMENT_GET_INFO (4300), grouped by the type in the
 /// achievement table, and claiming their rewards (4302).
-/// Info reply: i32 n, n x {i32 id, u8 state, i32 progress}; reward reply: i32 result, i32 id.
+/// Info reply: i32 n, n x {i32 id, i32 progress, u8 state}; reward reply: i32 result, i32 id.
 /// </summary>
 public class AchieveManager : Singleton<AchieveManager>
 {
@@ -66,7 +66,7 @@ public class AchieveManager : Singleton<AchieveManager>
             int id = 0;
             byte state = 0;
             int progress = 0;
-            message.Pop(ref id).Pop(ref state).Pop(ref progress);
+            message.Pop(ref id).Pop(ref progress).Pop(ref state);
 
             AchieveInformationManager.AchieveInformation info = Singleton<AchieveInformationManager>.instance[id];
             int type = info == null ? 0 : info.type;

@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The rankings of StateRank (level, charm, skill, couple, spending), a page of pagecount rows at
 /// a time. It sits in the StateRank scene and fills the rank grid's contents as pages arrive.
-/// Each reply: i32 curPage, i32 maxPage, i32 n, then n rows of {str nickname, u8 vip, i32 value};
-/// couple rows carry a second nickname after the first.
+/// Each reply: i32 curPage, i32 maxPage (last page), i32 n, then n rows of
+/// {i32 place, str nickname, u8 level, u8 vip, i32 value}; couple rows end with the partner's nickname.
 /// </summary>
 public class RankManager : MonoBehaviour
 {
@@ -25,7 +25,7 @@ public class RankManager : MonoBehaviour
     public RankKind kind;
     public int curPage;
     public int maxPage;
-    public int pagecount = 50;
+    public int pagecount = 10;
 
     public List<string> nicknames = new List<string>();
     public List<string> names = new List<string>();     // shown name ("a & b" for couples)
@@ -90,19 +90,20 @@ public class RankManager : MonoBehaviour
         if (nicknames.Count > first) RemoveFrom(first);
         for (int i = 0; i < count; i++)
         {
+            int place = 0;
             string nickname = string.Empty;
             string partner = string.Empty;
+            byte level = 0;
             byte vip = 0;
             int value = 0;
-            message.Pop(ref nickname);
+            message.Pop(ref place).Pop(ref nickname).Pop(ref level).Pop(ref vip).Pop(ref value);
             if (rankKind == RankKind.Couple) message.Pop(ref partner);
-            message.Pop(ref vip).Pop(ref value);
 
             nicknames.Add(nickname);
             names.Add(rankKind == RankKind.Couple ? nickname + " & " + partner : nickname);
             vips.Add("vip" + vip);
             values.Add(value.ToString());
-            places.Add((first + i + 1).ToString());
+            places.Add(place.ToString());
         }
         Show();
     }

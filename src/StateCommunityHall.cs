@@ -26,6 +26,37 @@ public class StateCommunityHall : MonoBehaviour
         if (instance == this) instance = null;
     }
 
+    void Start()
+    {
+        Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
+    }
+
+    /// <summary>
+    /// SEVEN_DAY_GET_INFO_ACK: i32 state of days 1..7, then of the all-days gift. The button shows
+    /// until the all-days gift is claimed and glows while a day can be signed.
+    /// </summary>
+    void MSG_SEVEN_DAY_GET_INFO_ACK(Message msg)
+    {
+        msg.Clear();
+        int[] states = new int[8];
+        for (int i = 0; i < 8; i++) msg.Pop(ref states[i]);
+
+        SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
+        gifts.oneGiftState = states[0];
+        gifts.twoGiftState = states[1];
+        gifts.threeGiftState = states[2];
+        gifts.fourGiftState = states[3];
+        gifts.fiveGiftState = states[4];
+        gifts.sixGiftState = states[5];
+        gifts.sevenGiftState = states[6];
+        gifts.allGiftState = states[7];
+        gifts.canSeeGift = states[7] != (int)SevenGiftState.SevenGiftState_Signed;
+
+        bool canSign = System.Array.IndexOf(states, (int)SevenGiftState.SevenGiftState_CanSign, 0, 7) >= 0;
+        if (ButtonSevenGift != null) ButtonSevenGift.SetActive(gifts.canSeeGift);
+        if (SevenGiftEffect != null) SevenGiftEffect.SetActive(gifts.canSeeGift && canSign);
+    }
+
     /// <summary>Shows the tip of a gift item.</summary>
     public void OnSevenGiftItemClick(int itemCode)
     {

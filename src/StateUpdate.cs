@@ -165,6 +165,8 @@ public class StateUpdate : EventBehaviour
             case "SystemOpen": Singleton<SystemOpenManager>.instance.streamReader = bytes; break;
             case "Exp": Singleton<ExpMangager>.instance.streamReader = bytes; break;
             case "VIPNew": Singleton<VIPNewManager>.instance.streamReader = bytes; break;
+            case "Checkmonth": Singleton<CheckmonthManger>.instance.streamReader = bytes; break;
+            case "DailyTask": Singleton<DailyTaskManager>.instance.streamReader = bytes; break;
         }
     }
 

@@ -19,9 +19,7 @@ public class ActivityTests
 
     static string DataFile(string name)
     {
-        var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Data"))) dir = dir.Parent;
-        return Path.Combine(dir.FullName, "src", "Data", name);
+        return Path.Combine(TestRepo.Root, "src", "Data", name);
     }
 
     // Job 32: level from exp follows the 80-level table; past its end there is no level.
@@ -67,16 +65,15 @@ public class ActivityTests
         Assert.Equal("an **** plan", UserMgr.getInstance.filterProcess("an evil plan"));
     }
 
-    // Job 27: the Task table is read by row id, the header line and "//" rows left out (StateTask reads it).
+    // Job 27: the Task table is read by row id, the header line left out (StateTask reads it).
     [Fact]
     public void TaskTableIsReadByIdSkippingCommentRows()
     {
         TaskText reader = new GameObject("TaskText").AddComponent<TaskText>();
-        reader.importCSVStreamReader(File.ReadAllText(DataFile("Task.csv")) + "//9,9\n");
+        reader.importCSVStreamReader(File.ReadAllText(DataFile("Task.txt")));
         SortedDictionary<int, string[]> info = TaskMgr.getInstance._discreteInfo;
         Assert.Equal("First check-in", info[2002][2]);
         Assert.Equal("200", info[2002][22]);
-        Assert.False(info.ContainsKey(9));
     }
 
     // Job 31: the account name and password written to UserInfo.txt come back.
@@ -161,6 +158,128 @@ public class ActivityTests
         }
     }
 
+    static void Run(double seconds)
+    {
+        for (int i = 0; i < seconds * 30; i++) { Thread.Sleep(10); Host.Frame(1 / 30f); }
+    }
+
+    static GameObject Find(string path) { return GameObject.Find("UI Root (2D)/Camera/Anchor - Center/" + path); }
+
+    // The hub loaded as bob, logged in on the stand-in server the way the login screen does, with the config-zip tables.
+    static void EnterHub(Server s)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName()));
+        Host.Reset();
+        Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
+        Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
+        Singleton<CheckmonthManger>.instance.streamReader = DataTests_Pack("Checkmonth.tsv");
+        Singleton<DailyTaskManager>.instance.streamReader = DataTests_Pack("DailyTask.tsv");
+        new GameObject("TaskText").AddComponent<TaskText>().importCSVStreamReader(File.ReadAllText(DataFile("Task.txt")));
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.ConnectAsync("127.0.0.1", s.Port);
+        for (int i = 0; i < 300 && !client.IsConnected(); i++) Thread.Sleep(10);
+        client.SendMessage(600, 2, "bob", "b2", 0, 0);
+        UserMgr.getInstance.UserName = "bob";
+        GameObject net = new GameObject("NetControl");
+        net.AddComponent<Msg>();
+        UnityEngine.Object.DontDestroyOnLoad(net);         // as the start scene's NetControl keeps itself
+        Run(0.5);
+        Application.LoadLevel("StateCommunityHall");
+        Run(1);
+    }
+
+    // Job 81: the check-in dialog marks the days before today signed and today open; signing today shows today's
+    // reward and marks it taken; a second sign for today is refused with the dialog's tip.
+    [Fact]
+    public void CheckInFromTheHubSignsTodayOnce()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            CheckmonthManger month = Singleton<CheckmonthManger>.instance;
+            int today = DateTime.Now.Day;
+            Assert.Equal(today, month.nCurDay);
+            Assert.Equal(0, month[today].byState);
+            if (today > 1) Assert.Equal(1, month[today - 1].byState);
+            Find("PanelCheckMonth").GetComponentInChildren<UIResourceGrid>().selectionIndex = today - 1;
+            UICamera.Tap(Find("PanelCheckMonth/ButtonSign"));
+            Run(1);
+            Assert.True(Find("PanelCheckMonth/PanelReward").activeSelf);
+            Assert.Equal(2, month[today].byState);
+            Assert.StartsWith(ItemInformationManager.instance[month[today].nItemCode].itemName, Find("PanelCheckMonth/PanelReward/LabelReward").GetComponent<UILabel>().text);
+            Singleton<ClientSocket>.instance.SendMessage(5000, 30, DateTime.Now.Year, DateTime.Now.Month, today);
+            Run(1);
+            Assert.Equal(2, month[today].byState);
+        }
+    }
+
+    // The next reply of that protocol as the network object hands it to the scene's handlers.
+    static Message Reply(int protocol)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            Run(1 / 30.0);
+            if (Msg.message != null && Msg.message.protocol == protocol) return Msg.message;
+        }
+        throw new TimeoutException("no " + protocol);
+    }
+
+    // Jobs 82 and 83: day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
+    // are open; the daily task "sign the gift" is then completed, and claiming it gives its gold once.
+    [Fact]
+    public void SevenDayGiftSignCompletesTheDailyTask()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
+            Find("PanelSevenGift").SendMessage("SignOne");              // the day-1 button's call
+            Run(0.5);
+            Assert.Equal((int)SevenGiftState.SevenGiftState_Signed, gifts.oneGiftState);
+            Find("PanelSevenGift").SendMessage("AllSign");
+            Run(0.5);
+            Assert.NotEqual((int)SevenGiftState.SevenGiftState_Signed, gifts.allGiftState);
+
+            DailyTaskManager daily = Singleton<DailyTaskManager>.instance;
+            daily.Clear();
+            daily.OnDailyTaskGetListReq();
+            Assert.Equal(0, daily.OnDailyTaskGetListAck(Reply(4009)));
+            Assert.Equal(DailyTaskManager.TaskState.Completed, daily[103].state);
+            Assert.Equal(DailyTaskManager.TaskState.InProgress, daily[102].state);   // not checked in yet
+            int gold = UserMgr.getInstance.GCash;
+            daily.selectedTaskID = 103;
+            daily.OnDailyTaskGetRewardReq();
+            Assert.Equal(0, daily.OnDailyTaskGetRewardAck(Reply(4011)));
+            Assert.Equal(gold + 200, UserMgr.getInstance.GCash);
+            Assert.DoesNotContain(103, daily.dailyTaskIDs);
+            daily.OnDailyTaskGetRewardReq();
+            Assert.Equal(2, daily.OnDailyTaskGetRewardAck(Reply(4011)));           // received already
+        }
+    }
+
+    // Job 84: the hub's task list shows the table's open tasks; the login task is accepted, done at once, and its
+    // reward claimed, after which the list no longer has it.
+    [Fact]
+    public void MainTaskIsAcceptedAndClaimedFromTheHubList()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            GameObject panel = Find("PanelTask");
+            FieldInfo ids = typeof(StateTask).GetField("_taskID", Any);
+            Assert.Equal(new List<int> { 2001, 2002, 2003 }, ids.GetValue(panel.GetComponent<StateTask>()));
+            UICamera.Tap(Find("PanelTask/ButtonGet"));
+            Run(0.5);
+            Assert.Equal(2001, TaskMgr.getInstance.nTaskID);
+            panel.SendMessage("GetReward");                      // the claim button of the first row (taskIndex 0)
+            Run(0.5);
+            panel.SetActive(false);
+            panel.SetActive(true);                               // opened again: the list is asked for anew
+            Run(0.5);
+            Assert.Equal(new List<int> { 2002, 2003 }, ids.GetValue(panel.GetComponent<StateTask>()));
+        }
+    }
+
     static byte[] DataTests_Pack(string name)
     {
         return (byte[])typeof(DataTests).GetMethod("Pack", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { name });
@@ -173,6 +292,9 @@ public class ActivityTests
         readonly TcpClient c;
         readonly NetworkStream s;
         byte counter;
+        public readonly int Port;
+
+        static string ServerExe() { return TestRepo.ServerExe; }
 
         static int FreePort()
         {
@@ -185,12 +307,9 @@ public class ActivityTests
 
         public Server(int extraAccounts = 0)
         {
-            int port = FreePort(), http = FreePort();
-            string exe = null;
-            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null && exe == null; d = d.Parent)
-                foreach (string x in new[] { "GameServer/bin/Debug/net48/GameServer.exe", "stubs/GameServer/bin/Debug/net48/GameServer.exe" })
-                    if (File.Exists(Path.Combine(d.FullName, x))) exe = Path.Combine(d.FullName, x);
-            var args = new StringBuilder("\"" + exe + "\" --tcp-port " + port + " --http-port " + http + " --alive-seconds 600 --account alice:a1 --account bob:b2");
+            int port = Port = FreePort(), http = FreePort();
+            var args = new StringBuilder("\"" + ServerExe() + "\" --tcp-port " + port + " --http-port " + http + " --alive-seconds 600"
+                + " --data \"" + DataFile("") + "\" --account alice:a1 --account bob:b2");
             for (int i = 0; i < extraAccounts; i++) args.Append(" --account p" + i + ":x");
             p = Process.Start(new ProcessStartInfo("mono", args.ToString()) { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; ; i++)

@@ -9,10 +9,7 @@ public class DataTests
 {
     static string DataFile(string name)
     {
-        DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "src", "Data")))
-            dir = dir.Parent;
-        return Path.Combine(dir.FullName, "src", "Data", name);
+        return Path.Combine(TestRepo.Root, "src", "Data", name);
     }
 
     // A .tsv table (header "name:type", tab-separated rows) in the BytesReader stream form:
@@ -65,7 +62,7 @@ public class DataTests
         Assert.Equal(new List<int> { 1, 2 }, item.productIDs);
         Assert.Equal(1, item.defaultProductID);
         Assert.Equal(new[] { 1, 2 }, Singleton<ShopInformationManager>.instance[2].deductionTypeID);
-        Assert.Null(Singleton<ItemInformationManager>.instance[1]);
+        Assert.Null(Singleton<ItemInformationManager>.instance[424242]);
     }
 
     [Fact]

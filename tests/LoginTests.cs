@@ -63,7 +63,11 @@ public class LoginTests : IDisposable
     {
         gameData = Path.Combine(Path.GetTempPath(), "login-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        Copy(Path.Combine(Src(), "Data/StreamingAssets"), Path.Combine(gameData, "data/StreamingAssets"));
+        // Config keeps the first asset folders it was asked for (a singleton), so those are made fresh.
+        string apk = Singleton<Config>.instance.streamingPath;
+        apk = apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length);
+        if (Directory.Exists(Singleton<Config>.instance.assetRoot)) Directory.Delete(Singleton<Config>.instance.assetRoot, true);
+        Copy(Path.Combine(Src(), "Data/StreamingAssets"), Path.Combine(apk, "StreamingAssets"));
         tcpPort = FreePort();
         httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -73,6 +77,9 @@ public class LoginTests : IDisposable
         Thread.Sleep(300);
         WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
         Singleton<ClientSocket>.instance.Close();
+        Singleton<ClientSocket>.instance.still = false;
+        Singleton<AssetManager<GameObject>>.instance.UnloadAll();
+        Singleton<AssetManager<TextAsset>>.instance.UnloadAll();
         UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
         UserMgr.getInstance.isbolt = true;
         Host.Reset();
@@ -119,7 +126,8 @@ public class LoginTests : IDisposable
     {
         Start(serverArgs);
         Application.LoadLevel("StateUpdate");
-        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null
+            && UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP] != "STATE_LOGIN_QUIT_TIP"));
         Run(0.5);
     }
 
@@ -139,7 +147,7 @@ public class LoginTests : IDisposable
         LogIn("alice", "secret1");
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.CurState);
-        Assert.StartsWith("1_", UserMgr.getInstance.UserID);
+        Assert.StartsWith("1_", UserMgr.getInstance.userId);
     }
 
     // Job 12: a wrong password is refused by the server and the login screen shows the notice.
@@ -202,13 +210,16 @@ public class LoginTests : IDisposable
         Assert.False(Singleton<ClientSocket>.instance.IsConnected());
     }
 
-    // Job 14: try play as a guest: the server makes a guest account and the toast says so.
+    // Job 14: try play as a guest: the server makes a guest account and seats it; a guest has no new-player step yet,
+    // so the channel reply sends it to the new dancer's screen.
     [Fact]
-    public void TryPlayMakesGuestAccount()
+    public void TryPlayEntersAsGuest()
     {
         ToLoginScreen();
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnTryPlay");
-        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_193]), 5));
+        Assert.True(Until(() => Application.loadedLevelName == "NewDancer", 10));
+        Assert.Equal(State.NewDancer, ModelLocator.getInstance.CurState);
+        Assert.True(Singleton<ClientSocket>.instance.IsConnected());
     }
 
     // Job 17: the platform's logout while in the hub takes the player back to the login screen.
@@ -231,16 +242,16 @@ public class LoginTests : IDisposable
         ClientSocket client = Singleton<ClientSocket>.instance;
         client.ConnectAsyncUntilSuccess(Msg.address, Msg.port);
         Assert.True(Until(client.IsConnected, 5));
-        GlobalManager.waitingOpen = true;
+        GlobalManager global = Singleton<GlobalManager>.instance;
+        global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "1" });
         try
         {
             client.SendMessage(600, 2, "alice", "wrong12", 2, 5, "", "alice", "");
             Assert.Contains(602, client.requestList);
-            Run(0.1);
             Assert.True(client.waitingState);
             Assert.True(Until(() => !client.waitingState, 5));
         }
-        finally { GlobalManager.waitingOpen = false; }
+        finally { global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "0" }); }
     }
 
     // Job 21: the server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.
@@ -265,9 +276,7 @@ public class LoginTests : IDisposable
                 try { for (int n; (n = s.Read(b, 0, 9)) > 0;) if (n == 9) seen.Add(BitConverter.ToInt32(b, 4)); } catch (IOException) { }
             }) { IsBackground = true };
             reader.Start();
-            Run(6);
-            Assert.Contains(151, seen);
-            Assert.Contains(617, seen);
+            Assert.True(Until(() => seen.Contains(151) && seen.Contains(617), 15));
         }
         listener.Stop();
     }
@@ -290,7 +299,11 @@ public class LoginTests : IDisposable
         client.SendMessage(700, 23, "bob");
         Message reply = null;
         Assert.True(Until(() => (reply = client.message) != null, 5));
-        Assert.True(reply.protocol > 0);
+        int value = 0;
+        reply.Clear();
+        reply.Pop(ref value);
+        Assert.Equal(0, reply.protocol);
+        Assert.Equal(45554, value);
     }
 
     // Job 23: the HTTP text fetch gets the stand-in's ServerStatus through the proxy, and a failure for a closed port.

@@ -16,6 +16,9 @@ public class RoomTests : IDisposable
     readonly Process server;
     readonly int tcpPort;
 
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+    const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+
     static int FreePort()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
@@ -25,74 +28,109 @@ public class RoomTests : IDisposable
         return p;
     }
 
-    static string ServerExe()
-    {
-        string slot = Environment.GetEnvironmentVariable("SLOT");
-        if (!string.IsNullOrEmpty(slot) && File.Exists(Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe")))
-            return Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe");
-        for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-            foreach (string c in new[] { "GameServer/bin/Debug/net48/GameServer.exe", "stubs/GameServer/bin/Debug/net48/GameServer.exe" })
-                if (File.Exists(Path.Combine(d.FullName, c))) return Path.Combine(d.FullName, c);
-        throw new FileNotFoundException("GameServer.exe not built (dotnet build Game.sln)");
-    }
+    static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
 
-    // The project's src folder, from where this file was compiled.
-    static string Src([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(here)), "src");
-    }
+    static string ServerExe() { return TestRepo.ServerExe; }
 
     public RoomTests()
     {
         string gameData = Path.Combine(Path.GetTempPath(), "room-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        string streaming = Path.Combine(Src, "Data/StreamingAssets");
+        foreach (string f in Directory.GetFiles(streaming, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(gameData, "data/StreamingAssets", f.Substring(streaming.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
         tcpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + FreePort()
-            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --alive-seconds 600 --account alice:a1 --data \"" + Path.Combine(Src(), "Data") + "\"")
-            { UseShellExecute = false, RedirectStandardOutput = true });
+        int httpPort = FreePort();
+        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
+            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src, "Data")
+            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
         for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
         Thread.Sleep(300);
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
+        Singleton<ClientSocket>.instance.Close();
+        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
+        UserMgr.getInstance.isbolt = true;
         Host.Reset();
-        Host.SceneDir = Path.Combine(Src(), "Scenes");
+        // a fresh program: no loaded bundles kept from the last test (their objects went with Host.Reset)
+        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
+            | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
+        Host.SceneDir = Path.Combine(Src, "Scenes");
+        ModelLocator.getInstance.isLoadingLevel = false;
     }
 
     public void Dispose()
     {
         Singleton<ClientSocket>.instance.Close();
+        WebRequest.DefaultWebProxy = null;
         if (!server.HasExited) server.Kill();
     }
 
-    static void Run(double seconds)
+    static bool Until(Func<bool> done, double seconds = 20)
     {
-        for (int i = 0; i < seconds * 30; i++) { Thread.Sleep(10); Host.Frame(1 / 30f); }
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
+            Thread.Sleep(5);
+            Host.Frame(1 / 30f);
+        }
+        return true;
     }
 
-    // Logs alice in (the server seats her in a channel), creates a room (704) and enters it (1000) the way the
-    // lobby does, then loads the room screen, which handles the 1001 reply.
+    static void Run(double seconds) { Until(() => false, seconds); }
+
+    static ClientSocket Client { get { return Singleton<ClientSocket>.instance; } }
+
+    // From the program's start: update, log in as alice, reach the hub; then what the lobby does (its screen is not
+    // in src/): create a room (704), enter it (1000), hold the replies and go to the room screen through Preload,
+    // which handles the 1001 reply.
     StateRoom EnterRoom()
     {
-        UserMgr.getInstance.ReadPatch();
-        ClientSocket client = Singleton<ClientSocket>.instance;
-        client.ConnectAsync("127.0.0.1", tcpPort);
-        for (int i = 0; i < 300 && !client.IsConnected(); i++) Thread.Sleep(10);
-        client.SendMessage(600, 2, "alice", "a1", 0, 0);
-        UserMgr.getInstance.UserName = "alice";
-        new GameObject("NetControl").AddComponent<Msg>();
-        new GameObject("AssetUpdate").AddComponent<AssetUpdate>();   // kept from the start scene
+        Application.LoadLevel("StateUpdate");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
         Run(0.5);
-        client.SendMessage(700, 4, "Alice's room", (byte)0);
-        client.SendMessage(1000, 0, (byte)1);
-        client.still = true;
-        ModelLocator.getInstance.MyCreateRoom = false;
-        Application.LoadLevel("StateRoom");
-        Run(1);
-        return GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>();
+        UICamera.Tap(GameObject.Find(Login));
+        Run(0.3);
+        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "secret1";
+        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Run(0.5);
+        Client.SendMessage(700, 4, "Alice's room", (byte)0);
+        Run(0.3);
+        Client.SendMessage(1000, 0, (byte)1);
+        Client.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        StateRoom room = null;
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+        return room;
     }
 
     static T Field<T>(object o, string name)
     {
         return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
             | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+    }
+
+    static bool Shows(string text)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>()
+            .Any(l => l.gameObject.activeInHierarchy && l.text == text);
+    }
+
+    static string Lang(LanguageKey key) { return UserMgr.getInstance.languageReader[key]; }
+
+    // A button of the room screen, as NGUI's UIButtonMessage calls it.
+    static void Press(StateRoom room, string handler, string buttonName = "Button")
+    {
+        room.gameObject.SendMessage(handler, new GameObject(buttonName), SendMessageOptions.DontRequireReceiver);
     }
 
     // Job 35: the into reply fills the room name and number and seats alice in slot 0 as the master.
@@ -104,5 +142,64 @@ public class RoomTests : IDisposable
         Assert.Equal("1", room.RoomNum.text);
         Assert.Equal(0, UserMgr.getInstance.MySlot);
         Assert.Equal(0, UserMgr.getInstance.MasterSlot);
+    }
+
+    // Jobs 36 and 38: the host starts: the song goes out (1200), the server takes it and starts the round (1207 ret 0);
+    // the room's mode is the beat mode, so the next screen is StateGame.
+    [Fact]
+    public void HostStartPicksASongAndGoesToTheBeatGame()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => ModelLocator.getInstance.CurState == State.StateGame, 5));
+        Assert.Equal("StateGame", ModelLocator.getInstance.LoadName);
+        Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
+    }
+
+    // Job 38: ready toggles on the server (1205 for my seat): Cancel is shown.
+    [Fact]
+    public void ReadyShowsCancel()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(room.BtnReady);
+        Assert.True(Until(() => room.BtnCancel.activeSelf, 5));
+    }
+
+    // Job 37: a song-star prize with too few stars is refused (1220 ret 1).
+    [Fact]
+    public void SongStarPrizeWithTooFewStarsIsRefused()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "GetSongReward", "BtnGet1");
+        Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_252)), 5));
+    }
+
+    // Job 39: switching from dancer to onlooker moves me, the master, to the first onlooker seat.
+    [Fact]
+    public void SwitchMovesTheDancerToAnOnlookerSeat()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonSwitch"));
+        Assert.True(Until(() => UserMgr.getInstance.MasterSlot == 4, 5));
+    }
+
+    // Job 40: a proposal with no one chosen is refused on the spot.
+    [Fact]
+    public void ProposalWithoutATargetIsRefused()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "MG_MRGAPP_REQ");
+        Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_441)), 2));
+    }
+
+    // Job 41: to the shop: the room is left (1003) and the shop screen loads with the room as the screen before.
+    [Fact]
+    public void GoingToTheShopLeavesTheRoom()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "GoToStateShop");
+        Assert.Equal(State.StateShop, ModelLocator.getInstance.CurState);
+        Assert.Equal(State.StateRoom, ModelLocator.getInstance.PreState);
+        Assert.True(Until(() => Application.loadedLevelName != "StateRoom", 10));
     }
 }

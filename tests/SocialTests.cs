@@ -18,7 +18,8 @@ public class SocialTests : IDisposable
     readonly Process server;
     readonly int tcpPort, httpPort;
     readonly string gameData, saveDir;
-    readonly Peer bob;
+    Peer bob;
+    readonly StringBuilder log = new StringBuilder();   // the server's own log lines (who was sent what)
 
     static int FreePort()
     {
@@ -29,13 +30,13 @@ public class SocialTests : IDisposable
         return p;
     }
 
-    // GameServer.exe next to this build (same SLOT) or in the project's own bin folder.
+    // GameServer.exe from the same build slot (SLOT), else from the project's own bin folder.
     static string ServerExe()
     {
-        string here = Path.GetDirectoryName(typeof(SocialTests).Assembly.Location);
-        for (var d = new DirectoryInfo(here); d != null; d = d.Parent)
-            foreach (string c in new[] { "GameServer/bin/Debug/net48/GameServer.exe", "stubs/GameServer/bin/Debug/net48/GameServer.exe" })
-                if (File.Exists(Path.Combine(d.FullName, c))) return Path.Combine(d.FullName, c);
+        string slot = Environment.GetEnvironmentVariable("SLOT");
+        foreach (string x in new[] { string.IsNullOrEmpty(slot) ? "" : Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe"),
+            Path.Combine(TestRepo.Root, "stubs/GameServer/bin/Debug/net48/GameServer.exe") })
+            if (x != "" && File.Exists(x)) return x;
         throw new FileNotFoundException("GameServer.exe not built (dotnet build Game.sln)");
     }
 
@@ -44,15 +45,28 @@ public class SocialTests : IDisposable
         gameData = Path.Combine(Path.GetTempPath(), "social-" + Path.GetRandomFileName());
         saveDir = Path.Combine(gameData, "SaveDir");
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        // A fresh install: the APK's StreamingAssets.
+        string apk = Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets");
+        foreach (string f in Directory.GetFiles(apk, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(gameData, "data", "StreamingAssets", f.Substring(apk.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
         tcpPort = FreePort();
         httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
             + " --save-dir \"" + saveDir + "\" --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --alive-seconds 600"
-            + " --account alice:a1 --account bob:b2") { UseShellExecute = false, RedirectStandardOutput = true });
+            + " --account alice:a1 --account bob:b2 --data \"" + Path.Combine(TestRepo.Root, "src", "Data") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
+        server.BeginOutputReadLine();
         for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
-        Thread.Sleep(300);
         Host.Reset();
-        bob = new Peer(tcpPort);
+        Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
+        Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
+        for (int i = 0; bob == null; i++)
+            try { bob = new Peer(tcpPort); }
+            catch (SocketException) { if (i == 100) throw; Thread.Sleep(50); }
         bob.Send(602, "bob", "b2", 0, 0);
         bob.WaitFor(603);
     }
@@ -78,6 +92,7 @@ public class SocialTests : IDisposable
             w.Write(0); w.Write(protocol);
             foreach (object f in fields)
                 if (f is string) w.Write(Encoding.UTF8.GetBytes((string)f + "\0"));
+                else if (f is byte) w.Write((byte)f);
                 else w.Write((int)f);
             w.Write((byte)0);
             byte[] frame = b.ToArray();
@@ -116,7 +131,15 @@ public class SocialTests : IDisposable
         client.SendMessage(600, 2, "alice", "a1", 0, 0);
         UserMgr.getInstance.UserName = "alice";
         ModelLocator.getInstance.CurState = State.StateCommunityHall;
-        new GameObject("NetControl").AddComponent<Msg>();
+        var net = new GameObject("NetControl");   // kept across scenes, as StateUpdate's NetControl is
+        net.AddComponent<Msg>();
+        UnityEngine.Object.DontDestroyOnLoad(net);
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("AssetUpdate").AddComponent<AssetUpdate>().gameObject);
+        // What the start did: the update unpacked the server's asset zip, the login screen loaded the word filter.
+        string zip = Path.Combine(gameData, "assets.zip");
+        new WebClient { Proxy = null }.DownloadFile("http://127.0.0.1:" + httpPort + "/assets_301.zip", zip);
+        new ICSharpCode.SharpZipLib.Zip.FastZip().ExtractZip(zip, Singleton<Config>.instance.assetRoot, null);
+        UserMgr.getInstance.SensitiveFilterInit(Msg.instance);
         Application.LoadLevel("StateCommunityHall");
         Run(1);
     }
@@ -140,8 +163,8 @@ public class SocialTests : IDisposable
         return t == null ? null : t.gameObject;
     }
 
-    // Job 48: a room chat line typed by alice reaches bob (1007 relayed as 1008 nick, relax, text); bob's line
-    // comes back to alice's StateRoom handler layout.
+    // Job 48: a room chat line typed by alice in the hub reaches bob (1007 relayed as 1008 nick, relax, text); once bob
+    // sits in a room his lines reach its members only.
     [Fact]
     public void RoomChatLineReachesTheOtherPlayer()
     {
@@ -152,6 +175,13 @@ public class SocialTests : IDisposable
         chat.SendPublicChatContent(input);
         Assert.Equal("alice\0\0hello bob\0", Text(bob.WaitFor(1008)));
         Assert.Equal(string.Empty, input.text);
+
+        // Seated in a room, bob's line reaches the room only, not alice in the hub.
+        bob.Send(704, "bob's room", (byte)0);
+        bob.WaitFor(705);
+        bob.Send(1007, "only us");
+        Assert.Equal("bob\0\0only us\0", Text(bob.WaitFor(1008)));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) -> 1008").Cast<object>());
     }
 
     // Jobs 49 and 48 (filter): the big horn goes through UserMgr.filterProcess, every player hears it, the sender
@@ -165,11 +195,11 @@ public class SocialTests : IDisposable
         string heard = Text(bob.WaitFor(738));
         Assert.Contains("alice", heard);
         Assert.Contains("buy now", heard);
-        Assert.DoesNotContain("badword", heard);
+        Assert.Contains("*******", heard);
         Run(1);
         Assert.Contains("CYCLE_TEXT_TIP3", Toast());
 
-        Find("CycleText/InputLaba").GetComponent<UIInput>().text = "badword";
+        Find("CycleText/InputLaba").GetComponent<UIInput>().text = "";
         UICamera.Tap(Find("CycleText/ButtonSendLaba"));
         Run(0.5);
         Assert.Contains("CYCLE_TEXT_TIP2", Toast());
@@ -202,9 +232,13 @@ public class SocialTests : IDisposable
         mail.SendMessage("GetMailAttack", 2);
         Run(1);
         Assert.Contains("LANGUUAGE_KEY_374", Toast());
+
+        UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail, titles from 1801
+        Run(1);
+        Assert.Equal("Flowers", Find("PanelMailList/GridMailSel/Grid/EventMail_1/LabelTitle").GetComponent<UILabel>().text);
     }
 
-    // Jobs 51 and 53: bob's friend request shows in alice's apply list (red dot); the player list lists bob online.
+    // Job 51: bob's friend request shows in alice's apply list (count and red dot).
     [Fact]
     public void ApplyListAndOnlineListFromTheServer()
     {
@@ -214,17 +248,39 @@ public class SocialTests : IDisposable
         Run(1);
         Assert.Equal(1, PlayerInformationManagerNew.instance.m_nApplyCount);
         Assert.True(Find("PanelPlayerList/SpriteApply").activeSelf);
+
+        // Job 52: alice adds bob back (StateRoom.OnAddFriendClick's request): KEY_286 bob KEY_287; again: KEY_289.
+        // PlayerList answers in the lobby and the room only.
+        ModelLocator.getInstance.CurState = State.StateLobby;
+        Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
+        Run(1);
+        Assert.Contains("LANGUUAGE_KEY_286bobLANGUUAGE_KEY_287", Toast());
+        Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
+        Run(1);
+        Assert.Contains("LANGUUAGE_KEY_289", Toast());
     }
 
-    // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused.
+    // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused (TIP3);
+    // after bob's proposal alice's accept marries her (TIP1, couple state 1).
     [Fact]
-    public void PartnerCancelWithoutMentorIsRefused()
+    public void PartnerCancelAndMarriageAnswers()
     {
         EnterHub();
         Find("PanelPartner").SetActive(true);
         UICamera.Tap(Find("PanelPartner/ButtonStop"));
         Run(1);
         Assert.Contains("LANGUUAGE_KEY_381", Toast());
+
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);   // MailDlg.ConfirmMailRead's accept
+        Run(1);
+        Assert.Contains("MAIL_DLG_MG_MRGACP_ACK_TIP3", Toast());
+        bob.Send(3000, "alice");
+        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(3001), 0));
+        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
+        Run(1);
+        Assert.Contains("MAIL_DLG_MG_MRGACP_ACK_TIP1", Toast());
+        Assert.Equal(1, UserMgr.getInstance.byCoupleState);
     }
 
     // Jobs 61 and 63: the avatar picture is uploaded to the file server, the client re-downloads it into its icon
@@ -254,5 +310,105 @@ public class SocialTests : IDisposable
         Assert.Contains("alice", Text(detail));
         bob.Send(709, "nobody");
         Assert.Equal(1, BitConverter.ToInt32(bob.WaitFor(710), 0));
+    }
+
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++) Run(0.05);
+    }
+
+    string ServerLog() { lock (log) return log.ToString(); }
+
+    // Job 50: a voice message recorded in the room chat is uploaded into the room's folder on the file server, announced
+    // (1018) and relayed to bob (1019 nick, file), who downloads the same bytes.
+    [Fact]
+    public void VoiceMessageIsUploadedRelayedAndDownloaded()
+    {
+        EnterHub();
+        UserMgr.getInstance.strUploadPath = "RoomVoice/1";   // what the room's 1016 -> 1017 gives on planet 1
+        var chat = new GameObject("PanelChat").AddComponent<RoomChatDlg>();
+        chat.OnPress(true);
+        Run(1);
+        chat.OnPress(false);
+        string[] heard = Text(bob.WaitFor(1019)).Split('\0');
+        Assert.Equal("alice", heard[0]);
+        VoiceChatManager voice = Singleton<VoiceChatManager>.instance;
+        int index = voice.DownloadFile(heard[1]);
+        Until(() => voice[index].state != VoiceChatManager.RecordState.InProgress);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(saveDir, heard[1])), voice[index].data);
+        Assert.NotNull(voice[index].audioClip);
+    }
+
+    // Job 62: a voice signature recorded for 3.4 s counts 3 s; uploaded as a voice it is fetched back into slot 0 and its
+    // length goes to the server (5048), which accepts it (5049: result 0 and the seconds).
+    [Fact]
+    public void VoiceSignatureIsMeasuredUploadedAndReported()
+    {
+        EnterHub();
+        SocialInfoManager social = Singleton<SocialInfoManager>.instance;
+        social.RecordStart(10);
+        Run(3.4);
+        byte[] sign = social.RecordEnd();
+        Assert.Equal(3, social.VoiceSignLength);
+        social.TargetUserID = "10001";   // my own profile: the download reads SocialDir/<TargetUserID>/Voice
+        social.Upload_Request(sign, "SocialDir/10001/Voice", "voice.txt", null, true);
+        Until(() => ServerLog().Contains("(alice) -> 5049"));
+        Assert.Contains("(alice) -> 5049 (8 bytes)", ServerLog());
+        Until(() => social.GetRecordAudioState(0) != SocialInfoManager.RecordState.InProgress);
+        Assert.Equal(SocialInfoManager.RecordState.Success, social.GetRecordAudioState(0));
+    }
+
+    // Job 58 (no family screen in the code, so the parser alone): a family list in rank order 2, 1 is kept by rank.
+    [Fact]
+    public void FamilyListIsOrderedByRank()
+    {
+        var m = new Message(5500, 15).Push(100).Push(2).Push((byte)0)
+            .Push(7).Push(2).Push("Second").Push(0).Push("bob").Push(0).Push(3).Push(30).Push((byte)0).Push((byte)1)
+            .Push(9).Push(1).Push("First").Push(0).Push("alice").Push(0).Push(5).Push(30).Push((byte)0).Push((byte)1).PushEnd(false);
+        FamilyInformationManager families = Singleton<FamilyInformationManager>.instance;
+        families._rankFamilies.Clear();
+        families._rankFamiliesTemp.Clear();
+        families.FAMILY_GET_FAMILY_LIST_ACK(m);
+        Assert.Equal(new[] { 9, 7 }, families._rankFamilies.ToArray());
+        Assert.Equal(100, families.FamilyCost);
+    }
+
+    // Chat history kept in SQLite (ChatHallManager over SqliteManager, the given SQL): two unread lines from one player
+    // make one conversation with 2 unread, a quote in the text is kept as typed, and reading it clears the count.
+    [Fact]
+    public void PrivateChatHistoryCountsUnreadLines()
+    {
+        ChatHallManager hall = Singleton<ChatHallManager>.instance;
+        hall.InitChatInfo();
+        int who = new System.Random().Next(100000, 900000);
+        hall.AddPrivateInfo(who, "bob", 0, 0, "hi 'alice'", DateTime.Now.AddSeconds(-1), false);
+        hall.AddPrivateInfo(who, "bob", 0, 0, "there?", DateTime.Now, false);
+        ChatHallManager.ChatSimple chat = hall.GetChatSimpleList().Single(c => c.chatData.userIndex == who);
+        Assert.Equal(2, chat.count);
+        Assert.Equal("there?", chat.chatData.sayText);
+        Assert.Contains(SqliteManager.instance.GetAllChatData(who), d => d.sayText == "hi 'alice'");
+        hall.SetIsRead(who);
+        Assert.Equal(0, hall.GetChatSimpleList().Single(c => c.chatData.userIndex == who).count);
+    }
+
+    // Job 56: the newer mailbox (opened in the hub) lists bob's two mails, counts them 2 unread and 0 read, and asks for
+    // the first one (1802) and the counters (1812).
+    [Fact]
+    public void NewMailboxListsAndCountsMails()
+    {
+        bob.Send(1804, "alice", "One", "first");
+        bob.WaitFor(1805);
+        bob.Send(1804, "alice", "Two", "second");
+        bob.WaitFor(1805);
+        EnterHub();
+        GameObject box = Find("PlayerList/PanelNewMail");
+        box.SetActive(true);
+        Run(1);
+        NewMailDlg mailbox = box.GetComponent<NewMailDlg>();
+        Assert.Equal(new[] { "One", "Two" }, mailbox.MailTitle.stringContents.ToArray());
+        Assert.Equal("2", mailbox.NotRead.text);
+        Assert.Equal("0", mailbox.HasRead.text);
+        Assert.Contains("(alice) <- 1802", ServerLog());
+        Assert.Contains("(alice) <- 1812", ServerLog());
     }
 }

@@ -19,9 +19,12 @@ public class StartTests
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA", dir);
         Host.Reset();
+        Host.SceneDir = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Here())), "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
         return dir;
     }
+
+    static string Here([System.Runtime.CompilerServices.CallerFilePath] string here = "") { return here; }
 
     static void RunUntil(Func<bool> done, int frames = 600)
     {
@@ -147,7 +150,8 @@ public class StartTests
             File.WriteAllText(Application.persistentDataPath + "/patchlist",
                 "1\n1;Local;127.0.0.1;9000;http://127.0.0.1:8001;http://127.0.0.1:" + Port(server) + "/;1\n");
             UserMgr.getInstance.ReadPatch();
-            UserMgr.getInstance.HttpTxt = "{\"version\":\"0.3.6,source_0.3.6.zip,-1\\n0.3.7,source_0.3.7.zip," + zip.Length + "\\n\"}";
+            UserMgr.getInstance.HttpTxt = "{\"version\":\"0.3.6,source_0.3.6.zip,-1\\n0.3.7,source_0.3.7.zip," + zip.Length
+                + "\\n\",\"URL2_1\":\"http://127.0.0.1:" + Port(server) + "/\"}";
             var go = new GameObject("update");
             go.AddComponent<AssetUpdate>();
             var update = go.AddComponent<VersionUpdate>();

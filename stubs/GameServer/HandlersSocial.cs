@@ -23,13 +23,14 @@ namespace GameServer
 
         // ---- chat and horns ----
 
-        // 1007 RM_CHATT_REQ: str text. 1008 to everyone on the planet, the sender too: str nick, u8 relax, str text.
+        // 1007 RM_CHATT_REQ: str text. 1008 to everyone in the sender's room (in the hub: on the planet), the sender too:
+        //   str nick, u8 relax, str text.
         [Handles(1007)]
         static void RoomChat(Session s, Reader r)
         {
             string text = r.Str();
             if (!LoggedIn(s, 1007) || text.Trim().Length == 0) return;
-            foreach (Session o in State.ChatMates(s)) o.Send(new Writer(1008).Str(Nick(s)).U8(0).Str(text));
+            foreach (Session o in State.RoomMates(s)) o.Send(new Writer(1008).Str(Nick(s)).U8(0).Str(text));
         }
 
         // 1016 RM_TALK_PATH_REQ: -. 1017: str folder the room's voice messages are uploaded to.
@@ -38,6 +39,18 @@ namespace GameServer
         {
             if (!LoggedIn(s, 1016)) return;
             s.Send(new Writer(1017).Str("RoomVoice/" + s.Planet));
+        }
+
+        // 1018 RM_TALK_UPLOAD_REQ: str file (uploaded into the folder 1017 gave). 1019 RM_TALK_UPLOAD_ACK to the other
+        //   players of the room (in the hub: the planet): str nick, str path of the file under SaveDir (what
+        //   VoiceChatManager.DownloadFile takes).
+        [Handles(1018)]
+        static void TalkUpload(Session s, Reader r)
+        {
+            string file = r.Str();
+            if (!LoggedIn(s, 1018) || file.Length == 0) return;
+            foreach (Session o in State.RoomMates(s).Where(o => o != s))
+                o.Send(new Writer(1019).Str(Nick(s)).Str("RoomVoice/" + s.Planet + "/" + file));
         }
 
         // 735 XG_XIAOLABA_REQ: str text. 736 to the planet: i32 0, str nick, str text; an empty text: i32 1 to the sender.
@@ -315,6 +328,26 @@ namespace GameServer
 
         // ---- marriage ----
 
+        // 3000 MG_MRGAPP_REQ: str nick (StateRoom's proposal). 3001: i32 res: 0 proposed, 1 no such player, 2 oneself,
+        //   3 one of the two is married. The other gets a proposal mail (flag 5) naming the proposer, which MailDlg
+        //   answers with 3004.
+        [Handles(3000)]
+        static void Propose(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 3000)) return;
+            Account me = s.Account, other = State.FindNick(nick);
+            int res = other == null ? 1 : other == me ? 2 : me.CoupleState != 0 || other.CoupleState != 0 ? 3 : 0;
+            if (res == 0)
+            {
+                if (!other.ProposalsFrom.Contains(me.Name)) other.ProposalsFrom.Add(me.Name);
+                Mail m = State.Post(other, me.Name, "Proposal", "\"" + me.Name + "\" asks you to marry.");
+                m.Flag = 5;
+                m.FriendNick = me.Name;
+            }
+            s.Send(new Writer(3001).I32(res));
+        }
+
         // 3004 MG_MRGACP_REQ: str couple, u8 op (0 accept a proposal, 1 agree to a divorce), u8 agree[, i32 mail].
         // 3005: i32 res, str nick, u8 srcState, u8 dstState. res 1: no proposal from that player / not my couple.
         [Handles(3004)]
@@ -422,6 +455,18 @@ namespace GameServer
             string old = s.Account.HeadFile;
             s.Account.HeadFile = s.Account.HeadTime = file;
             s.Send(new Writer(5033).I32(0).Str(old == file ? "" : old).Str(file));
+        }
+
+        // 5048 VOICE_SIGN_REQ: i32 seconds (the voice signature just uploaded). 5049: i32 0, i32 seconds kept; a length
+        //   outside 1..10 (what SocialInfoManager.RecordEnd gives): i32 1.
+        [Handles(5048)]
+        static void VoiceSign(Session s, Reader r)
+        {
+            int seconds = r.I32();
+            if (!LoggedIn(s, 5048)) return;
+            if (seconds < 1 || seconds > 10) { s.Send(new Writer(5049).I32(1)); return; }
+            s.Account.VoiceSignSeconds = seconds;
+            s.Send(new Writer(5049).I32(0).I32(seconds));
         }
 
         // 5062 UPLOAD_PHOTO_FINISH_REQ: str file, u8 ok. 5063 (SocialInfoManager.MSG_OTHER_UPLOAD_PHOTO_ACK):

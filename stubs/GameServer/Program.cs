@@ -42,10 +42,17 @@ namespace GameServer
             new[] { "config-start", "1", "first config zip version (config JSON \"version\" line 1)" },
             new[] { "config-version", "1", "current config zip version N (GameConfigZipN.zip)" },
             new[] { "asset-version", "301", "asset version in the version list (client base version is 300)" },
-            new[] { "bundles", "Language.tsv:Language,Charm.txt:Charm,Star.tsv:Star.bytes,Sensitivefilter.txt:Sensitivefilter,Tips.txt:Tips",
+            new[] { "bundles", "Language.tsv:Language,Charm.txt:Charm,Star.tsv:Star.bytes,Sensitivefilter.txt:Sensitivefilter,Tips.txt:Tips,Task.txt:Task",
                 "data files packed as asset bundles Data/<name>.unity3d (the rest go into the config zip)" },
             new[] { "ios-ver", "0", "config JSON ios_ver" },
             new[] { "alive-seconds", "30", "interval of the 150 keep-alive push; a session silent 3 intervals is closed" },
+            new[] { "economy-seed", "1", "seed of the lotteries' and wishes' random draws" },
+            new[] { "new-items", "110001:1,300001:10,900006:15,800001:2,900015:2", "backpack of a new account (item:count, comma-separated)" },
+            new[] { "new-energy", "50", "energy of a new account" },
+            new[] { "energy-price", "20", "diamonds per energy purchase (times bought + 1 times this)" },
+            new[] { "garden-slots", "3", "garden pots of a new account" },
+            new[] { "garden-grow-seconds", "0", "seconds from planting until a flower can be harvested" },
+            new[] { "redeem-codes", "WELCOME:300001:5", "redeem codes (code:item:count, comma-separated), each usable once an account" },
         };
 
         public Settings(string[] args)

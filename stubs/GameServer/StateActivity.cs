@@ -135,7 +135,7 @@ namespace GameServer
             return 0;
         }
 
-        // --- main and story tasks from the client's own Task table (src/Data/Task.csv) ---
+        // --- main and story tasks from the client's own Task table (src/Data/Task.txt) ---
         // Columns used here: 0 id, 3 condition (this stand-in's: "login" or "checkin"), 4 level, 22 gold, 23 diamonds.
         List<string[]> taskTable;
         public List<string[]> TaskTable
@@ -144,7 +144,7 @@ namespace GameServer
             {
                 if (taskTable != null) return taskTable;
                 taskTable = new List<string[]>();
-                string file = Path.Combine(settings.DataDir, "Task.csv");
+                string file = Path.Combine(settings.DataDir, "Task.txt");
                 if (File.Exists(file))
                     foreach (string line in File.ReadAllLines(file).Skip(1))
                         if (line.Length > 0 && !line.StartsWith("//")) taskTable.Add(line.Split(','));

@@ -27,6 +27,7 @@ namespace GameServer
         public readonly Dictionary<int, int> MailItems = new Dictionary<int, int>();  // attachments taken: code -> count
         public int NextMail = 1;
         public string HeadFile = "", HeadTime = "";   // the avatar picture's upload name (OTHER_SET_HEAD_REQ)
+        public int VoiceSignSeconds;                 // the voice signature's length (VOICE_SIGN_REQ)
         public string CoupleNick = "";
         public byte CoupleState;                      // 0 single, 1 married
         public readonly List<string> ProposalsFrom = new List<string>();
@@ -51,6 +52,13 @@ namespace GameServer
         public IEnumerable<Session> ChatMates(Session s)
         {
             return Online.Where(o => o.Account != null && !o.Closed && o.Planet == s.Planet).ToList();
+        }
+
+        /// <summary>Who hears a room chat line or voice message: the members of the sender's room when seated in one,
+        /// else (the hub) the players of the planet.</summary>
+        public IEnumerable<Session> RoomMates(Session s)
+        {
+            return s.Room != null ? s.Room.Members.Where(o => !o.Closed).ToList() : ChatMates(s);
         }
 
         public Mail Post(Account to, string from, string title, string body)
