@@ -4,16 +4,32 @@ using MyJSON;
 /// <summary>
 /// Network side of a beat-driven dance round (scenes StateGame/StateClubGame): turns the round's
 /// events on the DanceControl hub into game-server requests and the server's judge broadcasts back
-/// into RoleState events. Subclasses (ClubNetwork) replace the judge and end requests.
+/// into RoleState events. The StateGame scene carries it as it is; subclasses (ClubNetwork) replace the judge and
+/// end requests.
 /// </summary>
-public abstract class DanceNetwork : EventBehaviour
+public class DanceNetwork : EventBehaviour
 {
     public string[] extraFields;
     public GameObject[] extraItems;
 
     protected void Awake()
     {
+        // The chosen song from the song table, read by DanceMode.Start; the server's start time comes with
+        // GX_FINISHLOADING_ACK. Until this object has started, the scene counts as loading. A round starts with empty data.
+        DanceControl hub = EventControl<DanceControl, int>.instance;
+        hub.danceData = "{}";
+        int song = ModelLocator.getInstance.SongIndex;
+        hub.SetDanceData("songStartTime", 0);
+        hub.SetDanceData("songEndTime", Singleton<MusicInfoManager>.instance.GetSongEndTimeByIndex(song));
+        hub.SetDanceData("songBPM", Singleton<MusicInfoManager>.instance.GetSongBPMByIndex(song));
+        hub.SetDanceData("songDifficulty", (int)Singleton<MusicInfoManager>.instance.GetSongDiffByIndex(song));
+        hub.preloading++;
         InitEventHandler();
+    }
+
+    protected void Start()
+    {
+        EventControl<DanceControl, int>.instance.preloading--;
     }
 
     protected virtual void InitEventHandler()
@@ -89,5 +105,65 @@ public abstract class DanceNetwork : EventBehaviour
         state["PasName"] = string.Empty;
         state["UserName"] = userName;
         EventControl<DanceControl, int>.instance.TriggerEvent(DanceEvent.RoleState, state.ToJson());
+    }
+
+    /// <summary>
+    /// GX_FINISHLOADING_ACK (as StateGame reads it): i32 start time, u8 dance set, i32 n + n notes, i32 m + m second-line
+    /// notes, u8 k + k u16 bonus notes, i32 dancers, each {u8 slot, str nick, u8 sex, i32 hair, face, coat, pants, shoes,
+    /// i32 items + items, u8 show-time set}. Builds the round's data (start time, note count, slots, roles, as
+    /// RiftNetwork does for the rift) and hands the dancers to InitData.
+    /// </summary>
+    private void OnGXFinishLoadingAck(Message message)
+    {
+        message.Clear();
+        int startTime = 0, notes = 0, count = 0, item = 0;
+        byte actNum = 0, b = 0, bonus = 0, slot = 0, sex = 0;
+        ushort u = 0;
+        string nick = string.Empty;
+        message.Pop(ref startTime).Pop(ref actNum).Pop(ref notes);
+        for (int i = 0; i < notes; i++) message.Pop(ref b);
+        message.Pop(ref count);
+        for (int i = 0; i < count; i++) message.Pop(ref b);
+        message.Pop(ref bonus);
+        for (int i = 0; i < bonus; i++) message.Pop(ref u);
+        message.Pop(ref count);
+
+        JsonData danceData = JsonMapper.ToObject(EventControl<DanceControl, int>.instance.danceData);
+        JsonData slots = new JsonData(), roles = new JsonData(), initRoles = new JsonData();
+        for (int i = 0; i < count; i++)
+        {
+            message.Pop(ref slot).Pop(ref nick).Pop(ref sex);
+            JsonData parts = new JsonData();
+            for (int p = 0; p < 5; p++) { message.Pop(ref item); parts.Add(item); }
+            int items = 0;
+            message.Pop(ref items);
+            for (int p = 0; p < items; p++) { message.Pop(ref item); parts.Add(item); }
+            message.Pop(ref b);
+
+            slots[nick] = (int)slot;
+            JsonData role = new JsonData();
+            role["name"] = nick;
+            role["score"] = 0;
+            roles[slot.ToString()] = role;
+            JsonData initRole = new JsonData();
+            initRole["name"] = nick;
+            initRole["diamondvip"] = 0;
+            initRole["vip_level"] = 0;
+            initRole["sex"] = (int)sex;
+            initRole["parts"] = parts;
+            initRole["partsEft"] = new JsonData();
+            initRoles[slot.ToString()] = initRole;
+        }
+        danceData["songStartTime"] = startTime;
+        danceData["songNotes"] = notes;
+        danceData["slots"] = slots;
+        danceData["roles"] = roles;
+        EventControl<DanceControl, int>.instance.danceData = danceData.ToJson();
+
+        JsonData initJson = new JsonData();
+        initJson["sequenceSeed"] = UnityEngine.Random.Range(0, int.MaxValue);
+        initJson["roles"] = initRoles;
+        EventControl<DanceControl, int>.instance.TriggerEvent(DanceEvent.InitData, initJson.ToJson());
+        HideSceneLoad.ShowScene = true;
     }
 }

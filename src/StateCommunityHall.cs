@@ -4,7 +4,7 @@ using UnityEngine;
 /// The community hall (main hub). Its dialogs reach it through the static instance: item tips of
 /// the seven-day and monthly gifts, the seven-day gift button, and the player's own avatar icon.
 /// </summary>
-public class StateCommunityHall : MonoBehaviour
+public class StateCommunityHall : EventBehaviour
 {
     public static StateCommunityHall instance;
 
@@ -92,4 +92,10 @@ public class StateCommunityHall : MonoBehaviour
     {
         if (PanelInfo != null) PanelInfo.updataSelfIcon();
     }
+
+    // The hub's ways to the other screens, each through the loading scene like every screen change.
+    void GoToStateLobby() { Preload.PreloadScene(State.StateLobby); }
+    void GoToStateRank() { Preload.PreloadScene(State.StateRank); }
+    void GoToStateTalent() { Preload.PreloadScene(State.StateTalent); }
+    void GoToStateAchievement() { Preload.PreloadScene(State.StateAchievement); }
 }

@@ -167,6 +167,7 @@ public class StateUpdate : EventBehaviour
             case "VIPNew": Singleton<VIPNewManager>.instance.streamReader = bytes; break;
             case "Checkmonth": Singleton<CheckmonthManger>.instance.streamReader = bytes; break;
             case "DailyTask": Singleton<DailyTaskManager>.instance.streamReader = bytes; break;
+            case "Achieve": Singleton<AchieveInformationManager>.instance.streamReader = bytes; break;
         }
     }
 

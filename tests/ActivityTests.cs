@@ -168,9 +168,18 @@ public class ActivityTests
     // The hub loaded as bob, logged in on the stand-in server the way the login screen does, with the config-zip tables.
     static void EnterHub(Server s)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName()));
+        string data = Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName());
+        Environment.SetEnvironmentVariable("GAME_DATA", data);
+        foreach (string f in Directory.GetFiles(DataFile("StreamingAssets"), "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(data, "data", f.Substring(DataFile("").Length + 1));   // bundles (toasts, room)
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t);
+        }
         Host.Reset();
+        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", Any).GetValue(AssetManager<GameObject>.instance)).Clear();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("AssetUpdate").AddComponent<AssetUpdate>().gameObject);
         Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
         Singleton<CheckmonthManger>.instance.streamReader = DataTests_Pack("Checkmonth.tsv");
         Singleton<DailyTaskManager>.instance.streamReader = DataTests_Pack("DailyTask.tsv");
@@ -233,7 +242,9 @@ public class ActivityTests
         {
             EnterHub(s);
             SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
-            Find("PanelSevenGift").SendMessage("SignOne");              // the day-1 button's call
+            UICamera.Tap(Find("ButtonSevenGift"));
+            Run(0.2);
+            UICamera.Tap(Find("PanelSevenGift/ButtonSign1"));
             Run(0.5);
             Assert.Equal((int)SevenGiftState.SevenGiftState_Signed, gifts.oneGiftState);
             Find("PanelSevenGift").SendMessage("AllSign");
@@ -257,13 +268,14 @@ public class ActivityTests
         }
     }
 
-    // Job 84: the hub's task list shows the table's open tasks; the login task is accepted, done at once, and its
-    // reward claimed, after which the list no longer has it.
+    // Jobs 84 and 92: the hub's task list shows the table's open tasks; the login task is accepted, done at once, and its
+    // reward claimed, which pops the new-feature notice (it opens achievements), after which the list no longer has it.
     [Fact]
     public void MainTaskIsAcceptedAndClaimedFromTheHubList()
     {
         using (var s = new Server())
         {
+            Singleton<SystemOpenManager>.instance.streamReader = DataTests_Pack("SystemOpen.tsv");
             EnterHub(s);
             GameObject panel = Find("PanelTask");
             FieldInfo ids = typeof(StateTask).GetField("_taskID", Any);
@@ -273,11 +285,203 @@ public class ActivityTests
             Assert.Equal(2001, TaskMgr.getInstance.nTaskID);
             panel.SendMessage("GetReward");                      // the claim button of the first row (taskIndex 0)
             Run(0.5);
+            Assert.Same(panel.transform.Find("LevelupNode").GetComponent<Popup>(), panel.GetComponentInChildren<PopupClose>().popupParent);
             panel.SetActive(false);
             panel.SetActive(true);                               // opened again: the list is asked for anew
             Run(0.5);
             Assert.Equal(new List<int> { 2002, 2003 }, ids.GetValue(panel.GetComponent<StateTask>()));
         }
+    }
+
+    // Jobs 88 and 90: six names in last week's talent ranking show the main panel; on the first visit the help picture
+    // shows and guide flag 25 is set so it does not show again; with fewer than six names the list panel shows instead.
+    [Fact]
+    public void TalentListShowsMainPanelOnlyWithSixNames()
+    {
+        ModelLocator.getInstance.SetByState(25, 0);
+        foreach (int extra in new[] { 4, 0 })
+            using (var s = new Server(extra))
+            {
+                EnterHub(s);
+                ModelLocator.getInstance.RankType = 0;
+                Application.LoadLevel("StateTalent");
+                Run(1);
+                StateTalent talent = GameObject.Find("UI Root (2D)/Camera/StateTalent").GetComponent<StateTalent>();
+                Assert.Equal(extra > 0, talent.PanelMain.activeSelf);
+                Assert.Equal(extra == 0, talent.PanelTalentlist.activeSelf);
+                Assert.Equal(extra > 0, talent.NewPicture.activeSelf);
+                Assert.Equal(1, ModelLocator.getInstance.GetByState(25));
+            }
+    }
+
+    // Jobs 82 and 93: re-signing day 1 asks through the confirm dialog, whose OK calls ReSignOneFun on the gift panel;
+    // the server refuses (day 1 is today, not missed) and the refusal shows as a toast, once however often it comes.
+    [Fact]
+    public void ResignAsksFirstAndItsRefusalToastsOnce()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            GameObject notice = GameObject.Find("UI Root (2D)/Camera/Anchor").transform.Find("PanelNotice").gameObject;
+            NoticeDlg.instance = notice.GetComponent<NoticeDlg>();
+            string tip = UserMgr.getInstance.languageReader[LanguageKey.SEVEN_GIFT_DLG_SEVEN_DAY_ADD_SIGN_ACK_TIP2];
+            UICamera.Tap(Find("ButtonSevenGift"));
+            Run(0.2);
+            for (int i = 0; i < 2; i++)
+            {
+                Find("PanelSevenGift").SendMessage("ReSignOne");
+                Assert.True(notice.activeSelf);
+                UICamera.Tap(notice.transform.Find("ButtonOK").gameObject);
+                Run(0.5);
+                Assert.False(notice.activeSelf);
+            }
+            Assert.Single(PromptDlg.getInstance.gameObjects, g => g != null && g.transform.Find("Label").GetComponent<UILabel>().text == tip);
+        }
+    }
+
+    // Job 87: the star-fashion list (the talent screen with RankType 1) marks rank 1 with the first-place sprites; a touch
+    // past row 1 of page 0 asks the next page of 50 while pages are left.
+    [Fact]
+    public void StarFashionListMarksFirstPlaceAndPagesOnTouch()
+    {
+        using (var s = new Server(50))
+        {
+            EnterHub(s);
+            ModelLocator.getInstance.RankType = 1;
+            UserMgr.getInstance.StarFashionRank = 1;
+            Application.LoadLevel("StateTalent");
+            Run(1);
+            PanelStarDlg star = GameObject.Find("UI Root (2D)/Camera/StateTalent/PanelStar").GetComponent<PanelStarDlg>();
+            StarRankManager ranks = Singleton<StarRankManager>.instance;
+            Assert.Equal(new[] { "no1", "" }, new[] { star.SlicedSpriteback.spriteName, star.index.text });
+            Assert.True(star.transform.Find("ItemRankStar/OnList").gameObject.activeSelf);
+            Assert.Equal(new[] { 0, 1 }, new[] { ranks.curPage, ranks.maxPage });
+            Assert.NotNull(ranks[49]);
+            typeof(UIResourceGrid).GetField("_touchIndex", Any).SetValue(star.grid, 2);
+            Run(0.5);
+            Assert.Equal(1, ranks.curPage);
+            Assert.NotNull(ranks[51]);
+        }
+    }
+
+    // Job 34: the dance screen's "hide scene" checkbox sets the dance's scene flag; leaving the dance keeps the choice
+    // in UserInfo.txt, and the next dance starts with the scene hidden.
+    [Fact]
+    public void HiddenDanceSceneIsKeptForTheNextDance()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName()));
+        Host.Reset();
+        Directory.CreateDirectory(Application.persistentDataPath);
+        UserMgr u = UserMgr.getInstance;
+        u._hideScene = 0;
+        DanceControl dance = new GameObject("DanceControl").AddComponent<DanceControl>();
+        typeof(EventControl<DanceControl, int>).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, dance);
+        dance.danceData = "{}";
+        GameObject scene = new GameObject("DanceScene");
+        scene.AddComponent<DanceScene>();
+        GameObject ui = new GameObject("DanceUI");
+        ui.SetActive(false);
+        typeof(DanceUI).GetMethod("OnSceneSwitch", Any).Invoke(ui.AddComponent<DanceUI>(), new object[] { true });
+        Assert.Equal(1, dance.GetDanceData("scene_flag").ToInt());
+        UnityEngine.Object.DestroyImmediate(scene);
+        u._hideScene = 0;
+        u.ReadUserInfo();
+        Assert.Equal(1, u._hideScene);
+        dance.SetDanceData("scene_flag", 0);
+        new GameObject("DanceScene").AddComponent<DanceScene>();
+        Assert.Equal(1, dance.GetDanceData("scene_flag").ToInt());
+    }
+
+    // Job 33: the settings panel's music bar sets the background music's volume; "forbid invitations" sets the flag,
+    // swaps the buttons and saves both to the server (727), whose 728 carries them back.
+    [Fact]
+    public void MusicBarAndInviteSwitchAreApplied()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            UserMgr.getInstance.byForbidInvite = 0;
+            GameObject panel = GameObject.Find("UI Root (2D)/Camera/Anchor - Center").transform.Find("PanelMusic").gameObject;
+            panel.SetActive(true);
+            Run(0.2);
+            panel.transform.Find("BarMusic").GetComponent<UIScrollBar>().scrollValue = 0.3f;
+            Run(0.2);
+            Assert.Equal(0.3f, GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>().volume);
+            UICamera.Tap(panel.transform.Find("ButtonInviteOn").gameObject);
+            Assert.Equal(1, UserMgr.getInstance.byForbidInvite);
+            Assert.True(panel.transform.Find("ButtonInviteOff").gameObject.activeSelf);
+            byte volume = 9, forbid = 0; int res = 9;
+            Reply(728).Clear().Pop(ref res).Pop(ref volume).Pop(ref forbid);
+            Assert.Equal(new[] { 0, 0, 1 }, new[] { res, volume, forbid });   // the volume byte is the 0-1 source volume cut
+        }
+    }
+
+    // Job 96 (developer tool): the focus frame moves right to the nearest collider in line, wraps round to the far left
+    // after the last one, and moves up to the one above.
+    [Fact]
+    public void FocusFrameMovesToTheNearestColliderAndWraps()
+    {
+        Host.Reset();
+        GameObject panel = new GameObject("Panel");
+        var boxes = new List<BoxCollider>();
+        foreach (Vector3 at in new[] { new Vector3(0, 0, 0), new Vector3(5, 0, 0), new Vector3(2, 0, 0), new Vector3(2, 3, 0) })
+        {
+            GameObject b = new GameObject("Box" + boxes.Count);
+            b.transform.parent = panel.transform;
+            b.transform.position = at;
+            boxes.Add(b.AddComponent<BoxCollider>());
+        }
+        DrawBoxLine frame = new GameObject("Frame").AddComponent<DrawBoxLine>();
+        frame.PanelBoxCollider = panel;
+        Host.Frame(1 / 30f);
+        Assert.Same(boxes[0], frame.curBoxCollider);
+        foreach (int next in new[] { 2, 1, 0 })
+        {
+            frame.SendMessage("ClickRight");        // the D key
+            Assert.Same(boxes[next], frame.curBoxCollider);
+        }
+        frame.SendMessage("ClickUp");
+        Assert.Same(boxes[3], frame.curBoxCollider);
+    }
+
+    // Job 85: after checking in, the achievement screen opened on type 1 shows that type's task page, and its reward
+    // button claims the completed "check in once" achievement, which is then marked rewarded.
+    [Fact]
+    public void AchievementIsClaimedFromItsTypePage()
+    {
+        using (var s = new Server())
+        {
+            Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
+            EnterHub(s);
+            DateTime now = DateTime.Now;
+            Singleton<ClientSocket>.instance.SendMessage(5000, 30, now.Year, now.Month, now.Day);
+            AchieveManager achieve = Singleton<AchieveManager>.instance;
+            achieve.defalutTypeOpening = 1;
+            Application.LoadLevel("StateAchievement");
+            Run(1);
+            AchieveDialog dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve").GetComponent<AchieveDialog>();
+            Assert.True(dialog.items[1].activeSelf);             // the task-type page
+            Assert.Equal(new List<int> { 1, 2 }, achieve[1].achievementIDs);
+            dialog.SendMessage("OnAchieveRewardClick");
+            int res = 9, id = 0;
+            Reply(4303).Clear().Pop(ref res).Pop(ref id);
+            Assert.Equal(new[] { 0, 1 }, new[] { res, id });
+            var states = (Dictionary<int, AchieveManager.AchieveState>)typeof(AchieveManager).GetField("_states", Any).GetValue(achieve);
+            Assert.Equal(AchieveManager.AchieveState.Rewarded, states[1]);
+        }
+    }
+
+    // Job 30: the SQLite history keeps at most 99 lines of a chat; older lines go first.
+    [Fact]
+    public void ChatHistoryKeepsTheNewest99Lines()
+    {
+        DateTime t0 = DateTime.Now.AddDays(1);
+        for (int i = 0; i < 120; i++)
+            Singleton<ChatHallManager>.instance.AddRoomInfo(5, "bob", 0, 0, "line " + i, t0.AddSeconds(i), true);
+        var lines = SqliteManager.instance.GetAllChatData((int)ChatHallManager.ChatKeys.Room);
+        Assert.Equal(99, lines.Count);
+        Assert.DoesNotContain(lines, l => l.sayText == "line 20");
+        Assert.Contains(lines, l => l.sayText == "line 21");
     }
 
     static byte[] DataTests_Pack(string name)

@@ -65,11 +65,18 @@ public class EconomyTests : IDisposable
         Singleton<VIPNewManager>.instance.streamReader = Pack("VIPNew.tsv");
     }
 
-    // Logs the client in as carol (500 diamonds, 1000 gold) and loads the hub.
+    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
     void EnterHub()
     {
         string gameData = Path.Combine(Path.GetTempPath(), "economy-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        string streaming = Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets");
+        foreach (string f in Directory.GetFiles(streaming, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(gameData, "data/StreamingAssets", f.Substring(streaming.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
         tcpPort = FreePort();
         int httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -79,35 +86,59 @@ public class EconomyTests : IDisposable
         server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
         server.BeginOutputReadLine();
         for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
+        Thread.Sleep(300);
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
+        Singleton<ClientSocket>.instance.Close();
+        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
+        UserMgr.getInstance.isbolt = true;
         Host.Reset();
+        ClearAssets();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
-        Singleton<AssetManager<GameObject>>.instance.UnloadAll();
-        LoadTables();
-        ClientSocket client = Singleton<ClientSocket>.instance;
-        for (int i = 0; i < 300 && !client.IsConnected(); i++)
-        {
-            if (i % 50 == 0) client.ConnectAsync("127.0.0.1", tcpPort);
-            Thread.Sleep(10);
-        }
-        client.SendMessage(600, 2, "carol", "c1", 0, 0);
-        UserMgr.getInstance.MCash = 500;
-        UserMgr.getInstance.GCash = 1000;
-        UserMgr.getInstance.byEnergy = 50;
-        ModelLocator.getInstance.CurState = State.StateCommunityHall;
-        var net = new GameObject("NetControl");
-        net.AddComponent<Msg>();
-        UnityEngine.Object.DontDestroyOnLoad(net);
-        UnityEngine.Object.DontDestroyOnLoad(new GameObject("AssetUpdate").AddComponent<AssetUpdate>().gameObject);
-        string zip = Path.Combine(gameData, "assets.zip");
-        new WebClient { Proxy = null }.DownloadFile("http://127.0.0.1:" + httpPort + "/assets_301.zip", zip);
-        new ICSharpCode.SharpZipLib.Zip.FastZip().ExtractZip(zip, Singleton<Config>.instance.assetRoot, null);
-        Application.LoadLevel("StateCommunityHall");
+        ModelLocator.getInstance.isLoadingLevel = false;
+        Application.LoadLevel("StateUpdate");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
+        Run(0.5);
+        UICamera.Tap(GameObject.Find(Login));
+        Run(0.3);
+        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
+        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
+        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
+        // the hub's notice panel (the toasts' parent) starts inactive, so its Awake has not set the instance
+        NoticeDlg.instance = GameObject.Find("UI Root (2D)/Camera/Anchor").transform.Find("PanelNotice").GetComponent<NoticeDlg>();
+    }
+
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+    const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+
+    static bool Until(Func<bool> done, double seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
+            Thread.Sleep(5);
+            Host.Frame(1 / 30f);
+        }
+        return true;
+    }
+
+    // A fresh program: no loaded bundles (the toast's PanelReward among them) kept from the last test, whose
+    // objects went with Host.Reset.
+    static void ClearAssets()
+    {
+        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
+            | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
     }
 
     public void Dispose()
     {
+        ClearAssets();
         Singleton<ClientSocket>.instance.Close();
+        WebRequest.DefaultWebProxy = null;
         if (server != null && !server.HasExited) server.Kill();
         if (server != null) File.WriteAllText(Path.Combine(Path.GetTempPath(), "economy-server.log"), log.ToString());
     }
@@ -138,10 +169,11 @@ public class EconomyTests : IDisposable
     {
         EnterHub();
         GameObject p = Open("PanelEnergy");
+        int diamonds = UserMgr.getInstance.MCash;
         p.SendMessage("OnButtonSure");
         Run(1);
         Assert.Equal(70, UserMgr.getInstance.byEnergy);
-        Assert.Equal(480, UserMgr.getInstance.MCash);
+        Assert.Equal(diamonds - 20, UserMgr.getInstance.MCash);
         Assert.Contains("BUYSUCCESS", Toast());
     }
 
@@ -172,16 +204,20 @@ public class EconomyTests : IDisposable
         Assert.Contains("EXCHANGE_DIALOG_NOTICE_3", Toast());
     }
 
-    // Job 73: sweeping with tickets: two tickets and 50 energy give two runs: gold +100, energy -20.
+    // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs:
+    // gold +100, energy -20.
     [Fact]
     public void SweepUsesTicketsAndEnergy()
     {
         EnterHub();
+        Open("PanelEnergy");
+        Assert.Equal(50, UserMgr.getInstance.byEnergy);
         GameObject p = Open("PanelSaoDang");
+        int gold = UserMgr.getInstance.GCash;
         p.SendMessage("StartSaoDang");
         Run(1);
         Assert.Equal(30, UserMgr.getInstance.byEnergy);
-        Assert.Equal(1100, UserMgr.getInstance.GCash);
+        Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
     }
 
     // Job 71: the free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
@@ -195,7 +231,92 @@ public class EconomyTests : IDisposable
         Run(3);
         Assert.Contains("<- 2208", log.ToString());
         Assert.Contains("-> 2209", log.ToString());
+        Assert.Equal(1000, UserMgr.getInstance.GCash);      // the server's money after the draw: it was free
         Assert.DoesNotContain("NIU_DAN_LOGIC_START_TIP", Toast());
+    }
+
+    // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
+    // screen loads through Preload with the hub as the screen before.
+    [Fact]
+    public void VipShopIsEnteredFromTheHub()
+    {
+        EnterHub();
+        Open("PanelEnterShop").SendMessage("OnGotoVIPShop");
+        Assert.Equal(1, ModelLocator.getInstance.ShopType);
+        Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
+        Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 10));
+        Assert.Contains("<- 5072 (4 bytes)", log.ToString());
+    }
+
+    // Job 70: refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
+    // and the dialog takes the 100 from MCash.
+    [Fact]
+    public void LotteryRefreshCostsDiamonds()
+    {
+        EnterHub();
+        GameObject p = Open("PanelLottery");
+        int diamonds = UserMgr.getInstance.MCash;
+        p.SendMessage("RefreshClick");
+        Run(1);
+        Assert.Contains("-> 2203", log.ToString());
+        Assert.Equal(diamonds - 100, UserMgr.getInstance.MCash);
+        Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
+    }
+
+    // Jobs 66 and 67: the backpack asks the server for the wardrobe (1902): the coupons in it become the cart's
+    // DeductionInformations; the coat is equipped (1904) and star-forced with star stones (1910): one star more.
+    [Fact]
+    public void BackpackItemIsEquippedAndStarForced()
+    {
+        EnterHub();
+        GameObject cabinet = Open("PanelCabinet");
+        cabinet.GetComponent<CabinetDlg>().OnStart(true);
+        Run(1);
+        Assert.Equal(15, UserMgr.getInstance.DeductionInformations[900006]);
+        Assert.NotNull(Singleton<BackpackManager>.instance[110001]);
+        Singleton<BackpackManager>.instance.OnHoDblClickReq(110001);
+        Run(0.5);
+        Assert.Contains("(carol) 110001 equipped", log.ToString());
+        GameObject force = Open("PanelStarForce");
+        force.GetComponent<PanelStarForce>().setItemCode = 110001;
+        int stars = UserMgr.getInstance.StarFashion;
+        force.SendMessage("StarForceMat");
+        Run(1);
+        Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
+    }
+
+    // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
+    // "0/10" to level 1; claiming level 1's reward (4816) is refused with REWARD_ACK_TIP2.
+    [Fact]
+    public void RechargeVipRewardNeedsARecharge()
+    {
+        EnterHub();
+        GameObject p = Open("PanelVIPNew");
+        Assert.Equal("0/10", p.GetComponent<PanelVIPNew>().LabelProcess.text);
+        p.SendMessage("OnRechargeReceive");
+        Run(1);
+        Assert.Contains("PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2", Toast());
+    }
+
+    // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
+    // the waiting panel shows; nothing is paid, so the server's VIP info (4800) still says no VIP; leaving for the
+    // store and coming back hides and shows the waiting panel as the code does.
+    [Fact]
+    public void VipPurchaseAttemptStaysUnpaid()
+    {
+        EnterHub();
+        GameObject p = Open("PanelVIP");
+        p.SendMessage("OnActivate1", true);
+        p.SendMessage("TopUp");
+        GameObject waiting = p.GetComponent<PanelVIP>().PanelWaiting;
+        Assert.True(waiting.activeSelf);
+        Host.ApplicationPause(true);
+        Assert.False(waiting.activeSelf);
+        Host.ApplicationPause(false);
+        Singleton<ClientSocket>.instance.SendMessage(4800, 0);
+        Run(1);
+        Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
+        Assert.DoesNotContain("<- 812", log.ToString());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,

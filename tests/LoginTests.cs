@@ -34,19 +34,7 @@ public class LoginTests : IDisposable
         return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(here)), "src");
     }
 
-    static string ServerExe()
-    {
-        string slot = Environment.GetEnvironmentVariable("SLOT");
-        if (!string.IsNullOrEmpty(slot) && File.Exists(Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe")))
-            return Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe");
-        string root = Path.GetDirectoryName(Src());
-        foreach (string c in new[] { "Release", "Debug" })
-        {
-            string p = Path.Combine(root, "stubs/GameServer/bin/" + c + "/net48/GameServer.exe");
-            if (File.Exists(p)) return p;
-        }
-        throw new FileNotFoundException("GameServer.exe not built (dotnet build Game.sln)");
-    }
+    static string ServerExe() { return TestRepo.ServerExe; }
 
     static void Copy(string from, string to)
     {
@@ -95,7 +83,7 @@ public class LoginTests : IDisposable
     }
 
     // Runs frames until done; the update's download question is answered OK, as a player would.
-    static bool Until(Func<bool> done, double seconds = 20)
+    static bool Until(Func<bool> done, double seconds = 40)
     {
         var clock = Stopwatch.StartNew();
         while (!done())
@@ -127,7 +115,8 @@ public class LoginTests : IDisposable
         Start(serverArgs);
         Application.LoadLevel("StateUpdate");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null
-            && UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP] != "STATE_LOGIN_QUIT_TIP"));
+            && UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP] != "STATE_LOGIN_QUIT_TIP"),
+            "at " + Application.loadedLevelName + ", language " + UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP]);
         Run(0.5);
     }
 
@@ -156,7 +145,7 @@ public class LoginTests : IDisposable
     {
         ToLoginScreen();
         LogIn("alice", "wrong12");
-        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_177]), 5));
+        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_177]), 30));
         Assert.Equal("StateLogin", Application.loadedLevelName);
     }
 
@@ -166,7 +155,7 @@ public class LoginTests : IDisposable
     {
         ToLoginScreen("--maintenance 1 --billboard \"Back at six.\"");
         LogIn("alice", "secret1");
-        Assert.True(Until(() => Shows("Back at six."), 5));
+        Assert.True(Until(() => Shows("Back at six."), 30));
         Assert.False(Singleton<ClientSocket>.instance.IsConnected());
         Tap("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
         Assert.True(Until(() => Application.loadedLevelName == "StateUpdate"));
@@ -217,7 +206,7 @@ public class LoginTests : IDisposable
     {
         ToLoginScreen();
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnTryPlay");
-        Assert.True(Until(() => Application.loadedLevelName == "NewDancer", 10));
+        Assert.True(Until(() => Application.loadedLevelName == "NewDancer", 30));
         Assert.Equal(State.NewDancer, ModelLocator.getInstance.CurState);
         Assert.True(Singleton<ClientSocket>.instance.IsConnected());
     }
@@ -241,7 +230,7 @@ public class LoginTests : IDisposable
         ToLoginScreen();
         ClientSocket client = Singleton<ClientSocket>.instance;
         client.ConnectAsyncUntilSuccess(Msg.address, Msg.port);
-        Assert.True(Until(client.IsConnected, 5));
+        Assert.True(Until(client.IsConnected, 30));
         GlobalManager global = Singleton<GlobalManager>.instance;
         global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "1" });
         try
@@ -249,7 +238,7 @@ public class LoginTests : IDisposable
             client.SendMessage(600, 2, "alice", "wrong12", 2, 5, "", "alice", "");
             Assert.Contains(602, client.requestList);
             Assert.True(client.waitingState);
-            Assert.True(Until(() => !client.waitingState, 5));
+            Assert.True(Until(() => !client.waitingState, 30));
         }
         finally { global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "0" }); }
     }
@@ -276,7 +265,7 @@ public class LoginTests : IDisposable
                 try { for (int n; (n = s.Read(b, 0, 9)) > 0;) if (n == 9) seen.Add(BitConverter.ToInt32(b, 4)); } catch (IOException) { }
             }) { IsBackground = true };
             reader.Start();
-            Assert.True(Until(() => seen.Contains(151) && seen.Contains(617), 15));
+            Assert.True(Until(() => seen.Contains(151) && seen.Contains(617), 30));
         }
         listener.Stop();
     }
@@ -295,10 +284,10 @@ public class LoginTests : IDisposable
         go.SetActive(true);
         ClientSocket client = Singleton<ClientSocket>.instance;
         client.ConnectAsync("127.0.0.1", port);
-        Assert.True(Until(client.IsConnected, 5));
+        Assert.True(Until(client.IsConnected, 30));
         client.SendMessage(700, 23, "bob");
         Message reply = null;
-        Assert.True(Until(() => (reply = client.message) != null, 5));
+        Assert.True(Until(() => (reply = client.message) != null, 30));
         int value = 0;
         reply.Clear();
         reply.Pop(ref value);

@@ -87,10 +87,23 @@ public class RoomTests : IDisposable
 
     static ClientSocket Client { get { return Singleton<ClientSocket>.instance; } }
 
-    // From the program's start: update, log in as alice, reach the hub; then what the lobby does (its screen is not
-    // in src/): create a room (704), enter it (1000), hold the replies and go to the room screen through Preload,
-    // which handles the 1001 reply.
+    // From the program's start: update, log in as alice, reach the hub; then what the lobby does (StateLobby): create a
+    // room (704), enter it (1000), hold the replies and go to the room screen through Preload, which handles 1001.
     StateRoom EnterRoom()
+    {
+        LogIn();
+        Client.SendMessage(700, 4, "Alice's room", string.Empty, 0);
+        Run(0.3);
+        Client.SendMessage(1000, 0, (byte)1);
+        Client.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        StateRoom room = null;
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+        return room;
+    }
+
+    void LogIn()
     {
         Application.LoadLevel("StateUpdate");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
@@ -102,15 +115,6 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find(Change + "BtnOK"));
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(0.5);
-        Client.SendMessage(700, 4, "Alice's room", (byte)0);
-        Run(0.3);
-        Client.SendMessage(1000, 0, (byte)1);
-        Client.still = true;
-        Preload.PreloadScene(State.StateRoom);
-        StateRoom room = null;
-        Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
-            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
-        return room;
     }
 
     static T Field<T>(object o, string name)
@@ -201,5 +205,104 @@ public class RoomTests : IDisposable
         Assert.Equal(State.StateShop, ModelLocator.getInstance.CurState);
         Assert.Equal(State.StateRoom, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName != "StateRoom", 10));
+    }
+
+    // Jobs 42 and 45: the classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):
+    // <=4 perfect, <=6 cool, <=8 great, <=10 bad, more miss; each grade goes out as a 1208 frame, and the server's
+    // running score (100/80/50/20/0 a note) comes back to the score roll. The room's mode ack always answers the beat
+    // mode, so the speed mode is chosen here as the room's field.
+    [Fact]
+    public void SpeedRoundGradesByBarTime()
+    {
+        StateRoom room = EnterRoom();
+        room.GetType().GetField("byGameMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(room, (byte)0);
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGameSpeed", 15));
+        Run(0.5);
+        GameObject game = GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame");
+        UISprite grade = game.GetComponent<StateGame>().NoteLevel;
+        var grades = new object[] { 4f, "perfect", 6f, "cool", 8f, "great", 10f, "bad", 10.5f, "miss" };
+        for (int i = 0; i < grades.Length; i += 2)
+        {
+            game.SendMessage("GetEndTime", grades[i]);
+            Assert.Equal(grades[i + 1], grade.spriteName);
+            Run(0.1);
+        }
+        Until(() => game.GetComponent<StateGame>().ScoreAnim.GetComponent<TweenRoll>().to == 250, 5);
+        Assert.Equal(250, game.GetComponent<StateGame>().ScoreAnim.GetComponent<TweenRoll>().to);
+
+        // Job 45: the round's end (the 1210 StateGame sends 5 s before the song ends): 5 s on, the end panel shows the
+        // results (1212, held until then), me first with my score and counts.
+        Client.SendMessage(1200, 10);
+        StateStatis statis = game.GetComponent<StateGame>().PanelEvent[1].GetComponent<StateStatis>();
+        Until(() => statis.Score[0].text == "250", 10);
+        Assert.Equal("250", statis.Score[0].text);
+        Assert.Equal(UserMgr.getInstance.UserName, statis.nickName[0].text);
+        Assert.Equal("1", statis.Perfect[0].text);
+    }
+
+    // Job 43: the beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,
+    // my seat); a judged note (DanceMode's JudgeResult) goes out as 1208 and my total comes back into the data.
+    [Fact]
+    public void BeatRoundBuildsItsDataAndScoresAJudgedNote()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+        Run(0.2);
+        DanceControl hub = EventControl<DanceControl, int>.instance;
+        Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
+        Assert.Equal(8, hub.GetDanceData("songStartTime").ToInt());
+        Assert.Equal(0, hub.GetDanceData("slots")[UserMgr.getInstance.UserName].ToInt());
+        hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3}");
+        Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 300, 5));
+    }
+
+    // Job 47: sharing to WeChat Moments when WeChat is not there (the ShareSDK stand-in knows no valid platform):
+    // the notice says so and nothing is shared.
+    [Fact]
+    public void SharingWithoutWeChatShowsTheNotice()
+    {
+        StateRoom room = EnterRoom();
+        ShareSDKManger.getInstance.PanelNotice = room.PanelNotice;
+        ShareSDKManger.getInstance.ShareWechat();
+        Assert.Equal(Lang(LanguageKey.SHARE_SDK_MANGER_TIP1), NoticeDlg.instance.text.text);
+        Assert.False(ShareSDKManger.getInstance.isShare);
+    }
+
+    // Job 46: the rift map loads (refresh + the three opponents); a reset with resets left asks first, with the cost,
+    // and goes out on OK; the mission node opens its dialog, whose PK on a mission that can be fought starts the round.
+    [Fact]
+    public void RiftResetAsksAndAPKStartsTheRound()
+    {
+        LogIn();
+        Preload.PreloadScene(State.StateRift);
+        Assert.True(Until(() => Application.loadedLevelName == "StateRift" && Singleton<RiftManager>.instance.misson != null, 15));
+        GameObject rift = GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift");
+        Assert.Equal(2, rift.GetComponent<StateRift>().resetTimes);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ButtonReset"));
+        Assert.Equal(string.Format(Lang(LanguageKey.RIFT_DES_01), 30), NoticeDlg.instance.text.text);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(0.5);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ChapterRoot/Node0"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Mission/ButtonPK"));
+        Assert.True(Until(() => ModelLocator.getInstance.CurState == State.StateRiftGame, 5));
+        Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
+    }
+
+    // The lobby (reached as StateTask and AchieveDialog reach it): it asks for the rooms of my channel; Create makes a
+    // room (704 as StateTask sends it, named STATE_LOBBY_ROOM_NAME_1) and enters it, and the room screen shows it.
+    [Fact]
+    public void LobbyCreatesAListedRoomAndEntersIt()
+    {
+        LogIn();
+        Preload.PreloadScene(State.StateLobby);
+        Assert.True(Until(() => Application.loadedLevelName == "StateLobby", 15));
+        Run(0.5);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonCreate"));
+        StateRoom room = null;
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+        Assert.Equal(Lang(LanguageKey.STATE_LOBBY_ROOM_NAME_1), room.RoomName.text);
     }
 }

@@ -45,14 +45,7 @@ public class SocialTests : IDisposable
         gameData = Path.Combine(Path.GetTempPath(), "social-" + Path.GetRandomFileName());
         saveDir = Path.Combine(gameData, "SaveDir");
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        // A fresh install: the APK's StreamingAssets.
-        string apk = Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets");
-        foreach (string f in Directory.GetFiles(apk, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(gameData, "data", "StreamingAssets", f.Substring(apk.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
+        Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets"), Path.Combine(gameData, "data", "StreamingAssets"));   // the APK's assets
         tcpPort = FreePort();
         httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -75,6 +68,7 @@ public class SocialTests : IDisposable
     {
         bob.Dispose();
         Singleton<ClientSocket>.instance.Close();
+        ModelLocator.getInstance.CurState = State.StateNone;   // as at the program's start, for the next test
         if (!server.HasExited) server.Kill();
     }
 
@@ -121,6 +115,16 @@ public class SocialTests : IDisposable
 
     static string Text(byte[] b) { return Encoding.UTF8.GetString(b); }
 
+    static void Copy(string from, string to)
+    {
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(to, f.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
+    }
+
     // Logs the game client in as alice and loads the hub; frames run until the login reply has been handled.
     void EnterHub()
     {
@@ -139,6 +143,9 @@ public class SocialTests : IDisposable
         string zip = Path.Combine(gameData, "assets.zip");
         new WebClient { Proxy = null }.DownloadFile("http://127.0.0.1:" + httpPort + "/assets_301.zip", zip);
         new ICSharpCode.SharpZipLib.Zip.FastZip().ExtractZip(zip, Singleton<Config>.instance.assetRoot, null);
+        // The APK's bundles (the toast's prefab) also in the asset root: Config keeps the folders of the first start in
+        // this process, whose install another test may have removed.
+        Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets", "ttxw"), Singleton<Config>.instance.assetRoot);
         UserMgr.getInstance.SensitiveFilterInit(Msg.instance);
         Application.LoadLevel("StateCommunityHall");
         Run(1);
@@ -148,6 +155,9 @@ public class SocialTests : IDisposable
     {
         for (int i = 0; i < seconds * 30; i++) { Thread.Sleep(10); Host.Frame(1 / 30f); }
     }
+
+    // A text as the player reads it (the key itself while no language table is loaded).
+    static string L(LanguageKey key) { return UserMgr.getInstance.languageReader[key]; }
 
     static string Toast()
     {
@@ -197,12 +207,12 @@ public class SocialTests : IDisposable
         Assert.Contains("buy now", heard);
         Assert.Contains("*******", heard);
         Run(1);
-        Assert.Contains("CYCLE_TEXT_TIP3", Toast());
+        Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP3), Toast());
 
         Find("CycleText/InputLaba").GetComponent<UIInput>().text = "";
         UICamera.Tap(Find("CycleText/ButtonSendLaba"));
         Run(0.5);
-        Assert.Contains("CYCLE_TEXT_TIP2", Toast());
+        Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP2), Toast());
     }
 
     // Jobs 52, 55, 54: alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which
@@ -216,7 +226,7 @@ public class SocialTests : IDisposable
         Find("PanelMailCreate/InputBody").GetComponent<UIInput>().text = "see you";
         UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_361", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_361), Toast());
         bob.Send(1800);
         Assert.Contains("Hi", Text(bob.WaitFor(1801)));
 
@@ -228,10 +238,10 @@ public class SocialTests : IDisposable
         GameObject mail = Find("PanelMail");
         mail.SendMessage("GetMailAttack", 2);   // mail 1 is bob's friend request, 2 the flowers
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_371", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_371), Toast());
         mail.SendMessage("GetMailAttack", 2);
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_374", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_374), Toast());
 
         UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail, titles from 1801
         Run(1);
@@ -254,10 +264,10 @@ public class SocialTests : IDisposable
         ModelLocator.getInstance.CurState = State.StateLobby;
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_286bobLANGUUAGE_KEY_287", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_286) + "bob" + L(LanguageKey.LANGUUAGE_KEY_287), Toast());
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_289", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_289), Toast());
     }
 
     // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused (TIP3);
@@ -269,17 +279,17 @@ public class SocialTests : IDisposable
         Find("PanelPartner").SetActive(true);
         UICamera.Tap(Find("PanelPartner/ButtonStop"));
         Run(1);
-        Assert.Contains("LANGUUAGE_KEY_381", Toast());
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_381), Toast());
 
         ClientSocket client = Singleton<ClientSocket>.instance;
         client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);   // MailDlg.ConfirmMailRead's accept
         Run(1);
-        Assert.Contains("MAIL_DLG_MG_MRGACP_ACK_TIP3", Toast());
+        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP3), Toast());
         bob.Send(3000, "alice");
         Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(3001), 0));
         client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
         Run(1);
-        Assert.Contains("MAIL_DLG_MG_MRGACP_ACK_TIP1", Toast());
+        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP1), Toast());
         Assert.Equal(1, UserMgr.getInstance.byCoupleState);
     }
 

@@ -1,6 +1,6 @@
 /*
  * Reads JSON text into the project's JsonData (LitJSON's JsonMapper.ToObject shape).
- * Malformed text throws FormatException.
+ * Empty text gives an empty document, as LitJSON does; malformed text throws FormatException.
  */
 using SimpleJSON;
 
@@ -10,6 +10,7 @@ namespace MyJSON
     {
         public static JsonData ToObject(string json)
         {
+            if (string.IsNullOrEmpty(json)) return new JsonData();
             return new JsonData(JSONNode.Parse(json));
         }
     }

@@ -250,6 +250,18 @@ namespace GameServer
             s.Send(w);
         }
 
+        // ---- settings (job 33) ----
+
+        // 727 XG_SAVECONFIG_REQ: u8 music volume, u8 forbid invitations. 728: i32 0, u8 volume, u8 forbid (as sent;
+        //   StateLobbySel applies them)
+        [Handles(727)]
+        static void SaveConfig(Session s, Reader r)
+        {
+            byte volume = r.U8(), forbid = r.U8();
+            if (!LoggedIn(s, 727)) return;
+            s.Send(new Writer(728).I32(0).U8(volume).U8(forbid));
+        }
+
         // ---- new-player guide ----
 
         // 798 XG_NEW_PLAYER_UPDATE_REQ: i32 flag index. 799: u8 index, i32 result (0 set; 1 no such flag)

@@ -19,6 +19,7 @@ namespace GameServer
     static class HandlersGame
     {
         const int NotesStart = 8;                        // seconds from loading done to the first notes
+        const int Notes = 375;                           // notes of a classic round (StateGame keeps 375)
         static readonly int[] Points = { 100, 80, 50, 20, 0 };   // per note, by grade (0 best .. 4 miss)
 
         static bool IsMaster(Session s) { return s.Room != null && s.Room.SlotOf(s) == s.Room.Master; }
@@ -99,12 +100,22 @@ namespace GameServer
         }
 
         // 1213 GX_FINISHLOADING_REQ: -
-        // 1214: i32 startTime (seconds to the first notes), u8 actNum, i32 notesNum (notes per phrase)
+        // 1214 (laid out as StateGame.LoadPlayerMotion pops it; DanceNetwork reads the same): i32 startTime (seconds to
+        // the first notes), u8 actNum, i32 n, n x u8 note (1-3, a ball colour; one per beat of the song), i32 0 (no
+        // second line), u8 0 (no bonus notes), i32 dancers, per dancer {u8 slot, str nick, u8 sex, i32 hair, face, coat,
+        // pants, shoes (0: the default look), i32 0 items, u8 showTimeAct}, u8 0 (no companion).
         [Handles(1213)]
         static void FinishLoading(Session s, Reader r)
         {
-            if (s.Room == null) return;
-            s.Send(new Writer(1214).I32(NotesStart).U8(s.Room.SongId % 3).I32(4));
+            Room room = s.Room;
+            if (room == null) return;
+            var w = new Writer(1214).I32(NotesStart).U8(room.SongId % 3).I32(Notes);
+            var rand = new Random(room.SongId);
+            for (int i = 0; i < Notes; i++) w.U8(1 + rand.Next(3));
+            w.I32(0).U8(0).I32(room.Rounds.Count);
+            foreach (Session d in room.Rounds.Keys)
+                w.U8(room.SlotOf(d)).Str(d.Account.DancerName).U8(d.Account.Sex).I32(0).I32(0).I32(0).I32(0).I32(0).I32(0).U8(0);
+            s.Send(w.U8(0));
         }
 
         // 1208 GX_PLAYING_REQ: u8 grade (0 best .. 4 miss), u16 combo, u8 notes, u8 beatBonus
@@ -119,7 +130,7 @@ namespace GameServer
             round.Score += Math.Max(notes, 1) * Points[grade] + bonus;
             switch (grade) { case 0: round.Perfect++; break; case 1: round.Cool++; break; case 2: round.Great++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
             round.MaxCombo = Math.Max(round.MaxCombo, combo);
-            ToRoom(s, new Writer(1209).Str(s.Account.Name).U8(grade).I32(round.Score).U8(bonus));
+            ToRoom(s, new Writer(1209).Str(s.Account.DancerName).U8(grade).I32(round.Score).U8(bonus));
         }
 
         // 1210 GX_END_REQ: -
@@ -159,7 +170,7 @@ namespace GameServer
                 a.BestStars.TryGetValue(room.SongId, out best);
                 a.BestStars[room.SongId] = Math.Max(best, stars);
                 a.Gold += gold; a.Exp += exp;
-                rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.Name).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
+                rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
                     .I32(0).I32(0).I32(a.Vip).I32(0).I32(0).Str("").I32(x.Miss).I32(0).I32(x.Cool).Str("").I32(0)
                     .U8(0).U8(stars).I32(0).I32(gold).I32(exp).U8(grade).I32(x.MaxCombo));
             }

@@ -24,14 +24,15 @@ namespace GameServer
             s.Send(w);
         }
 
-        // 704 XG_ROOMCREATE_REQ: str title, u8 roomType
+        // 704 XG_ROOMCREATE_REQ: str title, str password, i32 roomType (as StateTask sends it)
         // 705 XG_ROOMCREATEOK_ACK: i32 ret (0 ok, 1 not in a channel / already in a room), u8 roomNo, str title.
         // The creator is the master in seat 0.
         [Handles(704)]
         static void Create(Session s, Reader r)
         {
             string title = r.Str();
-            byte type = r.More ? r.U8() : (byte)0;
+            if (r.More) r.Str();
+            byte type = r.More ? (byte)r.I32() : (byte)0;
             if (s.Account == null || s.Channel == 0 || s.Room != null) { s.Send(new Writer(705).I32(1)); return; }
             Room room = State.NewRoom(s, title.Length > 0 ? title : s.Account.Name, type);
             State.Seat(room, s);
@@ -74,7 +75,7 @@ namespace GameServer
         static void Member(Writer w, Session m)
         {
             Account a = m.Account;
-            w.I32(0).U8(a.Vip).U8(0).U8(0).I32(0).Str("").Str(a.Name).U16(a.Level).U8(a.Sex).U8(0)
+            w.I32(0).U8(a.Vip).U8(0).U8(0).I32(0).Str("").Str(a.DancerName).U16(a.Level).U8(a.Sex).U8(0)
              .I32(0).I32(0).I32(0).I32(0).I32(0).I32(0).U8(0).U8(0).U8(0).I32(0);
         }
 

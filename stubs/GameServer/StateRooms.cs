@@ -41,6 +41,9 @@ namespace GameServer
         public int RiftChapter, RiftResets = 2, RiftResurrects = 3;
         public byte RiftState = 1;             // 1: the mission can be fought; 0: lost, a PK costs a resurrection
         public int Exp;
+        // How the client knows itself in a room and a round: the login ack's user id is what UserMgr.UserID stores as
+        // UserName, which the room and game screens compare the packets' nicks with.
+        public string DancerName { get { return UserId; } }
     }
 
     public partial class State
