@@ -30,15 +30,7 @@ public class SocialTests : IDisposable
         return p;
     }
 
-    // GameServer.exe from the same build slot (SLOT), else from the project's own bin folder.
-    static string ServerExe()
-    {
-        string slot = Environment.GetEnvironmentVariable("SLOT");
-        foreach (string x in new[] { string.IsNullOrEmpty(slot) ? "" : Path.Combine(slot, "GameServer/bin/Debug/net48/GameServer.exe"),
-            Path.Combine(TestRepo.Root, "stubs/GameServer/bin/Debug/net48/GameServer.exe") })
-            if (x != "" && File.Exists(x)) return x;
-        throw new FileNotFoundException("GameServer.exe not built (dotnet build Game.sln)");
-    }
+    static string ServerExe() { return TestRepo.ServerExe; }
 
     public SocialTests()
     {
