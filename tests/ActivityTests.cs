@@ -176,6 +176,7 @@ public class ActivityTests
             Directory.CreateDirectory(Path.GetDirectoryName(t));
             File.Copy(f, t);
         }
+        TestRepo.FreshInstall();
         Host.Reset();
         ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", Any).GetValue(AssetManager<GameObject>.instance)).Clear();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");

@@ -55,6 +55,7 @@ public class CoreTests
 
                 // Server to client: i32 length, i32 protocol, payload; no counter.
                 byte[] reply = { 13, 0, 0, 0, 0x5B, 0x02, 0, 0, 0, 0, 0, 0, 1 };
+                while (client.message != null) { }   // frames an earlier test left queued
                 stream.Write(reply, 0, reply.Length);
                 Message received = null;
                 for (int t = 0; t < 500 && received == null; t++) { Thread.Sleep(10); received = client.message; }

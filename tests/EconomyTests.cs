@@ -77,6 +77,7 @@ public class EconomyTests : IDisposable
             Directory.CreateDirectory(Path.GetDirectoryName(t));
             File.Copy(f, t, true);
         }
+        TestRepo.FreshInstall();
         tcpPort = FreePort();
         int httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -95,6 +96,8 @@ public class EconomyTests : IDisposable
         ClearAssets();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
+        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         Application.LoadLevel("StateUpdate");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
         Run(0.5);

@@ -73,6 +73,8 @@ public class LoginTests : IDisposable
         Host.Reset();
         Host.SceneDir = Path.Combine(Src(), "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
+        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     public void Dispose()
@@ -157,7 +159,8 @@ public class LoginTests : IDisposable
         LogIn("alice", "secret1");
         Assert.True(Until(() => Shows("Back at six."), 30));
         Assert.False(Singleton<ClientSocket>.instance.IsConnected());
-        Tap("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+        // no Run after the tap: the way back through StateUpdate to the login screen takes less than Tap's 0.3 s
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
         Assert.True(Until(() => Application.loadedLevelName == "StateUpdate"));
     }
 

@@ -43,6 +43,7 @@ public class RoomTests : IDisposable
             Directory.CreateDirectory(Path.GetDirectoryName(t));
             File.Copy(f, t, true);
         }
+        TestRepo.FreshInstall();
         tcpPort = FreePort();
         int httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -60,6 +61,8 @@ public class RoomTests : IDisposable
             | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
         Host.SceneDir = Path.Combine(Src, "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
+        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     public void Dispose()

@@ -38,6 +38,7 @@ public class SocialTests : IDisposable
         saveDir = Path.Combine(gameData, "SaveDir");
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
         Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets"), Path.Combine(gameData, "data", "StreamingAssets"));   // the APK's assets
+        TestRepo.FreshInstall();
         tcpPort = FreePort();
         httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort

@@ -21,6 +21,8 @@ public class StartTests
         Host.Reset();
         Host.SceneDir = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(Here())), "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
+        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         return dir;
     }
 

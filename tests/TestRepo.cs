@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Xunit;
+
+// Tests share the engine stand-in and the game's singletons: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Where the checkout lies, from this file's own path at build time (works wherever the test binaries are built).
 static class TestRepo
@@ -10,4 +14,20 @@ static class TestRepo
 
     // The game-server stand-in, built beside the tests through the project reference.
     public static readonly string ServerExe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServer.exe");
+
+    // A fresh install for one test: Config keeps the asset folders of the first GAME_DATA it saw (a singleton), so
+    // the downloaded assets there are removed and the APK's StreamingAssets laid into the folder it reads.
+    public static void FreshInstall()
+    {
+        string apk = Singleton<Config>.instance.streamingPath;
+        apk = Path.Combine(apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length), "StreamingAssets");
+        if (Directory.Exists(Singleton<Config>.instance.assetRoot)) Directory.Delete(Singleton<Config>.instance.assetRoot, true);
+        string from = Path.Combine(Root, "src", "Data", "StreamingAssets");
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(apk, f.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
+        }
+    }
 }

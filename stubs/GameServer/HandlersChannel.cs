@@ -12,7 +12,8 @@ namespace GameServer
         static void PlanetList(Session s, Reader r)
         {
             var w = new Writer(607);
-            for (int i = 0; i < MaxPlanet; i++) w.Str(i < State.Planets.Count ? State.Planets[i] : "");
+            // slot i names planet id i (ids start at 1), as StateLobbySel reads PlantName[planetId]
+            for (int i = 0; i < MaxPlanet; i++) w.Str(i >= 1 && i <= State.Planets.Count ? State.Planets[i - 1] : "");
             s.Send(w);
         }
 

@@ -1,0 +1,179 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ICSharpCode.SharpZipLib.Zip;
+using UnityEngine;
+using Xunit;
+
+// Jobs 5, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
+// started as a process on free ports (as LoginTests does).
+[Collection("engine")]
+public class StartJobsTests : IDisposable
+{
+    Process server;
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return p;
+    }
+
+    static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
+
+    // A fresh install with the server writing its patchlist, then the start scene until the login screen.
+    void ToLoginScreen(Action beforeStart = null)
+    {
+        string gameData = Path.Combine(Path.GetTempPath(), "startjobs-" + Path.GetRandomFileName());
+        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        string apk = Singleton<Config>.instance.streamingPath;
+        apk = apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length);
+        if (Directory.Exists(Singleton<Config>.instance.assetRoot)) Directory.Delete(Singleton<Config>.instance.assetRoot, true);
+        string from = Path.Combine(Src, "Data/StreamingAssets");
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(apk, "StreamingAssets", f.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
+        if (beforeStart != null) beforeStart();
+        int tcpPort = FreePort(), httpPort = FreePort();
+        server = Process.Start(new ProcessStartInfo("mono", "\"" + TestRepo.ServerExe + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
+            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src, "Data")
+            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
+        Thread.Sleep(300);
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
+        Singleton<ClientSocket>.instance.Close();
+        Singleton<ClientSocket>.instance.still = false;
+        Singleton<AssetManager<GameObject>>.instance.UnloadAll();
+        Singleton<AssetManager<TextAsset>>.instance.UnloadAll();
+        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
+        UserMgr.getInstance.isbolt = true;
+        UserMgr.getInstance.isMusicPlaying = true;
+        Host.Reset();
+        Host.SceneDir = Path.Combine(Src, "Scenes");
+        ModelLocator.getInstance.isLoadingLevel = false;
+        Application.LoadLevel("StateUpdate");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null
+            && UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP] != "STATE_LOGIN_QUIT_TIP"), "at " + Application.loadedLevelName);
+        Until(() => false, 0.5);
+    }
+
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+
+    public void Dispose()
+    {
+        Singleton<ClientSocket>.instance.Close();
+        WebRequest.DefaultWebProxy = null;
+        if (server != null && !server.HasExited) server.Kill();
+    }
+
+    // Runs frames until done; the update's download question is answered OK, as a player would.
+    static bool Until(Func<bool> done, double seconds = 40)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
+            Thread.Sleep(5);
+            Host.Frame(1 / 30f);
+        }
+        return true;
+    }
+
+    static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Until(() => false, 0.3); }
+
+    // Job 5: every song of Music.tsv as an installed Music/<name> bundle holding a 60 s MP3.
+    static void WriteSongBundles()
+    {
+        var mp3 = new byte[960000];
+        mp3[0] = 0xFF; mp3[1] = 0xFB; mp3[2] = 0x90; mp3[3] = 0x64;   // MPEG1 layer III, 128 kbit/s, 44.1 kHz
+        string apk = Singleton<Config>.instance.streamingPath;   // the APK folder Config keeps for the whole run
+        string dir = Path.Combine(apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length), "StreamingAssets/ttxw/Music");
+        Directory.CreateDirectory(dir);
+        foreach (string line in File.ReadAllLines(Path.Combine(Src, "Data/Music.tsv")))
+        {
+            string name = line.Split('\t')[1];
+            if (name.Contains(":")) continue;
+            using (var zip = new ZipOutputStream(File.Create(Path.Combine(dir, name + ".unity3d"))))
+            {
+                zip.PutNextEntry(new ZipEntry(name + ".mp3") { Size = mp3.Length });
+                zip.Write(mp3, 0, mp3.Length);
+            }
+        }
+    }
+
+    // Job 5: the login screen starts a background song from the table on the BGMusic source; with music off a
+    // newly loaded song is held paused.
+    [Fact]
+    public void LoginScreenPlaysBackgroundSongAndMusicOffHoldsItPaused()
+    {
+        ToLoginScreen(WriteSongBundles);
+        AudioSource bg = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
+        MusicInfoManager songs = Singleton<MusicInfoManager>.instance;
+        Assert.True(Until(() => bg.clip != null, 10));
+        Assert.Equal(songs.GetSongNameByID(UserMgr.getInstance.nSongID).ToString(), bg.clip.name);
+        Assert.True(bg.isPlaying);
+
+        int other = songs.GetSongIdByName(songs.GetSongTitleByID(UserMgr.getInstance.nSongID) == "Morning Light" ? "City Beat" : "Morning Light");
+        UserMgr.getInstance.isMusicPlaying = false;
+        SingletonBehaviour<AssetUpdate>.instance.LoadMusicByID(bg, other, false);
+        Assert.True(Until(() => bg.clip != null && bg.clip.name == songs.GetSongNameByID(other).ToString(), 10));
+        Assert.False(bg.isPlaying);
+        UserMgr.getInstance.isMusicPlaying = true;
+    }
+
+    // Job 7: the client patch shows the update panel and locks the login buttons; closing it unlocks them.
+    [Fact]
+    public void ClientPatchShowsUpdatePanelAndLocksLoginButtons()
+    {
+        ToLoginScreen();
+        StateLogin login = StateLogin.instance;
+        login.SendMessage("UpdatePatcher");   // the notice's OK names it
+        login.SendMessage("OnGUI");           // Unity's GUI pass, which the engine stand-in does not run
+        Assert.True(login.PanelUpdate.activeSelf);
+        Assert.Equal(0f, login.ProgressBar.sliderValue);   // the device's Download answers 0 % and not finished
+        Assert.False(login.BtnLogin.collider.enabled);
+        Assert.False(login.BtnChange.collider.enabled);
+        Assert.False(login.BtnWeb.collider.enabled);
+
+        login.SendMessage("CloseUpdate");
+        Assert.False(login.PanelUpdate.activeSelf);
+        Assert.True(login.BtnLogin.collider.enabled);
+    }
+
+    // Job 16: from the hub, the channel screen lists the server's channels with their fullness; choosing one goes
+    // back to the hub.
+    [Fact]
+    public void ChannelScreenListsChannelsAndSwitchGoesToHub()
+    {
+        ToLoginScreen();
+        Tap(Login);
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/PasswordLogin").GetComponent<UIInput>().text = "secret1";
+        Tap("UI Root (2D)/Camera/Anchor/PanelChange/BtnOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Until(() => false, 1);   // the hub settles before the player leaves it
+
+        Preload.PreloadScene(State.StateLobbySel);
+        const string Row = "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_";
+        Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel"
+            && GameObject.Find(Row + "2/LabelName").GetComponent<UILabel>().text == "Channel 3", 20),
+            Application.loadedLevelName + " " + ModelLocator.getInstance.isLoadingLevel + " " + ModelLocator.getInstance.LoadName);
+        Assert.Equal(2, GameObject.Find(Row + "1/LabelNum").GetComponent<TweenRoll>().to);
+        Assert.Equal(1f / 200, GameObject.Find(Row + "0/Plane").GetComponent<Cycle>().precentage);
+        Assert.Equal(0f, GameObject.Find(Row + "1/Plane").GetComponent<Cycle>().precentage);
+
+        Tap(Row + "1/Button");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
+    }
+}
