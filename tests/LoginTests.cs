@@ -323,4 +323,16 @@ public class LoginTests : IDisposable
         Assert.Contains("] ServerIP:127.0.0.1\r\n", log);
         Assert.Contains("] Login Server Success!\r\n", log);
     }
+
+    // Job 25: a spending report goes to the analytics SDK's Java class with its arguments unchanged.
+    [Fact]
+    public void SpendingIsReportedToTheAnalyticsSdk()
+    {
+        TextWriter stdout = Console.Out;
+        var seen = new StringWriter();
+        Console.SetOut(seen);
+        try { DCCoin.lost("lottery", 100, 900); }
+        finally { Console.SetOut(stdout); }
+        Assert.Contains("com.dataeye.DCCoin.lost(lottery, 100, 900)", seen.ToString());
+    }
 }
