@@ -501,14 +501,7 @@ public class ActivityTests
 
         static string ServerExe() { return TestRepo.ServerExe; }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
+        static int FreePort() { return TestRepo.FreePort(); }
 
         public Server(int extraAccounts = 0)
         {

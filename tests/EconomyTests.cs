@@ -21,14 +21,7 @@ public class EconomyTests : IDisposable
     readonly StringBuilder log = new StringBuilder();
     const string Econ = "UI Root (2D)/Camera/Anchor - Center/Economy/";
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
+    static int FreePort() { return TestRepo.FreePort(); }
 
     static string ServerExe() { return TestRepo.ServerExe; }
 
@@ -115,19 +108,7 @@ public class EconomyTests : IDisposable
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
-    static bool Until(Func<bool> done, double seconds = 20)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
-            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
-            Thread.Sleep(5);
-            Host.Frame(1 / 30f);
-        }
-        return true;
-    }
+    static bool Until(Func<bool> done, double seconds = 20) { return TestRepo.Until(done, seconds); }
 
     // A fresh program: no loaded bundles (the toast's PanelReward among them) kept from the last test, whose
     // objects went with Host.Reset.

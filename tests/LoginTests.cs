@@ -20,14 +20,7 @@ public class LoginTests : IDisposable
     int tcpPort, httpPort;
     string gameData;
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
+    static int FreePort() { return TestRepo.FreePort(); }
 
     static string Src([System.Runtime.CompilerServices.CallerFilePath] string here = "")
     {
@@ -36,26 +29,12 @@ public class LoginTests : IDisposable
 
     static string ServerExe() { return TestRepo.ServerExe; }
 
-    static void Copy(string from, string to)
-    {
-        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string t = Path.Combine(to, f.Substring(from.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(t));
-            File.Copy(f, t, true);
-        }
-    }
-
     // A fresh install (the APK's StreamingAssets), the server writing its patchlist there, a fresh engine.
     void Start(string serverArgs = "")
     {
         gameData = Path.Combine(Path.GetTempPath(), "login-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        // Config keeps the first asset folders it was asked for (a singleton), so those are made fresh.
-        string apk = Singleton<Config>.instance.streamingPath;
-        apk = apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length);
-        if (Directory.Exists(Singleton<Config>.instance.assetRoot)) Directory.Delete(Singleton<Config>.instance.assetRoot, true);
-        Copy(Path.Combine(Src(), "Data/StreamingAssets"), Path.Combine(apk, "StreamingAssets"));
+        TestRepo.FreshInstall();
         tcpPort = FreePort();
         httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -85,19 +64,7 @@ public class LoginTests : IDisposable
     }
 
     // Runs frames until done; the update's download question is answered OK, as a player would.
-    static bool Until(Func<bool> done, double seconds = 40)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
-            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
-            Thread.Sleep(5);
-            Host.Frame(1 / 30f);
-        }
-        return true;
-    }
+    static bool Until(Func<bool> done, double seconds = 40) { return TestRepo.Until(done, seconds); }
 
     static void Run(double seconds) { Until(() => false, seconds); }
 

@@ -19,14 +19,7 @@ public class RoomTests : IDisposable
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
+    static int FreePort() { return TestRepo.FreePort(); }
 
     static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
 
@@ -72,19 +65,7 @@ public class RoomTests : IDisposable
         if (!server.HasExited) server.Kill();
     }
 
-    static bool Until(Func<bool> done, double seconds = 20)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
-            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
-            Thread.Sleep(5);
-            Host.Frame(1 / 30f);
-        }
-        return true;
-    }
+    static bool Until(Func<bool> done, double seconds = 20) { return TestRepo.Until(done, seconds); }
 
     static void Run(double seconds) { Until(() => false, seconds); }
 

@@ -21,14 +21,7 @@ public class SocialTests : IDisposable
     Peer bob;
     readonly StringBuilder log = new StringBuilder();   // the server's own log lines (who was sent what)
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
+    static int FreePort() { return TestRepo.FreePort(); }
 
     static string ServerExe() { return TestRepo.ServerExe; }
 

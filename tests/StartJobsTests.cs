@@ -15,14 +15,7 @@ public class StartJobsTests : IDisposable
 {
     Process server;
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
+    static int FreePort() { return TestRepo.FreePort(); }
 
     static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
 
@@ -31,16 +24,7 @@ public class StartJobsTests : IDisposable
     {
         string gameData = Path.Combine(Path.GetTempPath(), "startjobs-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        string apk = Singleton<Config>.instance.streamingPath;
-        apk = apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length);
-        if (Directory.Exists(Singleton<Config>.instance.assetRoot)) Directory.Delete(Singleton<Config>.instance.assetRoot, true);
-        string from = Path.Combine(Src, "Data/StreamingAssets");
-        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-        {
-            string t = Path.Combine(apk, "StreamingAssets", f.Substring(from.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(t));
-            File.Copy(f, t, true);
-        }
+        TestRepo.FreshInstall();
         if (beforeStart != null) beforeStart();
         int tcpPort = FreePort(), httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + TestRepo.ServerExe + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
@@ -75,19 +59,7 @@ public class StartJobsTests : IDisposable
     }
 
     // Runs frames until done; the update's download question is answered OK, as a player would.
-    static bool Until(Func<bool> done, double seconds = 40)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            GameObject ok = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
-            if (Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
-            Thread.Sleep(5);
-            Host.Frame(1 / 30f);
-        }
-        return true;
-    }
+    static bool Until(Func<bool> done, double seconds = 40) { return TestRepo.Until(done, seconds); }
 
     static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Until(() => false, 0.3); }
 

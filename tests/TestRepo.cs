@@ -30,4 +30,28 @@ static class TestRepo
             File.Copy(f, to, true);
         }
     }
+
+    public static int FreePort()
+    {
+        var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return p;
+    }
+
+    // Runs frames until done or the time is up; the update's download question is answered OK, as a player would.
+    public static bool Until(Func<bool> done, double seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            UnityEngine.GameObject ok = UnityEngine.GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+            if (UnityEngine.Application.loadedLevelName == "StateUpdate" && ok != null && ok.activeInHierarchy) UICamera.Tap(ok);
+            System.Threading.Thread.Sleep(5);
+            UnityEngine.Host.Frame(1 / 30f);
+        }
+        return true;
+    }
 }
