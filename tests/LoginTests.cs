@@ -236,6 +236,7 @@ public class LoginTests : IDisposable
             }) { IsBackground = true };
             reader.Start();
             Assert.True(Until(() => seen.Contains(151) && seen.Contains(617), 30));
+            Singleton<ClientSocket>.instance.Close(); // before the peer goes, so its receive thread does not close it at the same time
         }
         listener.Stop();
     }
