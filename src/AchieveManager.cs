@@ -75,6 +75,11 @@ public class AchieveManager : Singleton<AchieveManager>
             _states[id] = (AchieveState)state;
             _progress[id] = progress;
         }
+        // Until the player picks a type, the selected one is the first the player has.
+        if (!_types.ContainsKey(selectedType))
+        {
+            foreach (int type in _types.Keys) { selectedType = type; break; }
+        }
     }
 
     /// <summary>Claims the first completed, unclaimed achievement of the selected type.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 /// The wardrobe (backpack) panel. OnStart asks the server for the items and shows those of the
 /// chosen quality (ModelLocator.cabineQuality); a double click equips or uses the selected item.
 /// </summary>
-public class CabinetDlg : MonoBehaviour
+public class CabinetDlg : EventBehaviour
 {
     public GridIntContents backpackContents;    // item codes shown in the grid
 

@@ -479,6 +479,8 @@ public class DanceMode : MonoBehaviour {
 	/// limit is 2, so slot 2 or a missing name means onlooker.
 	/// </summary>
 	void StartDance(object[] args) {
+		// The server's start time (GX_FINISHLOADING_ACK) is in the dance data by now; Start ran before it came.
+		_startNotesTime = EventControl<DanceControl, int>.instance.GetDanceData("songStartTime").ToFloat();
 		SwapCamera(1);
 		//判断是否是围观者
 		JsonData data = JsonMapper.ToObject(EventControl<DanceControl, int>.instance.danceData);

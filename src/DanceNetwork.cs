@@ -20,6 +20,7 @@ public class DanceNetwork : EventBehaviour
         hub.danceData = "{}";
         int song = ModelLocator.getInstance.SongIndex;
         hub.SetDanceData("songStartTime", 0);
+        hub.SetDanceData("songTitle", Singleton<MusicInfoManager>.instance.GetSongTitleByIndex(song));
         hub.SetDanceData("songEndTime", Singleton<MusicInfoManager>.instance.GetSongEndTimeByIndex(song));
         hub.SetDanceData("songBPM", Singleton<MusicInfoManager>.instance.GetSongBPMByIndex(song));
         hub.SetDanceData("songDifficulty", (int)Singleton<MusicInfoManager>.instance.GetSongDiffByIndex(song));
@@ -72,6 +73,18 @@ public class DanceNetwork : EventBehaviour
     }
 
     /// <summary>
+    /// RM_INTO_BEFORE_ACK after the results (the round's room, asked for by DanceStatis' back): back to the room screen,
+    /// holding the room's MSG_INTO_ACK for it, as StateGame does.
+    /// </summary>
+    protected void OnRMIntoBeforeAck(Message message)
+    {
+        ModelLocator.getInstance.MyCreateRoom = false;
+        Singleton<ClientSocket>.instance.still = true;
+        ModelLocator.getInstance.PreState = State.StateGame;
+        Preload.PreloadScene(State.StateRoom);
+    }
+
+    /// <summary>
     /// GX_PLAYING_ACK, broadcast for every judged note: str nick, u8 grade, i32 score, u8 beat bonus.
     /// The score is that dancer's total; it goes into the dance data and out as RoleState.
     /// </summary>
@@ -113,7 +126,7 @@ public class DanceNetwork : EventBehaviour
     /// i32 items + items, u8 show-time set}. Builds the round's data (start time, note count, slots, roles, as
     /// RiftNetwork does for the rift) and hands the dancers to InitData.
     /// </summary>
-    private void OnGXFinishLoadingAck(Message message)
+    protected void OnGXFinishLoadingAck(Message message)
     {
         message.Clear();
         int startTime = 0, notes = 0, count = 0, item = 0;

@@ -3,9 +3,11 @@ using UnityEngine;
 /// <summary>
 /// The player-profile dialog with its picture tools (camera, cut window, file browser, photo
 /// list). Its parts reach it through senglen(); UploadDataFail comes from upload threads, so the
-/// notice is shown on the next frame.
+/// notice is shown on the next frame. The screens that open it (PlayerList, StateRoom, StateRank, StateGarden,
+/// NewMailDlg) send ShowPanelInfo/SendPlayerName and ask the server for the player (700/9); the answer (710) fills
+/// the labels, and the panel's buttons act on UserMgr.PlayerInfoName, the player shown.
 /// </summary>
-public class PlayerInfo : MonoBehaviour
+public class PlayerInfo : EventBehaviour
 {
     private static PlayerInfo _instance;
 
@@ -15,6 +17,9 @@ public class PlayerInfo : MonoBehaviour
     public GameObject PanelFileBrowser;
     public GameObject PanelListView;
     public GameObject[] UploadFailNotices;  // [0] voice signature, [1] photo
+    public UILabel LabelNick;
+    public UILabel LabelLevel;
+    public UILabel LabelCharm;
 
     private volatile int _uploadFail;
 
@@ -84,5 +89,55 @@ public class PlayerInfo : MonoBehaviour
     void OpenPanelListViewDirectly()
     {
         if (PanelListView != null) PanelListView.SetActive(true);
+    }
+
+    /// <summary>Opened from a player list (type All, Friend ...): the last player's details are cleared.</summary>
+    void ShowPanelInfo(PlayerInformationManager.PlayerType playerType)
+    {
+        if (LabelNick != null) LabelNick.text = string.Empty;
+        if (LabelLevel != null) LabelLevel.text = string.Empty;
+        if (LabelCharm != null) LabelCharm.text = string.Empty;
+    }
+
+    /// <summary>The player whose details were asked for.</summary>
+    void SendPlayerName(string nick)
+    {
+        UserMgr.getInstance.PlayerInfoName = nick;
+        if (LabelNick != null) LabelNick.text = nick;
+    }
+
+    /// <summary>XG_USERDETAIL_ACK (710, StateRoom's layout): shown while the panel is open.</summary>
+    void MSG_XG_USERDETAIL_ACK(Message msg)
+    {
+        if (!gameObject.activeInHierarchy) return;
+        msg.Clear();
+        int result = 0, n = 0, charm = 0;
+        string str = string.Empty, nick = string.Empty;
+        byte by = 0;
+        ushort level = 0, w = 0;
+        msg.Pop(ref result);
+        if (result != 0) return;
+        msg.Pop(ref n).Pop(ref str).Pop(ref nick).Pop(ref by).Pop(ref by).Pop(ref by).Pop(ref n);
+        for (int i = 0; i < 5; i++) msg.Pop(ref str);
+        msg.Pop(ref by).Pop(ref level);
+        for (int i = 0; i < 8; i++) msg.Pop(ref n);
+        msg.Pop(ref by).Pop(ref str);
+        for (int i = 0; i < 6; i++) msg.Pop(ref w);
+        msg.Pop(ref n).Pop(ref n).Pop(ref by);
+        for (int i = 0; i < 6; i++) msg.Pop(ref n);
+        msg.Pop(ref n);
+        int count = n;
+        for (int i = 0; i < count; i++) msg.Pop(ref n).Pop(ref n);
+        msg.Pop(ref by).Pop(ref by).Pop(ref by).Pop(ref w).Pop(ref w).Pop(ref charm);
+        UserMgr.getInstance.PlayerInfoName = nick;
+        if (LabelNick != null) LabelNick.text = nick;
+        if (LabelLevel != null) LabelLevel.text = "Lv." + level;
+        if (LabelCharm != null) LabelCharm.text = charm.ToString();
+    }
+
+    /// <summary>The flower button: the backpack is asked for, whose answer opens PlayerList's flower bag.</summary>
+    void OnFlowerClick()
+    {
+        Singleton<BackpackManager>.instance.OnHoWardrobeItemReq();
     }
 }

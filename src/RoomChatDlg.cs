@@ -71,13 +71,14 @@ public class RoomChatDlg : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends the typed text to the room (1000/7) and clears the box; the room echoes it back to everyone.
+    /// Sends the typed text through the word filter to the room (1000/7) and clears the box; the room echoes it back
+    /// to everyone.
     /// </summary>
     public void SendPublicChatContent(UIInput input)
     {
         if (input == null || string.IsNullOrEmpty(input.text) || input.text.Trim().Length == 0)
             return;
-        Singleton<ClientSocket>.instance.SendMessage(1000, (int)RM_BASE.RM_CHATT_REQ, input.text);
+        Singleton<ClientSocket>.instance.SendMessage(1000, (int)RM_BASE.RM_CHATT_REQ, UserMgr.getInstance.filterProcess(input.text));
         input.text = string.Empty;
     }
 

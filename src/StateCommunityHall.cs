@@ -15,6 +15,7 @@ public class StateCommunityHall : EventBehaviour
     public ResourceLoad ItemTipsIcon;
     public UILabel ItemTipsName;
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
+    public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
 
     void Awake()
     {
@@ -93,9 +94,39 @@ public class StateCommunityHall : EventBehaviour
         if (PanelInfo != null) PanelInfo.updataSelfIcon();
     }
 
+    /// <summary>Opens the daily tasks (DailyTaskManager): the list is asked for anew.</summary>
+    void OpenDailyTask()
+    {
+        Singleton<DailyTaskManager>.instance.Clear();
+        Singleton<DailyTaskManager>.instance.OnDailyTaskGetListReq();
+    }
+
+    /// <summary>DAILY_TASK_GET_LIST_ACK: one line a task; the first (completed ones sort first) is the one to claim.</summary>
+    void MSG_DAILY_TASK_GET_LIST_ACK(Message msg)
+    {
+        DailyTaskManager daily = Singleton<DailyTaskManager>.instance;
+        if (daily.OnDailyTaskGetListAck(msg) != 0) return;
+        string text = string.Empty;
+        foreach (int id in daily.dailyTaskIDs) text += daily[id].condition + " " + daily[id].state + "\n";
+        if (DailyTaskList != null) DailyTaskList.text = text.TrimEnd('\n');
+        if (daily.dailyTaskIDs.Count > 0) daily.selectedTaskID = daily.dailyTaskIDs[0];
+    }
+
+    void GetDailyTaskReward()
+    {
+        Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardReq();
+    }
+
+    /// <summary>DAILY_TASK_GET_REWARD_ACK: a claimed task leaves the list, which is asked for again.</summary>
+    void MSG_DAILY_TASK_GET_REWARD_ACK(Message msg)
+    {
+        if (Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardAck(msg) == 0) OpenDailyTask();
+    }
+
     // The hub's ways to the other screens, each through the loading scene like every screen change.
     void GoToStateLobby() { Preload.PreloadScene(State.StateLobby); }
     void GoToStateRank() { Preload.PreloadScene(State.StateRank); }
     void GoToStateTalent() { Preload.PreloadScene(State.StateTalent); }
     void GoToStateAchievement() { Preload.PreloadScene(State.StateAchievement); }
+    void GoToStateRift() { Preload.PreloadScene(State.StateRift); }
 }

@@ -272,4 +272,24 @@ public partial class StateRoom : EventBehaviour
         CloseSongPanel();
     }
     #endregion
+
+    /// <summary>
+    /// RM_OUTOF_ACK for Back (GoToStateLobby): out of the room, to the lobby; refused, a notice (as StateGame's).
+    /// </summary>
+    void MSG_OUTOF_ACK(Message msg)
+    {
+        msg.Clear();
+        int nRes = 0;
+        msg.Pop(ref nRes);
+        if (nRes == 0)
+        {
+            ModelLocator.getInstance.PreState = State.StateRoom;
+            Preload.PreloadScene(State.StateLobby);
+        }
+        else
+        {
+            PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_72],
+                    new Vector3(0, 90, -250), PanelNotice.transform.parent.gameObject, 0, 0);
+        }
+    }
 }

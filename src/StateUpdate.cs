@@ -168,6 +168,10 @@ public class StateUpdate : EventBehaviour
             case "Checkmonth": Singleton<CheckmonthManger>.instance.streamReader = bytes; break;
             case "DailyTask": Singleton<DailyTaskManager>.instance.streamReader = bytes; break;
             case "Achieve": Singleton<AchieveInformationManager>.instance.streamReader = bytes; break;
+            case "Global": Singleton<GlobalManager>.instance.streamReader = UserMgr.getInstance.globalTxt = bytes; break;
+            case "Compose": Singleton<ComposeInformationManager>.instance.streamReader = bytes; break;
+            case "DanceList": Singleton<DanceListManager>.instance.streamReader = bytes; Singleton<DanceListManager>.instance.processData(); break;
+            case "DancePath": Singleton<DancePathManager>.instance.streamReader = bytes; Singleton<DancePathManager>.instance.processData(); break;
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
@@ -10,17 +9,14 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 26-34 and 81-96 (activities, local data, shared UI): the rules the jobs rest on through the game's own code,
-// and the activity replies of the game-server stand-in (stubs/GameServer, started as a process) as the client pops them.
+// Jobs 26-34 and 81-96 (activities, local data, shared UI) through the game's own code, the hub and its screens loaded
+// from their descriptions against the game-server stand-in (stubs/GameServer, started as a process).
 [Collection("engine")]
 public class ActivityTests
 {
     static readonly BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-    static string DataFile(string name)
-    {
-        return Path.Combine(TestRepo.Root, "src", "Data", name);
-    }
+    static string DataFile(string name) { return Path.Combine(TestRepo.Root, "src", "Data", name); }
 
     // Job 32: level from exp follows the 80-level table; past its end there is no level.
     [Fact]
@@ -92,72 +88,6 @@ public class ActivityTests
         Assert.Equal("pw1", u.Password);
     }
 
-    // Jobs 81-90 on the server side: today's check-in, the seven-day gift, tasks, achievements, ranking and guide
-    // replies, popped as CheckMonthDlg, SevenGiftDlg, StateTask, StateTalent and the guide handlers pop them.
-    [Fact]
-    public void ActivityRepliesFollowTheServersDateAndState()
-    {
-        using (var s = new Server())
-        {
-            Message m = s.Ask(5028);
-            int y = 0, mo = 0, d = 0; byte vip = 0, status = 9;
-            m.Pop(ref y).Pop(ref mo).Pop(ref d).Pop(ref vip).Pop(ref status);
-            Assert.Equal(DateTime.Now.Date, new DateTime(y, mo, d));
-            Assert.Equal(0, status);
-            Assert.Equal(0, s.AskInt(5030, y, mo, d));          // checked in
-            Assert.Equal(1, s.AskInt(5030, y, mo, d));          // once a day
-            Assert.Equal(1, s.AskInt(5030, y, mo, d - 1 == 0 ? 28 : d - 1));   // only today
-            s.Ask(5028).Pop(ref y).Pop(ref mo).Pop(ref d).Pop(ref vip).Pop(ref status);
-            Assert.Equal(1, status);
-
-            Assert.Equal(0, s.AskInt(5008, 1));                 // day 1 is today
-            Assert.Equal(1, s.AskInt(5008, 1));
-            Assert.Equal(2, s.AskInt(5008, 2));                 // day 2 has not come
-            Assert.Equal(1, s.AskInt(5012));                    // not all seven signed
-
-            Message tasks = s.Ask(4000);
-            byte n = 0; int id = 0, progress = 0; byte state = 9;
-            tasks.Pop(ref n).Pop(ref id).Pop(ref progress).Pop(ref state);
-            Assert.Equal(3, n);
-            Assert.Equal(2001, id);
-            Assert.Equal(0, state);
-            byte res = 9;
-            s.Ask(4002, 2001).Pop(ref id).Pop(ref res);
-            Assert.Equal(0, res);
-            s.Ask(4004, 2001).Pop(ref id).Pop(ref res);
-            Assert.Equal(0, res);                               // a "login" task is done once accepted
-            s.Ask(4002, 2003).Pop(ref id).Pop(ref res);
-            Assert.Equal(2, res);                               // level 10 needed
-
-            Assert.Equal(0, s.AskInt(4010, 102));               // daily "check in" is done
-            Assert.Equal(2, s.AskInt(4010, 102));
-            Assert.Equal(0, s.AskInt(4302, 1));                 // achievement "check in once"
-            Assert.Equal(1, s.AskInt(4302, 2));                 // seven days not signed
-
-            Message talent = s.Ask(2024);
-            int r = 9; string first = string.Empty, second = string.Empty; byte len = 0; int rank = 0;
-            talent.Pop(ref r).Pop(ref first).Pop(ref len).Pop(ref rank).Pop(ref second);
-            Assert.Equal(new[] { "alice", "bob" }, new[] { first, second });
-
-            byte flag = 0; int ok = 9;
-            s.Ask(798, 24).Pop(ref flag).Pop(ref ok);
-            Assert.Equal(new object[] { (byte)24, 0 }, new object[] { flag, ok });
-        }
-    }
-
-    // Job 86: a ranking is paged by 10 from the accounts, best first, the last page index sent as maxPage.
-    [Fact]
-    public void RankingPagesComeFromTheAccounts()
-    {
-        using (var s = new Server(12))
-        {
-            int page = 0, max = 0, count = 0, rank = 0;
-            string nick = string.Empty;
-            s.Ask(2000, 1).Pop(ref page).Pop(ref max).Pop(ref count).Pop(ref rank).Pop(ref nick);
-            Assert.Equal(new[] { 1, 1, 4, 11 }, new[] { page, max, count, rank });
-        }
-    }
-
     static void Run(double seconds)
     {
         for (int i = 0; i < seconds * 30; i++) { Thread.Sleep(10); Host.Frame(1 / 30f); }
@@ -178,7 +108,7 @@ public class ActivityTests
         }
         TestRepo.FreshInstall();
         Host.Reset();
-        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", Any).GetValue(AssetManager<GameObject>.instance)).Clear();
+        Assets().Clear();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         UnityEngine.Object.DontDestroyOnLoad(new GameObject("AssetUpdate").AddComponent<AssetUpdate>().gameObject);
         Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
@@ -196,6 +126,24 @@ public class ActivityTests
         Run(0.5);
         Application.LoadLevel("StateCommunityHall");
         Run(1);
+    }
+
+    // Job 86: a ranking tab asks for its first page, and the list asks for the next itself while pages are left (14
+    // accounts: two pages of 10), the rows best first.
+    [Fact]
+    public void RankingTabPagesThroughTheAccounts()
+    {
+        using (var s = new Server(12))
+        {
+            EnterHub(s);
+            Application.LoadLevel("StateRank");
+            Run(0.5);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm"));
+            Run(1);
+            RankManager ranks = RankManager.instance;
+            Assert.Equal(new[] { 1, 1, 14 }, new[] { ranks.curPage, ranks.maxPage, ranks.nicknames.Count });
+            Assert.Equal(new[] { "alice", "p9" }, new[] { ranks.nicknames[0], ranks.nicknames[13] });
+        }
     }
 
     // Job 81: the check-in dialog marks the days before today signed and today open; signing today shows today's
@@ -235,7 +183,7 @@ public class ActivityTests
     }
 
     // Jobs 82 and 83: day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
-    // are open; the daily task "sign the gift" is then completed, and claiming it gives its gold once.
+    // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once.
     [Fact]
     public void SevenDayGiftSignCompletesTheDailyTask()
     {
@@ -253,24 +201,26 @@ public class ActivityTests
             Assert.NotEqual((int)SevenGiftState.SevenGiftState_Signed, gifts.allGiftState);
 
             DailyTaskManager daily = Singleton<DailyTaskManager>.instance;
-            daily.Clear();
-            daily.OnDailyTaskGetListReq();
-            Assert.Equal(0, daily.OnDailyTaskGetListAck(Reply(4009)));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnDailyTask"));
+            Run(0.5);
             Assert.Equal(DailyTaskManager.TaskState.Completed, daily[103].state);
             Assert.Equal(DailyTaskManager.TaskState.InProgress, daily[102].state);   // not checked in yet
+            Assert.Equal(101, daily.selectedTaskID);                                 // completed ones first
             int gold = UserMgr.getInstance.GCash;
-            daily.selectedTaskID = 103;
+            UICamera.Tap(Find("PanelDailyTask/ButtonGetReward"));
+            Run(0.5);
+            Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
+            Assert.Equal(new List<int> { 103, 102 }, daily.dailyTaskIDs);          // the list is asked for anew
+            daily.selectedTaskID = 101;
             daily.OnDailyTaskGetRewardReq();
-            Assert.Equal(0, daily.OnDailyTaskGetRewardAck(Reply(4011)));
-            Assert.Equal(gold + 200, UserMgr.getInstance.GCash);
-            Assert.DoesNotContain(103, daily.dailyTaskIDs);
-            daily.OnDailyTaskGetRewardReq();
-            Assert.Equal(2, daily.OnDailyTaskGetRewardAck(Reply(4011)));           // received already
+            int res = 9;
+            Reply(4011).Clear().Pop(ref res);
+            Assert.Equal(2, res);                                                  // received already
         }
     }
 
-    // Jobs 84 and 92: the hub's task list shows the table's open tasks; the login task is accepted, done at once, and its
-    // reward claimed, which pops the new-feature notice (it opens achievements), after which the list no longer has it.
+    // Jobs 84 and 92: the hub's task list shows the main line's current task; the login task is accepted, done at once,
+    // and its reward claimed, which pops the new-feature notice (it opens achievements); the list then shows the next.
     [Fact]
     public void MainTaskIsAcceptedAndClaimedFromTheHubList()
     {
@@ -280,7 +230,7 @@ public class ActivityTests
             EnterHub(s);
             GameObject panel = Find("PanelTask");
             FieldInfo ids = typeof(StateTask).GetField("_taskID", Any);
-            Assert.Equal(new List<int> { 2001, 2002, 2003 }, ids.GetValue(panel.GetComponent<StateTask>()));
+            Assert.Equal(new List<int> { 2001 }, ids.GetValue(panel.GetComponent<StateTask>()));
             UICamera.Tap(Find("PanelTask/ButtonGet"));
             Run(0.5);
             Assert.Equal(2001, TaskMgr.getInstance.nTaskID);
@@ -290,7 +240,7 @@ public class ActivityTests
             panel.SetActive(false);
             panel.SetActive(true);                               // opened again: the list is asked for anew
             Run(0.5);
-            Assert.Equal(new List<int> { 2002, 2003 }, ids.GetValue(panel.GetComponent<StateTask>()));
+            Assert.Equal(new List<int> { 2002 }, ids.GetValue(panel.GetComponent<StateTask>()));
         }
     }
 
@@ -485,76 +435,121 @@ public class ActivityTests
         Assert.Contains(lines, l => l.sayText == "line 21");
     }
 
+    // Job 89: the room menu's counters from ML_MAILSTATE_ACK: 3 mails read "3" on a small ball, 12 open daily tasks
+    // "12" on a wide one (scale 37), and the total ball "15".
+    [Fact]
+    public void UnreadCountersShowOnTheRoomMenu()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            Application.LoadLevel("StateRoom");
+            Run(1);
+            StateRoom room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>();
+            room.SendMessage("MSG_ML_MAILSTATE_ACK", new Message(1800, 13).Push(0).Push(3).Push(0).Push((byte)0).Push(0)
+                .Push((byte)0).Push((byte)0).Push(12).PushEnd(false));
+            Assert.Equal(new[] { "3", "12", "15" }, new[] { room.MailCount.text, room.DailyTaskCount.text, room.UnreadCount.text });
+            Assert.Equal(new[] { 25f, 37f, 37f }, new[] { room.RedBallMail.transform.localScale.x,
+                room.RedBallDailyTask.transform.localScale.x, room.RedBall.transform.localScale.x });
+        }
+    }
+
+    // Job 91: "comment now" on the hub's store-rating prompt asks for the reward, which the server gives once.
+    [Fact]
+    public void StoreRatingRewardIsGivenOnce()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnComment"));
+            Run(0.2);
+            foreach (int given in new[] { 1, 0 })
+            {
+                Msg.message = null;
+                UICamera.Tap(Find("PanelComment/ButtonNow"));
+                int flag = 9;
+                Reply(1331).Clear().Pop(ref flag);
+                Assert.Equal(given, flag);
+            }
+        }
+    }
+
+    static System.Collections.IDictionary Assets()
+    {
+        return (System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", Any)
+            .GetValue(AssetManager<GameObject>.instance);
+    }
+
+    // Job 94: the avatar's attachment points, as Character broadcasts a build, each ask for the bundle of the item worn
+    // there (AvatarPart/Prefabs/<code>); an empty point asks for nothing and only counts itself done.
+    [Fact]
+    public void AvatarPointsAskForTheWornItems()
+    {
+        Host.Reset();
+        Assets().Clear();
+        Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
+        GameObject player = new GameObject("Player");
+        player.AddComponent<AllBones>();
+        foreach (PlayerPart part in new[] { PlayerPart.Coat, PlayerPart.Pants })
+        {
+            Attachment a = new GameObject(part.ToString()).AddComponent<Attachment>();
+            a.transform.parent = player.transform;
+            a.resourcePath = "AvatarPart/Prefabs";
+            a.root = player;
+            a.attachmentField = a.gameObject.AddComponent<AvatarPartField>();
+            ((AvatarPartField)a.attachmentField).part = part;
+        }
+        var field = new PlayerField { parts = new int[21] };
+        field.parts[(int)PlayerPart.Coat] = 100027;
+        player.BroadcastMessage("Attach", field);
+        Assert.Equal(new[] { "100027+100027" }, new List<string>((IEnumerable<string>)Assets().Keys));
+        Assert.Equal("AvatarPart/Prefabs", AssetManager<GameObject>.instance.folder);
+        Assert.Equal(1, field.parts[20]);
+    }
+
+    // Job 95: an item icon is the item table's icon bundle under Avatar2D/ (the icon name before "_"); an item sharing
+    // the shown icon loads nothing new, and clearing the name restores the cell's scale.
+    [Fact]
+    public void ItemIconLoadsTheTablesIconBundle()
+    {
+        Host.Reset();
+        Assets().Clear();
+        Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
+        ResourceLoad icon = new GameObject("Icon").AddComponent<ResourceLoad>();
+        icon.basePath = "Avatar2D/";
+        icon.resourceName = "100002";
+        Assert.Equal("100001", icon.resourceName);
+        Assert.Equal(0.828125f, icon.transform.localScale.x);
+        icon.resourceName = "100001";
+        Assert.Equal(new[] { "Avatar2D/100001+100001" }, new List<string>((IEnumerable<string>)Assets().Keys));
+        icon.resourceName = "";
+        Assert.Equal(1f, icon.transform.localScale.x, 4);
+    }
+
     static byte[] DataTests_Pack(string name)
     {
         return (byte[])typeof(DataTests).GetMethod("Pack", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { name });
     }
 
-    /// <summary>The game-server stand-in as a process, logged in as alice over a bare socket.</summary>
+    /// <summary>The game-server stand-in as a process (alice, bob and extra accounts), up once its port answers.</summary>
     sealed class Server : IDisposable
     {
         readonly Process p;
-        readonly TcpClient c;
-        readonly NetworkStream s;
-        byte counter;
-        public readonly int Port;
-
-        static string ServerExe() { return TestRepo.ServerExe; }
-
-        static int FreePort() { return TestRepo.FreePort(); }
+        public readonly int Port = TestRepo.FreePort();
 
         public Server(int extraAccounts = 0)
         {
-            int port = Port = FreePort(), http = FreePort();
-            var args = new StringBuilder("\"" + ServerExe() + "\" --tcp-port " + port + " --http-port " + http + " --alive-seconds 600"
-                + " --data \"" + DataFile("") + "\" --account alice:a1 --account bob:b2");
+            var args = new StringBuilder("\"" + TestRepo.ServerExe + "\" --tcp-port " + Port + " --http-port " + TestRepo.FreePort()
+                + " --alive-seconds 600 --data \"" + DataFile("") + "\" --account alice:a1 --account bob:b2");
             for (int i = 0; i < extraAccounts; i++) args.Append(" --account p" + i + ":x");
             p = Process.Start(new ProcessStartInfo("mono", args.ToString()) { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; ; i++)
             {
-                try { c = new TcpClient("127.0.0.1", port); break; }
+                try { new TcpClient("127.0.0.1", Port).Close(); break; }
                 catch (SocketException) { if (i > 100) throw; Thread.Sleep(50); }
             }
-            s = c.GetStream();
-            s.ReadTimeout = 5000;
-            Send(602, "alice", "a1", 2, 5, "app", "alice", "dev");
-            Wait(612);
         }
 
-        void Send(int protocol, params object[] fields)
-        {
-            Message m = new Message(protocol, 0);
-            foreach (object f in fields) m.Push(f);
-            m.PushEnd(false);
-            byte[] b = (byte[])m.message.Clone();
-            b[b.Length - 1] = counter++;
-            s.Write(b, 0, b.Length);
-        }
-
-        Message Wait(int protocol)
-        {
-            while (true)
-            {
-                byte[] head = Read(4);
-                byte[] rest = Read(BitConverter.ToInt32(head, 0) - 4);
-                if (BitConverter.ToInt32(rest, 0) == protocol) return new Message(rest.Length + 4, rest).Clear();
-            }
-        }
-
-        byte[] Read(int n)
-        {
-            var b = new byte[n];
-            for (int got = 0; got < n;) got += s.Read(b, got, n - got);
-            return b;
-        }
-
-        public Message Ask(int protocol, params object[] fields) { Send(protocol, fields); return Wait(protocol + 1); }
-        public int AskInt(int protocol, params object[] fields) { int v = -1; Ask(protocol, fields).Pop(ref v); return v; }
-
-        public void Dispose()
-        {
-            c.Close();
-            if (!p.HasExited) p.Kill();
-        }
+        public void Dispose() { if (!p.HasExited) p.Kill(); }
     }
 }

@@ -112,6 +112,20 @@ public class DanceTests
         Assert.Equal(1, Judge(hub, mode, 1.55f, 3, 3)["combo"].ToInt());
     }
 
+    // A judged note's total (unitScore) is its base plus the combo table's score for the combo reached: ten perfects
+    // in a row reach the 10 step (+5).
+    [Fact]
+    public void UnitScoreAddsTheComboStepScore()
+    {
+        Singleton<ComboScoreManager>.instance.streamReader = DataTests.Pack("ComboScore.tsv"); // combo 10 earns 5
+        DanceControl hub = NewHub();
+        JudgeProbe mode = NewMode(hub);
+        JsonData r = null;
+        for (int i = 0; i < 10; i++) r = Judge(hub, mode, 1.55f, 3, 3);
+        Assert.Equal(10, r["combo"].ToInt());
+        Assert.Equal(305, r["unitScore"].ToInt());
+    }
+
     // A frame as the game server sends it: i32 length, i32 protocol, fields, trailing counter byte.
     static Message Frame(int protocol, params object[] fields)
     {

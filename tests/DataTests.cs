@@ -14,7 +14,7 @@ public class DataTests
 
     // A .tsv table (header "name:type", tab-separated rows) in the BytesReader stream form:
     // int32 rows, int32 columns, one type byte a column, then the rows.
-    static byte[] Pack(string name)
+    internal static byte[] Pack(string name)
     {
         string[] types = { "string", "int8", "uint8", "int16", "uint16", "int32", "uint32", "float" };
         List<string> lines = new List<string>(File.ReadAllText(DataFile(name), Encoding.UTF8).Replace("\r\n", "\n").Split('\n'));

@@ -59,7 +59,7 @@ public class EconomyTests : IDisposable
     }
 
     // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
-    void EnterHub()
+    void EnterHub(string serverArgs = "")
     {
         string gameData = Path.Combine(Path.GetTempPath(), "economy-" + Path.GetRandomFileName());
         Environment.SetEnvironmentVariable("GAME_DATA", gameData);
@@ -75,7 +75,7 @@ public class EconomyTests : IDisposable
         int httpPort = FreePort();
         server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
             + " --save-dir \"" + Path.Combine(gameData, "SaveDir") + "\" --patchlist \"" + Path.Combine(gameData, "persistent")
-            + "\" --alive-seconds 600 --new-diamond 500 --account carol:c1 --data \"" + Path.Combine(TestRepo.Root, "src", "Data") + "\"")
+            + "\" --alive-seconds 600 --new-diamond 500 --account carol:c1 --data \"" + Path.Combine(TestRepo.Root, "src", "Data") + "\" " + serverArgs)
             { UseShellExecute = false, RedirectStandardOutput = true });
         server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
         server.BeginOutputReadLine();
@@ -101,8 +101,6 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(Change + "BtnOK"));
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
-        // the hub's notice panel (the toasts' parent) starts inactive, so its Awake has not set the instance
-        NoticeDlg.instance = GameObject.Find("UI Root (2D)/Camera/Anchor").transform.Find("PanelNotice").GetComponent<NoticeDlg>();
     }
 
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
@@ -247,18 +245,20 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
 
-    // Jobs 66 and 67: the backpack asks the server for the wardrobe (1902): the coupons in it become the cart's
-    // DeductionInformations; the coat is equipped (1904) and star-forced with star stones (1910): one star more.
+    // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
+    // in it become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it
+    // (1904); it is star-forced with star stones (1910): one star more.
     [Fact]
     public void BackpackItemIsEquippedAndStarForced()
     {
         EnterHub();
-        GameObject cabinet = Open("PanelCabinet");
-        cabinet.GetComponent<CabinetDlg>().OnStart(true);
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
         Run(1);
         Assert.Equal(15, UserMgr.getInstance.DeductionInformations[900006]);
-        Assert.NotNull(Singleton<BackpackManager>.instance[110001]);
-        Singleton<BackpackManager>.instance.OnHoDblClickReq(110001);
+        GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
+        GameObject coat = GameObject.Find(Econ + "PanelCabinet/Items/ItemCabinet : " + items.intContents.IndexOf(110001));
+        UICamera.Tap(coat);
+        UICamera.Tap(coat);
         Run(0.5);
         Assert.Contains("(carol) 110001 equipped", log.ToString());
         GameObject force = Open("PanelStarForce");
@@ -314,6 +314,124 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
         Assert.Contains("EXCHANGE_DIALOG_REWARD_TIP2", Toast());
+    }
+
+    // Job 78: the room's first-recharge pack: never paid, so the server's 820 says state 0: the recharge button shows,
+    // the receive button stays hidden, and the prize (kept for ever) is named with FIRST_PAY_ACK_TIP1.
+    [Fact]
+    public void FirstPayPackOnTheRoomScreenNeedsAPayment()
+    {
+        EnterHub();
+        Singleton<ClientSocket>.instance.SendMessage(700, 4, "Carol's room", string.Empty, 0);
+        Run(0.3);
+        Singleton<ClientSocket>.instance.SendMessage(1000, 0, (byte)1);
+        Singleton<ClientSocket>.instance.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom" && GameObject.Find(R) != null, 15));
+        Run(1);
+        StateRoom room = GameObject.Find(R).GetComponent<StateRoom>();
+        UICamera.Tap(GameObject.Find(R + "/ButtonFirstPay"));
+        Run(1);
+        Assert.True(room.PanelFirst.activeSelf);
+        Assert.True(room.FirstPayChongzhi.activeSelf);
+        Assert.False(room.FirstPayLingqu.activeSelf);
+        Assert.Equal(0, UserMgr.getInstance.byFirstPayState);
+        Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
+    }
+
+    // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts
+    // the PlatformListener's polling (5064); the server never confirms a payment, so each answer is "not paid"
+    // (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
+    [Fact]
+    public void RechargeIsPolledButNeverConfirmed()
+    {
+        EnterHub();
+        int diamonds = UserMgr.getInstance.MCash;
+        Func<int> polls = () => { lock (log) return log.ToString().Split('\n').Count(l => l.Contains("<- 5064")); };
+        int before = polls();
+        Singleton<ClientSocket>.instance.SendMessage(700, 137, (byte)1, "order-1");
+        Run(1);
+        Assert.Contains("-> 838", log.ToString());
+        Assert.Equal(before + 1, polls());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.RCHG_RES_1], Toast());
+        Assert.True(Until(() => polls() == before + 2, 8));
+        Assert.Equal(diamonds, UserMgr.getInstance.MCash);
+    }
+
+    // Job 80: a "pay for me" bill arrives as mail (flag 2); reading it and pressing OK pays it (1506): PAYBILL_ACK_TIP2
+    // and the price leaves carol's diamonds; a second OK is refused as already paid (TIP4).
+    [Fact]
+    public void BillFromTheMailIsPaidOnce()
+    {
+        EnterHub("--new-bills bob:4");
+        Open("PanelEnergy");    // the economy part of carol's account is set up, with the bill
+        const string C = "UI Root (2D)/Camera/Anchor - Center/";
+        UICamera.Tap(GameObject.Find(C + "ButtonMail"));
+        Run(1);
+        UICamera.Tap(GameObject.Find(C + "PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
+        Run(1);
+        UICamera.Tap(GameObject.Find(C + "PanelMailRead/ButtonOK"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP2], Toast());
+        Assert.Contains("(carol) paid bill 1: 120 diamonds, 380 left", log.ToString());
+        UICamera.Tap(GameObject.Find(C + "PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
+        Run(1);
+        UICamera.Tap(GameObject.Find(C + "PanelMailRead/ButtonOK"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
+    }
+
+    // Job 68: the compose screen asks for its products (5036); claiming before the conditions are done is refused
+    // (COMPOSE_ERR_02); completing all of them after the notice's OK (5068) costs the table's price and marks the
+    // product completed; then the reward is given (COMPOSE_DES_00) and the product is received.
+    [Fact]
+    public void ComposeRewardAfterCompletingAllConditions()
+    {
+        EnterHub();
+        Preload.PreloadScene(State.StateCompose);
+        Assert.True(Until(() => Application.loadedLevelName == "StateCompose", 15));
+        Run(1.5);
+        const string C = "UI Root (2D)/Camera/Anchor - Center/StateCompose/";
+        ComposeManager compose = Singleton<ComposeManager>.instance;
+        Assert.Equal(ComposeManager.ComposeState.InProgress, compose[1].state);
+        UICamera.Tap(GameObject.Find(C + "ButtonReward"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.COMPOSE_ERR_02], Toast());
+        int diamonds = UserMgr.getInstance.MCash;
+        UICamera.Tap(GameObject.Find(C + "ButtonCompleteAll"));
+        Run(0.3);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Equal(ComposeManager.ComposeState.Completed, compose[1].state);
+        Assert.Equal(diamonds - 60, UserMgr.getInstance.MCash);
+        UICamera.Tap(GameObject.Find(C + "ButtonReward"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.COMPOSE_DES_00], Toast());
+        Assert.Equal(ComposeManager.ComposeState.Received, compose[1].state);
+    }
+
+    // Job 69: the garden shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot slot
+    // (800000); tapping it asks through the notice with the Global table's price; OK buys the pot (759): the diamonds
+    // go down by that price and a fourth empty pot appears before the buy-pot slot.
+    [Fact]
+    public void GardenPotIsBoughtThroughTheNotice()
+    {
+        EnterHub();
+        Preload.PreloadScene(State.StateGarden);
+        Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
+        Run(1.5);
+        StateGarden garden = GameObject.Find("UI Root (2D)").GetComponent<StateGarden>();
+        Assert.Equal(new List<int> { 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+        GameObject pot = garden.backpackContents.transform.Cast<Transform>().First(c => c.name.EndsWith(": 3")).Find("Pot").gameObject;
+        garden.SendMessage("OpenSeedDlg", pot);     // the pot's tap
+        Assert.True(garden.PanelNotice.activeSelf);
+        Assert.Contains("50", garden.NoticeText.text);
+        int diamonds = UserMgr.getInstance.MCash;
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
+        Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
     }
 
     // ---- shopping-cart rules (job 65) ----

@@ -54,6 +54,10 @@ public class RoomTests : IDisposable
             | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
         Host.SceneDir = Path.Combine(Src, "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        ModelLocator.getInstance.MyCreateRoom = false;
+        UserMgr.getInstance.byMusicLev = 0;
+        Singleton<ClientSocket>.instance.waitingClose = false;   // a round the last test left (DanceMode sets it)
+        Singleton<RiftManager>.instance.Clear();
         // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
         typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
@@ -238,7 +242,8 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
         Assert.Equal(8, hub.GetDanceData("songStartTime").ToInt());
         Assert.Equal(0, hub.GetDanceData("slots")[UserMgr.getInstance.UserName].ToInt());
-        hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3}");
+        hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3,\"baseScore\":450,\"unitScore\":450,"
+            + "\"PasName\":\"turn_a\",\"UserName\":\"" + UserMgr.getInstance.UserName + "\"}");
         Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 300, 5));
     }
 
@@ -272,6 +277,56 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Mission/ButtonPK"));
         Assert.True(Until(() => ModelLocator.getInstance.CurState == State.StateRiftGame, 5));
         Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
+    }
+
+    // Job 44: the club round (the song's mode 2, as the song panel's mode picker sends it, leads to StateClubGame): my
+    // judgement goes out as 1318 with the note's own score and my total comes back (1319); I choose a partner (1320) and
+    // approve her (1322): she had chosen me, so the ack accepts and the pair goes into club_group.
+    [Fact]
+    public void ClubRoundScoresAndPairsAnApprovedChoice()
+    {
+        StateRoom room = EnterRoom();
+        Client.SendMessage(1200, 0, 101, (byte)2, (byte)0, (byte)96);
+        Assert.True(Until(() => UserMgr.getInstance.byMusicLev == 2, 5));
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateClubGame", 15));
+        DanceControl hub = EventControl<DanceControl, int>.instance;
+        Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
+        string me = UserMgr.getInstance.UserName;
+        hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3,\"baseScore\":450,\"unitScore\":450,"
+            + "\"PasName\":\"turn_a\",\"UserName\":\"" + me + "\"}");
+        Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 450, 5));
+        bool? accepted = null;
+        hub.AddEventHanlder(ClubEvent.ApproveResult, a => accepted = MyJSON.JsonMapper.ToObject((string)a[0])["success"].ToBoolean());
+        hub.TriggerEvent(ClubEvent.ChooseRequest, "{\"roleName\":\"" + me + "\"}");
+        Run(0.5);
+        hub.TriggerEvent(ClubEvent.ApproveRequest, "{\"roleName\":\"" + me + "\"}");
+        Assert.True(Until(() => accepted != null, 5));
+        Assert.True(accepted.Value);
+        Assert.Equal(0, hub.GetDanceData("club_group")[0][1].ToInt());
+    }
+
+    // Job 46: a lost mission (12004 below the passing score) leaves it to be fought again with a resurrection; after
+    // three resurrections (30 gold each) and losses none is left, and the map's PK refuses with RIFT_PK_01.
+    [Fact]
+    public void RiftPKWithNoResurrectionLeftIsRefused()
+    {
+        LogIn();
+        Client.SendMessage(12000, 4, 0);
+        for (int i = 0; i < 3; i++)
+        {
+            Client.SendMessage(12000, 0);
+            Client.SendMessage(12000, 4, 0);
+        }
+        Run(0.5);
+        Preload.PreloadScene(State.StateRift);
+        Assert.True(Until(() => Application.loadedLevelName == "StateRift" && Singleton<RiftManager>.instance.misson != null, 15));
+        Assert.Equal(0, Singleton<RiftManager>.instance.resurrectTimes);
+        Run(0.5);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ChapterRoot/Node0"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Mission/ButtonPK"));
+        Assert.Equal(Lang(LanguageKey.RIFT_PK_01), NoticeDlg.instance.text.text);
+        Assert.NotEqual(State.StateRiftGame, ModelLocator.getInstance.CurState);
     }
 
     // The lobby (reached as StateTask and AchieveDialog reach it): it asks for the rooms of my channel; Create makes a

@@ -407,4 +407,95 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 1802", ServerLog());
         Assert.Contains("(alice) <- 1812", ServerLog());
     }
+    // Job 53: inviting myself is refused on the spot (LANGUUAGE_KEY_302); inviting bob, online in the list, sends 782
+    // (his nick), which the server answers (783, the outcome type).
+    [Fact]
+    public void RoomInvitationChecksTheInvitee()
+    {
+        EnterHub();
+        Singleton<ClientSocket>.instance.SendMessage(700, 12);   // PLayerListDlg's online list (713) marks bob online
+        Run(1);
+        UserMgr.getInstance.isInvite = true;
+        GameObject list = Find("PlayerList");
+        list.SendMessage("OpenUserInfoDlg", "alice");
+        Run(0.5);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_302), Toast());
+        UserMgr.getInstance.isInvite = true;   // closing the list ended the invitation; the master invites again
+        ModelLocator.getInstance.SetByState(2, 1);   // the room guide done, as the login reply gives it
+        list.SendMessage("OpenUserInfoDlg", "bob");
+        Until(() => ServerLog().Contains("(alice) -> 783"));
+        Assert.Contains("(alice) <- 782 (4 bytes)", ServerLog());
+        Assert.Contains("(alice) -> 783 (4 bytes)", ServerLog());
+    }
+
+    // Job 62 (album): a photo goes up as its picture and its small copy; once both are stored, the picture's name (the
+    // "_s" taken out) goes to the server once (5062 name, 1), which confirms it (5063).
+    [Fact]
+    public void AlbumPhotoIsAnnouncedOnceBothCopiesAreUp()
+    {
+        EnterHub();
+        SocialInfoManager social = Singleton<SocialInfoManager>.instance;
+        byte[] photo = Encoding.ASCII.GetBytes("photo");
+        social.Upload_Request(photo, "SocialDir/10001/Album", "p1.jpg", null, false);
+        Until(() => File.Exists(Path.Combine(saveDir, "SocialDir", "10001", "Album", "p1.jpg")));
+        social.Upload_Request(photo, "SocialDir/10001/Album", "p1_s.jpg", null, false);
+        Until(() => ServerLog().Contains("(alice) -> 5063"));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) <- 5062 \(8 bytes\)").Cast<object>());
+        Assert.Contains("(alice) -> 5063", ServerLog());
+    }
+
+    // Job 56 (counters): 1813 counts the main tasks to accept or claim as 4007 does, and the daily tasks done but not
+    // received (logging in is done at once); receiving that one takes it off the count.
+    [Fact]
+    public void MailStateCountsTasksFromTheState()
+    {
+        bob.Send(4006);
+        int undone = BitConverter.ToInt32(bob.WaitFor(4007), 0);
+        bob.Send(1812);
+        byte[] state = bob.WaitFor(1813);
+        Assert.Equal(Math.Min(undone, 255), state[12]);
+        Assert.Equal(1, BitConverter.ToInt32(state, 19));
+        bob.Send(4010, 101);
+        bob.Send(1812);
+        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(1813), 19));
+    }
+
+    // Job 60 (the panel): PlayerInfo shows the player asked for from the 710 answer (nick, level) and keeps him as
+    // the one its buttons act on.
+    [Fact]
+    public void ProfilePanelShowsTheAnswer()
+    {
+        EnterHub();
+        var info = new GameObject("PanelInfo").AddComponent<PlayerInfo>();
+        info.LabelNick = new GameObject("LabelNick").AddComponent<UILabel>();
+        info.LabelLevel = new GameObject("LabelLevel").AddComponent<UILabel>();
+        info.gameObject.AddComponent<ClientBehaviour>().AddPostEventHandler(700, 10, m => info.SendMessage("MSG_XG_USERDETAIL_ACK", m));
+        info.SendMessage("SendPlayerName", "bob");
+        Singleton<ClientSocket>.instance.SendMessage(700, 9, "bob");
+        Until(() => !string.IsNullOrEmpty(info.LabelLevel.text));
+        Assert.Equal("bob", info.LabelNick.text);
+        Assert.Equal("Lv.1", info.LabelLevel.text);
+        Assert.Equal("bob", UserMgr.getInstance.PlayerInfoName);
+    }
+
+    // Job 61 (the device): "take photo" copies the newest picture of the phone's DCIM folder and reports success to the
+    // PlatformListener; the cut window loads it, and OK uploads those bytes to the file server.
+    [Fact]
+    public void PhotoFromTheGalleryIsLoadedAndUploaded()
+    {
+        byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAEElEQVR4nGMQUDAAIgYUCgAW9QJBFAxP+QAAAABJRU5ErkJggg==");
+        Directory.CreateDirectory(Path.Combine(gameData, "sdcard", "DCIM"));
+        File.WriteAllBytes(Path.Combine(gameData, "sdcard", "DCIM", "IMG_1.png"), png);
+        new GameObject("PlatformListener").AddComponent<PlatformListener>();
+        EnterHub();
+        UICamera.Tap(Find("ButtonMyInfo"));
+        Run(0.2);
+        UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonTakePhoto"));
+        Until(() => PictureModel.singlen().imageStreaming != null);
+        Assert.Equal(png, PictureModel.singlen().imageStreaming);
+        UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonOK"));
+        Until(() => ServerLog().Contains("(alice) -> 5033"));
+        string[] up = Directory.GetFiles(Path.Combine(saveDir, "allIcon"));
+        Assert.Equal(png, File.ReadAllBytes(Assert.Single(up)));
+    }
 }

@@ -126,7 +126,8 @@ namespace GameServer
         // ---- main and story tasks (StateTask) ----
 
         // 4000 TASK_GET_LIST_REQ: -. 4001: u8 n, n x {i32 id, i32 progress, u8 state, u8 isMain(1), i32 0 rewards}
-        //   for every task of the table not yet rewarded.
+        //   The main line is a chain: only its current task (the first of the table not yet rewarded) is listed, so the
+        //   accept / claim buttons StateTask sets from the list's rows are that task's.
         [Handles(4000)]
         static void TaskList(Session s, Reader r)
         {
@@ -136,7 +137,7 @@ namespace GameServer
             {
                 int id = int.Parse(row[0]);
                 byte st = State.TaskState(s.Account, id);
-                if (st < 3) open.Add(new KeyValuePair<int, byte>(id, st));
+                if (st < 3) { open.Add(new KeyValuePair<int, byte>(id, st)); break; }
             }
             var w = new Writer(4001).U8(open.Count);
             foreach (var t in open) w.I32(t.Key).I32(t.Value >= 2 ? 1 : 0).U8(t.Value).U8(1).I32(0);
@@ -260,6 +261,17 @@ namespace GameServer
             byte volume = r.U8(), forbid = r.U8();
             if (!LoggedIn(s, 727)) return;
             s.Send(new Writer(728).I32(0).U8(volume).U8(forbid));
+        }
+
+        // ---- store-rating reward (job 91) ----
+
+        // 1330 GX_APPSTORE_COMMENT_REWARD_REQ (JumpToComment's "comment now"): -. 1331: i32 flag (0 claimed before;
+        //   1 claimed now: CommentReward diamonds given)
+        [Handles(1330)]
+        static void CommentReward(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1330)) return;
+            s.Send(new Writer(1331).I32(State.CommentClaim(s.Account) ? 1 : 0));
         }
 
         // ---- new-player guide ----

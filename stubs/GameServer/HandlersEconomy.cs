@@ -76,7 +76,7 @@ namespace GameServer
             {
                 State.ItemRow row;
                 State.Items.TryGetValue(i.Code, out row);
-                w.U8(row != null ? row.BigType : 0).I32(i.Code).I16(i.Times).U8(0).Str("").Str(row != null ? row.Name : "")
+                w.U8(row != null ? row.SmallType : 0).I32(i.Code).I16(i.Times).U8(0).Str("").Str(row != null ? row.Name : "")
                  .I16(0).U8(i.Equipped ? 1 : 0).I32(i.Quality);
             }
             return w;
@@ -159,7 +159,7 @@ namespace GameServer
 
         // 5036 COMPOSE_REWARD_GET_INFO_REQ: -
         // 5037: i32 oldLevel, i32 newLevel, i32 refreshCost, str refreshTime, i32 n, n x {i32 productId, i32 state
-        //   (1 all conditions done), 6 x i32 progress}
+        //   (ComposeManager.ComposeState: 1 in progress, 2 all conditions done), 6 x i32 progress}
         [Handles(5036)]
         static void ComposeInfo(Session s, Reader r)
         {
@@ -169,7 +169,7 @@ namespace GameServer
                 .I32(a.ComposeProgress.Count);
             for (int p = 0; p < a.ComposeProgress.Count; p++)
             {
-                w.I32(p + 1).I32(a.ComposeProgress[p].All(x => x >= ComposeTarget) ? 1 : 0);
+                w.I32(p + 1).I32(a.ComposeProgress[p].All(x => x >= ComposeTarget) ? 2 : 1);
                 foreach (int x in a.ComposeProgress[p]) w.I32(x);
             }
             s.Send(w);
@@ -357,7 +357,7 @@ namespace GameServer
 
         // ---- card lottery ----
 
-        const int LotteryDrawGold = 100, LotteryRefreshDiamonds = 100;
+        const int LotteryDrawGold = 100, LotteryRefreshDiamonds = 100, LotteryFreeRefreshSeconds = 3600;
 
         static Writer Cards(Writer w, Account a)
         {
@@ -372,20 +372,30 @@ namespace GameServer
         {
             Account a = Me(s);
             if (a == null) return;
-            s.Send(Cards(new Writer(2201).U8(a.LotteryTickets > 0 ? 1 : 0).U8(a.LotteryTickets), a).I32(0));
+            s.Send(Cards(new Writer(2201).U8(a.LotteryTickets > 0 ? 1 : 0).U8(a.LotteryTickets), a).I32(FreeRefreshIn(a)));
         }
 
-        // 2202 LOTTERY_REFRESH_PRIZE_REQ: u8 refreshType -> 2203: i32 result (0; 1 not enough diamonds);
-        //   0 -> u8 mode, i32 diamonds left, u8 ticket mode, 5 cards, i32 startTime
+        // Seconds until the cards may be refreshed for free (the client counts them down and then asks, type 0).
+        static int FreeRefreshIn(Account a)
+        {
+            if (a.LotteryFreeAt == DateTime.MinValue) a.LotteryFreeAt = DateTime.UtcNow.AddSeconds(LotteryFreeRefreshSeconds);
+            return Math.Max(0, (int)Math.Ceiling((a.LotteryFreeAt - DateTime.UtcNow).TotalSeconds));
+        }
+
+        // 2202 LOTTERY_REFRESH_PRIZE_REQ: u8 refreshType (1 paid, 0 the timed free one) -> 2203: i32 result (0; 1 not
+        //   enough diamonds, or a free refresh that is not due yet); 0 -> u8 mode, i32 diamonds left, u8 ticket mode,
+        //   5 cards, i32 seconds until the next free refresh
         [Handles(2202)]
         static void LotteryRefresh(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            if (a.Diamond < LotteryRefreshDiamonds) { s.Send(new Writer(2203).I32(1)); return; }
-            a.Diamond -= LotteryRefreshDiamonds;
+            bool free = r.U8() == 0;
+            if (free ? FreeRefreshIn(a) > 0 : a.Diamond < LotteryRefreshDiamonds) { s.Send(new Writer(2203).I32(1)); return; }
+            if (free) a.LotteryFreeAt = DateTime.UtcNow.AddSeconds(LotteryFreeRefreshSeconds);
+            else a.Diamond -= LotteryRefreshDiamonds;
             State.RollLottery(a);
-            s.Send(Cards(new Writer(2203).I32(0).U8(0).I32(a.Diamond).U8(a.LotteryTickets > 0 ? 1 : 0), a).I32(0));
+            s.Send(Cards(new Writer(2203).I32(0).U8(0).I32(a.Diamond).U8(a.LotteryTickets > 0 ? 1 : 0), a).I32(FreeRefreshIn(a)));
         }
 
         // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 neither a ticket nor the gold);
@@ -735,6 +745,50 @@ namespace GameServer
             bool reached = l != null && a.RechargeTotal >= int.Parse(l[1]);
             var w = new Writer(4817).I32(reached ? 0 : 1);
             if (reached) w.I32(level);
+            s.Send(w);
+        }
+        // ---- recharge tracking, bills ----
+
+        // 837 XG_PAY_FINISH_REQ: u8 channel, str serial, u64 timestamp (a channel's recharge reported finished)
+        // 838 XG_PAY_FINISH_ACK: i32 0, the order is noted; the client then polls 5064, which this stand-in always
+        //   answers "not paid", since it confirms no payment.
+        [Handles(837)]
+        static void PayFinish(Session s, Reader r)
+        {
+            Account a = Me(s);
+            if (a == null) return;
+            r.U8();
+            Program.Log(s.Name + " recharge order " + r.Str() + " noted, never confirmed");
+            s.Send(new Writer(838).I32(0));
+        }
+
+        // 1506 SH_PAYBILL_REQ: i32 mail index, i32 1 (pay). A bill is a flag-2 mail asking the reader to pay for a shop
+        //   product; paying takes its price from the reader's money and gives the item to the sender.
+        // 1507 SH_PAYBILL_ACK: i32 res (0 paid; 1 no such bill, 2 already paid, 3 not enough gold, 4 not enough
+        //   diamonds, 5 unknown product); 0 -> i32 mail index, u8 1 (paid), i32 price, i32 that money left
+        [Handles(1506)]
+        static void PayBill(Session s, Reader r)
+        {
+            Account a = Me(s);
+            if (a == null) return;
+            int index = r.I32();
+            Mail m = a.Mails.FirstOrDefault(x => x.Index == index && x.Flag == 2);
+            int product;
+            State.ShopRow p = null;
+            int res = m == null || !a.Bills.TryGetValue(index, out product) ? 1 : m.Taken ? 2
+                : !State.Shop.TryGetValue(product, out p) ? 5
+                : p.CostType == 0 ? (a.Gold < p.Cost ? 3 : 0) : (a.Diamond < p.Cost ? 4 : 0);
+            var w = new Writer(1507).I32(res);
+            if (res == 0)
+            {
+                if (p.CostType == 0) a.Gold -= p.Cost; else a.Diamond -= p.Cost;
+                m.Taken = true;
+                Account from = State.FindNick(m.From);
+                if (from != null) { State.Economy(from); from.Give(p.Item, p.Times > 0 ? p.Times : 1); }
+                w.I32(index).U8(1).I32(p.Cost).I32(p.CostType == 0 ? a.Gold : a.Diamond);
+                Program.Log(s.Name + " paid bill " + index + ": " + p.Cost + (p.CostType == 0 ? " gold, " : " diamonds, ")
+                    + (p.CostType == 0 ? a.Gold : a.Diamond) + " left");
+            }
             s.Send(w);
         }
     }

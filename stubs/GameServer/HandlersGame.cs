@@ -128,9 +128,54 @@ namespace GameServer
             if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round) || round.Ended) return;
             grade = Math.Min(grade, 4);
             round.Score += Math.Max(notes, 1) * Points[grade] + bonus;
-            switch (grade) { case 0: round.Perfect++; break; case 1: round.Cool++; break; case 2: round.Great++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
+            switch (grade) { case 0: round.Perfect++; break; case 1: round.Great++; break; case 2: round.Cool++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
             round.MaxCombo = Math.Max(round.MaxCombo, combo);
             ToRoom(s, new Writer(1209).Str(s.Account.DancerName).U8(grade).I32(round.Score).U8(bonus));
+        }
+
+        // The club round (StateClubGame, ClubNetwork): the judgements carry the note's own score; a dancer chooses a
+        // partner, and the chosen one approves: the pair forms when the approver had been chosen by the one he approves.
+        // 1318 GX_CLUBDANCE_PLAYING_REQ: u8 grade, i32 combo, i32 baseScore, i32 notesLevel, str pasName
+        // 1319 to the room: str nick, u8 grade, i32 combo, i32 score (the dancer's total), i32 notesLevel, str pasName
+        [Handles(1318)]
+        static void ClubPlaying(Session s, Reader r)
+        {
+            int grade = r.U8(), combo = r.I32(), score = r.I32(), level = r.I32();
+            string pas = r.Str();
+            Round round;
+            if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round) || round.Ended) return;
+            grade = Math.Min(grade, 4);
+            round.Score += Math.Max(score, 0);
+            round.MaxCombo = Math.Max(round.MaxCombo, combo);
+            ToRoom(s, new Writer(1319).Str(s.Account.DancerName).U8(grade).I32(combo).I32(round.Score).I32(level).Str(pas));
+        }
+
+        // 1320 GX_CLUBDANCE_OVERTRUE_REQ: str nick of the dancer chosen
+        // 1321 to the room: str chooser, str chosen (a dancer not in this round: nothing)
+        [Handles(1320)]
+        static void ClubChoose(Session s, Reader r)
+        {
+            string chosen = r.Str();
+            Round round;
+            if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round)) return;
+            if (!s.Room.Rounds.Keys.Any(d => d.Account.DancerName == chosen)) return;
+            round.Chose = chosen;
+            ToRoom(s, new Writer(1321).Str(s.Account.DancerName).Str(chosen));
+        }
+
+        // 1322 GX_CLUBDANCE_ACP_LOVE_REQ: str nick of the dancer who chose me
+        // 1323 to the room: str approver, i32 his score, str target, i32 her score, i32 accepted (1 when the target had
+        //   chosen the approver)
+        [Handles(1322)]
+        static void ClubApprove(Session s, Reader r)
+        {
+            string target = r.Str();
+            Round mine;
+            if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out mine)) return;
+            var other = s.Room.Rounds.FirstOrDefault(p => p.Key.Account.DancerName == target);
+            if (other.Key == null) return;
+            bool accepted = other.Value.Chose == s.Account.DancerName;
+            ToRoom(s, new Writer(1323).Str(s.Account.DancerName).I32(mine.Score).Str(target).I32(other.Value.Score).I32(accepted ? 1 : 0));
         }
 
         // 1210 GX_END_REQ: -
@@ -162,8 +207,8 @@ namespace GameServer
                 int rank = i + 1;
                 int n = Math.Max(x.Perfect + x.Cool + x.Great + x.Bad + x.Miss, 1);
                 int gold = x.Score / 100 + (ranked.Count - i) * 5, exp = x.Score / 50 + 10;
-                // grade by the share of perfect/cool notes: S >= 90%, A2 >= 80, A >= 70, B2 >= 60, B >= 50, C >= 30, D
-                int share = (x.Perfect + x.Cool) * 100 / n;
+                // grade by the share of perfect/great notes: S >= 90%, A2 >= 80, A >= 70, B2 >= 60, B >= 50, C >= 30, D
+                int share = (x.Perfect + x.Great) * 100 / n;
                 int grade = share >= 90 ? 0 : share >= 80 ? 1 : share >= 70 ? 2 : share >= 60 ? 3 : share >= 50 ? 4 : share >= 30 ? 5 : 6;
                 byte stars = (byte)(share >= 90 ? 3 : share >= 70 ? 2 : share >= 50 ? 1 : 0);
                 byte best;
@@ -185,18 +230,42 @@ namespace GameServer
         }
 
         // 1217 GX_SONG_STAR_INFO_REQ: -
-        // 1218: i32 n, n x {i32 songId, u8 stars, i32 star (same)}, i32 card (total stars), i32 m, m x {i32 gold, u8 age}
-        //   (the prizes taken: m x {prize id as gold, 1})
+        // 1218 (as StateRoom.MSG_GX_SONG_STAR_INFO_ACK pops it): i32 n, n x {i32 songId, u8 best stars, i32 stars (same),
+        //   i32 open (1)} for every song of the song table in its order, then i32 3, 3 x {i32 prize gold, u8 taken}.
         [Handles(1217)]
         static void SongStarInfo(Session s, Reader r)
         {
             Account a = s.Account;
             if (a == null) return;
-            var w = new Writer(1218).I32(a.BestStars.Count);
-            foreach (var p in a.BestStars) w.I32(p.Key).U8(p.Value).I32(p.Value);
-            w.I32(a.TotalStars).I32(a.StarPrizes.Count);
-            foreach (int id in a.StarPrizes) w.I32(id).U8(1);
+            var w = new Writer(1218).I32(Songs.Count);
+            foreach (int id in Songs)
+            {
+                byte best;
+                a.BestStars.TryGetValue(id, out best);
+                w.I32(id).U8(best).I32(best).I32(1);
+            }
+            w.I32(3);
+            for (int id = 1; id <= 3; id++) w.I32(100 * id).U8(a.StarPrizes.Contains(id) ? 1 : 0);
             s.Send(w);
+        }
+
+        // The song ids of the song table (Music.tsv, first column), in its order.
+        static List<int> songs;
+        internal static List<int> Songs
+        {
+            get
+            {
+                if (songs != null) return songs;
+                string path = System.IO.Path.Combine(Program.Settings.DataDir, "Music.tsv");
+                songs = new List<int>();
+                if (System.IO.File.Exists(path))
+                    foreach (string line in System.IO.File.ReadAllLines(path).Skip(1))
+                    {
+                        int id;
+                        if (int.TryParse(line.Split('\t')[0], out id)) songs.Add(id);
+                    }
+                return songs;
+            }
         }
 
         // 1219 GX_SONG_STAR_PRIZE_REQ: i32 id (1..3, needing 20 / 40 / 60 stars)

@@ -79,14 +79,14 @@ namespace GameServer
              .I32(0).I32(0).I32(0).I32(0).I32(0).I32(0).U8(0).U8(0).U8(0).I32(0);
         }
 
-        // 1011 RM_ALLINFO_ACK: i32 roomNo, u8 maxUser, u8 mySlot, str title, i32 musicId, u8 randMusic, u8 musicLv,
+        // 1011 RM_ALLINFO_ACK: i32 roomNo, u8 roomNo (the client's byMaxUserCount, which it shows as the room number), u8 mySlot, str title, i32 musicId, u8 randMusic, u8 musicLv,
         //   i32 sceneIdx, u8 randMap, u8 masterSlot, u8 gameMode, u8 roomType, u8 roomState, then 9 x {u8 slot,
         //   u8 taken (1: the member follows)}.
         static void AllInfo(Session s)
         {
             Room room = s.Room;
             if (room == null) return;
-            var w = new Writer(1011).I32(room.No).U8(Room.Seats).U8(room.SlotOf(s)).Str(room.Title).I32(room.SongId)
+            var w = new Writer(1011).I32(room.No).U8(room.No).U8(room.SlotOf(s)).Str(room.Title).I32(room.SongId)
                 .U8(room.MusicRand).U8(room.Level).I32(room.MapId).U8(room.MapRand).U8(room.Master).U8(room.GameMode)
                 .U8(room.Type).U8(room.Playing ? 1 : 0);
             for (int i = 0; i < Room.Seats; i++)
@@ -149,9 +149,9 @@ namespace GameServer
             foreach (Session o in room.Members) o.Send(new Writer(1013).U8(slot).U8(state).U8(o == s ? 1 : 0));
         }
 
-        // 1015 RM_RMINTO_OK_REQ: - (the master's room is on screen; nothing to answer)
+        // 1015 RM_RMINTO_OK_REQ: - (the creator's room is on screen and asks for its members' charm): 1011 as above.
         [Handles(1015)]
-        static void IntoOk(Session s, Reader r) { }
+        static void IntoOk(Session s, Reader r) { AllInfo(s); }
 
         // 1022 RM_CHANGE_STATE_REQ: -  (dancer <-> onlooker)
         // 1023 to everyone: i32 ret (0 ok, 1 no free seat on the other side); 0 -> u8 oldSlot, u8 newSlot,

@@ -116,12 +116,21 @@ namespace GameServer
         }
 
         // 788 XG_SEARCH_AROUND_REQ: -. 789 (PlayerInformationManagerNew's layout): i32 n, n x {str nick, u8 sex,
-        //   u16 level, i32 distance, i32 charm, u8 vip, u8 vipNew, i32 userIndex, str headTime}.
+        //   u16 level, i32 distance, i32 charm, u8 vip, u8 vipNew, i32 userIndex, str headTime}. Asked from a room, the
+        //   room's search panel reads it (StateRoom's layout): u8 n, n x {str nick, u8 sex, u16 level, i32 charm
+        //   received, i32 charm given, u8 war level, i32 vip}.
         [Handles(788)]
         static void Around(Session s, Reader r)
         {
             if (!LoggedIn(s, 788)) return;
             List<Account> list = OthersOnline(s).ToList();
+            if (s.Room != null)
+            {
+                var room = new Writer(789).U8(Math.Min(list.Count, 255));
+                foreach (Account a in list.Take(255)) room.Str(a.Name).U8(a.Sex).U16(a.Level).I32(a.Charm).I32(0).U8(0).I32(a.Vip);
+                s.Send(room);
+                return;
+            }
             var w = new Writer(789).I32(list.Count);
             foreach (Account a in list)
                 w.Str(a.Name).U8(a.Sex).U16(a.Level).I32(0).I32(a.Charm).U8(a.Vip).U8(a.Vip).I32(a.UserIndex).Str(a.HeadTime);
@@ -245,8 +254,13 @@ namespace GameServer
             return s.Account.Mails.FirstOrDefault(m => m.Index == index);
         }
 
-        // 1802 ML_MAILREAD_REQ: i32 index. 1803: i32 index, i32 res (0, or 1 no such mail); 0 -> str body,
-        //   i32 itemCode, i16 count, str friendNick, u8 flag, (itemCode != int.MaxValue) str avatar, u16 itemSid.
+        // 1802 ML_MAILREAD_REQ: i32 index. 1803: i32 index, i32 res (0, or 1 no such mail), then in the layout of the
+        // mailbox that asked. Both mailboxes send the same request, so the session's place tells them apart: the hub
+        // reads mail in MailDlg, a room (whose scene has no MailDlg) in PlayerList's NewMailDlg.
+        //   MailDlg: str body, i32 itemCode, i16 count, str friendNick, u8 flag, (itemCode != int.MaxValue) str avatar,
+        //     u16 itemSid.
+        //   NewMailDlg: str body, i32 itemCode, i32 times, i32 vip days (-1: none), u8 source (its mail kinds: 4 add
+        //     friend, 5 proposal, 6 can marry, 7 refused, 9 flowers), (itemCode != int.MaxValue) str prompt, u16 count.
         [Handles(1802)]
         static void MailRead(Session s, Reader r)
         {
@@ -258,8 +272,16 @@ namespace GameServer
             {
                 m.Read = true;
                 int item = m.Taken ? int.MaxValue : m.ItemCode;
-                w.Str(m.Body).I32(item).I16(m.Count).Str(m.FriendNick).U8(m.Flag);
-                if (item != int.MaxValue) w.Str("").U16(0);
+                if (s.Room == null)
+                {
+                    w.Str(m.Body).I32(item).I16(m.Count).Str(m.FriendNick).U8(m.Flag);
+                    if (item != int.MaxValue) w.Str("").U16(0);
+                }
+                else
+                {
+                    w.Str(m.Body).I32(item).I32(m.Count).I32(-1).U8(m.ItemCode != int.MaxValue && m.Flag == 0 ? 9 : m.Flag);
+                    if (item != int.MaxValue) w.Str("").U16((ushort)Math.Max((short)1, m.Count));
+                }
             }
             s.Send(w);
         }
@@ -317,13 +339,17 @@ namespace GameServer
             s.Send(new Writer(1811).I32(index).I32(res));
         }
 
-        // 1812 ML_MAILSTATE_REQ: -. 1813: i32 0, i32 unread mails, i32 achievements, u8 new tasks, i32 mail gold,
-        //   u8 check-in, u8 mod, i32 daily tasks not done (the counters of other areas are 0 here).
+        // 1812 ML_MAILSTATE_REQ: -. 1813: i32 0, i32 unread mails, i32 achievements, u8 new tasks (main tasks to accept
+        //   or to claim), i32 mail gold, u8 check-in, u8 mod, i32 daily tasks completed but not received (the other
+        //   counters are 0 here).
         [Handles(1812)]
         static void MailState(Session s, Reader r)
         {
             if (!LoggedIn(s, 1812)) return;
-            s.Send(new Writer(1813).I32(0).I32(s.Account.Mails.Count(m => !m.Read)).I32(0).U8(0).I32(0).U8(0).U8(0).I32(0));
+            Account a = s.Account;
+            int newTasks = State.TaskTable.Select(row => int.Parse(row[0])).Count(id => { byte st = State.TaskState(a, id); return st == 0 || st == 2; });
+            int daily = State.DailyTasks.Count(t => State.DailyState(a, t) == 2);
+            s.Send(new Writer(1813).I32(0).I32(a.Mails.Count(m => !m.Read)).I32(0).U8((byte)Math.Min(newTasks, 255)).I32(0).U8(0).U8(0).I32(daily));
         }
 
         // ---- marriage ----
@@ -415,6 +441,21 @@ namespace GameServer
         {
             if (!LoggedIn(s, 731)) return;
             s.Send(new Writer(732).Str("").I32(1));
+        }
+
+        // ---- room invitation ----
+
+        // 782 XG_INVITE_REQ: str nick (PlayerList.OpenUserInfoDlg while inviting). 783 XG_INVITE_ACK (StateRoom): i32
+        //   type: 1 invited, 2 no such player or offline, 3 already in a room, 4 the inviter is not a room's master.
+        [Handles(782)]
+        static void Invite(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 782)) return;
+            Account a = State.FindNick(nick);
+            Session other = a == null ? null : State.SessionOf(a);
+            int type = s.Room == null || s.Room.SlotOf(s) != s.Room.Master ? 4 : other == null ? 2 : other.Room != null ? 3 : 1;
+            s.Send(new Writer(783).I32(type));
         }
 
         // ---- profile and pictures ----

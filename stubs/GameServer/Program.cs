@@ -52,7 +52,10 @@ namespace GameServer
             new[] { "energy-price", "20", "diamonds per energy purchase (times bought + 1 times this)" },
             new[] { "garden-slots", "3", "garden pots of a new account" },
             new[] { "garden-grow-seconds", "0", "seconds from planting until a flower can be harvested" },
+            new[] { "date", "", "the server's date yyyy-MM-dd for check-in and the seven-day gift (default: today)" },
+            new[] { "new-seven-day", "1", "day of the seven-day gift a new account is on at its first visit (earlier days: re-sign)" },
             new[] { "redeem-codes", "WELCOME:300001:5", "redeem codes (code:item:count, comma-separated), each usable once an account" },
+            new[] { "new-bills", "", "bills mailed to a new account (sender:shop product, comma-separated): \"pay for me\" mails" },
         };
 
         public Settings(string[] args)

@@ -19,6 +19,7 @@ namespace GameServer
         public readonly byte[] GuideFlags = new byte[64];            // ModelLocator's byState flags (700/98)
         public int GuideBig, GuideSmall, GuideId;
         public int SongStars, Spent, StarFashion;
+        public bool CommentRewarded;                                 // the store-rating reward is claimed once
     }
 
     public partial class State
@@ -27,9 +28,13 @@ namespace GameServer
         public const int StarRankPage = 50;    // rows of one star-fashion page (PanelStarDlg pages by 50)
         public const int ResignCost = 100;     // gold for a missed seven-day sign
         public const int DailyBuyCost = 10;    // diamonds for finishing a daily task at once
+        public const int CommentReward = 20;   // diamonds for rating the game in the store
 
         /// <summary>The server's date; check-in and the seven-day gift go by it.</summary>
-        public static Func<DateTime> Today = () => DateTime.Now.Date;
+        public static Func<DateTime> Today = () =>
+            Program.Settings != null && Program.Settings["date"].Length > 0
+                ? DateTime.ParseExact(Program.Settings["date"], "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)
+                : DateTime.Now.Date;
 
         static string Key(DateTime d) { return d.ToString("yyyy-MM-dd"); }
 
@@ -59,7 +64,7 @@ namespace GameServer
 
         public int SevenDay(Account a)
         {
-            if (a.SevenStart == default(DateTime)) a.SevenStart = Today();
+            if (a.SevenStart == default(DateTime)) a.SevenStart = Today().AddDays(1 - settings.Int("new-seven-day"));
             return (int)(Today() - a.SevenStart).TotalDays + 1;
         }
 
@@ -212,6 +217,15 @@ namespace GameServer
             a.AchievementsClaimed.Add(id);
             a.Gold += x.Gold;
             return 0;
+        }
+
+        /// <summary>True when the store-rating reward is given now; false when it was given before.</summary>
+        public bool CommentClaim(Account a)
+        {
+            if (a.CommentRewarded) return false;
+            a.CommentRewarded = true;
+            a.Diamond += CommentReward;
+            return true;
         }
 
         // --- rankings over all accounts, best first (ties by name) ---

@@ -38,12 +38,14 @@ namespace GameServer
         public readonly Dictionary<int, Flower> Flowers = new Dictionary<int, Flower>();
         public readonly List<Prize> LotteryCards = new List<Prize>();
         public int LotteryTickets;
+        public DateTime LotteryFreeAt;               // the card lottery's next free (timed) refresh
         public int NiuDanFree, NiuDanCoinTickets, NiuDanDiamondTickets;
         public int Wishes;
         public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
         public string VipExpire = "";
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
         public readonly List<string> Redeemed = new List<string>();
+        public readonly Dictionary<int, int> Bills = new Dictionary<int, int>();   // bill mail index -> shop product
         public readonly List<int[]> ComposeProgress = new List<int[]>();   // per product: 6 conditions
         public int ComposeLevel = 1;
 
@@ -149,6 +151,17 @@ namespace GameServer
             a.NiuDanFree = 1;
             a.Wishes = 0;
             for (int p = 0; p < 3; p++) a.ComposeProgress.Add(new int[6]);
+            foreach (string e in settings.List("new-bills"))
+            {
+                string[] f = e.Trim().Split(':');
+                ShopRow row;
+                if (f.Length != 2 || !Shop.TryGetValue(int.Parse(f[1]), out row)) continue;
+                Mail m = Post(a, f[0], "Pay for me", "Please pay for ");
+                m.ItemCode = row.Item;
+                m.Count = (short)row.Times;
+                m.Flag = 2;
+                a.Bills[m.Index] = row.Product;
+            }
             RollLottery(a);
         }
 

@@ -11,7 +11,7 @@ namespace GameServer
         public int No, Planet, Channel;
         public string Title = "";
         public byte Type;                      // ModelLocator.ROOM_TYPE: 0 star, 1 wedding, 2 ww
-        public int SongId = 1, MapId;
+        public int SongId = 1, MapId;         // SongId: an id of the song table (Music.tsv)
         public byte MusicRand, Level, MapRand, GameMode = 1;
         public readonly Session[] Slot = new Session[Seats];
         public readonly bool[] Closed = new bool[Seats];
@@ -27,6 +27,7 @@ namespace GameServer
     public class Round
     {
         public int Score, Perfect, Cool, Great, Bad, Miss, MaxCombo;
+        public string Chose;                   // the club round: the dancer this one chose as partner
         public bool Ended;
     }
 
@@ -54,6 +55,7 @@ namespace GameServer
         public Room NewRoom(Session host, string title, byte type)
         {
             var r = new Room { No = nextRoom++, Planet = host.Planet, Channel = host.Channel, Title = title, Type = type };
+            if (HandlersGame.Songs.Count > 0) r.SongId = HandlersGame.Songs[0];   // a new room plays the song table's first song
             Rooms.Add(r);
             return r;
         }

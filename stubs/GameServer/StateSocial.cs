@@ -39,7 +39,7 @@ namespace GameServer
         /// <summary>The players' nicknames are their account names.</summary>
         public Account FindNick(string nick)
         {
-            return Accounts.FirstOrDefault(a => a.Name == nick);
+            return Accounts.FirstOrDefault(a => a.Name == nick) ?? Accounts.FirstOrDefault(a => a.UserId == nick);   // rounds name dancers by user id
         }
 
         public Session SessionOf(Account a)

@@ -93,7 +93,7 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects)
-                foreach (Object o in m_Loaded.Values) Object.DestroyImmediate(o);
+                foreach (Object o in m_Loaded.Values) o.destroyed = true; // the bundle's own assets may go, unlike other assets
             m_Loaded.Clear();
             m_Entries.Clear();
             m_Unloaded = true;

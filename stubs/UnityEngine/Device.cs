@@ -7,8 +7,9 @@ namespace UnityEngine
 {
     /// <summary>
     /// No Java runs here. Each call is logged and answered with the type's default, except a few
-    /// plain device facts: external storage is mounted at $GAME_DATA/sdcard, and java.io.File
-    /// objects answer their path. Object-typed answers are new stand-in objects, so chained calls go on.
+    /// plain device facts: external storage is mounted at $GAME_DATA/sdcard, java.io.File
+    /// objects answer their path, and the take-photo activity hands over the newest picture of its DCIM folder.
+    /// Object-typed answers are new stand-in objects, so chained calls go on.
     /// </summary>
     public class AndroidJavaObject : IDisposable
     {
@@ -45,10 +46,30 @@ namespace UnityEngine
                 }
             }
             if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
+            if (m_ClassName == "com.unity3d.takephoto.TakePhotoActivity" && member == "TakePhoto") { TakePhoto(Convert.ToString(args[2])); return null; }
             if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
             if (type == typeof(void)) return null;
             if (type == typeof(string)) return "";   // a Java String answer is never null (LoginLog splits it)
             return type.IsValueType ? Activator.CreateInstance(type) : null;
+        }
+
+        /// <summary>The camera/gallery activity: the picture the user chose is the newest file under the sdcard's DCIM
+        /// folder; it is copied to the path asked for and the plug-in reports to the PlatformListener object
+        /// (UnitySendMessage), OnTakePhotoSuccess, or OnTakePhotoError when there is no picture.</summary>
+        static void TakePhoto(string path)
+        {
+            string dcim = Path.Combine(SdCard, "DCIM");
+            FileInfo chosen = Directory.Exists(dcim)
+                ? new DirectoryInfo(dcim).GetFiles("*", SearchOption.AllDirectories).OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault()
+                : null;
+            GameObject listener = GameObject.Find("PlatformListener");
+            if (chosen != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                chosen.CopyTo(path, true);
+            }
+            if (listener != null)
+                listener.SendMessage(chosen != null ? "OnTakePhotoSuccess" : "OnTakePhotoError", "{\"path\":\"" + path.Replace("\\", "/") + "\"}", SendMessageOptions.DontRequireReceiver);
         }
 
         static T As<T>(object o) { return o is T ? (T)o : default(T); }

@@ -17,6 +17,8 @@ public class UICamera : MonoBehaviour
 
 	static readonly List<UICamera> mList = new List<UICamera>();
 	static GameObject mSel;
+	static GameObject mLastTap;
+	static float mLastTapTime;
 
 	/// <summary>Layers whose colliders this camera sends events to (and'ed with the camera's culling mask).</summary>
 	public LayerMask eventReceiverMask = -1;
@@ -94,7 +96,8 @@ public class UICamera : MonoBehaviour
 	/// <summary>
 	/// Not NGUI API: how the host (the Player's `click` command) and tests deliver a tap on one object. Like a press and
 	/// release on it, it sends OnPress(true), selects it, then sends OnPress(false) and OnClick. An inactive object, or
-	/// one whose collider or UIButton is switched off, gets nothing, as it could not be hit.
+	/// one whose collider or UIButton is switched off, gets nothing, as it could not be hit. A second tap on the same
+	/// object within 0.25 s (the clock of Time.realtimeSinceStartup) also sends OnDoubleClick, as NGUI does.
 	/// </summary>
 	public static void Tap(GameObject go)
 	{
@@ -114,6 +117,10 @@ public class UICamera : MonoBehaviour
 		selectedObject = go;
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		float now = Time.realtimeSinceStartup;
+		if (mLastTap == go && now - mLastTapTime < 0.25f) go.SendMessage("OnDoubleClick", null, SendMessageOptions.DontRequireReceiver);
+		mLastTap = go;
+		mLastTapTime = now;
 		currentTouch = null;
 	}
 }
