@@ -122,7 +122,6 @@ public class EconomyTests : IDisposable
         Singleton<ClientSocket>.instance.Close();
         WebRequest.DefaultWebProxy = null;
         if (server != null && !server.HasExited) server.Kill();
-        if (server != null) File.WriteAllText(Path.Combine(Path.GetTempPath(), "economy-server.log"), log.ToString());
     }
 
     static void Run(double seconds)
@@ -168,7 +167,7 @@ public class EconomyTests : IDisposable
         p.SendMessage("OnOneXuYuanClick");
         Run(1);
         Assert.True(UserMgr.getInstance.GCash > 1000, "gold " + UserMgr.getInstance.GCash);
-        Assert.Contains("XU_YUAN_LOGIC_START_TIP4", Toast());
+        Assert.Contains("The wish brought you", Toast());
     }
 
     // Job 75: a redeem code from the server's settings gives its item once (NOTICE_1); the second time NOTICE_3.
@@ -211,8 +210,8 @@ public class EconomyTests : IDisposable
         GameObject p = Open("PanelNiuDan");
         p.SendMessage("OnCoinOne");
         Run(3);
-        Assert.Contains("<- 2208", log.ToString());
-        Assert.Contains("-> 2209", log.ToString());
+        lock (log) Assert.Contains("<- 2208", log.ToString());
+        lock (log) Assert.Contains("-> 2209", log.ToString());
         Assert.Equal(1000, UserMgr.getInstance.GCash);      // the server's money after the draw: it was free
         Assert.DoesNotContain("NIU_DAN_LOGIC_START_TIP", Toast());
     }
@@ -227,7 +226,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(1, ModelLocator.getInstance.ShopType);
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 10));
-        Assert.Contains("<- 5072 (4 bytes)", log.ToString());
+        lock (log) Assert.Contains("<- 5072 (4 bytes)", log.ToString());
     }
 
     // Job 70: refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
@@ -240,7 +239,7 @@ public class EconomyTests : IDisposable
         int diamonds = UserMgr.getInstance.MCash;
         p.SendMessage("RefreshClick");
         Run(1);
-        Assert.Contains("-> 2203", log.ToString());
+        lock (log) Assert.Contains("-> 2203", log.ToString());
         Assert.Equal(diamonds - 100, UserMgr.getInstance.MCash);
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
@@ -260,7 +259,7 @@ public class EconomyTests : IDisposable
         UICamera.Tap(coat);
         UICamera.Tap(coat);
         Run(0.5);
-        Assert.Contains("(carol) 110001 equipped", log.ToString());
+        lock (log) Assert.Contains("(carol) 110001 equipped", log.ToString());
         GameObject force = Open("PanelStarForce");
         force.GetComponent<PanelStarForce>().setItemCode = 110001;
         int stars = UserMgr.getInstance.StarFashion;
@@ -300,7 +299,7 @@ public class EconomyTests : IDisposable
         Singleton<ClientSocket>.instance.SendMessage(4800, 0);
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
-        Assert.DoesNotContain("<- 812", log.ToString());
+        lock (log) Assert.DoesNotContain("<- 812", log.ToString());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,
@@ -313,7 +312,7 @@ public class EconomyTests : IDisposable
         p.SendMessage("lingquXW");
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
-        Assert.Contains("EXCHANGE_DIALOG_REWARD_TIP2", Toast());
+        Assert.Contains("Only VIP players", Toast());
     }
 
     // Job 78: the room's first-recharge pack: never paid, so the server's 820 says state 0: the recharge button shows,
@@ -352,7 +351,7 @@ public class EconomyTests : IDisposable
         int before = polls();
         Singleton<ClientSocket>.instance.SendMessage(700, 137, (byte)1, "order-1");
         Run(1);
-        Assert.Contains("-> 838", log.ToString());
+        lock (log) Assert.Contains("-> 838", log.ToString());
         Assert.Equal(before + 1, polls());
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.RCHG_RES_1], Toast());
         Assert.True(Until(() => polls() == before + 2, 8));
@@ -374,7 +373,7 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(C + "PanelMailRead/ButtonOK"));
         Run(1);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP2], Toast());
-        Assert.Contains("(carol) paid bill 1: 120 diamonds, 380 left", log.ToString());
+        lock (log) Assert.Contains("(carol) paid bill 1: 120 diamonds, 380 left", log.ToString());
         UICamera.Tap(GameObject.Find(C + "PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
         Run(1);
         UICamera.Tap(GameObject.Find(C + "PanelMailRead/ButtonOK"));
