@@ -16,6 +16,7 @@ public class StateCommunityHall : EventBehaviour
     public UILabel ItemTipsName;
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
     public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
+    public GameObject PanelNotice;      // the hub's notice dialog (toasts of its panels hang under its parent)
 
     void Awake()
     {
@@ -29,6 +30,7 @@ public class StateCommunityHall : EventBehaviour
 
     void Start()
     {
+        NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
     }
 

@@ -98,15 +98,7 @@ public class ActivityTests
     // The hub loaded as bob, logged in on the stand-in server the way the login screen does, with the config-zip tables.
     static void EnterHub(Server s)
     {
-        string data = Path.Combine(Path.GetTempPath(), "act-" + Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("GAME_DATA", data);
-        foreach (string f in Directory.GetFiles(DataFile("StreamingAssets"), "*", SearchOption.AllDirectories))
-        {
-            string t = Path.Combine(data, "data", f.Substring(DataFile("").Length + 1));   // bundles (toasts, room)
-            Directory.CreateDirectory(Path.GetDirectoryName(t));
-            File.Copy(f, t);
-        }
-        TestRepo.FreshInstall();
+        TestRepo.NewInstall("act");
         Host.Reset();
         Assets().Clear();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");

@@ -21,10 +21,6 @@ public class EconomyTests : IDisposable
     readonly StringBuilder log = new StringBuilder();
     const string Econ = "UI Root (2D)/Camera/Anchor - Center/Economy/";
 
-    static int FreePort() { return TestRepo.FreePort(); }
-
-    static string ServerExe() { return TestRepo.ServerExe; }
-
     // A table in the packed form BytesReader reads (i32 rows, i32 columns, a type byte a column, the rows), as the
     // update's config zip hands it to the managers.
     static byte[] Pack(string file)
@@ -61,36 +57,10 @@ public class EconomyTests : IDisposable
     // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
     void EnterHub(string serverArgs = "")
     {
-        string gameData = Path.Combine(Path.GetTempPath(), "economy-" + Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        string streaming = Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets");
-        foreach (string f in Directory.GetFiles(streaming, "*", SearchOption.AllDirectories))
-        {
-            string t = Path.Combine(gameData, "data/StreamingAssets", f.Substring(streaming.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(t));
-            File.Copy(f, t, true);
-        }
-        TestRepo.FreshInstall();
-        tcpPort = FreePort();
-        int httpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
-            + " --save-dir \"" + Path.Combine(gameData, "SaveDir") + "\" --patchlist \"" + Path.Combine(gameData, "persistent")
-            + "\" --alive-seconds 600 --new-diamond 500 --account carol:c1 --data \"" + Path.Combine(TestRepo.Root, "src", "Data") + "\" " + serverArgs)
-            { UseShellExecute = false, RedirectStandardOutput = true });
-        server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
-        server.BeginOutputReadLine();
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
-        Thread.Sleep(300);
-        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
-        Singleton<ClientSocket>.instance.Close();
-        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
-        UserMgr.getInstance.isbolt = true;
-        Host.Reset();
-        ClearAssets();
-        Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
-        ModelLocator.getInstance.isLoadingLevel = false;
-        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
-        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        int httpPort;
+        server = TestRepo.StartServer(TestRepo.NewInstall("economy"), "--alive-seconds 600 --new-diamond 500 --account carol:c1 " + serverArgs,
+            log, out tcpPort, out httpPort);
+        TestRepo.FreshClient();
         Application.LoadLevel("StateUpdate");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
         Run(0.5);
@@ -108,17 +78,9 @@ public class EconomyTests : IDisposable
 
     static bool Until(Func<bool> done, double seconds = 20) { return TestRepo.Until(done, seconds); }
 
-    // A fresh program: no loaded bundles (the toast's PanelReward among them) kept from the last test, whose
-    // objects went with Host.Reset.
-    static void ClearAssets()
-    {
-        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
-            | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
-    }
-
     public void Dispose()
     {
-        ClearAssets();
+        TestRepo.ClearAssets();
         Singleton<ClientSocket>.instance.Close();
         WebRequest.DefaultWebProxy = null;
         if (server != null && !server.HasExited) server.Kill();

@@ -22,38 +22,12 @@ public class LoginTests : IDisposable
 
     static int FreePort() { return TestRepo.FreePort(); }
 
-    static string Src([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-    {
-        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(here)), "src");
-    }
-
-    static string ServerExe() { return TestRepo.ServerExe; }
-
     // A fresh install (the APK's StreamingAssets), the server writing its patchlist there, a fresh engine.
     void Start(string serverArgs = "")
     {
-        gameData = Path.Combine(Path.GetTempPath(), "login-" + Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        TestRepo.FreshInstall();
-        tcpPort = FreePort();
-        httpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
-            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src(), "Data")
-            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\" " + serverArgs) { UseShellExecute = false, RedirectStandardOutput = true });
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
-        Thread.Sleep(300);
-        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
-        Singleton<ClientSocket>.instance.Close();
-        Singleton<ClientSocket>.instance.still = false;
-        Singleton<AssetManager<GameObject>>.instance.UnloadAll();
-        Singleton<AssetManager<TextAsset>>.instance.UnloadAll();
-        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
-        UserMgr.getInstance.isbolt = true;
-        Host.Reset();
-        Host.SceneDir = Path.Combine(Src(), "Scenes");
-        ModelLocator.getInstance.isLoadingLevel = false;
-        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
-        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        gameData = TestRepo.NewInstall("login");
+        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, null, out tcpPort, out httpPort);
+        TestRepo.FreshClient();
     }
 
     public void Dispose()

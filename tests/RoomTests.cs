@@ -19,47 +19,15 @@ public class RoomTests : IDisposable
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
-    static int FreePort() { return TestRepo.FreePort(); }
-
-    static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
-
-    static string ServerExe() { return TestRepo.ServerExe; }
-
     public RoomTests()
     {
-        string gameData = Path.Combine(Path.GetTempPath(), "room-" + Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        string streaming = Path.Combine(Src, "Data/StreamingAssets");
-        foreach (string f in Directory.GetFiles(streaming, "*", SearchOption.AllDirectories))
-        {
-            string t = Path.Combine(gameData, "data/StreamingAssets", f.Substring(streaming.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(t));
-            File.Copy(f, t, true);
-        }
-        TestRepo.FreshInstall();
-        tcpPort = FreePort();
-        int httpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
-            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src, "Data")
-            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
-        Thread.Sleep(300);
-        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
-        Singleton<ClientSocket>.instance.Close();
-        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
-        UserMgr.getInstance.isbolt = true;
-        Host.Reset();
-        // a fresh program: no loaded bundles kept from the last test (their objects went with Host.Reset)
-        ((System.Collections.IDictionary)typeof(AssetManager<GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
-            | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<GameObject>>.instance)).Clear();
-        Host.SceneDir = Path.Combine(Src, "Scenes");
-        ModelLocator.getInstance.isLoadingLevel = false;
+        int httpPort;
+        server = TestRepo.StartServer(TestRepo.NewInstall("room"), "--account alice:secret1", null, out tcpPort, out httpPort);
+        TestRepo.FreshClient();
         ModelLocator.getInstance.MyCreateRoom = false;
         UserMgr.getInstance.byMusicLev = 0;
         Singleton<ClientSocket>.instance.waitingClose = false;   // a round the last test left (DanceMode sets it)
         Singleton<RiftManager>.instance.Clear();
-        // a preload the last test left unfinished (its coroutine went with Host.Reset) would stop every later one
-        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     public void Dispose()

@@ -21,25 +21,11 @@ public class SocialTests : IDisposable
     Peer bob;
     readonly StringBuilder log = new StringBuilder();   // the server's own log lines (who was sent what)
 
-    static int FreePort() { return TestRepo.FreePort(); }
-
-    static string ServerExe() { return TestRepo.ServerExe; }
-
     public SocialTests()
     {
-        gameData = Path.Combine(Path.GetTempPath(), "social-" + Path.GetRandomFileName());
-        saveDir = Path.Combine(gameData, "SaveDir");
-        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets"), Path.Combine(gameData, "data", "StreamingAssets"));   // the APK's assets
-        TestRepo.FreshInstall();
-        tcpPort = FreePort();
-        httpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
-            + " --save-dir \"" + saveDir + "\" --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --alive-seconds 600"
-            + " --account alice:a1 --account bob:b2 --data \"" + Path.Combine(TestRepo.Root, "src", "Data") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-        server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
-        server.BeginOutputReadLine();
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
+        gameData = TestRepo.NewInstall("social");
+        saveDir = Path.Combine(gameData, "save");
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -55,6 +41,7 @@ public class SocialTests : IDisposable
         bob.Dispose();
         Singleton<ClientSocket>.instance.Close();
         ModelLocator.getInstance.CurState = State.StateNone;   // as at the program's start, for the next test
+        WebRequest.DefaultWebProxy = null;
         if (!server.HasExited) server.Kill();
     }
 

@@ -15,34 +15,17 @@ public class StartJobsTests : IDisposable
 {
     Process server;
 
-    static int FreePort() { return TestRepo.FreePort(); }
-
     static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
 
     // A fresh install with the server writing its patchlist, then the start scene until the login screen.
     void ToLoginScreen(Action beforeStart = null)
     {
-        string gameData = Path.Combine(Path.GetTempPath(), "startjobs-" + Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
-        TestRepo.FreshInstall();
+        string gameData = TestRepo.NewInstall("startjobs");
         if (beforeStart != null) beforeStart();
-        int tcpPort = FreePort(), httpPort = FreePort();
-        server = Process.Start(new ProcessStartInfo("mono", "\"" + TestRepo.ServerExe + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
-            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --account alice:secret1 --data \"" + Path.Combine(Src, "Data")
-            + "\" --save-dir \"" + Path.Combine(gameData, "save") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) Thread.Sleep(20);
-        Thread.Sleep(300);
-        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
-        Singleton<ClientSocket>.instance.Close();
-        Singleton<ClientSocket>.instance.still = false;
-        Singleton<AssetManager<GameObject>>.instance.UnloadAll();
-        Singleton<AssetManager<TextAsset>>.instance.UnloadAll();
-        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
-        UserMgr.getInstance.isbolt = true;
+        int tcpPort, httpPort;
+        server = TestRepo.StartServer(gameData, "--account alice:secret1", null, out tcpPort, out httpPort);
+        TestRepo.FreshClient();
         UserMgr.getInstance.isMusicPlaying = true;
-        Host.Reset();
-        Host.SceneDir = Path.Combine(Src, "Scenes");
-        ModelLocator.getInstance.isLoadingLevel = false;
         Application.LoadLevel("StateUpdate");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null
             && UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP] != "STATE_LOGIN_QUIT_TIP"), "at " + Application.loadedLevelName);

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Runtime.CompilerServices;
 using Xunit;
 
@@ -29,6 +31,57 @@ static class TestRepo
             Directory.CreateDirectory(Path.GetDirectoryName(to));
             File.Copy(f, to, true);
         }
+    }
+
+    // A new GAME_DATA folder with a fresh install in it.
+    public static string NewInstall(string name)
+    {
+        string gameData = Path.Combine(Path.GetTempPath(), name + "-" + Path.GetRandomFileName());
+        Environment.SetEnvironmentVariable("GAME_DATA", gameData);
+        FreshInstall();
+        return gameData;
+    }
+
+    // The game-server stand-in on free ports, its patchlist written into the install, the HTTP proxy pointed at it;
+    // its log lines go to log when one is given.
+    public static Process StartServer(string gameData, string args, System.Text.StringBuilder log, out int tcpPort, out int httpPort)
+    {
+        tcpPort = FreePort();
+        httpPort = FreePort();
+        Process server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe + "\" --tcp-port " + tcpPort + " --http-port " + httpPort
+            + " --patchlist \"" + Path.Combine(gameData, "persistent") + "\" --save-dir \"" + Path.Combine(gameData, "save")
+            + "\" --data \"" + Path.Combine(Root, "src", "Data") + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true });
+        if (log != null)
+        {
+            server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
+            server.BeginOutputReadLine();
+        }
+        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) System.Threading.Thread.Sleep(20);
+        System.Threading.Thread.Sleep(300);
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
+        return server;
+    }
+
+    // A fresh program: no connection, nobody logged in, a new engine, no bundles kept from the last test (their
+    // objects went with Host.Reset), no preload left unfinished (its coroutine went too and would stop every later one).
+    public static void FreshClient()
+    {
+        Singleton<ClientSocket>.instance.Close();
+        Singleton<ClientSocket>.instance.still = false;
+        Singleton<AssetManager<UnityEngine.TextAsset>>.instance.UnloadAll();
+        UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
+        UserMgr.getInstance.isbolt = true;
+        UnityEngine.Host.Reset();
+        ClearAssets();
+        UnityEngine.Host.SceneDir = Path.Combine(Root, "src", "Scenes");
+        ModelLocator.getInstance.isLoadingLevel = false;
+        typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+    }
+
+    public static void ClearAssets()
+    {
+        ((System.Collections.IDictionary)typeof(AssetManager<UnityEngine.GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
+            | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<UnityEngine.GameObject>>.instance)).Clear();
     }
 
     public static int FreePort()
