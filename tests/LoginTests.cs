@@ -155,16 +155,23 @@ public class LoginTests : IDisposable
         Assert.True(Singleton<ClientSocket>.instance.IsConnected());
     }
 
-    // Job 17: the platform's logout while in the hub takes the player back to the login screen.
+    // Jobs 13 and 17: with a channel SDK (GAME_PLATFORM=UC:20001) the login screen signs its user in, Start logs in
+    // with its user id and reaches the hub; the SDK's logout there takes the player back to the login screen.
     [Fact]
-    public void PlatformLogoutReturnsToLogin()
+    public void SdkLoginReachesHubAndPlatformLogoutReturnsToLogin()
     {
-        ToLoginScreen();
-        LogIn("alice", "secret1");
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        SingletonBehaviour<PlatformListener>.instance.OnLogoutSuccess("{}");
-        Assert.True(Until(() => Application.loadedLevelName == "StateLogin"));
-        Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", "UC:20001");
+        try
+        {
+            ToLoginScreen();
+            Assert.False(Singleton<Platform>.instance.IsNoLoginPlatform());
+            Tap(Login);
+            Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+            new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("logout");
+            Assert.True(Until(() => Application.loadedLevelName == "StateLogin"));
+            Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
     }
 
     // Job 20: while the waiting panel is on, a request stays pending until the scene's handler gets its reply.

@@ -30,7 +30,9 @@ namespace GameServer
         }
 
         // 602 GW_LOGIN_REQ: str user (name or user id), str password (or the SDK token), i32 MVersion, i32 SVersion,
-        //   then str appId, str user, str deviceId; or (teach/garden path) only str deviceId.
+        //   then str appId, str user, str deviceId; or (teach/garden path) only str deviceId. A non-empty appId is a
+        //   channel SDK's login: the channel has signed the user in (its token stands for the password), so the account
+        //   of that user id is found or made, as a channel's players never register.
         // 603: i32 code; SUCCESS -> str userId, i32 resourceVersion, i32 gameVersion, u8 isFirstInit, str ipPort,
         //   str refreshToken, u16 newPlayerStep, u8 isFirstLogin, str serverCode. Then the push 612 (channel entered).
         [Handles(602)]
@@ -38,9 +40,10 @@ namespace GameServer
         {
             string user = r.Str(), password = r.Str();
             r.I32(); r.I32();
-            Account a = State.Find(user);
+            bool channel = r.More && r.Str() != "" && r.More && password != "";
+            Account a = State.Find(user) ?? (channel ? State.NewAccount(user, password, "", false) : null);
             Code code = a == null ? Code.ID_ERROR
-                : a.Password != password ? Code.PSWD_ERROR
+                : !channel && a.Password != password ? Code.PSWD_ERROR
                 : a.Status == "banned" ? Code.FORBIDDEN
                 : a.Status == "frozen" ? Code.FREEZE
                 : Code.SUCCESS;

@@ -4,6 +4,8 @@
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
 //   wait <seconds>              runs frames for that long
 //   show                        prints the scene name and the text of every active label
+//   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
+//                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
 using System;
 using System.Diagnostics;
@@ -33,6 +35,10 @@ static class Program
                 case "wait": Frames(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": Show(); break;
                 case "quit": return 0;
+                case "sdk":
+                    new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call(rest);
+                    Frames(0.1);
+                    break;
                 case "click":
                     GameObject target = GameObject.Find(rest);
                     if (target == null) Console.WriteLine("no object " + rest);

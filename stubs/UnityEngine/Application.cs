@@ -31,7 +31,8 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Folder(Path.Combine(dataPath, "StreamingAssets")); } }
         public static string temporaryCachePath { get { return Folder(Path.Combine(GameDataRoot, "cache")); } }
 
-        /// <summary>Env GAME_PLATFORM names a RuntimePlatform; the game is an Android client, so Android by default.</summary>
+        /// <summary>Env GAME_PLATFORM names a RuntimePlatform; the game is an Android client, so Android by default (and
+        /// for a channel's &lt;platformName&gt;:&lt;userId&gt;, which AndroidJavaObject's ChannelSdk reads).</summary>
         public static RuntimePlatform platform
         {
             get

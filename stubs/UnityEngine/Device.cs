@@ -1,4 +1,5 @@
-// Engine stand-in (Unity 4 UnityEngine): the phone's side: Java bridge (AndroidJavaClass/Object), web cameras.
+// Engine stand-in (Unity 4 UnityEngine): the phone's side: Java bridge (AndroidJavaClass/Object), the channel SDK in the
+// game's activity, web cameras.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,7 +9,8 @@ namespace UnityEngine
     /// <summary>
     /// No Java runs here. Each call is logged and answered with the type's default, except a few
     /// plain device facts: external storage is mounted at $GAME_DATA/sdcard, java.io.File
-    /// objects answer their path, and the take-photo activity hands over the newest picture of its DCIM folder.
+    /// objects answer their path, the take-photo activity hands over the newest picture of its DCIM folder, and the
+    /// activity's channel SDK answers as ChannelSdk says.
     /// Object-typed answers are new stand-in objects, so chained calls go on.
     /// </summary>
     public class AndroidJavaObject : IDisposable
@@ -45,6 +47,8 @@ namespace UnityEngine
                         return new AndroidJavaObject("java.io.File", Path.Combine(SdCard, Convert.ToString(args[0])));
                 }
             }
+            object sdk;
+            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && ChannelSdk.Answer(member, out sdk)) return sdk;
             if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
             if (m_ClassName == "com.unity3d.takephoto.TakePhotoActivity" && member == "TakePhoto") { TakePhoto(Convert.ToString(args[2])); return null; }
             if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
@@ -81,6 +85,45 @@ namespace UnityEngine
         public T Get<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
         public T GetStatic<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
         public void Dispose() { }
+    }
+
+    /// <summary>
+    /// The channel SDK (sign-in and billing) in the game's activity: stood in, not rebuilt. Env
+    /// GAME_PLATFORM=&lt;platformName&gt;:&lt;userId&gt; (e.g. UC:20001) makes it present; unset, there is none and
+    /// every call answers the default. Its login window (login, autoShowLoginView) signs that user in at once and
+    /// reports OnLoginSuccess to the PlatformListener object; switching the account and logging off report
+    /// OnLogoffSuccess, logging out OnLogoutSuccess. Its app id is the platform's name. Recharge is billing: it never
+    /// reports a payment.
+    /// </summary>
+    static class ChannelSdk
+    {
+        internal static bool Answer(string member, out object answer)
+        {
+            string setting = Environment.GetEnvironmentVariable("GAME_PLATFORM");
+            answer = null;
+            if (string.IsNullOrEmpty(setting) || !setting.Contains(":")) return false;
+            string[] f = setting.Split(new[] { ':' }, 2);
+            switch (member)
+            {
+                case "hasPlatform": case "needSwitchAccount": answer = true; break;
+                case "getPlatformName": case "getAppId": answer = f[0]; break;
+                case "getUserId": case "getNickname": answer = f[1]; break;
+                case "getToken": answer = "token-" + f[1]; break;
+                case "login": case "autoShowLoginView": Report("OnLoginSuccess", "{\"userId\":\"" + f[1] + "\"}"); break;
+                case "switchAccount": Report("OnLogoffSuccess", "{\"isSwitchAccount\":true}"); break;
+                case "logoff": Report("OnLogoffSuccess", "{\"isLogout\":true}"); break;
+                case "logout": Report("OnLogoutSuccess", "{}"); break;
+                default: return false;
+            }
+            return true;
+        }
+
+        // The SDK's UnitySendMessage to the game object that listens for it.
+        static void Report(string method, string json)
+        {
+            GameObject listener = GameObject.Find("PlatformListener");
+            if (listener != null) listener.SendMessage(method, json, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
