@@ -1,9 +1,11 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Chat panel of the room: text lines in html containers, room text chat and voice messages.
+/// Chat panel of the room: text lines in html containers, room text chat and voice messages. A line or a voice
+/// message that arrives also shows over its sender's seat (StateRoom.ShowBubbleChat / OnDownloadCompleted).
 /// </summary>
-public class RoomChatDlg : MonoBehaviour
+public class RoomChatDlg : EventBehaviour
 {
     public enum ChatType
     {
@@ -21,6 +23,7 @@ public class RoomChatDlg : MonoBehaviour
     public UIInput InputText;
     public UISprite recordingLoudness;          // level meter shown while recording
     public AudioSource voiceSource;
+    public StateRoom room;                      // the seats that show the bubbles
 
     private bool _recording;
     private bool _inited;
@@ -80,6 +83,43 @@ public class RoomChatDlg : MonoBehaviour
             return;
         Singleton<ClientSocket>.instance.SendMessage(1000, (int)RM_BASE.RM_CHATT_REQ, UserMgr.getInstance.filterProcess(input.text));
         input.text = string.Empty;
+    }
+
+    /// <summary>The panel's send button: the panel's own text box.</summary>
+    void SendChatContent()
+    {
+        SendPublicChatContent(InputText);
+    }
+
+    /// <summary>RM_CHATT_ACK (1008: nick, relax, text): the line goes into the panel and over the sender's seat.</summary>
+    void MSG_CHATT_ACK(Message msg)
+    {
+        msg.Clear();
+        string nick = string.Empty, text = string.Empty;
+        byte relax = 0;
+        msg.Pop(ref nick).Pop(ref relax).Pop(ref text);
+        Awake();
+        Chat(ChatType.Current, nick + ":", text, 0, 0, 0);
+        if (room != null)
+            room.SendMessage("ShowBubbleChat", nick + ":" + text, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>RM_TALK_UPLOAD_ACK (1019: nick, file): another player's voice message is fetched, then its bubble shows.</summary>
+    void MSG_RM_TALK_UPLOAD_ACK(Message msg)
+    {
+        msg.Clear();
+        string nick = string.Empty, file = string.Empty;
+        msg.Pop(ref nick).Pop(ref file);
+        int index = Singleton<VoiceChatManager>.instance.DownloadFile(file);
+        if (room != null) room.StartCoroutine(WaitDownload(nick, index));   // the panel itself may be closed
+    }
+
+    IEnumerator WaitDownload(string nick, int index)
+    {
+        while (Singleton<VoiceChatManager>.instance[index].state == VoiceChatManager.RecordState.InProgress)
+            yield return null;
+        if (Singleton<VoiceChatManager>.instance[index].state == VoiceChatManager.RecordState.Success)
+            room.SendMessage("OnDownloadCompleted", nick + ":" + index, SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>Starts a line addressed to that player.</summary>

@@ -442,6 +442,7 @@ public class StateLogin : EventBehaviour
             }
 
             ModelLocator.getInstance.openappid = UserMgr.getInstance.userId.Split('_')[1];
+            UserMgr.getInstance.UserIndex = int.Parse(ModelLocator.getInstance.openappid);
             ModelLocator.getInstance.isFirstInit = (isFirstInit == 1) ? true : false;
 
             UserMgr.getInstance.username = UserNameLogin.text;

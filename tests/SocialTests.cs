@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
     {
         gameData = TestRepo.NewInstall("social");
         saveDir = Path.Combine(gameData, "save");
-        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -144,6 +144,67 @@ public class SocialTests : IDisposable
     {
         Transform t = GameObject.Find("UI Root (2D)/Camera/Anchor - Center").transform.Find(path);
         return t == null ? null : t.gameObject;
+    }
+
+    // From the program's start (StateUpdate): update, log in as alice (password a1), reach the hub.
+    void LogIn()
+    {
+        TestRepo.FreshClient();
+        Application.LoadLevel("StateUpdate");
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null, 20));
+        TestRepo.Until(() => false, 0.5);
+        UICamera.Tap(GameObject.Find(Login));
+        TestRepo.Until(() => false, 0.3);
+        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "a1";
+        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall", 20));
+        TestRepo.Until(() => false, 0.5);
+    }
+
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+    const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+
+    // From the hub as the lobby does it: alice creates room 1 and enters it (the room screen through Preload); bob
+    // (the peer) then takes the second seat.
+    StateRoom EnterRoomWithBob()
+    {
+        LogIn();
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.SendMessage(700, 4, "Alice's room", string.Empty, 0);
+        TestRepo.Until(() => false, 0.3);
+        client.SendMessage(1000, 0, (byte)1);
+        client.still = true;
+        ModelLocator.getInstance.MyCreateRoom = true;
+        Preload.PreloadScene(State.StateRoom);
+        StateRoom room = null;
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom"
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+        bob.Send(1000, (byte)1);
+        bob.WaitFor(1001);
+        TestRepo.Until(() => false, 1);
+        return room;
+    }
+
+    static void Tap(string path) { UICamera.Tap(Find(path)); Run(0.2); }
+
+    // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
+    // sent comes back as 1008 into the panel and over alice's seat, and reaches bob.
+    [Fact]
+    public void ChatPanelEmoticonAndBubble()
+    {
+        EnterRoomWithBob();
+        Tap("StateRoom/ButtonChat");
+        Assert.True(Find("PanelChat").activeInHierarchy);
+        Tap("PanelChat/Expression/ButtonExpression");
+        Find("PanelChat/Input").GetComponent<UIInput>().text = "hi";
+        Tap("PanelChat/Expression/PanelExpression/Express/Normal/12");
+        Assert.Equal("hi/12", Find("PanelChat/Input").GetComponent<UIInput>().text);
+        Tap("PanelChat/ButtonSend");
+        Assert.EndsWith("\0\0hi/12\0", Text(bob.WaitFor(1008)));
+        Run(1);
+        Assert.Contains("<img src=\"12\"/>", Find("PanelChat/ChatCurrent").GetComponent<NGUIHTML>().html);
+        Assert.Equal("hi/12", Find("StateRoom/BubbleChat0/LabelChat").GetComponent<UILabel>().text);
     }
 
     // Job 48: a room chat line typed by alice in the hub reaches bob (1007 relayed as 1008 nick, relax, text); once bob

@@ -24,14 +24,16 @@ namespace GameServer
         // ---- chat and horns ----
 
         // 1007 RM_CHATT_REQ: str text. 1008 to everyone in the sender's room (in the hub: on the planet), the sender too:
-        //   str nick, u8 relax, str text.
+        //   str nick, u8 relax, str text. In a room the nick is the one its seats know the sender by (the bubble).
         [Handles(1007)]
         static void RoomChat(Session s, Reader r)
         {
             string text = r.Str();
             if (!LoggedIn(s, 1007) || text.Trim().Length == 0) return;
-            foreach (Session o in State.RoomMates(s)) o.Send(new Writer(1008).Str(Nick(s)).U8(0).Str(text));
+            foreach (Session o in State.RoomMates(s)) o.Send(new Writer(1008).Str(RoomNick(s)).U8(0).Str(text));
         }
+
+        static string RoomNick(Session s) { return s.Room != null ? s.Account.DancerName : Nick(s); }
 
         // 1016 RM_TALK_PATH_REQ: -. 1017: str folder the room's voice messages are uploaded to.
         [Handles(1016)]
@@ -42,15 +44,18 @@ namespace GameServer
         }
 
         // 1018 RM_TALK_UPLOAD_REQ: str file (uploaded into the folder 1017 gave). 1019 RM_TALK_UPLOAD_ACK to the other
-        //   players of the room (in the hub: the planet): str nick, str path of the file under SaveDir (what
-        //   VoiceChatManager.DownloadFile takes).
+        //   players of the room (in the hub: the planet): str nick (as 1008 names him), str path of the file under
+        //   SaveDir (what VoiceChatManager.DownloadFile takes). Only a voice message, a file stored in that folder, is
+        //   relayed: the avatar upload sends the same request for its picture.
         [Handles(1018)]
         static void TalkUpload(Session s, Reader r)
         {
             string file = r.Str();
             if (!LoggedIn(s, 1018) || file.Length == 0) return;
+            string path = "RoomVoice/" + s.Planet + "/" + file;
+            if (!System.IO.File.Exists(System.IO.Path.Combine(Program.Settings.SaveDir, path))) return;
             foreach (Session o in State.RoomMates(s).Where(o => o != s))
-                o.Send(new Writer(1019).Str(Nick(s)).Str("RoomVoice/" + s.Planet + "/" + file));
+                o.Send(new Writer(1019).Str(RoomNick(s)).Str(path));
         }
 
         // 735 XG_XIAOLABA_REQ: str text. 736 to the planet: i32 0, str nick, str text; an empty text: i32 1 to the sender.

@@ -2,6 +2,7 @@
 // the real clock and reads one command a line from a script file or standard input:
 //   type <object path> <text>   puts text into that object's UIInput
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
+//   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
 //   show                        prints the scene name and the text of every active label
 //   quit                        stops
@@ -37,6 +38,12 @@ static class Program
                     GameObject target = GameObject.Find(rest);
                     if (target == null) Console.WriteLine("no object " + rest);
                     else { UICamera.Tap(target); Frames(0.1); }
+                    break;
+                case "press":
+                case "release":
+                    GameObject held = GameObject.Find(rest);
+                    if (held == null) Console.WriteLine("no object " + rest);
+                    else { UICamera.Press(held, words[0] == "press"); Frames(0.1); }
                     break;
                 case "type":
                     string text;

@@ -99,6 +99,16 @@ public class UICamera : MonoBehaviour
 	/// one whose collider or UIButton is switched off, gets nothing, as it could not be hit. A second tap on the same
 	/// object within 0.25 s (the clock of Time.realtimeSinceStartup) also sends OnDoubleClick, as NGUI does.
 	/// </summary>
+	/// <summary>Not NGUI API: the host's press (true) or release (false) of one object alone, as a finger held on it
+	/// between the two does; what Tap could not hit gets nothing.</summary>
+	public static void Press(GameObject go, bool pressed)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		Collider col = go.GetComponent<Collider>();
+		if (col != null && !col.enabled) return;
+		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+	}
+
 	public static void Tap(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy) return;
