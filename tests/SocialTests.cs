@@ -188,6 +188,33 @@ public class SocialTests : IDisposable
 
     static void Tap(string path) { UICamera.Tap(Find(path)); Run(0.2); }
 
+    // The nick a player list's row shows, or null without that row.
+    static string Row(GameObject grid, int i)
+    {
+        Transform nick = grid.transform.Find("EventPlayerNewInfo : " + i + "/NickName");
+        return nick == null ? null : nick.GetComponent<UILabel>().text;
+    }
+
+    // Job 51 from the start: each tab of the hub's player list asks for its list and shows a row a player: bob online
+    // (712), nearby (788), recommended (5044) and as a friend request (5022, with the red dot); no friend yet (721).
+    [Fact]
+    public void PlayerListTabsShowEachList()
+    {
+        bob.Send(723, "alice");
+        bob.WaitFor(724);
+        LogIn();
+        GameObject grid = Find("PanelPlayerList/Grid");
+        foreach (string tab in new[] { "ButtonAll", "ButtonAround", "ButtonRecommend", "ButtonFriendAdd" })
+        {
+            Tap("PanelPlayerList/" + tab);
+            Assert.True(TestRepo.Until(() => Row(grid, 1) == null && Row(grid, 0) == "bob", 5), tab);
+        }
+        Assert.True(Find("PanelPlayerList/SpriteApply").activeSelf);
+        Tap("PanelPlayerList/ButtonFriend");
+        Assert.True(TestRepo.Until(() => Row(grid, 0) == null, 5));
+        Assert.Contains("(alice) <- 721", ServerLog());
+    }
+
     // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
     // sent comes back as 1008 into the panel and over alice's seat, and reaches bob.
     [Fact]

@@ -4,7 +4,7 @@
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
 //   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
-//   show                        prints the scene name and the text of every active label
+//   show                        prints the scene name, the text of every active label and the sounds playing
 //   quit                        stops
 using System;
 using System.Diagnostics;
@@ -90,6 +90,11 @@ static class Program
         {
             if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.processedText))
                 Console.WriteLine("  [" + label.name + "] " + label.processedText);
+        }
+        foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+        {
+            if (source.isPlaying)
+                Console.WriteLine("  (" + source.name + " plays " + source.clip.name + ", " + source.clip.length.ToString("0.0") + " s)");
         }
     }
 }
