@@ -166,8 +166,8 @@ public class SocialTests : IDisposable
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
     // From the hub as the lobby does it: alice creates room 1 and enters it (the room screen through Preload); bob
-    // (the peer) then takes the second seat.
-    StateRoom EnterRoomWithBob()
+    // (the peer) then takes the second seat, unless he stays out.
+    StateRoom EnterRoom(bool bobToo = true)
     {
         LogIn();
         ClientSocket client = Singleton<ClientSocket>.instance;
@@ -180,8 +180,11 @@ public class SocialTests : IDisposable
         StateRoom room = null;
         Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom"
             && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
-        bob.Send(1000, (byte)1);
-        bob.WaitFor(1001);
+        if (bobToo)
+        {
+            bob.Send(1000, (byte)1);
+            bob.WaitFor(1001);
+        }
         TestRepo.Until(() => false, 1);
         return room;
     }
@@ -215,12 +218,27 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 721", ServerLog());
     }
 
+    // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
+    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail.
+    [Fact]
+    public void InvitationFromTheRoomList()
+    {
+        EnterRoom(false);
+        Tap("StateRoom/ButtonInvite");
+        GameObject grid = Find("PlayerList/PanelPlayerList/Players");
+        Assert.True(TestRepo.Until(() => Row(grid, 0) == "bob", 5));
+        Tap("PlayerList/PanelPlayerList/Players/EventPlayerNewInfo : 0/NickName");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_243)), 5));
+        bob.Send(1800);
+        Assert.Contains("Room invitation", Text(bob.WaitFor(1801)));
+    }
+
     // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
     // sent comes back as 1008 into the panel and over alice's seat, and reaches bob.
     [Fact]
     public void ChatPanelEmoticonAndBubble()
     {
-        EnterRoomWithBob();
+        EnterRoom();
         Tap("StateRoom/ButtonChat");
         Assert.True(Find("PanelChat").activeInHierarchy);
         Tap("PanelChat/Expression/ButtonExpression");

@@ -452,6 +452,7 @@ namespace GameServer
 
         // 782 XG_INVITE_REQ: str nick (PlayerList.OpenUserInfoDlg while inviting). 783 XG_INVITE_ACK (StateRoom): i32
         //   type: 1 invited, 2 no such player or offline, 3 already in a room, 4 the inviter is not a room's master.
+        //   The invitee gets the invitation as a mail naming the room (no client screen takes it otherwise).
         [Handles(782)]
         static void Invite(Session s, Reader r)
         {
@@ -460,6 +461,8 @@ namespace GameServer
             Account a = State.FindNick(nick);
             Session other = a == null ? null : State.SessionOf(a);
             int type = s.Room == null || s.Room.SlotOf(s) != s.Room.Master ? 4 : other == null ? 2 : other.Room != null ? 3 : 1;
+            if (type == 1)
+                State.Post(a, Nick(s), "Room invitation", Nick(s) + " invites you to room " + s.Room.No + " (" + s.Room.Title + ").");
             s.Send(new Writer(783).I32(type));
         }
 
