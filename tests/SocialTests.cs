@@ -269,7 +269,7 @@ public class SocialTests : IDisposable
         bob.Send(704, "bob's room", (byte)0);
         bob.WaitFor(705);
         bob.Send(1007, "only us");
-        Assert.Equal("bob\0\0only us\0", Text(bob.WaitFor(1008)));
+        Assert.Equal("1_10002\0\0only us\0", Text(bob.WaitFor(1008)));   // in a room, by his seat's name
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) -> 1008").Cast<object>());
     }
 
@@ -407,26 +407,6 @@ public class SocialTests : IDisposable
     }
 
     string ServerLog() { lock (log) return log.ToString(); }
-
-    // Job 50: a voice message recorded in the room chat is uploaded into the room's folder on the file server, announced
-    // (1018) and relayed to bob (1019 nick, file), who downloads the same bytes.
-    [Fact]
-    public void VoiceMessageIsUploadedRelayedAndDownloaded()
-    {
-        EnterHub();
-        UserMgr.getInstance.strUploadPath = "RoomVoice/1";   // what the room's 1016 -> 1017 gives on planet 1
-        var chat = new GameObject("PanelChat").AddComponent<RoomChatDlg>();
-        chat.OnPress(true);
-        Run(1);
-        chat.OnPress(false);
-        string[] heard = Text(bob.WaitFor(1019)).Split('\0');
-        Assert.Equal("alice", heard[0]);
-        VoiceChatManager voice = Singleton<VoiceChatManager>.instance;
-        int index = voice.DownloadFile(heard[1]);
-        Until(() => voice[index].state != VoiceChatManager.RecordState.InProgress);
-        Assert.Equal(File.ReadAllBytes(Path.Combine(saveDir, heard[1])), voice[index].data);
-        Assert.NotNull(voice[index].audioClip);
-    }
 
     // Job 62: a voice signature recorded for 3.4 s counts 3 s; uploaded as a voice it is fetched back into slot 0 and its
     // length goes to the server (5048), which accepts it (5049: result 0 and the seconds).
@@ -579,8 +559,7 @@ public class SocialTests : IDisposable
         byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAEElEQVR4nGMQUDAAIgYUCgAW9QJBFAxP+QAAAABJRU5ErkJggg==");
         Directory.CreateDirectory(Path.Combine(gameData, "sdcard", "DCIM"));
         File.WriteAllBytes(Path.Combine(gameData, "sdcard", "DCIM", "IMG_1.png"), png);
-        new GameObject("PlatformListener").AddComponent<PlatformListener>();
-        EnterHub();
+        LogIn();
         UICamera.Tap(Find("ButtonMyInfo"));
         Run(0.2);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonTakePhoto"));
@@ -588,7 +567,58 @@ public class SocialTests : IDisposable
         Assert.Equal(png, PictureModel.singlen().imageStreaming);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonOK"));
         Until(() => ServerLog().Contains("(alice) -> 5033"));
-        string[] up = Directory.GetFiles(Path.Combine(saveDir, "allIcon"));
-        Assert.Equal(png, File.ReadAllBytes(Assert.Single(up)));
+        // Job 63: under her own index (the login reply's user id), and not relayed as a voice message.
+        Assert.Equal(png, File.ReadAllBytes(Path.Combine(saveDir, "allIcon", "10001.txt")));
+        Assert.DoesNotContain("-> 1019", ServerLog());
+    }
+
+    // Bob's upload as the client does it: multipart, the file named with its folder.
+    void Upload(string name, byte[] data)
+    {
+        var body = new MemoryStream();
+        byte[] head = Encoding.UTF8.GetBytes("--b\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + name + "\"\r\n\r\n");
+        body.Write(head, 0, head.Length);
+        body.Write(data, 0, data.Length);
+        body.Write(Encoding.ASCII.GetBytes("\r\n--b"), 0, 5);
+        var web = new WebClient { Proxy = null };
+        web.Headers["Content-Type"] = "multipart/form-data; boundary=b";
+        Assert.StartsWith("Success", Encoding.UTF8.GetString(web.UploadData("http://127.0.0.1:" + httpPort + "/Default.aspx", body.ToArray())));
+    }
+
+    // Job 63: bob's avatar (stored under his index, 5032 with its head time) is fetched into alice's icon cache when her list shows him.
+    [Fact]
+    public void OtherPlayersIconComesWithTheList()
+    {
+        Upload("allIcon/10002.txt", Encoding.ASCII.GetBytes("bob's face"));   // PictureChatManager names it by the index
+        bob.Send(5032, "10002$7.txt");
+        bob.WaitFor(5033);
+        LogIn();
+        Tap("PanelPlayerList/ButtonAll");
+        string cached = Path.Combine(PictureModel.selfIconPathNoName, "10002$7.txt");
+        Assert.True(TestRepo.Until(() => File.Exists(cached), 5));
+        Assert.Equal("bob's face", File.ReadAllText(cached));
+    }
+
+    // Job 50 from the start: held, the record button records (the microphone stand-in); released, the message goes into
+    // the room's voice folder and bob hears of it (1019: alice's seat name, the file). His own message, relayed to
+    // alice, is fetched and raises the bubble over his seat; a tap on it plays it.
+    [Fact]
+    public void VoiceMessageRecordedSentAndPlayed()
+    {
+        EnterRoom();
+        UICamera.Press(Find("StateRoom/ButtonRecord"), true);
+        Run(1);
+        UICamera.Press(Find("StateRoom/ButtonRecord"), false);
+        string[] heard = Text(bob.WaitFor(1019)).Split('\0');
+        Assert.Equal(UserMgr.getInstance.UserName, heard[0]);
+        byte[] voice = new WebClient { Proxy = null }.DownloadData("http://127.0.0.1:" + httpPort + "/SaveDir/" + heard[1]);
+        Upload("RoomVoice/1/10002$1.txt", voice);
+        bob.Send(1018, "10002$1.txt");
+        GameObject bubble = Find("StateRoom/bubbles1");
+        Assert.True(TestRepo.Until(() => bubble.GetComponent<UISprite>().alpha == 1, 5));
+        Tap("StateRoom/bubbles1");
+        AudioSource source = Find("PanelChat").GetComponent<AudioSource>();
+        Assert.True(source.isPlaying);
+        Assert.InRange(source.clip.length, 0.5f, 1.5f);
     }
 }
