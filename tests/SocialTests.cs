@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
     {
         gameData = TestRepo.NewInstall("social");
         saveDir = Path.Combine(gameData, "save");
-        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --new-items 800001:5 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -231,6 +231,59 @@ public class SocialTests : IDisposable
         Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_243)), 5));
         bob.Send(1800);
         Assert.Contains("Room invitation", Text(bob.WaitFor(1801)));
+    }
+
+    // Job 52 in the room: bob's friend request is accepted with the avatar popup's add button (723: KEY_286 bob's seat
+    // name KEY_287); as a friend he then has the delete button, which removes him (725: KEY_295 ... KEY_296). The
+    // popup is opened as the avatar's tap does (issue 18 wires the tap).
+    [Fact]
+    public void FriendRequestAcceptedAndFriendDeleted()
+    {
+        bob.Send(723, "alice");
+        bob.WaitFor(724);
+        StateRoom room = EnterRoom();
+        var seat = new GameObject("Player2");
+        var avatar = new GameObject("1_10002");
+        avatar.transform.parent = seat.transform;
+        room.SendMessage("OpenUserInfoDialog", avatar);
+        Assert.True(TestRepo.Until(() => Find("StateRoom/Interactive1/ButtonAddFriend").activeInHierarchy, 5));
+        Tap("StateRoom/Interactive1/ButtonAddFriend");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_286) + "1_10002" + L(LanguageKey.LANGUUAGE_KEY_287)), 5));
+        bob.Send(5022);
+        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(5023), 4));   // nor does he wait on her any more
+        room.SendMessage("OpenUserInfoDialog", avatar);
+        Assert.True(TestRepo.Until(() => Find("StateRoom/Interactive1/ButtonDelFriend").activeInHierarchy, 5));
+        Tap("StateRoom/Interactive1/ButtonDelFriend");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_295) + "1_10002" + L(LanguageKey.LANGUUAGE_KEY_296)), 5));
+    }
+
+    // Jobs 49 and 54 in the room: with the small-horn switch ticked, the loudspeaker line goes out as the small horn (735)
+    // and scrolls for the room (736: KEY_330 alice: text); a line longer than the box's limit is refused (CYCLE_TEXT_TIP1).
+    // Three flowers chosen with the send panel's + button go out as three (784 count 3; 3 x 10 charm).
+    [Fact]
+    public void SmallHornAndThreeFlowers()
+    {
+        EnterRoom();
+        Tap("CycleText/CheckSmallLaba");
+        UIInput laba = Find("CycleText/InputLaba").GetComponent<UIInput>();
+        laba.text = new string('x', laba.maxChars + 1);
+        Tap("CycleText/ButtonSendLaba");
+        Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP1), Toast());
+        laba.text = "psst";
+        Tap("CycleText/ButtonSendLaba");
+        Assert.True(TestRepo.Until(() => Find("CycleText/DalabaText").GetComponent<UILabel>().text == L(LanguageKey.LANGUUAGE_KEY_330) + "alice：psst", 5));
+
+        Tap("StateRoom/ButtonSearch");
+        Assert.True(TestRepo.Until(() => Find("PanelSearch/Grid/ItemSearch : 0/Button") != null, 5));
+        Tap("PanelSearch/Grid/ItemSearch : 0/Button");
+        Tap("PanelInfo/ButtonFlower");
+        Assert.True(TestRepo.Until(() => Find("PlayerList/PanelSeed/Grid/ItemSeed : 0/Button") != null, 5));
+        Tap("PlayerList/PanelSeed/Grid/ItemSeed : 0/Button");
+        Tap("PanelSend/ButtonAdd");
+        Tap("PanelSend/ButtonAdd");
+        Tap("PanelSend/ButtonOK");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.PLAYER_LIST_XG_SEND_FLOWER_ACK_TIP2) + "30"), 5));
+        Assert.Contains("(alice) <- 784", ServerLog());
     }
 
     // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line

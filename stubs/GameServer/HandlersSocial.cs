@@ -187,12 +187,12 @@ namespace GameServer
         {
             string nick = r.Str();
             if (!LoggedIn(s, 723)) return;
-            Account me = s.Account, other = State.FindNick(nick);
-            int ret = other == null ? 1 : me.Friends.Contains(nick) ? 2 : other == me ? 3 : 0;
+            Account me = s.Account, other = State.FindNick(nick);   // a room names players by their seat (user id)
+            int ret = other == null ? 1 : me.Friends.Contains(other.Name) ? 2 : other == me ? 3 : 0;
             if (ret == 0)
             {
-                me.Friends.Add(nick);
-                me.FriendApplies.Remove(nick);
+                me.Friends.Add(other.Name);
+                me.FriendApplies.Remove(other.Name);
                 if (!other.Friends.Contains(me.Name) && !other.FriendApplies.Contains(me.Name))
                 {
                     other.FriendApplies.Add(me.Name);
@@ -210,7 +210,8 @@ namespace GameServer
         {
             string nick = r.Str();
             if (!LoggedIn(s, 725)) return;
-            s.Send(new Writer(726).Str(nick).I32(s.Account.Friends.Remove(nick) ? 0 : 1));
+            Account other = State.FindNick(nick);
+            s.Send(new Writer(726).Str(nick).I32(other != null && s.Account.Friends.Remove(other.Name) ? 0 : 1));
         }
 
         // ---- flowers ----
