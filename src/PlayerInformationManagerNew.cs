@@ -105,8 +105,7 @@ public class PlayerInformationManagerNew : Singleton<PlayerInformationManagerNew
         _playerInformations[nickname].distance = (float)GPSManager.getInstance.GetDistanceWithMine(latitude,longitude);
         if (!string.IsNullOrEmpty(strHeadTime))
         {
-            _playerInformations[nickname].strHeadTime = strHeadTime;
-            iconSpriteInit.onlyDown(strHeadTime,userindex);
+            _playerInformations[nickname].strHeadTime = strHeadTime;   // its setter fetches the icon
         }
     }
 
@@ -132,8 +131,7 @@ public class PlayerInformationManagerNew : Singleton<PlayerInformationManagerNew
         _playerInformations[nickname].userindex = userindex;
         if (!string.IsNullOrEmpty(strHeadTime))
         {
-            _playerInformations[nickname].strHeadTime = strHeadTime;
-            iconSpriteInit.onlyDown(strHeadTime, userindex);
+            _playerInformations[nickname].strHeadTime = strHeadTime;   // its setter fetches the icon
         }
     }
 

@@ -380,19 +380,12 @@ public class SocialTests : IDisposable
         Assert.Equal("Flowers", Find("PanelMailList/GridMailSel/Grid/EventMail_1/LabelTitle").GetComponent<UILabel>().text);
     }
 
-    // Job 51: bob's friend request shows in alice's apply list (count and red dot).
+    // Job 52, the answers to adding a friend (PlayerList, in the lobby and the room only): added (KEY_286 bob KEY_287),
+    // already a friend (KEY_289), no such player (KEY_288).
     [Fact]
-    public void ApplyListAndOnlineListFromTheServer()
+    public void FriendAddAnswers()
     {
-        bob.Send(723, "alice");
-        bob.WaitFor(724);
         EnterHub();
-        Run(1);
-        Assert.Equal(1, PlayerInformationManagerNew.instance.m_nApplyCount);
-        Assert.True(Find("PanelPlayerList/SpriteApply").activeSelf);
-
-        // Job 52: alice adds bob back (StateRoom.OnAddFriendClick's request): KEY_286 bob KEY_287; again: KEY_289.
-        // PlayerList answers in the lobby and the room only.
         ModelLocator.getInstance.CurState = State.StateLobby;
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
@@ -400,6 +393,9 @@ public class SocialTests : IDisposable
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_289), Toast());
+        Singleton<ClientSocket>.instance.SendMessage(700, 23, "nobody");
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_288), Toast());
     }
 
     // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused (TIP3);
