@@ -24,14 +24,16 @@ namespace GameServer
         // ---- chat and horns ----
 
         // 1007 RM_CHATT_REQ: str text. 1008 to everyone in the sender's room (in the hub: on the planet), the sender too:
-        //   str nick, u8 relax, str text.
+        //   str nick, u8 relax, str text. In a room the nick is the one its seats know the sender by (the bubble).
         [Handles(1007)]
         static void RoomChat(Session s, Reader r)
         {
             string text = r.Str();
             if (!LoggedIn(s, 1007) || text.Trim().Length == 0) return;
-            foreach (Session o in State.RoomMates(s)) o.Send(new Writer(1008).Str(Nick(s)).U8(0).Str(text));
+            foreach (Session o in State.RoomMates(s)) o.Send(new Writer(1008).Str(RoomNick(s)).U8(0).Str(text));
         }
+
+        static string RoomNick(Session s) { return s.Room != null ? s.Account.DancerName : Nick(s); }
 
         // 1016 RM_TALK_PATH_REQ: -. 1017: str folder the room's voice messages are uploaded to.
         [Handles(1016)]
@@ -42,15 +44,18 @@ namespace GameServer
         }
 
         // 1018 RM_TALK_UPLOAD_REQ: str file (uploaded into the folder 1017 gave). 1019 RM_TALK_UPLOAD_ACK to the other
-        //   players of the room (in the hub: the planet): str nick, str path of the file under SaveDir (what
-        //   VoiceChatManager.DownloadFile takes).
+        //   players of the room (in the hub: the planet): str nick (as 1008 names him), str path of the file under
+        //   SaveDir (what VoiceChatManager.DownloadFile takes). Only a voice message, a file stored in that folder, is
+        //   relayed: the avatar upload sends the same request for its picture.
         [Handles(1018)]
         static void TalkUpload(Session s, Reader r)
         {
             string file = r.Str();
             if (!LoggedIn(s, 1018) || file.Length == 0) return;
+            string path = "RoomVoice/" + s.Planet + "/" + file;
+            if (!System.IO.File.Exists(System.IO.Path.Combine(Program.Settings.SaveDir, path))) return;
             foreach (Session o in State.RoomMates(s).Where(o => o != s))
-                o.Send(new Writer(1019).Str(Nick(s)).Str("RoomVoice/" + s.Planet + "/" + file));
+                o.Send(new Writer(1019).Str(RoomNick(s)).Str(path));
         }
 
         // 735 XG_XIAOLABA_REQ: str text. 736 to the planet: i32 0, str nick, str text; an empty text: i32 1 to the sender.
@@ -182,12 +187,12 @@ namespace GameServer
         {
             string nick = r.Str();
             if (!LoggedIn(s, 723)) return;
-            Account me = s.Account, other = State.FindNick(nick);
-            int ret = other == null ? 1 : me.Friends.Contains(nick) ? 2 : other == me ? 3 : 0;
+            Account me = s.Account, other = State.FindNick(nick);   // a room names players by their seat (user id)
+            int ret = other == null ? 1 : me.Friends.Contains(other.Name) ? 2 : other == me ? 3 : 0;
             if (ret == 0)
             {
-                me.Friends.Add(nick);
-                me.FriendApplies.Remove(nick);
+                me.Friends.Add(other.Name);
+                me.FriendApplies.Remove(other.Name);
                 if (!other.Friends.Contains(me.Name) && !other.FriendApplies.Contains(me.Name))
                 {
                     other.FriendApplies.Add(me.Name);
@@ -205,7 +210,8 @@ namespace GameServer
         {
             string nick = r.Str();
             if (!LoggedIn(s, 725)) return;
-            s.Send(new Writer(726).Str(nick).I32(s.Account.Friends.Remove(nick) ? 0 : 1));
+            Account other = State.FindNick(nick);
+            s.Send(new Writer(726).Str(nick).I32(other != null && s.Account.Friends.Remove(other.Name) ? 0 : 1));
         }
 
         // ---- flowers ----
@@ -447,6 +453,7 @@ namespace GameServer
 
         // 782 XG_INVITE_REQ: str nick (PlayerList.OpenUserInfoDlg while inviting). 783 XG_INVITE_ACK (StateRoom): i32
         //   type: 1 invited, 2 no such player or offline, 3 already in a room, 4 the inviter is not a room's master.
+        //   The invitee gets the invitation as a mail naming the room (no client screen takes it otherwise).
         [Handles(782)]
         static void Invite(Session s, Reader r)
         {
@@ -455,6 +462,8 @@ namespace GameServer
             Account a = State.FindNick(nick);
             Session other = a == null ? null : State.SessionOf(a);
             int type = s.Room == null || s.Room.SlotOf(s) != s.Room.Master ? 4 : other == null ? 2 : other.Room != null ? 3 : 1;
+            if (type == 1)
+                State.Post(a, Nick(s), "Room invitation", Nick(s) + " invites you to room " + s.Room.No + " (" + s.Room.Title + ").");
             s.Send(new Writer(783).I32(type));
         }
 
