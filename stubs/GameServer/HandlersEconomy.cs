@@ -399,17 +399,20 @@ namespace GameServer
         }
 
         // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 neither a ticket nor the gold);
-        //   0 -> u8 first draw, i32 0, u8 prize type, i32 item or amount, i32 times, i32 days. A ticket is used first.
+        //   0 -> u8 1 when a ticket paid (the client counts its tickets down), i32 0, u8 prize type, i32 item or amount,
+        //   i32 times, i32 days. A ticket is used first.
         [Handles(2204)]
         static void LotteryDraw(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
             if (a.LotteryTickets == 0 && a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
-            if (a.LotteryTickets > 0) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
+            bool ticket = a.LotteryTickets > 0;
+            if (ticket) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
             Prize p = a.LotteryCards[State.Rng.Next(a.LotteryCards.Count)];
             Award(a, p);
-            s.Send(new Writer(2205).I32(0).U8(0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
+            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : " for " + LotteryDrawGold + " gold"));
+            s.Send(new Writer(2205).I32(0).U8(ticket ? 1 : 0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
         }
 
         static void Award(Account a, Prize p)
