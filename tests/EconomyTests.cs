@@ -120,7 +120,8 @@ public class EconomyTests : IDisposable
         Assert.Contains("BUYSUCCESS", Toast());
     }
 
-    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5.
+    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
+    // the seeded draw makes it a critical wish (x5): the badge is copied and the record shows it with the gold won.
     [Fact]
     public void AWishPaysOutGold()
     {
@@ -130,6 +131,9 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.True(UserMgr.getInstance.GCash > 1000, "gold " + UserMgr.getInstance.GCash);
         Assert.Contains("The wish brought you", Toast());
+        XuYuanLogic pool = p.GetComponent<XuYuanLogic>();
+        Assert.True(pool.Record01.activeSelf && pool.BaoJi01.activeSelf);
+        Assert.Equal("500", pool.CoinValueLabel01.text);
     }
 
     // Job 75: a redeem code from the server's settings gives its item once (NOTICE_1); the second time NOTICE_3.
@@ -176,6 +180,10 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 2209", log.ToString());
         Assert.Equal(1000, UserMgr.getInstance.GCash);      // the server's money after the draw: it was free
         Assert.DoesNotContain("NIU_DAN_LOGIC_START_TIP", Toast());
+        NiuDanLogic machine = p.GetComponent<NiuDanLogic>();
+        Assert.EndsWith(" 7 days", machine.ItemNameFrontOne.text);
+        Assert.True(machine.YesFrontOne.activeInHierarchy);
+        Assert.Equal("Free draws: 0 / 1", machine.CoinLabelTime.text);
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
@@ -204,6 +212,24 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 2203", log.ToString());
         Assert.Equal(diamonds - 100, UserMgr.getInstance.MCash);
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
+    }
+
+    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
+    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code).
+    [Fact]
+    public void CardIsDrawnFromTheLottery()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonLottery"));
+        Run(1);
+        LotteryDlg lottery = GameObject.Find(Econ + "PanelLottery").GetComponent<LotteryDlg>();
+        Assert.Equal(5, lottery.backpackContents.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Button"));
+        Run(1);
+        string[] prize;
+        lock (log) prize = System.Text.RegularExpressions.Regex.Match(log.ToString(), @"drew the card (\d):(\d+)").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
+        Assert.Equal(prize[0] == "0" ? int.Parse(prize[1]) : prize[0] == "1" ? 1 : 0, lottery.backpackContents.intContents[2]);
+        if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
     }
 
     // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
