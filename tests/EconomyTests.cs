@@ -256,6 +256,23 @@ public class EconomyTests : IDisposable
         Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
     }
 
+    // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
+    // tap on it turns the filter off and every item shows again.
+    [Fact]
+    public void BackpackIsFilteredByQuality()
+    {
+        EnterHub("--new-items 110001:1,300001:10,800001:2,200001:1,110101:1");
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
+        Run(1);
+        GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
+        Assert.Equal(5, items.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(new List<int> { 110001, 110101 }, items.intContents);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(0, ModelLocator.getInstance.cabineQuality);
+        Assert.Equal(5, items.intContents.Count);
+    }
+
     // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
     // "0/10" to level 1; claiming level 1's reward (4816) is refused with REWARD_ACK_TIP2.
     [Fact]
