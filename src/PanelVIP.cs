@@ -92,6 +92,10 @@ public class PanelVIP : EventBehaviour {
 		{
 			CheckboxUC.SetActive(true);
 		}
+		
+		StoreKitManager.purchaseSuccessful += purchaseSuccessful;
+		StoreKitManager.purchaseFailed += purchaseFailed;
+		StoreKitManager.purchaseCancelled += purchaseCancelled;
 	}
 	
 	
@@ -156,6 +160,9 @@ public class PanelVIP : EventBehaviour {
 	}
 	void OnDestroy()
 	{
+		StoreKitManager.purchaseSuccessful -= purchaseSuccessful;
+		StoreKitManager.purchaseFailed -= purchaseFailed;
+		StoreKitManager.purchaseCancelled -= purchaseCancelled;
 	}
 	
 	// 接收信息

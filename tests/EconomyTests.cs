@@ -163,6 +163,7 @@ public class EconomyTests : IDisposable
         int gold = UserMgr.getInstance.GCash;
         p.SendMessage("StartSaoDang");
         Run(1);
+        lock (log) Assert.Contains("-> 4829", log.ToString());      // the confirm window's closing is noted
         Assert.Equal(30, UserMgr.getInstance.byEnergy);
         Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
     }
@@ -283,24 +284,30 @@ public class EconomyTests : IDisposable
         Assert.Equal("0/10", p.GetComponent<PanelVIPNew>().LabelProcess.text);
         p.SendMessage("OnRechargeReceive");
         Run(1);
-        Assert.Contains("PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2", Toast());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2], Toast());
     }
 
     // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
-    // the waiting panel shows; nothing is paid, so the server's VIP info (4800) still says no VIP; leaving for the
-    // store and coming back hides and shows the waiting panel as the code does.
+    // the waiting panel shows; leaving for the store and coming back hides and shows it as the code does; the store's
+    // refusal (purchaseFailed) closes it. Nothing is paid, so the server's VIP info (4800) still says no VIP. The
+    // panel's opening read the VIP info into its buttons and asked for the coin exchange value (4830), answered.
     [Fact]
     public void VipPurchaseAttemptStaysUnpaid()
     {
         EnterHub();
         GameObject p = Open("PanelVIP");
-        p.SendMessage("OnActivate1", true);
-        p.SendMessage("TopUp");
+        lock (log) Assert.Contains("-> 4831", log.ToString());
+        Assert.Equal("Top up", p.GetComponent<PanelVIP>().TopUpButtonUC.transform.GetChild(1).GetComponent<UILabel>().text);   // the VIP info (4801) was read
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonTopUp"));
         GameObject waiting = p.GetComponent<PanelVIP>().PanelWaiting;
         Assert.True(waiting.activeSelf);
         Host.ApplicationPause(true);
         Assert.False(waiting.activeSelf);
         Host.ApplicationPause(false);
+        Assert.True(waiting.activeSelf);
+        Run(1.5);
+        Assert.False(waiting.activeSelf);
         Singleton<ClientSocket>.instance.SendMessage(4800, 0);
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);

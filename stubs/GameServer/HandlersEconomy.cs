@@ -707,6 +707,23 @@ namespace GameServer
         [Handles(4812)]
         static void UcFirstPay(Session s, Reader r) { int t = r.U8(); s.Send(new Writer(4813).U8(t).U8(1)); }
 
+        // 4830 (GET_COIN_EXCHANGE_VALUE, sent as the VIP panel opens): - -> 4831: i32 gold one diamond is worth (the
+        //   rate of the wish's and NiuDan's prices). No screen of the client reads it.
+        const int GoldPerDiamond = WishGold / WishDiamonds;
+
+        [Handles(4830)]
+        static void CoinExchange(Session s, Reader r) { if (Me(s) != null) s.Send(new Writer(4831).I32(GoldPerDiamond)); }
+
+        // 4828: a note from the client: the sweep's confirm window closed (no payload) or a channel recharge started
+        //   (VIP_RECHARGE, i32 money). -> 4829: i32 0, noted; nothing is paid by it.
+        [Handles(4828)]
+        static void ClientNote(Session s, Reader r)
+        {
+            if (Me(s) == null) return;
+            Program.Log(s.Name + (r.More ? " recharge of " + r.I32() + " started" : " closed the sweep window"));
+            s.Send(new Writer(4829).I32(0));
+        }
+
         // Recharge-VIP levels from VIPNew.tsv: Lv, cost (total recharged needed), ..., gift (item) in the last column.
         static List<string[]> VipLevels()
         {
