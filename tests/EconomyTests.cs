@@ -351,6 +351,32 @@ public class EconomyTests : IDisposable
         Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
     }
 
+    // Job 78, the limited-time pack: on offer (PropleManager holding the pack as the server's data would), the hub's pack
+    // button pops it with the count-down to its expiry, the pay button and the prize's name; when the time is up and
+    // it was not bought, it asks again (843, 819) and closes itself.
+    [Fact]
+    public void LimitedPackCountsDownAndClosesWhenOver()
+    {
+        EnterHub();
+        PropleManager pack = Singleton<PropleManager>.instance;
+        pack.Clear();
+        pack.itemcode.Add(110001); pack.timelimits.Add(-1); pack.datelimits.Add(-1);
+        pack.state = 0; pack.count = 1; pack.rechargeNum = 30;
+        pack.expiredTime = DateTime.Now.AddSeconds(90).ToString();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
+        Run(0.5);
+        PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
+        Assert.Matches("^01:(30|29)$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        Assert.True(dialog.ButtonPay.activeSelf && !dialog.ButtonGetReward.activeSelf);
+        Assert.Equal("Star Coat" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], dialog.itemNames[0].text);
+        pack.expiredTime = DateTime.Now.AddSeconds(-1).ToString();
+        Run(1);
+        Assert.Null(GameObject.Find("UI Root (2D)/PanelProple"));
+        lock (log) Assert.Contains("<- 843", log.ToString());
+        lock (log) Assert.Contains("<- 819", log.ToString());
+        pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
+    }
+
     // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts
     // the PlatformListener's polling (5064); the server never confirms a payment, so each answer is "not paid"
     // (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
