@@ -21,6 +21,7 @@ public class StateCommunityHall : EventBehaviour
     void Awake()
     {
         instance = this;
+        RechargeDialog.PanelNotice = PanelNotice;   // the VIP panel's channel recharge
     }
 
     void OnDestroy()

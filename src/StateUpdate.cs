@@ -165,6 +165,7 @@ public class StateUpdate : EventBehaviour
             case "SystemOpen": Singleton<SystemOpenManager>.instance.streamReader = bytes; break;
             case "Exp": Singleton<ExpMangager>.instance.streamReader = bytes; break;
             case "VIPNew": Singleton<VIPNewManager>.instance.streamReader = bytes; break;
+            case "VIP": Singleton<VIPManager>.instance.streamReader = bytes; break;
             case "Checkmonth": Singleton<CheckmonthManger>.instance.streamReader = bytes; break;
             case "DailyTask": Singleton<DailyTaskManager>.instance.streamReader = bytes; break;
             case "Achieve": Singleton<AchieveInformationManager>.instance.streamReader = bytes; break;

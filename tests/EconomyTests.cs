@@ -54,9 +54,11 @@ public class EconomyTests : IDisposable
         Singleton<VIPNewManager>.instance.streamReader = Pack("VIPNew.tsv");
     }
 
-    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
-    void EnterHub(string serverArgs = "")
+    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub; with a platform
+    // (GAME_PLATFORM) its channel SDK signs its user in instead.
+    void EnterHub(string serverArgs = "", string platform = null)
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         int httpPort;
         server = TestRepo.StartServer(TestRepo.NewInstall("economy"), "--alive-seconds 600 --new-diamond 500 --account carol:c1 " + serverArgs,
             log, out tcpPort, out httpPort);
@@ -66,9 +68,12 @@ public class EconomyTests : IDisposable
         Run(0.5);
         UICamera.Tap(GameObject.Find(Login));
         Run(0.3);
-        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
-        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
-        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        if (platform == null)
+        {
+            GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
+            GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
+            UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        }
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
     }
@@ -80,6 +85,7 @@ public class EconomyTests : IDisposable
 
     public void Dispose()
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
         TestRepo.ClearAssets();
         Singleton<ClientSocket>.instance.Close();
         WebRequest.DefaultWebProxy = null;
@@ -377,20 +383,24 @@ public class EconomyTests : IDisposable
         pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
     }
 
-    // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts
-    // the PlatformListener's polling (5064); the server never confirms a payment, so each answer is "not paid"
-    // (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
+    // Job 79 (GAME_PLATFORM=Mi:20001): a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order
+    // (OnRechargeSuccess), RechargeDialog hands it to the server (837), whose answer (838) starts PlatformListener's
+    // polling (5064) for the tier's price of the VIP table; the server never confirms a payment, so each answer is
+    // "not paid" (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
     [Fact]
     public void RechargeIsPolledButNeverConfirmed()
     {
-        EnterHub();
+        EnterHub("", "Mi:20001");
+        Open("PanelVIP");
         int diamonds = UserMgr.getInstance.MCash;
         Func<int> polls = () => { lock (log) return log.ToString().Split('\n').Count(l => l.Contains("<- 5064")); };
         int before = polls();
-        Singleton<ClientSocket>.instance.SendMessage(700, 137, (byte)1, "order-1");
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonRecharge"));
         Run(1);
-        lock (log) Assert.Contains("-> 838", log.ToString());
+        lock (log) Assert.Matches(@"recharge order Mi-\d+ noted, never confirmed", log.ToString());
         Assert.Equal(before + 1, polls());
+        Assert.Equal(300, UserMgr.getInstance.rechargeMoney);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.RCHG_RES_1], Toast());
         Assert.True(Until(() => polls() == before + 2, 8));
         Assert.Equal(diamonds, UserMgr.getInstance.MCash);

@@ -714,14 +714,23 @@ namespace GameServer
         [Handles(4830)]
         static void CoinExchange(Session s, Reader r) { if (Me(s) != null) s.Send(new Writer(4831).I32(GoldPerDiamond)); }
 
-        // 4828: a note from the client: the sweep's confirm window closed (no payload) or a channel recharge started
-        //   (VIP_RECHARGE, i32 money). -> 4829: i32 0, noted; nothing is paid by it.
+        // Notes from the client, each answered p+1: i32 0, noted; nothing is paid by them. 4806 (VIP_BUY, i32 money): a
+        //   VIP bought through the channel's recharge; 4828: the sweep's confirm window closed (no payload) or a channel
+        //   recharge started (VIP_RECHARGE, i32 money).
+        [Handles(4806)]
+        static void VipBuyNote(Session s, Reader r) { Note(s, 4807, " VIP purchase of " + r.I32() + " started"); }
+
         [Handles(4828)]
         static void ClientNote(Session s, Reader r)
         {
+            Note(s, 4829, r.More ? " recharge of " + r.I32() + " started" : " closed the sweep window");
+        }
+
+        static void Note(Session s, int reply, string what)
+        {
             if (Me(s) == null) return;
-            Program.Log(s.Name + (r.More ? " recharge of " + r.I32() + " started" : " closed the sweep window"));
-            s.Send(new Writer(4829).I32(0));
+            Program.Log(s.Name + what);
+            s.Send(new Writer(reply).I32(0));
         }
 
         // Recharge-VIP levels from VIPNew.tsv: Lv, cost (total recharged needed), ..., gift (item) in the last column.
@@ -769,7 +778,7 @@ namespace GameServer
         }
         // ---- recharge tracking, bills ----
 
-        // 837 XG_PAY_FINISH_REQ: u8 channel, str serial, u64 timestamp (a channel's recharge reported finished)
+        // 837 XG_PAY_FINISH_REQ: u8 channel, str serial, u64 timestamp (a channel's recharge order placed)
         // 838 XG_PAY_FINISH_ACK: i32 0, the order is noted; the client then polls 5064, which this stand-in always
         //   answers "not paid", since it confirms no payment.
         [Handles(837)]
