@@ -358,6 +358,8 @@ public class ClientSocket : Singleton<ClientSocket>
     {
         if (_socket != null && _socket.Connected)
         {
+            // 旧socket上未完成的接收用的是这个参数，关闭前放开它（关闭会让那次接收完成），新连接另建一个
+            _recieveAsyncEventArgs = null;
             try
             {
                 _socket.Shutdown(SocketShutdown.Both);
@@ -370,8 +372,6 @@ public class ClientSocket : Singleton<ClientSocket>
             {
                 _socket.Close();
                 _socket = null;
-                // 旧socket上未完成的接收用的是这个参数，新连接另建一个
-                _recieveAsyncEventArgs = null;
             }
         }
     }

@@ -19,6 +19,7 @@ public class LoginTests : IDisposable
     Process server;
     int tcpPort, httpPort;
     string gameData;
+    readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
 
     static int FreePort() { return TestRepo.FreePort(); }
 
@@ -26,7 +27,7 @@ public class LoginTests : IDisposable
     void Start(string serverArgs = "")
     {
         gameData = TestRepo.NewInstall("login");
-        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, null, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, log, out tcpPort, out httpPort);
         TestRepo.FreshClient();
     }
 
@@ -90,6 +91,52 @@ public class LoginTests : IDisposable
         LogIn("alice", "wrong12");
         Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_177]), 30));
         Assert.Equal("StateLogin", Application.loadedLevelName);
+    }
+
+    // Job 12, retry: after "This account does not exist." the old connection's aborted receive must not close the
+    // new one, so the second try logs in with one login request on it.
+    [Fact]
+    public void RetryAfterRefusalLogsInOnce()
+    {
+        ToLoginScreen();
+        LogIn("carol", "secret3");
+        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_176]), 30));
+        Type(Change + "UserNameLogin", "alice");
+        Type(Change + "PasswordLogin", "secret1");
+        Tap(Change + "BtnOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Run(1);
+        lock (log) Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log.ToString(), "<- 602 ").Count);
+    }
+
+    // Job 12, retry race: the receive still pending on a closed connection completes late (OperationAborted); that
+    // completion is the old connection's and leaves the new one open.
+    [Fact]
+    public void LateReceiveOfClosedConnectionLeavesNewOneOpen()
+    {
+        Start();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        var field = typeof(ClientSocket).GetField("_recieveAsyncEventArgs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        client.ConnectAsync("127.0.0.1", port);
+        using (listener.AcceptTcpClient())
+        {
+            Assert.True(Until(() => client.IsConnected() && field.GetValue(client) != null, 10));
+            var old = (SocketAsyncEventArgs)field.GetValue(client);
+            client.Close();
+            client.ConnectAsync("127.0.0.1", port);
+            using (listener.AcceptTcpClient())
+            {
+                Assert.True(Until(client.IsConnected, 10));
+                old.SocketError = SocketError.OperationAborted;
+                typeof(ClientSocket).GetMethod("RecieveCompleted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(client, new object[] { null, old });
+                Assert.True(client.IsConnected());
+                client.Close();
+            }
+        }
+        listener.Stop();
     }
 
     // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
