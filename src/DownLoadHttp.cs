@@ -84,6 +84,8 @@ public class DownLoadHttp : MonoBehaviour
             text = text.Replace("\r\n", "\n");
             string[] texts = text.Split('\n');
             this.language = texts[0];
+            //第五行：连不上游戏服务器时的提示
+            UserMgr.getInstance.serverNotice = texts.Length > 4 ? texts[4] : string.Empty;
 			onLanguageDownloadFinish(texts.Length < defaultLanguages.Length ? defaultLanguages : texts);
             Singleton<LogManager>.instance.DebugLog("http text:" + text + ";language:"+this.language);
         }

@@ -139,6 +139,15 @@ public class LoginTests : IDisposable
         listener.Stop();
     }
 
+    // Job 12, connect failure: with the game server down, logging in shows the notice of ServerErorr.txt's fifth line.
+    [Fact]
+    public void ConnectFailureShowsServerNotice()
+    {
+        ToLoginScreen("--game-server 0");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Shows("The game server can't be reached. Please try again later."), 30));
+    }
+
     // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
     [Fact]
     public void MaintenanceShowsBillboardAndReturnsToUpdate()

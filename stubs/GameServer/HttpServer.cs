@@ -222,11 +222,13 @@ namespace GameServer
             return json.ToJson();
         }
 
-        // ServerErorr.txt: line 0 the language, then the three texts DownLoadHttp shows (at least four lines).
+        // ServerErorr.txt: line 0 the language, then the three texts DownLoadHttp shows (at least four lines), then the
+        // notice the login screen shows when the game server can't be reached.
         byte[] ServerError()
         {
             if (settings["server-error-file"].Length > 0) return File.ReadAllBytes(settings["server-error-file"]);
-            return Text("en\r\nChecking the game version, please wait...\r\nQuit the game?\r\nLoading resources failed, please log in again.\r\n");
+            return Text("en\r\nChecking the game version, please wait...\r\nQuit the game?\r\nLoading resources failed, please log in again.\r\n"
+                + "The game server can't be reached. Please try again later.\r\n");
         }
 
         /// <summary>A path under SaveDir, or null if it would leave it.</summary>

@@ -18,6 +18,7 @@ namespace GameServer
         {
             new[] { "tcp-port", "9000", "game-server TCP port" },
             new[] { "http-port", "8080", "HTTP port (config, zips, file server; also the http_proxy)" },
+            new[] { "game-server", "1", "0: the TCP game server is down (not started): a login's connect fails" },
             new[] { "host", "127.0.0.1", "address written into patchlist and the config JSON URLs" },
             new[] { "data", "", "data folder (default: src/Data found upward from the current folder)" },
             new[] { "save-dir", "", "file-server SaveDir (default: <temp>/GameServer/SaveDir)" },
@@ -164,7 +165,7 @@ namespace GameServer
             var http = new HttpServer(Settings);
             http.Start();
             var tcp = new TcpServer(Settings, State);
-            tcp.Start();
+            if (Settings["game-server"] == "1") tcp.Start();
             Log("SaveDir " + Settings.SaveDir + (Settings["state"].Length > 0 ? ", state " + Settings["state"] : ""));
             Log("TCP 127.0.0.1:" + Settings["tcp-port"] + ", HTTP 127.0.0.1:" + Settings["http-port"] + " (Ctrl+C stops)");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
