@@ -148,6 +148,16 @@ public class LoginTests : IDisposable
         Assert.True(Until(() => Shows("The game server can't be reached. Please try again later."), 30));
     }
 
+    // Job 9: the phone's Back key on the login screen asks whether to quit.
+    [Fact]
+    public void BackKeyAsksToQuit()
+    {
+        ToLoginScreen();
+        Host.PressKey(KeyCode.Escape);
+        Run(0.2);
+        Assert.True(Shows(UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP]));
+    }
+
     // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
     [Fact]
     public void MaintenanceShowsBillboardAndReturnsToUpdate()

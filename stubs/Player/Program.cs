@@ -3,6 +3,7 @@
 //   type <object path> <text>   puts text into that object's UIInput
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
 //   wait <seconds>              runs frames for that long
+//   key <name>                  presses a key for one frame (Escape: the phone's Back key)
 //   show                        prints the scene name and the text of every active label
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
@@ -35,6 +36,7 @@ static class Program
                 case "wait": Frames(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": Show(); break;
                 case "quit": return 0;
+                case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Frames(0.1); break;
                 case "sdk":
                     new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call(rest);
                     Frames(0.1);

@@ -92,11 +92,15 @@ namespace UnityEngine
             s_Loads.Clear();
             SceneLoader.Reset();
             frameCount = 0;
+            Input.pressedFrame = -1;
             Time.time = 0f;
             Time.deltaTime = 0f;
             levelName = "";
             s_SceneDir = null;
         }
+
+        /// <summary>A key pressed on the device (the phone's Back key is Escape): Input.GetKeyDown answers it in the next frame.</summary>
+        public static void PressKey(KeyCode key) { Input.pressed = key; Input.pressedFrame = frameCount + 1; }
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the device does on leaving/returning.</summary>
         public static void ApplicationPause(bool paused) { Broadcast("OnApplicationPause", paused); }

@@ -1,4 +1,5 @@
-// Engine stand-in (Unity 4 UnityEngine): Input with no keyboard, mouse or touch input (the host drives screens through NGUI).
+// Engine stand-in (Unity 4 UnityEngine): Input with no mouse or touch input (the host drives screens through NGUI); a key
+// the host presses (Host.PressKey, e.g. the phone's Back key, Escape) is down for one frame.
 namespace UnityEngine
 {
     public enum KeyCode { None = 0, Escape = 27, A = 97, D = 100, S = 115, W = 119 }
@@ -15,7 +16,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        internal static KeyCode pressed;
+        internal static int pressedFrame = -1;
+
+        public static bool GetKeyDown(KeyCode key) { return key == pressed && Host.frameCount == pressedFrame; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool anyKeyDown { get { return false; } }
         public static bool GetMouseButton(int button) { return false; }
