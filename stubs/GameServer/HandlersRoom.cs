@@ -41,14 +41,15 @@ namespace GameServer
         }
 
         // 1000 RM_INTO_REQ: u8 roomNo
-        // 1001: i32 ret (0 ok, 1 no such room, 2 full, 3 playing, 4 not logged in); 0 -> the room and its 9 seats
-        //   (MSG_INTO_ACK). The others get RM_ALLINFO_ACK (1011) with the new member.
+        // 1001: i32 ret (0 ok, 1 no such room, 2 full, 3 playing, 4 refused: not logged in, or banned from this room by
+        //   its master); 0 -> the room and its 9 seats (MSG_INTO_ACK). The others get RM_ALLINFO_ACK (1011) with the new
+        //   member.
         [Handles(1000)]
         static void Into(Session s, Reader r)
         {
             int no = r.U8();
             Room room = State.Rooms.FirstOrDefault(x => x.No == no && x.Planet == s.Planet && x.Channel == s.Channel);
-            int ret = s.Account == null ? 4 : room == null ? 1 : room.Playing ? 3 : 0;
+            int ret = s.Account == null || (room != null && room.Banned.Contains(s.Account)) ? 4 : room == null ? 1 : room.Playing ? 3 : 0;
             if (ret == 0 && s.Room != room && State.Seat(room, s) < 0) ret = 2;
             if (ret != 0) { s.Send(new Writer(1001).I32(ret)); return; }
             IntoReply(s, room);
@@ -109,21 +110,33 @@ namespace GameServer
         }
 
         // 1003 RM_OUTOF_REQ: -
-        // 1004: i32 ret (0 ok, 1 not in a room); the others get RM_OUTOF_BROADCAST_ACK (1005): u8 slot, u8 0.
+        // 1004: i32 ret (0 ok, 1 not in a room). The others are told the seat is free: in the room screen by
+        //   RM_SLOTCTRL_ACK (1013: u8 slot, u8 0 left, u8 1 when the one who left was the master), during a round by
+        //   RM_OUTOF_BROADCAST_ACK (1005: u8 slot, u8 0), as StateGame takes it. A new master gets the room anew (1011).
         [Handles(1003)]
         static void OutOf(Session s, Reader r)
         {
             Room room = s.Room;
             if (room == null) { s.Send(new Writer(1004).I32(1)); return; }
-            int slot = room.SlotOf(s);
             State.Unseat(s);
             s.Send(new Writer(1004).I32(0));
-            foreach (Session o in room.Members) o.Send(new Writer(1005).U8(slot).U8(0));
         }
 
-        // 1012 RM_SLOTCTRL_REQ: u8 slot, then i32 1 (open) / i32 2 (close) / u8 0 (kick or ban: 1 byte).
-        // 1013 to everyone in the room: u8 slot, u8 state (0 left, 1 closed, 2 opened), u8 isHost (1 for the master's
-        //   own copy). A kicked player gets RM_BAN_ACK (1014). Only the master may do this; others get nothing.
+        // How the others learn that a seat was left (State.Unseat: the room was left, a kick, a lost connection).
+        internal static void Left(Room room, int slot, bool wasMaster)
+        {
+            foreach (Session o in room.Members)
+            {
+                o.Send(room.Playing ? new Writer(1005).U8(slot).U8(0) : new Writer(1013).U8(slot).U8(0).U8(wasMaster ? 1 : 0));
+                if (wasMaster && !room.Playing) AllInfo(o);
+            }
+        }
+
+        // 1012 RM_SLOTCTRL_REQ (the master; others get nothing): u8 slot, then i32 1 (close) / i32 2 (open) as
+        //   StateRoom.OnLookOnListClick sends them for a seat shown "Open" / "Close", or u8 0 (kick, which also bans: the
+        //   player may not come back into this room).
+        // 1013 to everyone in the room: u8 slot, u8 state (0 left, 1 closed, 2 opened), u8 0. A kicked player gets
+        //   RM_BAN_ACK (1014).
         [Handles(1012)]
         static void SlotCtrl(Session s, Reader r)
         {
@@ -131,22 +144,18 @@ namespace GameServer
             int slot = r.U8();
             int op = r.Remaining >= 4 ? r.I32() : r.U8();
             if (room == null || room.SlotOf(s) != room.Master || slot < 0 || slot >= Room.Seats || slot == room.Master) return;
-            int state;
             if (op == 0)
             {
                 Session kicked = room.Slot[slot];
                 if (kicked == null) return;
                 State.Unseat(kicked);
+                room.Banned.Add(kicked.Account);
                 kicked.Send(new Writer(1014));
-                state = 0;
+                return;
             }
-            else
-            {
-                if (room.Slot[slot] != null) return;
-                room.Closed[slot] = op == 2;
-                state = op == 2 ? 1 : 2;
-            }
-            foreach (Session o in room.Members) o.Send(new Writer(1013).U8(slot).U8(state).U8(o == s ? 1 : 0));
+            if (room.Slot[slot] != null || (op != 1 && op != 2)) return;
+            room.Closed[slot] = op == 1;
+            foreach (Session o in room.Members) o.Send(new Writer(1013).U8(slot).U8(op).U8(0));
         }
 
         // 1015 RM_RMINTO_OK_REQ: - (the creator's room is on screen and asks for its members' charm): 1011 as above.

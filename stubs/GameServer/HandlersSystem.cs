@@ -39,5 +39,35 @@ namespace GameServer
             if (s.Account == null) { Program.Log(s.Name + " 813 before login, not answered"); return; }
             s.Send(new Writer(814).I32(s.Account.Diamond).I32(s.Account.Gold).I32(s.Account.Level));
         }
+
+        // 700 XG_CHARINFO_REQ: -  (Preload sends it on the way into a room; no screen binds the answer)
+        // 701 XG_CHARINFO_ACK (this stand-in's layout): i32 userIndex, str nick, u8 sex, u16 level, i32 exp, i32 gold,
+        //   i32 diamonds, u8 vip, i32 charm, from the logged-in account.
+        [Handles(700)]
+        static void CharInfo(Session s, Reader r)
+        {
+            Account a = s.Account;
+            if (a == null) return;
+            s.Send(new Writer(701).I32(a.UserIndex).Str(a.DancerName).U8(a.Sex).U16(a.Level).I32(a.Exp).I32(a.Gold)
+                .I32(a.Diamond).U8(a.Vip).I32(a.Charm));
+        }
+
+        // 4504 ACIVITY_HAVA_REWARD_REQ: -  (the room asks on entry; no screen binds the answer)
+        // 4505 ACIVITY_HAVA_REWARD_ACK (this stand-in's layout): u8 1 when a reward waits: today's check-in, the seven-day
+        //   gift's sign or prize, a finished daily task or a reached achievement; else 0.
+        [Handles(4504)]
+        static void HaveReward(Session s, Reader r)
+        {
+            Account a = s.Account;
+            if (a == null) return;
+            State st = Program.State;
+            int day = st.SevenDay(a);
+            bool seven = (day <= 7 && st.SevenState(a, day) == State.Seven.CanSign)
+                || (!a.SevenClaimed && Array.IndexOf(a.SevenSigned, false, 1) < 0);
+            bool waits = st.CheckInStatus(a, State.Today()) == 0 || seven
+                || Array.Exists(State.DailyTasks, t => st.DailyState(a, t) == 2)
+                || Array.Exists(State.Achievements, x => st.AchievementState(a, x) == 1);
+            s.Send(new Writer(4505).U8(waits ? 1 : 0));
+        }
     }
 }

@@ -16,6 +16,7 @@ namespace GameServer
         public readonly Session[] Slot = new Session[Seats];
         public readonly bool[] Closed = new bool[Seats];
         public readonly bool[] Ready = new bool[Seats];
+        public readonly HashSet<Account> Banned = new HashSet<Account>();   // kicked by the master: may not come back
         public int Master;
         public bool Playing;
         public readonly Dictionary<Session, Round> Rounds = new Dictionary<Session, Round>();
@@ -68,7 +69,7 @@ namespace GameServer
             return -1;
         }
 
-        /// <summary>Takes a player out of his room; the room goes when empty, the master seat passes on.</summary>
+        /// <summary>Takes a player out of his room; the room goes when empty, the master seat passes on; the others are told.</summary>
         public void Unseat(Session s)
         {
             Room r = s.Room;
@@ -77,8 +78,13 @@ namespace GameServer
             if (i >= 0) { r.Slot[i] = null; r.Ready[i] = false; }
             r.Rounds.Remove(s);
             s.Room = null;
+            bool wasMaster = r.Master == i;
             if (!r.Members.Any()) Rooms.Remove(r);
-            else if (r.Master == i) r.Master = r.SlotOf(r.Members.First());
+            else
+            {
+                if (wasMaster) r.Master = r.SlotOf(r.Members.First());
+                HandlersRoom.Left(r, i, wasMaster);
+            }
         }
     }
 }

@@ -2,7 +2,8 @@
 // scene and prefab files: <SceneDir>/<Scene>.txt and <SceneDir>/Prefabs/<asset name>.txt.
 //   obj <Path> [inactive] [tag=<Tag>] [layer=<n>]
 //   add <Path> <ComponentType>
-//   set <Path> <ComponentType>.<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object itself)
+//   set <Path> <ComponentType>[#<n>].<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object
+//       itself; #n: the n-th component of that type, from 0)
 // In a prefab the first obj line names the root; later paths are relative to it, and the root itself is named by its
 // name (or "."); a path that starts with "<root name>/" is taken as relative too.
 using System;
@@ -260,7 +261,11 @@ namespace UnityEngine
                 int dot = access.IndexOf('.');
                 if (dot < 0) throw new FormatException("no member in " + access);
                 string typeName = access.Substring(0, dot);
-                object target = typeName == "GameObject" ? (object)go : go.GetComponent(ComponentType(typeName));
+                // Type#n: the n-th component of that type on the object (0 the first).
+                int hash = typeName.IndexOf('#'), nth = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                if (hash >= 0) typeName = typeName.Substring(0, hash);
+                object target = typeName == "GameObject" ? (object)go
+                    : go.components.Where(ComponentType(typeName).IsInstanceOfType).ElementAtOrDefault(nth);
                 if (target == null) throw new FormatException(typeName + " is not on " + go.name);
 
                 var steps = new List<string>();
