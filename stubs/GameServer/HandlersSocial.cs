@@ -321,14 +321,14 @@ namespace GameServer
         }
 
         // 1810 ML_MAILGETATTACH_REQ: i32 index. 1811: i32 index, i32 res: 0 taken, 1 no such mail, 2 no attachment,
-        //   3 already taken. A taken attachment is added to the account's items.
+        //   5 already taken (NewMailDlg's codes). A taken attachment is added to the account's items.
         [Handles(1810)]
         static void MailAttachment(Session s, Reader r)
         {
             int index = r.I32();
             if (!LoggedIn(s, 1810)) return;
             Mail m = FindMail(s, index);
-            int res = m == null ? 1 : m.ItemCode == int.MaxValue ? 2 : m.Taken ? 3 : 0;
+            int res = m == null ? 1 : m.ItemCode == int.MaxValue ? 2 : m.Taken ? 5 : 0;
             if (res == 0)
             {
                 m.Taken = true;
@@ -355,8 +355,8 @@ namespace GameServer
         // ---- marriage ----
 
         // 3000 MG_MRGAPP_REQ: str nick (StateRoom's proposal). 3001: i32 res: 0 proposed, 1 no such player, 2 oneself,
-        //   3 one of the two is married. The other gets a proposal mail (flag 5) naming the proposer, which MailDlg
-        //   answers with 3004.
+        //   3 one of the two is married; str nick. The other gets a proposal mail (flag 5) naming the proposer where
+        //   each mailbox reads the couple: MailDlg before the title's '-', NewMailDlg between the body's quotes.
         [Handles(3000)]
         static void Propose(Session s, Reader r)
         {
@@ -367,11 +367,11 @@ namespace GameServer
             if (res == 0)
             {
                 if (!other.ProposalsFrom.Contains(me.Name)) other.ProposalsFrom.Add(me.Name);
-                Mail m = State.Post(other, me.Name, "Proposal", "\"" + me.Name + "\" asks you to marry.");
+                Mail m = State.Post(other, me.Name, me.Name + "-Proposal", "\"" + me.Name + "\" asks you to marry.");
                 m.Flag = 5;
                 m.FriendNick = me.Name;
             }
-            s.Send(new Writer(3001).I32(res));
+            s.Send(new Writer(3001).I32(res).Str(nick));
         }
 
         // 3004 MG_MRGACP_REQ: str couple, u8 op (0 accept a proposal, 1 agree to a divorce), u8 agree[, i32 mail].
@@ -396,6 +396,15 @@ namespace GameServer
                 me.CoupleNick = other.CoupleNick = marry ? couple : "";
                 if (marry) other.CoupleNick = me.Name;
                 me.CoupleState = other.CoupleState = (byte)(marry ? 1 : 0);
+                // Each spouse gets the marriage mail (NewMailDlg's kind 10) from the other: its button divorces (3002).
+                if (marry)
+                    foreach (Account a in new[] { me, other })
+                    {
+                        Account from = a == me ? other : me;
+                        Mail m = State.Post(a, from.Name, from.Name + "-Married", "You and \"" + from.Name + "\" are married.");
+                        m.Flag = 10;
+                        m.FriendNick = from.Name;
+                    }
             }
             // MailDlg reads (0,1) as "now married" and (1,1) as "divorce agreed"; a refusal changes nothing.
             s.Send(w.I32(0).Str(couple).U8(op).U8(agree));
@@ -417,30 +426,70 @@ namespace GameServer
 
         // ---- family and mentor ----
 
-        // 5512 FAMILY_GET_MEMBER_LIST_REQ: i32 family. 5513: i32 res; this stand-in keeps no families, so 1.
+        // 5512 FAMILY_GET_MEMBER_LIST_REQ: i32 family. 5513: i32 res (1: no such family, or not one of its members);
+        //   0 -> i32 family, then the leader {u8 vip, u8 apply, u8 sex, i32 userIndex, str nick, i32 exp, u8 power,
+        //   i32 capital, i32 arpu, u8 online, i32 offline hours}, i32 n, n x the same record for the other members
+        //   (power 0 the leader, 2 a member).
         [Handles(5512)]
         static void FamilyMembers(Session s, Reader r)
         {
-            r.I32();
+            int id = r.I32();
             if (!LoggedIn(s, 5512)) return;
-            s.Send(new Writer(5513).I32(1));
+            Family f = State.Families.FirstOrDefault(x => x.Id == id);
+            if (f == null || !f.Members.Contains(Nick(s))) { s.Send(new Writer(5513).I32(1)); return; }
+            var w = new Writer(5513).I32(0).I32(f.Id);
+            List<Account> members = f.Members.Select(State.FindNick).ToList();
+            for (int i = 0; i < members.Count; i++)
+            {
+                Account a = members[i];
+                if (i == 1) w.I32(members.Count - 1);
+                w.U8(a.Vip).U8(0).U8(a.Sex).I32(a.UserIndex).Str(a.Name).I32(0).U8(i == 0 ? 0 : 2).I32(0).I32(0)
+                 .U8(State.SessionOf(a) != null ? 1 : 0).I32(0);
+            }
+            if (members.Count == 1) w.I32(0);
+            s.Send(w);
         }
 
-        // 733 XG_BRING_INFO_REQ: -. 734: str master, str apprentice, i32 x6 (times left, exp and gold): nobody here
-        //   has a mentor or an apprentice.
+        // 5508 FAMILY_INVITE_REQ: str nick (StateRoom.FamilyInvite, the player shown). 5509: i32 res: 0 invited, then
+        //   str my family's name; 1 I am in no family, 2 the player is in a family already, 4 no such player. The
+        //   invitation goes to the player as a mail naming the family.
+        [Handles(5508)]
+        static void FamilyInvite(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 5508)) return;
+            Family mine = State.FamilyOf(s.Account);
+            Account other = State.FindNick(nick);
+            int res = mine == null ? 1 : other == null ? 4 : State.FamilyOf(other) != null ? 2 : 0;
+            var w = new Writer(5509).I32(res);
+            if (res == 0)
+            {
+                State.Post(other, Nick(s), "Family invitation", Nick(s) + " invites you to the family " + mine.Name + ".");
+                w.Str(mine.Name);
+            }
+            s.Send(w);
+        }
+
+        // 733 XG_BRING_INFO_REQ: -. 734: str my master, str my apprentice, i32 times I may still take a master, i32 times
+        //   I may still take an apprentice (one of each at a time), i32 x4 the points earned together (none kept here).
         [Handles(733)]
         static void BringInfo(Session s, Reader r)
         {
             if (!LoggedIn(s, 733)) return;
-            s.Send(new Writer(734).Str("").Str("").I32(0).I32(0).I32(0).I32(0).I32(0).I32(0));
+            string[] master = State.Mentors.FirstOrDefault(m => m[1] == Nick(s));
+            string[] apprentice = State.Mentors.FirstOrDefault(m => m[0] == Nick(s));
+            s.Send(new Writer(734).Str(master == null ? "" : master[0]).Str(apprentice == null ? "" : apprentice[1])
+                .I32(master == null ? 1 : 0).I32(apprentice == null ? 1 : 0).I32(0).I32(0).I32(0).I32(0));
         }
 
-        // 731 XG_CANCEL_BRING_REQ: -. 732: str nick, i32 flag (1: no mentor relation to cancel).
+        // 731 XG_CANCEL_BRING_REQ: -. 732: str master, i32 flag: 0 I left my master, 1 I have no master.
         [Handles(731)]
         static void CancelBring(Session s, Reader r)
         {
             if (!LoggedIn(s, 731)) return;
-            s.Send(new Writer(732).Str("").I32(1));
+            string[] master = State.Mentors.FirstOrDefault(m => m[1] == Nick(s));
+            if (master != null) State.Mentors.Remove(master);
+            s.Send(new Writer(732).Str(master == null ? "" : master[0]).I32(master == null ? 1 : 0));
         }
 
         // ---- room invitation ----

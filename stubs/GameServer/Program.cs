@@ -56,6 +56,8 @@ namespace GameServer
             new[] { "new-seven-day", "1", "day of the seven-day gift a new account is on at its first visit (earlier days: re-sign)" },
             new[] { "redeem-codes", "WELCOME:300001:5", "redeem codes (code:item:count, comma-separated), each usable once an account" },
             new[] { "new-bills", "", "bills mailed to a new account (sender:shop product, comma-separated): \"pay for me\" mails" },
+            new[] { "families", "", "families (id:name:leader:member..., comma-separated); the client's own family is id 6" },
+            new[] { "mentors", "", "mentor relations (master:apprentice, comma-separated)" },
         };
 
         public Settings(string[] args)

@@ -13,7 +13,7 @@ namespace GameServer
         public int ItemCode = int.MaxValue;     // int.MaxValue: no attachment (MailDlg's own test)
         public short Count = -1;                // -1: a timed item, shown as one
         public string FriendNick = "";          // flag 4: whom "add friend" adds; flag 5/6: the couple
-        public byte Flag;                       // MailDlg flags: 4 add friend, 5 proposal, 6 can marry, 7 refused
+        public byte Flag;                       // MailDlg flags: 4 add friend, 5 proposal, 6 can marry, 7 refused, 10 married
         public bool Read, Taken;
     }
 
@@ -34,8 +34,52 @@ namespace GameServer
         public int UserIndex { get { int i; int.TryParse(UserId.Substring(UserId.IndexOf('_') + 1), out i); return i; } }
     }
 
+    /// <summary>A family (guild): its members in rank order, the leader first.</summary>
+    public class Family
+    {
+        public int Id;
+        public string Name = "";
+        public readonly List<string> Members = new List<string>();
+    }
+
     public partial class State
     {
+        List<Family> families;
+        List<string[]> mentors;
+
+        /// <summary>The families of the "families" setting (id:name:leader:member..., comma-separated).</summary>
+        public List<Family> Families
+        {
+            get
+            {
+                if (families != null) return families;
+                families = new List<Family>();
+                foreach (string f in settings.List("families"))
+                {
+                    string[] p = f.Trim().Split(':');
+                    var family = new Family { Id = int.Parse(p[0]), Name = p[1] };
+                    family.Members.AddRange(p.Skip(2).Where(m => FindNick(m) != null));
+                    families.Add(family);
+                }
+                return families;
+            }
+        }
+
+        public Family FamilyOf(Account a)
+        {
+            return Families.FirstOrDefault(f => f.Members.Contains(a.Name));
+        }
+
+        /// <summary>Mentor relations (master, apprentice) of the "mentors" setting; cancelling one removes it.</summary>
+        public List<string[]> Mentors
+        {
+            get
+            {
+                if (mentors == null) mentors = settings.List("mentors").Select(m => m.Trim().Split(':')).Where(m => m.Length == 2).ToList();
+                return mentors;
+            }
+        }
+
         /// <summary>The players' nicknames are their account names.</summary>
         public Account FindNick(string nick)
         {
