@@ -183,6 +183,22 @@ public class LoginTests : IDisposable
         Assert.Equal(3, UserMgr.getInstance.ServerStatus[1]);
     }
 
+    // Job 10: a tap on the list's second row chooses that server; the login goes there and MyPatch.txt keeps it.
+    [Fact]
+    public void ServerChosenFromListIsLoggedInto()
+    {
+        ToLoginScreen("--servers \"Aster,Birch\" --status 60,60");
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb");
+        Run(0.5);
+        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : 1");
+        Assert.True(Shows("Birch"));
+        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/BtnClose");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.Equal(2, Msg.serverID);
+        Assert.StartsWith("Birch\n", File.ReadAllText(Application.persistentDataPath + "/MyPatch.txt").Replace("\r", ""));
+    }
+
     // Job 11: a new account is registered and logged in at once.
     [Fact]
     public void RegisterLogsTheNewAccountIn()
