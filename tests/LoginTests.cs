@@ -276,6 +276,21 @@ public class LoginTests : IDisposable
         finally { global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "0" }); }
     }
 
+    // Job 21, time sync: the room's 700/135 request (SynTime) is answered by 700/136 on NetControl, and the offset to
+    // the server's clock (its date two days on) is kept.
+    [Fact]
+    public void TimeSyncKeepsServerClockOffset()
+    {
+        ToLoginScreen("--date " + DateTime.Now.AddDays(2).ToString("yyyy-MM-dd"));
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        var offset = typeof(TimeUtils).GetField("_offsetMilliseconds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        offset.SetValue(Singleton<TimeUtils>.instance, 0L);
+        Singleton<TimeUtils>.instance.SynTime();
+        Assert.True(Until(() => (long)offset.GetValue(Singleton<TimeUtils>.instance) != 0L, 10));
+        Assert.InRange((long)offset.GetValue(Singleton<TimeUtils>.instance), 2 * 86400000L - 7200000, 2 * 86400000L + 7200000);
+    }
+
     // Job 21: the server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.
     [Fact]
     public void KeepAliveAnswersAndHeartbeats()

@@ -14,11 +14,13 @@ namespace GameServer
         static void ClientActive(Session s, Reader r) { }
 
         // 835 XG_SYNC_TIME_REQ: -
-        // 836 XG_SYNC_TIME_ACK: i64 server time in milliseconds since 1970-01-01 UTC (NetControl hands it to TimeUtils).
+        // 836 XG_SYNC_TIME_ACK: i64 server time in milliseconds since 1970-01-01 UTC (NetControl hands it to TimeUtils):
+        //   the server's date (--date) at this time of day.
         [Handles(835)]
         static void SyncTime(Session s, Reader r)
         {
-            s.Send(new Writer(836).I64((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds));
+            DateTime now = (State.Today() + DateTime.Now.TimeOfDay).ToUniversalTime();
+            s.Send(new Writer(836).I64((long)(now - new DateTime(1970, 1, 1)).TotalMilliseconds));
         }
 
         // 5064 PAY_INFO_REQ: i32 money (0 right after login; the amount while a recharge is pending)
