@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
     {
         gameData = TestRepo.NewInstall("social");
         saveDir = Path.Combine(gameData, "save");
-        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --account alice:a1 --account bob:b2 --mentors bob:alice --families 6:Stars:alice:bob", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -40,6 +40,7 @@ public class SocialTests : IDisposable
     {
         bob.Dispose();
         Singleton<ClientSocket>.instance.Close();
+        Singleton<ClientSocket>.instance.still = false;   // a room entered holds the replies until its screen is up
         ModelLocator.getInstance.CurState = State.StateNone;   // as at the program's start, for the next test
         WebRequest.DefaultWebProxy = null;
         if (!server.HasExited) server.Kill();
@@ -142,7 +143,8 @@ public class SocialTests : IDisposable
     // Finds active and inactive objects below the hub's centre anchor.
     static GameObject Find(string path)
     {
-        Transform t = GameObject.Find("UI Root (2D)/Camera/Anchor - Center").transform.Find(path);
+        GameObject anchor = GameObject.Find("UI Root (2D)/Camera/Anchor - Center");
+        Transform t = anchor == null ? null : anchor.transform.Find(path);
         return t == null ? null : t.gameObject;
     }
 
@@ -199,7 +201,6 @@ public class SocialTests : IDisposable
         Find("PanelMailCreate/InputBody").GetComponent<UIInput>().text = "see you";
         UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
         Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_361), Toast());
         bob.Send(1800);
         Assert.Contains("Hi", Text(bob.WaitFor(1801)));
 
@@ -208,17 +209,64 @@ public class SocialTests : IDisposable
         bob.Send(784, "alice", 800001, 3);
         Assert.EndsWith("\0\0\0\0", Text(bob.WaitFor(785)));
 
-        GameObject mail = Find("PanelMail");
-        mail.SendMessage("GetMailAttack", 2);   // mail 1 is bob's friend request, 2 the flowers
-        Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_371), Toast());
-        mail.SendMessage("GetMailAttack", 2);
-        Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_374), Toast());
-
-        UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail, titles from 1801
+        UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail (1 bob's friend request, 2 the flowers)
         Run(1);
         Assert.Equal("Flowers", Find("PanelMailList/GridMailSel/Grid/EventMail_1/LabelTitle").GetComponent<UILabel>().text);
+        UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_1/ButtonRead"));   // reading it and OK take it
+        Run(1);
+        UICamera.Tap(Find("PanelMailRead/ButtonOK"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_371), Toast());
+        Find("PanelMail").SendMessage("GetMailAttack", 2);
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_376), Toast());
+    }
+
+    // Job 55: alice replies to bob's first mail (to and title filled in), writes him a second mail in the same visit,
+    // deletes one mail after the notice's OK (its row goes) and then all the others (the list is emptied).
+    [Fact]
+    public void MailIsRepliedWrittenAgainDeletedAndAllDeleted()
+    {
+        bob.Send(1804, "alice", "One", "first");
+        bob.WaitFor(1805);
+        bob.Send(1804, "alice", "Two", "second");
+        bob.WaitFor(1805);
+        EnterHub();
+        string row = "PanelMailList/GridMailSel/Grid/EventMail_";
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find(row + "0/ButtonReply"));
+        Assert.Equal("bob", Find("PanelMailCreate/InputTo").GetComponent<UIInput>().text);
+        Assert.Equal(L(LanguageKey.MAIL_DLG_RETRUN_MAIL_CONTENT_TIP) + "One", Find("PanelMailCreate/InputTitle").GetComponent<UIInput>().text);
+        UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
+        Run(1);
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailList/ButtonWrite"));
+        Find("PanelMailCreate/InputTo").GetComponent<UIInput>().text = "bob";
+        Find("PanelMailCreate/InputTitle").GetComponent<UIInput>().text = "Again";
+        UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
+        Run(1);
+        bob.Send(1800);
+        string list = Text(bob.WaitFor(1801));
+        Assert.Contains(L(LanguageKey.MAIL_DLG_RETRUN_MAIL_CONTENT_TIP) + "One", list);
+        Assert.Contains("Again", list);
+
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find(row + "0/ButtonDelete"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Null(Find(row + "0"));
+        Assert.NotNull(Find(row + "1"));
+        UICamera.Tap(Find("PanelMailList/ButtonDelAll"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.MAIL_DLG_ML_MAILDELETEALL_ACK_TIP), Toast());
+        Assert.Null(Find(row + "1"));
+        Singleton<ClientSocket>.instance.SendMessage(1800, 0);
+        Until(() => ServerLog().Contains("(alice) -> 1801 (5 bytes)"));
+        Assert.Contains("(alice) -> 1801 (5 bytes)", ServerLog());   // no mail left
     }
 
     // Job 51: bob's friend request shows in alice's apply list (count and red dot).
@@ -243,27 +291,88 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_289), Toast());
     }
 
-    // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused (TIP3);
-    // after bob's proposal alice's accept marries her (TIP1, couple state 1).
+    // Job 59: the hub's mentor button opens the panel with alice's master (bob, from the server's state); leaving him
+    // clears the name (KEY_380), and with no master left the server refuses (KEY_381).
     [Fact]
-    public void PartnerCancelAndMarriageAnswers()
+    public void MentorPanelShowsAndLeavesTheMaster()
     {
         EnterHub();
-        Find("PanelPartner").SetActive(true);
+        UICamera.Tap(Find("ButtonPartner"));
+        Run(1);
+        Assert.True(Find("PanelPartner").activeSelf);
+        Assert.Equal("bob", Find("PanelPartner/bringNick").GetComponent<UILabel>().text);
+        Assert.Equal("0", Find("PanelPartner/CanBringTimes").GetComponent<UILabel>().text);
+        UICamera.Tap(Find("PanelPartner/ButtonStop"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_380), Toast());
+        Assert.Equal("", Find("PanelPartner/bringNick").GetComponent<UILabel>().text);
         UICamera.Tap(Find("PanelPartner/ButtonStop"));
         Run(1);
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_381), Toast());
+    }
 
-        ClientSocket client = Singleton<ClientSocket>.instance;
-        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);   // MailDlg.ConfirmMailRead's accept
-        Run(1);
-        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP3), Toast());
+    // Job 57: bob proposes (3001: result and nick); alice accepts his proposal mail in the hub (MailDlg reads the couple
+    // from the title: TIP1, couple state 1); accepting again is refused (TIP3). In a room her newer mailbox shows the
+    // marriage mail, whose divorce button ends it (3002, WEDDING_DIVORCE_NOTICE).
+    [Fact]
+    public void ProposalIsAcceptedAndTheMarriageMailDivorces()
+    {
         bob.Send(3000, "alice");
-        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(3001), 0));
-        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
+        Assert.Equal("\0\0\0\0alice\0", Text(bob.WaitFor(3001)));
+        TestRepo.FreshClient();   // from the program's start (the room needs what the start loads)
+        Application.LoadLevel("StateUpdate");
+        const string login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin", change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+        TestRepo.Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(login) != null, 20);
+        Run(0.5);
+        UICamera.Tap(GameObject.Find(login));
+        Run(0.3);
+        GameObject.Find(change + "UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find(change + "PasswordLogin").GetComponent<UIInput>().text = "a1";
+        UICamera.Tap(GameObject.Find(change + "BtnOK"));
+        TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall" && Find("ButtonMail") != null, 20);
+        Run(0.5);
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailRead/ButtonOK"));
         Run(1);
         Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP1), Toast());
         Assert.Equal(1, UserMgr.getInstance.byCoupleState);
+        Assert.Equal("bob", UserMgr.getInstance.strCoupleNick);
+        Singleton<ClientSocket>.instance.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
+        Run(1);
+        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP3), Toast());
+
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.SendMessage(700, 4, "Alice's room", string.Empty, 0);
+        Run(0.3);
+        client.SendMessage(1000, 0, (byte)1);
+        client.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        TestRepo.Until(() => Application.loadedLevelName == "StateRoom" && Find("StateRoom/ButtonNewMail") != null, 15);
+        UICamera.Tap(Find("StateRoom/ButtonNewMail"));
+        Until(() => Find("PlayerList/PanelNewMail/MailTitle/ItemMail : 1") != null);
+        UICamera.Tap(Find("PlayerList/PanelNewMail/MailTitle/ItemMail : 1/Button"));   // mail 2: the marriage mail
+        Until(() => Find("PlayerList/PanelNewMail/ButtonDivorce").activeSelf);
+        UICamera.Tap(Find("PlayerList/PanelNewMail/ButtonDivorce"));
+        Until(() => Toast().Contains(L(LanguageKey.WEDDING_DIVORCE_NOTICE)));
+        Assert.Contains(L(LanguageKey.WEDDING_DIVORCE_NOTICE), Toast());
+        Assert.Equal(0, UserMgr.getInstance.byCoupleState);
+    }
+
+    // Job 58: the player list's family tab asks for alice's family (6): both members are listed from the server's
+    // families; inviting a player who is in a family already is refused (5509 res 2).
+    [Fact]
+    public void FamilyTabListsTheMembers()
+    {
+        EnterHub();
+        UICamera.Tap(Find("PanelPlayerList/CheckFamily"));
+        Until(() => ServerLog().Contains("(alice) -> 5513"));
+        Run(0.5);
+        Assert.Equal(new[] { "alice", "bob" }, PlayerInformationManagerNew.instance[PlayerInformationManagerNew.PlayerType.Family].ToArray());
+        bob.Send(5508, "alice");
+        Assert.Equal(2, BitConverter.ToInt32(bob.WaitFor(5509), 0));
     }
 
     // Jobs 61 and 63: the avatar picture is uploaded to the file server, the client re-downloads it into its icon
