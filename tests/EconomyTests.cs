@@ -54,9 +54,11 @@ public class EconomyTests : IDisposable
         Singleton<VIPNewManager>.instance.streamReader = Pack("VIPNew.tsv");
     }
 
-    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
-    void EnterHub(string serverArgs = "")
+    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub; with a platform
+    // (GAME_PLATFORM) its channel SDK signs its user in instead.
+    void EnterHub(string serverArgs = "", string platform = null)
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         int httpPort;
         server = TestRepo.StartServer(TestRepo.NewInstall("economy"), "--alive-seconds 600 --new-diamond 500 --account carol:c1 " + serverArgs,
             log, out tcpPort, out httpPort);
@@ -66,9 +68,12 @@ public class EconomyTests : IDisposable
         Run(0.5);
         UICamera.Tap(GameObject.Find(Login));
         Run(0.3);
-        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
-        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
-        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        if (platform == null)
+        {
+            GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
+            GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
+            UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        }
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
     }
@@ -80,6 +85,7 @@ public class EconomyTests : IDisposable
 
     public void Dispose()
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
         TestRepo.ClearAssets();
         Singleton<ClientSocket>.instance.Close();
         WebRequest.DefaultWebProxy = null;
@@ -120,7 +126,8 @@ public class EconomyTests : IDisposable
         Assert.Contains("BUYSUCCESS", Toast());
     }
 
-    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5.
+    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
+    // the seeded draw makes it a critical wish (x5): the badge is copied and the record shows it with the gold won.
     [Fact]
     public void AWishPaysOutGold()
     {
@@ -130,6 +137,9 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.True(UserMgr.getInstance.GCash > 1000, "gold " + UserMgr.getInstance.GCash);
         Assert.Contains("The wish brought you", Toast());
+        XuYuanLogic pool = p.GetComponent<XuYuanLogic>();
+        Assert.True(pool.Record01.activeSelf && pool.BaoJi01.activeSelf);
+        Assert.Equal("500", pool.CoinValueLabel01.text);
     }
 
     // Job 75: a redeem code from the server's settings gives its item once (NOTICE_1); the second time NOTICE_3.
@@ -159,6 +169,7 @@ public class EconomyTests : IDisposable
         int gold = UserMgr.getInstance.GCash;
         p.SendMessage("StartSaoDang");
         Run(1);
+        lock (log) Assert.Contains("-> 4829", log.ToString());      // the confirm window's closing is noted
         Assert.Equal(30, UserMgr.getInstance.byEnergy);
         Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
     }
@@ -176,6 +187,10 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 2209", log.ToString());
         Assert.Equal(1000, UserMgr.getInstance.GCash);      // the server's money after the draw: it was free
         Assert.DoesNotContain("NIU_DAN_LOGIC_START_TIP", Toast());
+        NiuDanLogic machine = p.GetComponent<NiuDanLogic>();
+        Assert.EndsWith(" 7 days", machine.ItemNameFrontOne.text);
+        Assert.True(machine.YesFrontOne.activeInHierarchy);
+        Assert.Equal("Free draws: 0 / 1", machine.CoinLabelTime.text);
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
@@ -206,6 +221,24 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
 
+    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
+    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code).
+    [Fact]
+    public void CardIsDrawnFromTheLottery()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonLottery"));
+        Run(1);
+        LotteryDlg lottery = GameObject.Find(Econ + "PanelLottery").GetComponent<LotteryDlg>();
+        Assert.Equal(5, lottery.backpackContents.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Button"));
+        Run(1);
+        string[] prize;
+        lock (log) prize = System.Text.RegularExpressions.Regex.Match(log.ToString(), @"drew the card (\d):(\d+)").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
+        Assert.Equal(prize[0] == "0" ? int.Parse(prize[1]) : prize[0] == "1" ? 1 : 0, lottery.backpackContents.intContents[2]);
+        if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
+    }
+
     // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
     // in it become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it
     // (1904); it is star-forced with star stones (1910): one star more.
@@ -230,6 +263,23 @@ public class EconomyTests : IDisposable
         Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
     }
 
+    // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
+    // tap on it turns the filter off and every item shows again.
+    [Fact]
+    public void BackpackIsFilteredByQuality()
+    {
+        EnterHub("--new-items 110001:1,300001:10,800001:2,200001:1,110101:1");
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
+        Run(1);
+        GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
+        Assert.Equal(5, items.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(new List<int> { 110001, 110101 }, items.intContents);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(0, ModelLocator.getInstance.cabineQuality);
+        Assert.Equal(5, items.intContents.Count);
+    }
+
     // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
     // "0/10" to level 1; claiming level 1's reward (4816) is refused with REWARD_ACK_TIP2.
     [Fact]
@@ -240,24 +290,30 @@ public class EconomyTests : IDisposable
         Assert.Equal("0/10", p.GetComponent<PanelVIPNew>().LabelProcess.text);
         p.SendMessage("OnRechargeReceive");
         Run(1);
-        Assert.Contains("PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2", Toast());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2], Toast());
     }
 
     // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
-    // the waiting panel shows; nothing is paid, so the server's VIP info (4800) still says no VIP; leaving for the
-    // store and coming back hides and shows the waiting panel as the code does.
+    // the waiting panel shows; leaving for the store and coming back hides and shows it as the code does; the store's
+    // refusal (purchaseFailed) closes it. Nothing is paid, so the server's VIP info (4800) still says no VIP. The
+    // panel's opening read the VIP info into its buttons and asked for the coin exchange value (4830), answered.
     [Fact]
     public void VipPurchaseAttemptStaysUnpaid()
     {
         EnterHub();
         GameObject p = Open("PanelVIP");
-        p.SendMessage("OnActivate1", true);
-        p.SendMessage("TopUp");
+        lock (log) Assert.Contains("-> 4831", log.ToString());
+        Assert.Equal("Top up", p.GetComponent<PanelVIP>().TopUpButtonUC.transform.GetChild(1).GetComponent<UILabel>().text);   // the VIP info (4801) was read
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonTopUp"));
         GameObject waiting = p.GetComponent<PanelVIP>().PanelWaiting;
         Assert.True(waiting.activeSelf);
         Host.ApplicationPause(true);
         Assert.False(waiting.activeSelf);
         Host.ApplicationPause(false);
+        Assert.True(waiting.activeSelf);
+        Run(1.5);
+        Assert.False(waiting.activeSelf);
         Singleton<ClientSocket>.instance.SendMessage(4800, 0);
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
@@ -301,20 +357,50 @@ public class EconomyTests : IDisposable
         Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
     }
 
-    // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts
-    // the PlatformListener's polling (5064); the server never confirms a payment, so each answer is "not paid"
-    // (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
+    // Job 78, the limited-time pack: on offer (PropleManager holding the pack as the server's data would), the hub's pack
+    // button pops it with the count-down to its expiry, the pay button and the prize's name; when the time is up and
+    // it was not bought, it asks again (843, 819) and closes itself.
+    [Fact]
+    public void LimitedPackCountsDownAndClosesWhenOver()
+    {
+        EnterHub();
+        PropleManager pack = Singleton<PropleManager>.instance;
+        pack.Clear();
+        pack.itemcode.Add(110001); pack.timelimits.Add(-1); pack.datelimits.Add(-1);
+        pack.state = 0; pack.count = 1; pack.rechargeNum = 30;
+        pack.expiredTime = DateTime.Now.AddSeconds(90).ToString();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
+        Run(0.5);
+        PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
+        Assert.Matches("^01:(30|29)$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        Assert.True(dialog.ButtonPay.activeSelf && !dialog.ButtonGetReward.activeSelf);
+        Assert.Equal("Star Coat" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], dialog.itemNames[0].text);
+        pack.expiredTime = DateTime.Now.AddSeconds(-1).ToString();
+        Run(1);
+        Assert.Null(GameObject.Find("UI Root (2D)/PanelProple"));
+        lock (log) Assert.Contains("<- 843", log.ToString());
+        lock (log) Assert.Contains("<- 819", log.ToString());
+        pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
+    }
+
+    // Job 79 (GAME_PLATFORM=Mi:20001): a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order
+    // (OnRechargeSuccess), RechargeDialog hands it to the server (837), whose answer (838) starts PlatformListener's
+    // polling (5064) for the tier's price of the VIP table; the server never confirms a payment, so each answer is
+    // "not paid" (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
     [Fact]
     public void RechargeIsPolledButNeverConfirmed()
     {
-        EnterHub();
+        EnterHub("", "Mi:20001");
+        Open("PanelVIP");
         int diamonds = UserMgr.getInstance.MCash;
         Func<int> polls = () => { lock (log) return log.ToString().Split('\n').Count(l => l.Contains("<- 5064")); };
         int before = polls();
-        Singleton<ClientSocket>.instance.SendMessage(700, 137, (byte)1, "order-1");
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonRecharge"));
         Run(1);
-        lock (log) Assert.Contains("-> 838", log.ToString());
+        lock (log) Assert.Matches(@"recharge order Mi-\d+ noted, never confirmed", log.ToString());
         Assert.Equal(before + 1, polls());
+        Assert.Equal(300, UserMgr.getInstance.rechargeMoney);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.RCHG_RES_1], Toast());
         Assert.True(Until(() => polls() == before + 2, 8));
         Assert.Equal(diamonds, UserMgr.getInstance.MCash);

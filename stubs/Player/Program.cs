@@ -2,8 +2,12 @@
 // the real clock and reads one command a line from a script file or standard input:
 //   type <object path> <text>   puts text into that object's UIInput
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
+//   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
-//   show                        prints the scene name and the text of every active label
+//   key <name>                  presses a key for one frame (Escape: the phone's Back key)
+//   show                        prints the scene name, the text of every active label and the sounds playing
+//   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
+//                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
 using System;
 using System.Diagnostics;
@@ -33,10 +37,21 @@ static class Program
                 case "wait": Frames(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": Show(); break;
                 case "quit": return 0;
+                case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Frames(0.1); break;
+                case "sdk":
+                    new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call(rest);
+                    Frames(0.1);
+                    break;
                 case "click":
                     GameObject target = GameObject.Find(rest);
                     if (target == null) Console.WriteLine("no object " + rest);
                     else { UICamera.Tap(target); Frames(0.1); }
+                    break;
+                case "press":
+                case "release":
+                    GameObject held = GameObject.Find(rest);
+                    if (held == null) Console.WriteLine("no object " + rest);
+                    else { UICamera.Press(held, words[0] == "press"); Frames(0.1); }
                     break;
                 case "type":
                     string text;
@@ -83,6 +98,11 @@ static class Program
         {
             if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.processedText))
                 Console.WriteLine("  [" + label.name + "] " + label.processedText);
+        }
+        foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+        {
+            if (source.isPlaying)
+                Console.WriteLine("  (" + source.name + " plays " + source.clip.name + ", " + source.clip.length.ToString("0.0") + " s)");
         }
     }
 }
