@@ -1,9 +1,12 @@
+using System;
 using System.Collections;
 using UnityEngine;
 
 /// <summary>
 /// Chat panel of the room: text lines in html containers, room text chat and voice messages. A line or a voice
-/// message that arrives also shows over its sender's seat (StateRoom.ShowBubbleChat / OnDownloadCompleted).
+/// message that arrives also shows over its sender's seat (StateRoom.ShowBubbleChat / OnDownloadCompleted). The room's
+/// lines and the flowers sent are kept in the chat history (ChatHallManager, SqliteManager) as they arrive and read back
+/// into the panel when it is first prepared.
 /// </summary>
 public class RoomChatDlg : EventBehaviour
 {
@@ -42,6 +45,56 @@ public class RoomChatDlg : EventBehaviour
         }
         if (publicChatContainer != null && publicChatContainer.htmlParse == null)
             publicChatContainer.htmlParse = HtmlWord.ParseSimpleLine;
+        ShowHistory();
+    }
+
+    /// <summary>The kept room lines (oldest first), then the flowers sent, from the history of earlier visits.</summary>
+    void ShowHistory()
+    {
+        ChatHallManager hall = Singleton<ChatHallManager>.instance;
+        hall.InitChatInfo();
+        int room = (int)ChatHallManager.ChatKeys.Room;
+        if (SqliteManager.instance.GetChatKeyList().Contains(room))
+        {
+            foreach (ChatHallManager.ChatHallData line in hall.GetChatInfo(room, null, ChatHallManager.toplimit))
+                Chat(ChatType.Current, hall.GetUserInfo(line.userIndex).nickName + ":", line.sayText, 0, 0, 0);
+        }
+        foreach (int userIndex in SqliteManager.instance.GetUserIndexByFT())
+        {
+            string nick = SqliteManager.instance.GetUserInfo(userIndex).nickName;
+            foreach (SendFlowerManager.SendFlower flower in SqliteManager.instance.GetAllSendList(userIndex))
+                Chat(ChatType.Current, "-> " + nick + ":", FlowerText(flower.itemCode, flower.sendNumber), 0, 0, 0);
+        }
+    }
+
+    static string FlowerText(int itemCode, int count)
+    {
+        ItemInformationManager.ItemInformation item = Singleton<ItemInformationManager>.instance[itemCode];
+        return count + " x " + (item != null ? item.itemName : itemCode.ToString());
+    }
+
+    /// <summary>The user index of a player: as a list gave it, or from the user id the room names its dancers by
+    /// (openappid_index); 0 when unknown.</summary>
+    static int UserIndexOf(string nick)
+    {
+        PlayerInformationManagerNew.PlayerInformation info = PlayerInformationManagerNew.instance[nick];
+        if (info != null && info.userindex != 0) return info.userindex;
+        if (nick == UserMgr.getInstance.UserName) return UserMgr.getInstance.UserIndex;
+        int index;
+        return int.TryParse(nick.Substring(nick.IndexOf('_') + 1), out index) ? index : 0;
+    }
+
+    /// <summary>XG_SEND_FLOWER_ACK (785: to, item, count, ret): flowers sent are kept and shown as a line.</summary>
+    void MSG_XG_SEND_FLOWER_ACK(Message msg)
+    {
+        msg.Clear();
+        string to = string.Empty;
+        int itemCode = 0, count = 0, ret = 0;
+        msg.Pop(ref to).Pop(ref itemCode).Pop(ref count).Pop(ref ret);
+        if (ret != 0) return;
+        Awake();
+        SqliteManager.instance.InsertFlowerInfo(UserIndexOf(to), to, 0, 0, itemCode, count, DateTime.Now, true);
+        Chat(ChatType.Current, "-> " + to + ":", FlowerText(itemCode, count), 0, 0, 0);
     }
 
     /// <summary>
@@ -100,6 +153,7 @@ public class RoomChatDlg : EventBehaviour
         msg.Pop(ref nick).Pop(ref relax).Pop(ref text);
         Awake();
         Chat(ChatType.Current, nick + ":", text, 0, 0, 0);
+        Singleton<ChatHallManager>.instance.AddRoomInfo(UserIndexOf(nick), nick, 0, 0, text, DateTime.Now, gameObject.activeInHierarchy);
         if (room != null)
             room.SendMessage("ShowBubbleChat", nick + ":" + text, SendMessageOptions.DontRequireReceiver);
     }

@@ -474,18 +474,8 @@ public class SocialTests : IDisposable
     {
         bob.Send(3000, "alice");
         Assert.Equal("\0\0\0\0alice\0", Text(bob.WaitFor(3001)));
-        TestRepo.FreshClient();   // from the program's start (the room needs what the start loads)
-        Application.LoadLevel("StateUpdate");
-        const string login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin", change = "UI Root (2D)/Camera/Anchor/PanelChange/";
-        TestRepo.Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(login) != null, 20);
-        Run(0.5);
-        UICamera.Tap(GameObject.Find(login));
-        Run(0.3);
-        GameObject.Find(change + "UserNameLogin").GetComponent<UIInput>().text = "alice";
-        GameObject.Find(change + "PasswordLogin").GetComponent<UIInput>().text = "a1";
-        UICamera.Tap(GameObject.Find(change + "BtnOK"));
-        TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall" && Find("ButtonMail") != null, 20);
-        Run(0.5);
+        LogIn();   // from the program's start (the room needs what the start loads)
+        Run(1);
         UICamera.Tap(Find("ButtonMail"));
         Run(1);
         UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
@@ -598,6 +588,33 @@ public class SocialTests : IDisposable
         families.FAMILY_GET_FAMILY_LIST_ACK(m);
         Assert.Equal(new[] { 9, 7 }, families._rankFamilies.ToArray());
         Assert.Equal(100, families.FamilyCost);
+    }
+
+    // Job 30: a room line and flowers sent are kept (SQLite, through ChatHallManager) as they arrive; on the next visit
+    // the room's chat panel shows them again when it opens.
+    [Fact]
+    public void RoomChatHistoryIsKeptForTheNextVisit()
+    {
+        string line = "kept " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        EnterRoom();
+        Tap("StateRoom/ButtonChat");
+        Find("PanelChat/Input").GetComponent<UIInput>().text = line;
+        Tap("PanelChat/ButtonSend");
+        Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 2);
+        Until(() => ServerLog().Contains("(alice) -> 785"));
+        Run(0.5);
+        Assert.Equal(1, Chats(line));
+
+        EnterRoom(false);   // the next visit: a new room screen
+        Tap("StateRoom/ButtonChat");
+        Assert.Equal(1, Chats(line));
+        Assert.True(Chats("-> bob:2 x ") > 0);
+    }
+
+    static int Chats(string text)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>()
+            .Count(l => l.gameObject.activeInHierarchy && l.name == "HtmlText" && l.text.Contains(text));
     }
 
     // Chat history kept in SQLite (ChatHallManager over SqliteManager, the given SQL): two unread lines from one player
