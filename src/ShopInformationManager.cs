@@ -19,6 +19,8 @@ public class ShopInformationManager : CollectionSingleton<ShopInformationManager
         public int canDeductionValue;
         // ';'-separated deduction type ids; empty means none (0)
         public string deductionTypes;
+        // the shop that sells it (ModelLocator.ShopType): 0 normal, 1 VIP, 2 rift
+        public int shopType;
 
         public int[] deductionTypeID
         {

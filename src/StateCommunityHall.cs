@@ -32,6 +32,7 @@ public class StateCommunityHall : EventBehaviour
     {
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);     // the balance: 814 sets GCash and MCash (NiuDanLogic)
     }
 
     /// <summary>
@@ -131,4 +132,6 @@ public class StateCommunityHall : EventBehaviour
     void GoToStateTalent() { Preload.PreloadScene(State.StateTalent); }
     void GoToStateAchievement() { Preload.PreloadScene(State.StateAchievement); }
     void GoToStateRift() { Preload.PreloadScene(State.StateRift); }
+    void GoToStateCompose() { Preload.PreloadScene(State.StateCompose); }
+    void GoToStateGarden() { Preload.PreloadScene(State.StateGarden); }
 }
