@@ -107,10 +107,12 @@ public class EconomyTests : IDisposable
     }
 
     // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS.
+    // MCash is the balance the hub asked for at its start (700/113 -> 814).
     [Fact]
     public void EnergyIsBoughtWithDiamonds()
     {
         EnterHub();
+        Assert.Equal(500, UserMgr.getInstance.MCash);
         GameObject p = Open("PanelEnergy");
         int diamonds = UserMgr.getInstance.MCash;
         p.SendMessage("OnButtonSure");
@@ -189,6 +191,45 @@ public class EconomyTests : IDisposable
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 10));
         lock (log) Assert.Contains("<- 5072 (4 bytes)", log.ToString());
+    }
+
+    // Jobs 64 and 65: the normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
+    // the halo with 10 coupons (-100); the coat's days button picks its next product (forever, 50 diamonds); Buy is
+    // charged once by the server (1501 0: TIP1, 120 - 100 + 50 diamonds); the dress (800 gold) is bought, a second
+    // one is refused for want of gold (TIP3) and the money stays.
+    [Fact]
+    public void ShopCartIsChargedOnceAndRefusedWithoutMoney()
+    {
+        EnterHub();
+        Open("PanelEnterShop").SendMessage("OnGotoNormalShop");
+        const string S = "UI Root (2D)/Camera/Anchor - Center/StateShop/";
+        Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall" && GameObject.Find(S + "Products/ItemShop : 2") != null, 15));
+        Run(0.5);
+        StateShop shop = GameObject.Find(S).GetComponent<StateShop>();
+        Assert.Equal(new List<int> { 110001, 110101, 200001 }, shop.productContents.intContents);
+        UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 0"));
+        UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 2"));
+        UICamera.Tap(GameObject.Find(S + "ButtonCart"));
+        Run(0.5);
+        Assert.Equal("500|20|-100", shop.LabelTotalG.text + "|" + shop.LabelTotalM.text + "|" + shop.LabelDeduction.text);
+        UICamera.Tap(GameObject.Find(S + "PanelCart/Rows/ItemCart : 0/ButtonLimit"));
+        Run(0.5);
+        Assert.Equal("0|70", shop.LabelTotalG.text + "|" + shop.LabelTotalM.text);
+        UICamera.Tap(GameObject.Find(S + "PanelCart/ButtonBuy"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.STATE_SHOP_SH_BUY_ITEM_ACK_TIP1], Toast());
+        Assert.Equal(500 - 70, UserMgr.getInstance.MCash);
+        Assert.Equal(0, Singleton<ShoppingCartManager>.instance.productCount);
+        Assert.Equal(5, UserMgr.getInstance.DeductionInformations[900006]);
+        for (int i = 0; i < 2; i++)
+        {
+            UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 1"));
+            UICamera.Tap(GameObject.Find(S + "ButtonCart"));
+            UICamera.Tap(GameObject.Find(S + "PanelCart/ButtonBuy"));
+            Run(1);
+        }
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.STATE_SHOP_SH_BUY_ITEM_ACK_TIP3], Toast());
+        Assert.Equal(1000 - 800, UserMgr.getInstance.GCash);
     }
 
     // Job 70: refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
@@ -343,14 +384,14 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
     }
 
-    // Job 68: the compose screen asks for its products (5036); claiming before the conditions are done is refused
+    // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); claiming before the conditions are done is refused
     // (COMPOSE_ERR_02); completing all of them after the notice's OK (5068) costs the table's price and marks the
     // product completed; then the reward is given (COMPOSE_DES_00) and the product is received.
     [Fact]
     public void ComposeRewardAfterCompletingAllConditions()
     {
         EnterHub();
-        Preload.PreloadScene(State.StateCompose);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnCompose"));
         Assert.True(Until(() => Application.loadedLevelName == "StateCompose", 15));
         Run(1.5);
         const string C = "UI Root (2D)/Camera/Anchor - Center/StateCompose/";
@@ -372,20 +413,30 @@ public class EconomyTests : IDisposable
         Assert.Equal(ComposeManager.ComposeState.Received, compose[1].state);
     }
 
-    // Job 69: the garden shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot slot
-    // (800000); tapping it asks through the notice with the Global table's price; OK buys the pot (759): the diamonds
-    // go down by that price and a fourth empty pot appears before the buy-pot slot.
+    // Job 69: the hub's garden button shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot
+    // slot (800000). An empty pot's tap opens the flower list, a flower's tap plants it (749); the ripe flower's tap
+    // harvests it (790). Tapping the buy-pot slot asks through the notice with the Global table's price; OK buys the
+    // pot (759): the diamonds go down by that price and a fourth empty pot appears before the buy-pot slot.
     [Fact]
-    public void GardenPotIsBoughtThroughTheNotice()
+    public void GardenFlowerIsPlantedAndHarvestedAndAPotBought()
     {
         EnterHub();
-        Preload.PreloadScene(State.StateGarden);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnGarden"));
         Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
         Run(1.5);
         StateGarden garden = GameObject.Find("UI Root (2D)").GetComponent<StateGarden>();
         Assert.Equal(new List<int> { 0, 0, 0, 800000 }, garden.backpackContents.intContents);
-        GameObject pot = garden.backpackContents.transform.Cast<Transform>().First(c => c.name.EndsWith(": 3")).Find("Pot").gameObject;
-        garden.SendMessage("OpenSeedDlg", pot);     // the pot's tap
+        Func<int, GameObject> pot = i => garden.backpackContents.transform.Cast<Transform>().First(c => c.name.EndsWith(": " + i)).Find("Pot").gameObject;
+        UICamera.Tap(pot(0));
+        Run(0.3);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelGarden/PanelStudy/Flowers/ItemStudy : 0"));
+        Run(1);
+        Assert.Equal(800001, garden.backpackContents.intContents[0]);
+        UICamera.Tap(pot(0));
+        Run(1);
+        Assert.Equal(0, garden.backpackContents.intContents[0]);
+        lock (log) Assert.Contains("-> 791", log.ToString());
+        UICamera.Tap(pot(3));
         Assert.True(garden.PanelNotice.activeSelf);
         Assert.Contains("50", garden.NoticeText.text);
         int diamonds = UserMgr.getInstance.MCash;
@@ -393,6 +444,30 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
         Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+    }
+
+    // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted
+    // from the hub's task panel, which takes the player to the garden.
+    [Fact]
+    public void GardenTaskLeadsToTheGarden()
+    {
+        EnterHub("--date 2026-03-05");
+        const string C = "UI Root (2D)/Camera/Anchor - Center/";
+        UICamera.Tap(GameObject.Find(C + "PanelCheckMonth/GridDays/ItemCheckDay : 4"));
+        UICamera.Tap(GameObject.Find(C + "PanelCheckMonth/ButtonSign"));
+        Run(0.5);
+        for (int task = 0; task < 3; task++)
+        {
+            UICamera.Tap(GameObject.Find(C + "PanelTask/ButtonGet"));
+            Run(0.5);
+            if (task == 2) break;
+            UICamera.Tap(GameObject.Find(C + "PanelTask/ButtonGetReward"));
+            Run(0.5);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnTask"));
+            Run(0.5);
+        }
+        Assert.Equal(2004, TaskMgr.getInstance.nTaskID);
+        Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
     }
 
     // ---- shopping-cart rules (job 65) ----
@@ -425,6 +500,23 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, cart[200001].deductionValue);
         Assert.Equal("65", cart.allMoneyM_String);        // 50 + 120 - 100 - 5
         Assert.Equal("-105", cart.allMoneyM_DeductionString);
+    }
+
+    // What Buy sends: each product with the coupons its row offers (selectedDeductions, read in cart order as the
+    // screen shows them): the first takes 10 of the 15 coupons, the second the 5 left; a product without coupon
+    // types sends none.
+    [Fact]
+    public void BuyRequestCarriesEachRowsCoupons()
+    {
+        Cart(new Dictionary<int, int> { { 900006, 15 } });
+        var shop = Singleton<ShopInformationManager>.instance;
+        shop[2].canDeductionValue = 100; shop[2].deductionTypes = "7";
+        ShoppingCartManager cart = Singleton<ShoppingCartManager>.instance;
+        foreach (int item in new[] { 110001, 200001, 110101 }) cart.AddProduct(item, -1, -1);
+        cart[110001].selectedProductID = 2;
+        cart.initCart();
+        foreach (int item in cart.itemCodes) Assert.NotEmpty(cart[item].selectedDeductions);
+        Assert.Equal(new List<int> { 2, 7, 10, 4, 7, 5, 3, 0, 0 }, cart.selectedProductIDsWithDeduction);
     }
 
     // Gold and diamond totals are kept apart, unselected products do not count, and the limit flags pick the
