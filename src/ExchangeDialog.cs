@@ -13,6 +13,7 @@ public class ExchangeDialog : EventBehaviour
     /// </summary>
     [HideInInspector]
     public string exchangeCode;
+    public UIInput InputCode;     // the code the player types
 
     //文本
     public UILabel VIPTitle;
@@ -37,6 +38,7 @@ public class ExchangeDialog : EventBehaviour
 
     public void OnXGGetTypePrizeReq()
     {
+        exchangeCode = InputCode.text;
         //发送兑换领取消息
         Singleton<ClientSocket>.instance.SendMessage((short)SocketReqMsg.CMD_MSG, (byte)CmdMSG.XG_GET_TYPEPRIZE_REQ, (byte)0, exchangeCode);
     }

@@ -134,19 +134,19 @@ public class EconomyTests : IDisposable
         Assert.Contains("The wish brought you", Toast());
     }
 
-    // Job 75: a redeem code from the server's settings gives its item once (NOTICE_1); the second time NOTICE_3.
+    // Job 75: a redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
     [Fact]
     public void RedeemCodeWorksOnce()
     {
         EnterHub();
-        GameObject p = Open("PanelExchange");
-        p.GetComponent<ExchangeDialog>().exchangeCode = "WELCOME";
-        p.GetComponent<ExchangeDialog>().OnXGGetTypePrizeReq();
+        Open("PanelExchange");
+        GameObject.Find(Econ + "PanelExchange/InputCode").GetComponent<UIInput>().text = "WELCOME";
+        UICamera.Tap(GameObject.Find(Econ + "PanelExchange/ButtonRedeem"));
         Run(1);
         Assert.Contains("Star Stone", Toast());
-        p.GetComponent<ExchangeDialog>().OnXGGetTypePrizeReq();
+        UICamera.Tap(GameObject.Find(Econ + "PanelExchange/ButtonRedeem"));
         Run(1);
-        Assert.Contains("EXCHANGE_DIALOG_NOTICE_3", Toast());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_NOTICE_3], Toast());
     }
 
     // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs:
@@ -312,6 +312,7 @@ public class EconomyTests : IDisposable
     {
         EnterHub();
         GameObject p = Open("PanelExchange");
+        Assert.False(p.GetComponent<ExchangeDialog>().XWVIPButton.gameObject.activeSelf);     // the popup instead
         p.SendMessage("lingquXW");
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
