@@ -434,6 +434,7 @@ public class StateLogin : EventBehaviour
                     .Pop<ushort>(ref wNewPlayerStep).Pop<byte>(ref IsFirstLogin).Pop<string>(ref ServerCode);
 
             ModelLocator.getInstance.ServerCode = ServerCode;
+            UserMgr.getInstance.NewPlayerStep = wNewPlayerStep;
 
             if (Singleton<Platform>.instance.platform.platformName == "TianYi" && IsFirstLogin == 1)
             {

@@ -53,7 +53,7 @@ namespace GameServer
              .Str(Settings["host"] + ":" + Settings["tcp-port"]).Str(s.RefreshToken).U16(a.NewPlayerStep)
              .U8(first ? 1 : 0).Str("1");
             s.Send(w);
-            EnterChannel(s);
+            if (a.FirstInit == 0) EnterChannel(s);
         }
 
         // 613 GW_TRY_PLAY_REQ: str deviceId, i32 MVersion, i32 SVersion
@@ -74,10 +74,11 @@ namespace GameServer
                 w.Str(a.UserId).I32(Settings.Int("config-version")).I32(Settings.Int("game-version")).U8(a.FirstInit);
             }
             s.Send(w);
-            if (code == Code.SUCCESS) EnterChannel(s);
+            if (code == Code.SUCCESS && a.FirstInit == 0) EnterChannel(s);
         }
 
         // 612 GW_CHANNELSEL_ACK pushed after a login: i32 code (SUCCESS, or PLAYER_NUM_FULL when every channel is full).
+        // A first-init account names its character first (StateNewPlayer / StatePlayer) and enters after that (604).
         static void EnterChannel(Session s)
         {
             s.Send(new Writer(612).I32((int)State.Enter(s, null)));
