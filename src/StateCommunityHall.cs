@@ -33,6 +33,7 @@ public class StateCommunityHall : EventBehaviour
     {
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
+        SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
     /// <summary>

@@ -708,6 +708,41 @@ public class SocialTests : IDisposable
         Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(1813), 19));
     }
 
+    // Job 62 from the hub: entering registers the push token (5054); my page's "add photo" puts the picture chosen into
+    // my album (a slot filled, the next one offered), the voice button records a signature; another player asking for
+    // my page (5058) gets both.
+    [Fact]
+    public void AlbumPhotoAndVoiceSignatureReachMyPage()
+    {
+        byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAEElEQVR4nGMQUDAAIgYUCgAW9QJBFAxP+QAAAABJRU5ErkJggg==");
+        Directory.CreateDirectory(Path.Combine(gameData, "sdcard", "DCIM"));
+        File.WriteAllBytes(Path.Combine(gameData, "sdcard", "DCIM", "IMG_1.png"), png);
+        SocialInfoManager social = SocialInfoManager.instance;
+        social.isInitSendXinGeInfo = false;   // a new session
+        LogIn();   // from the program's start (the VIP table gives my album's slots)
+        new GameObject("PlatformListener").AddComponent<PlatformListener>();
+        Assert.Contains("(alice) push token xg-", ServerLog());
+        UICamera.Tap(Find("ButtonMyInfo"));
+        Until(() => ServerLog().Contains("(alice) -> 5059"));
+        Run(0.5);
+        UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonTakePhoto"));
+        Until(() => PictureModel.singlen().imageStreaming != null);
+        UICamera.Tap(Find("PanelPlayerInfo/ButtonAddPhoto"));
+        Until(() => Find("PanelPlayerInfo/LabelPhotos").GetComponent<UILabel>().text == "1");
+        Assert.True(social[0].isHavePhoto);
+        Assert.True(social[1].isAddPhoto);
+        GameObject voice = Find("PanelPlayerInfo/ButtonVoice");
+        voice.SendMessage("OnPress", true);
+        Run(2);
+        voice.SendMessage("OnPress", false);
+        Until(() => Find("PanelPlayerInfo/LabelVoice").GetComponent<UILabel>().text == "2");
+        Assert.Equal("2", Find("PanelPlayerInfo/LabelVoice").GetComponent<UILabel>().text);
+        bob.Send(5058, "alice");
+        string page = Text(bob.WaitFor(5059));
+        Assert.Contains("voice.txt", page);
+        Assert.Contains(social[0].showPhotoURl, page);
+    }
+
     // Job 60 (the panel): PlayerInfo shows the player asked for from the 710 answer (nick, level) and keeps him as
     // the one its buttons act on.
     [Fact]

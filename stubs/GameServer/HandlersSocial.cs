@@ -577,7 +577,39 @@ namespace GameServer
             byte ok = r.U8();
             if (!LoggedIn(s, 5062)) return;
             if (ok == 0) { s.Send(new Writer(5063).I32(1)); return; }
+            if (!s.Account.Photos.Contains(file)) s.Account.Photos.Add(file);
             s.Send(new Writer(5063).I32(0).Str(file).Str(DateTime.Now.ToString("yyyyMMddHHmmss")));
+        }
+
+        // 5058 USER_SOCIAL_INFO_REQ: str nick. 5059 (PlayerInfo): i32 res (1: no such player); 0 -> i32 userIndex,
+        //   str province, str city, str district, str voice signature file ("" none), i32 its seconds, i32 n, n x str
+        //   album picture (under SaveDir/SocialDir/<userIndex>/Album).
+        [Handles(5058)]
+        static void SocialInfo(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 5058)) return;
+            Account a = State.FindNick(nick);
+            if (a == null) { s.Send(new Writer(5059).I32(1)); return; }
+            var w = new Writer(5059).I32(0).I32(a.UserIndex).Str("").Str("").Str("")
+                .Str(a.VoiceSignSeconds > 0 ? "voice.txt" : "").I32(a.VoiceSignSeconds).I32(a.Photos.Count);
+            foreach (string p in a.Photos) w.Str(p);
+            s.Send(w);
+        }
+
+        // 5054 PUSH_INFO_DETAIL_REQ (SocialInfoManager.initXinGe): i64 app id, str secret, str device token, u8 op
+        //   (XGOPType). 5055: i32 0; the token is kept for the account.
+        [Handles(5054)]
+        static void PushInfo(Session s, Reader r)
+        {
+            r.I64();
+            r.Str();
+            string token = r.Str();
+            r.U8();
+            if (!LoggedIn(s, 5054)) return;
+            s.Account.PushToken = token;
+            Program.Log(s.Name + " push token " + token);
+            s.Send(new Writer(5055).I32(0));
         }
     }
 }

@@ -28,6 +28,8 @@ namespace GameServer
         public int NextMail = 1;
         public string HeadFile = "", HeadTime = "";   // the avatar picture's upload name (OTHER_SET_HEAD_REQ)
         public int VoiceSignSeconds;                 // the voice signature's length (VOICE_SIGN_REQ)
+        public readonly List<string> Photos = new List<string>();   // the album's pictures (UPLOAD_PHOTO_FINISH_REQ)
+        public string PushToken = "";                // the push registration's device token (PUSH_INFO_DETAIL_REQ)
         public string CoupleNick = "";
         public byte CoupleState;                      // 0 single, 1 married
         public readonly List<string> ProposalsFrom = new List<string>();

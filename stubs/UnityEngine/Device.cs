@@ -1,5 +1,5 @@
-// Engine stand-in (Unity 4 UnityEngine): the phone's side: Java bridge (AndroidJavaClass/Object), the channel SDK in the
-// game's activity, web cameras.
+// Engine stand-in (Unity 4 UnityEngine): the phone's side: Java bridge (AndroidJavaClass/Object), the channel SDK and the
+// XinGe push SDK in the game's activity, web cameras.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,7 +10,7 @@ namespace UnityEngine
     /// No Java runs here. Each call is logged and answered with the type's default, except a few
     /// plain device facts: external storage is mounted at $GAME_DATA/sdcard, java.io.File
     /// objects answer their path, the take-photo activity hands over the newest picture of its DCIM folder, and the
-    /// activity's channel SDK answers as ChannelSdk says.
+    /// activity's channel SDK answers as ChannelSdk says, its push SDK as XinGe says.
     /// Object-typed answers are new stand-in objects, so chained calls go on.
     /// </summary>
     public class AndroidJavaObject : IDisposable
@@ -48,7 +48,7 @@ namespace UnityEngine
                 }
             }
             object sdk;
-            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && ChannelSdk.Answer(member, out sdk)) return sdk;
+            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && (ChannelSdk.Answer(member, out sdk) || XinGe.Answer(member, out sdk))) return sdk;
             if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
             if (m_ClassName == "com.unity3d.takephoto.TakePhotoActivity" && member == "TakePhoto") { TakePhoto(Convert.ToString(args[2])); return null; }
             if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
@@ -85,6 +85,26 @@ namespace UnityEngine
         public T Get<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
         public T GetStatic<T>(string fieldName) { return As<T>(Answer(fieldName, null, typeof(T))); }
         public void Dispose() { }
+    }
+
+    /// <summary>
+    /// The XinGe push SDK in the game's activity: stood in, not rebuilt. Its app id and secret are the stand-in app's
+    /// (1, "stand-in"); registering this device gives a token of its own (from its data folder), which the game hands
+    /// to its server. No push is ever delivered.
+    /// </summary>
+    static class XinGe
+    {
+        internal static bool Answer(string member, out object answer)
+        {
+            switch (member)
+            {
+                case "getXinGeAPPID": answer = "1"; return true;
+                case "getXinGeSecret": answer = "stand-in"; return true;
+                case "GetXGToken": answer = "xg-" + ((uint)Application.GameDataRoot.GetHashCode()).ToString("x8"); return true;
+            }
+            answer = null;
+            return false;
+        }
     }
 
     /// <summary>
