@@ -161,6 +161,9 @@ public class SocialTests : IDisposable
         GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "a1";
         UICamera.Tap(GameObject.Find(Change + "BtnOK"));
         Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall", 20));
+        // PictureChatManager keeps the file server of the first server this process met: this test's, as in one run.
+        typeof(PictureChatManager).GetMethod("initUrl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(Singleton<PictureChatManager>.instance, null);
         TestRepo.Until(() => false, 0.5);
     }
 

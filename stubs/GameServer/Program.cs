@@ -162,6 +162,11 @@ namespace GameServer
             catch (DirectoryNotFoundException e) { Console.Error.WriteLine(e.Message); return 2; }
             State = new State(Settings);
             Directory.CreateDirectory(Settings.SaveDir);
+            // The default avatar the client fetches for a player with none of his own (PictureModel's define.txt): blank.
+            string defaultIcon = Path.Combine(Settings.SaveDir, "allIcon", "define.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(defaultIcon));
+            if (!File.Exists(defaultIcon))
+                File.WriteAllBytes(defaultIcon, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
             if (Settings["patchlist"].Length > 0) WritePatchlist(Settings["patchlist"]);
 
             var http = new HttpServer(Settings);
