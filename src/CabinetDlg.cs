@@ -7,6 +7,7 @@ using UnityEngine;
 public class CabinetDlg : EventBehaviour
 {
     public GridIntContents backpackContents;    // item codes shown in the grid
+    public PanelStarForce starForce;            // in strengthen mode (StateRoom.OpenForceDlg): forces the selected item
 
     UIResourceGrid backpackGrid
     {
@@ -21,6 +22,8 @@ public class CabinetDlg : EventBehaviour
         if (requestItems)
         {
             Singleton<BackpackManager>.instance.OnHoWardrobeItemReq();
+            // in strengthen mode the item answer only counts the materials: the items come with the wardrobe's
+            if (ModelLocator.getInstance.isStrength) Singleton<BackpackManager>.instance.OnHoWardrobeReq();
         }
         SelectType();
     }
@@ -30,6 +33,22 @@ public class CabinetDlg : EventBehaviour
     {
         Singleton<BackpackManager>.instance.OnHoWardrobeItemAck(msg);
         SelectType();
+    }
+
+    /// <summary>HO_WARDROBE_ACK: the items the star-force may take.</summary>
+    void OnHoWardrobeAck(Message msg)
+    {
+        Singleton<BackpackManager>.instance.OnHoWardrobeAck(msg);
+        SelectType();
+    }
+
+    /// <summary>The grid's selection changed: in strengthen mode the star-force panel takes the item.</summary>
+    void OnSelectionChange(GameObject grid)
+    {
+        if (ModelLocator.getInstance.isStrength && backpackContents.selectedItem != null)
+        {
+            starForce.setItemCode = (int)backpackContents.selectedItem;
+        }
     }
 
     /// <summary>Shows the items of the quality picked in CabinetAndToolsCheck (0 = all).</summary>

@@ -23,6 +23,7 @@ public class StateShop : EventBehaviour
     void Start()
     {
         Singleton<ShopManager>.instance.state = gameObject;
+        ModelLocator.getInstance.isStrength = false;                    // the bag's answer, not the star-force's
         Singleton<BackpackManager>.instance.OnHoWardrobeItemReq();     // the coupons the cart may use
         ShowShop(ModelLocator.getInstance.ShopType);
     }

@@ -200,6 +200,8 @@ public class EconomyTests : IDisposable
     [Fact]
     public void ShopCartIsChargedOnceAndRefusedWithoutMoney()
     {
+        Singleton<ShoppingCartManager>.instance.RemoveAll();     // the process's cart and tables: the rule tests change them
+        Singleton<ShopInformationManager>.instance.Clear();
         EnterHub();
         Open("PanelEnterShop").SendMessage("OnGotoNormalShop");
         const string S = "UI Root (2D)/Camera/Anchor - Center/StateShop/";
@@ -247,11 +249,10 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
 
-    // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
-    // in it become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it
-    // (1904); it is star-forced with star stones (1910): one star more.
+    // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
+    // become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it (1904).
     [Fact]
-    public void BackpackItemIsEquippedAndStarForced()
+    public void BackpackItemIsEquipped()
     {
         EnterHub();
         UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
@@ -263,12 +264,6 @@ public class EconomyTests : IDisposable
         UICamera.Tap(coat);
         Run(0.5);
         lock (log) Assert.Contains("(carol) 110001 equipped", log.ToString());
-        GameObject force = Open("PanelStarForce");
-        force.GetComponent<PanelStarForce>().setItemCode = 110001;
-        int stars = UserMgr.getInstance.StarFashion;
-        force.SendMessage("StarForceMat");
-        Run(1);
-        Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
     }
 
     // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
@@ -324,16 +319,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void FirstPayPackOnTheRoomScreenNeedsAPayment()
     {
-        EnterHub();
-        Singleton<ClientSocket>.instance.SendMessage(700, 4, "Carol's room", string.Empty, 0);
-        Run(0.3);
-        Singleton<ClientSocket>.instance.SendMessage(1000, 0, (byte)1);
-        Singleton<ClientSocket>.instance.still = true;
-        Preload.PreloadScene(State.StateRoom);
-        const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
-        Assert.True(Until(() => Application.loadedLevelName == "StateRoom" && GameObject.Find(R) != null, 15));
-        Run(1);
-        StateRoom room = GameObject.Find(R).GetComponent<StateRoom>();
+        StateRoom room = EnterRoom();
         UICamera.Tap(GameObject.Find(R + "/ButtonFirstPay"));
         Run(1);
         Assert.True(room.PanelFirst.activeSelf);
@@ -341,6 +327,41 @@ public class EconomyTests : IDisposable
         Assert.False(room.FirstPayLingqu.activeSelf);
         Assert.Equal(0, UserMgr.getInstance.byFirstPayState);
         Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
+    }
+
+    const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
+
+    // From the hub into a room of carol's own (create 704, the room list 1000 as the lobby asks it).
+    StateRoom EnterRoom(string serverArgs = "")
+    {
+        EnterHub(serverArgs);
+        Singleton<ClientSocket>.instance.SendMessage(700, 4, "Carol's room", string.Empty, 0);
+        Run(0.3);
+        Singleton<ClientSocket>.instance.SendMessage(1000, 0, (byte)1);
+        Singleton<ClientSocket>.instance.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom" && GameObject.Find(R) != null, 15));
+        Run(1);
+        return GameObject.Find(R).GetComponent<StateRoom>();
+    }
+
+    // Job 67: the room's star-force button opens the bag in strengthen mode (items 1900, materials 1902); the coat's tap
+    // hands it to the star-force panel (6 Star Essence of the 2 needed); its gold button forces it (1910): one star more.
+    [Fact]
+    public void ItemIsStarForcedFromTheRoomsCabinet()
+    {
+        EnterRoom("--new-items 110001:1,900114:6,900112:3");
+        UICamera.Tap(GameObject.Find(R + "/ButtonForce"));
+        Run(1);
+        CabinetDlg cabinet = GameObject.Find(R + "/Bag/PanelCabinet").GetComponent<CabinetDlg>();
+        UICamera.Tap(GameObject.Find(R + "/Bag/PanelCabinet/Items/ItemBackpack : " + cabinet.backpackContents.intContents.IndexOf(110001)));
+        Run(0.3);
+        Assert.Equal("[00FF00]6/2", cabinet.starForce.LabelMatNum.text);          // the coat is conjoined: 2 + 1
+        int stars = UserMgr.getInstance.StarFashion;
+        UICamera.Tap(GameObject.Find(R + "/Bag/PanelStarForce/ButtonGB"));
+        Run(1);
+        Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
+        lock (log) Assert.Contains("-> 1911", log.ToString());
     }
 
     // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts

@@ -69,6 +69,9 @@ namespace GameServer
 
         // ---- backpack ----
 
+        // The date of an item kept for ever, as the client's texts name it (TASK_MANAGER_REWARD_TIP5): every item here.
+        const string Forever = "Forever";
+
         static Writer Wardrobe(int protocol, Account a)
         {
             var w = new Writer(protocol).I32(a.Items.Count).U8(0);
@@ -76,14 +79,14 @@ namespace GameServer
             {
                 State.ItemRow row;
                 State.Items.TryGetValue(i.Code, out row);
-                w.U8(row != null ? row.SmallType : 0).I32(i.Code).I16(i.Times).U8(0).Str("").Str(row != null ? row.Name : "")
+                w.U8(row != null ? row.SmallType : 0).I32(i.Code).I16(i.Times).U8(0).Str(Forever).Str(row != null ? row.Name : "")
                  .I16(0).U8(i.Equipped ? 1 : 0).I32(i.Quality);
             }
             return w;
         }
 
         // 1900 HO_WARDROBE_REQ / 1902 HO_WARDROBE_ITEM_REQ: -
-        // 1901 / 1903: i32 n, u8 hasMore, n x {u8 bigType, i32 itemCode, i16 times, u8 expired, str date, str name,
+        // 1901 / 1903: i32 n, u8 hasMore, n x {u8 bigType, i32 itemCode, i16 times, u8 expired, str date (Forever), str name,
         //   i16 minLevel, u8 equipped, i32 quality}
         [Handles(1900)]
         static void WardrobeAll(Session s, Reader r) { Account a = Me(s); if (a != null) s.Send(Wardrobe(1901, a)); }
@@ -111,12 +114,26 @@ namespace GameServer
 
         // ---- star-force ----
 
-        // Star stones needed for one star on an item of a quality, and the diamond price of the key force.
-        static int Stones(OwnedItem i) { return i.Quality; }
-        static int KeyPrice(OwnedItem i) { return 10 * i.Quality; }
+        // The materials of an item's star-force as the client names them (PanelStarForce.GetMatItemCode: 900100 + 5 x
+        // (quality - 1) + the part's column; a conjoined item takes half, rounded down, of the column-2 material), how
+        // many in all (Global Strengthen_soul_<q>), the gold (Strengthen_gold_<q>) and the key force's diamonds
+        // (Strengthen_cost_<q>).
+        static Dictionary<int, int> Materials(OwnedItem i)
+        {
+            State.ItemRow row;
+            State.Items.TryGetValue(i.Code, out row);
+            int part = row != null ? row.SmallType % 100 : -1, n = State.Global("Strengthen_soul_" + i.Quality);
+            int first = 900100 + 5 * (i.Quality - 1);
+            var m = new Dictionary<int, int>();
+            m[first + (part == 0 ? 0 : part == 2 ? 1 : part == 3 ? 2 : part == 4 ? 3 : 4)] = row != null && row.Conjoined == 1 ? (n + 1) / 2 : n;
+            if (row != null && row.Conjoined == 1) m[first + 2] = n / 2;
+            return m;
+        }
+        static int ForceGold(OwnedItem i) { return State.Global("Strengthen_gold_" + i.Quality); }
+        static int KeyPrice(OwnedItem i) { return State.Global("Strengthen_cost_" + i.Quality); }
 
-        // 1910 HO_FORCE_ITEM_REQ: i32 itemCode (stones) / 1912 HO_FORCE_ITEM_KEY_REQ: i32 itemCode (diamonds)
-        // 1911 / 1913: i32 result (0; 1 no such item, 2 not enough stones or diamonds, 3 already 5 stars);
+        // 1910 HO_FORCE_ITEM_REQ: i32 itemCode (materials and gold) / 1912 HO_FORCE_ITEM_KEY_REQ: i32 itemCode (diamonds)
+        // 1911 / 1913: i32 result (0; 1 no such item, 2 not enough materials, gold or diamonds, 3 already 5 stars);
         //   0 -> i32 stars added, i32 quality
         [Handles(1910)]
         static void Force(Session s, Reader r) { StarForce(s, r.I32(), 1911, false); }
@@ -131,11 +148,12 @@ namespace GameServer
             OwnedItem i;
             int result = !a.Items.TryGetValue(code, out i) ? 1 : i.Star >= 5 ? 3
                 : key ? (a.Diamond < KeyPrice(i) ? 2 : 0)
-                : (a.Count(300001) < Stones(i) ? 2 : 0);
+                : (Materials(i).Any(m => a.Count(m.Key) < m.Value) || a.Gold < ForceGold(i) ? 2 : 0);
             var w = new Writer(reply).I32(result);
             if (result == 0)
             {
-                if (key) a.Diamond -= KeyPrice(i); else a.Take(300001, Stones(i));
+                if (key) a.Diamond -= KeyPrice(i);
+                else { foreach (var m in Materials(i)) a.Take(m.Key, m.Value); a.Gold -= ForceGold(i); }
                 i.Star++;
                 w.I32(1).I32(i.Quality);
             }
