@@ -66,9 +66,12 @@ public class EconomyTests : IDisposable
         Run(0.5);
         UICamera.Tap(GameObject.Find(Login));
         Run(0.3);
-        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
-        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
-        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        if (Environment.GetEnvironmentVariable("GAME_PLATFORM") == null)     // else the channel SDK signed its user in
+        {
+            GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
+            GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
+            UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        }
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
     }
@@ -298,6 +301,28 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
         lock (log) Assert.DoesNotContain("<- 812", log.ToString());
+    }
+
+    // Job 75 on the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
+    // its UC-VIP part; no UC VIP is confirmed here, so the claim button stays behind its popup, and a claim (4810) is
+    // refused from the server's state (REWARD_UC_TIP1).
+    [Fact]
+    public void UcVipRewardNeedsAUcVip()
+    {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", "UC:20001");
+        try
+        {
+            EnterHub();
+            GameObject p = Open("PanelExchange");
+            ExchangeDialog dialog = p.GetComponent<ExchangeDialog>();
+            Assert.True(dialog.UCVIP.activeSelf);
+            Assert.True(dialog.UCVIPPopUp.gameObject.activeSelf);
+            Assert.False(dialog.UCVIPButton.gameObject.activeSelf);
+            p.SendMessage("lingquUC");
+            Run(1);
+            Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_UC_TIP1], Toast());
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,

@@ -711,16 +711,27 @@ namespace GameServer
             if (a != null) s.Send(new Writer(4803).U8(a.VipDaysLeft > 0 ? 2 : 1));
         }
 
-        // 4808 GET_UC_VIP_SPECIFIC_REWARD_REQ / 4812 GET_UC_FIRST_PAY_REWARD_REQ: u8 platformVip -> 4809 / 4813:
-        //   u8 type, u8 1 (the channel's VIP is never confirmed here). 4810 GET_UC_VIP_REWARD_REQ -> 4811 likewise.
+        // 4808 GET_UC_VIP_SPECIFIC_REWARD_REQ / 4810 GET_UC_VIP_REWARD_REQ / 4812 GET_UC_FIRST_PAY_REWARD_REQ:
+        //   u8 platformVip -> 4809 / 4811 / 4813: u8 platformVip, u8 result (0 given: the UC reward item 210012; 1 no
+        //   UC VIP, or for 4812 no first payment; 2 already taken). The account's channel VIP level stays 0 (no channel
+        //   confirms it here) and its first payment is never confirmed, so each is refused until the state says so.
         [Handles(4808)]
-        static void UcSpecific(Session s, Reader r) { int t = r.U8(); s.Send(new Writer(4809).U8(t).U8(1)); }
+        static void UcSpecific(Session s, Reader r) { UcClaim(s, r.U8(), 4809, a => a.PlatformVip > 0); }
 
         [Handles(4810)]
-        static void UcReward(Session s, Reader r) { int t = r.U8(); s.Send(new Writer(4811).U8(t).U8(1)); }
+        static void UcReward(Session s, Reader r) { UcClaim(s, r.U8(), 4811, a => a.PlatformVip > 0); }
 
         [Handles(4812)]
-        static void UcFirstPay(Session s, Reader r) { int t = r.U8(); s.Send(new Writer(4813).U8(t).U8(1)); }
+        static void UcFirstPay(Session s, Reader r) { UcClaim(s, r.U8(), 4813, a => a.PlatformVip > 0 && a.FirstPayState > 0); }
+
+        static void UcClaim(Session s, int platformVip, int reply, Func<Account, bool> may)
+        {
+            Account a = Me(s);
+            if (a == null) return;
+            int result = !may(a) ? 1 : a.UcClaimed.Contains(reply) ? 2 : 0;
+            if (result == 0) { a.UcClaimed.Add(reply); a.Give(210012, 1); }
+            s.Send(new Writer(reply).U8(platformVip).U8(result));
+        }
 
         // Recharge-VIP levels from VIPNew.tsv: Lv, cost (total recharged needed), ..., gift (item) in the last column.
         static List<string[]> VipLevels()

@@ -44,6 +44,8 @@ namespace GameServer
         public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
         public string VipExpire = "";
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
+        public int PlatformVip;                      // the channel's (UC) VIP level: no channel confirms one here
+        public readonly List<int> UcClaimed = new List<int>();   // the UC rewards taken (by reply id)
         public readonly List<string> Redeemed = new List<string>();
         public readonly Dictionary<int, int> Bills = new Dictionary<int, int>();   // bill mail index -> shop product
         public readonly List<int[]> ComposeProgress = new List<int[]>();   // per product: 6 conditions
