@@ -184,7 +184,7 @@ public class EconomyTests : IDisposable
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
-    // screen loads through Preload with the hub as the screen before.
+    // screen loads through Preload with the hub as the screen before, showing the VIP tab's products.
     [Fact]
     public void VipShopIsEnteredFromTheHub()
     {
@@ -194,6 +194,8 @@ public class EconomyTests : IDisposable
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 10));
         lock (log) Assert.Contains("<- 5072 (4 bytes)", log.ToString());
+        Run(0.5);
+        Assert.Equal(new List<int> { 900001 }, GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateShop").GetComponent<StateShop>().productContents.intContents);
     }
 
     // Jobs 64 and 65: the normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
