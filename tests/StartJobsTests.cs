@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +13,6 @@ using Xunit;
 public class StartJobsTests : IDisposable
 {
     Process server;
-
-    static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
 
     // A fresh install with the server writing its patchlist, then the start scene until the login screen.
     void ToLoginScreen(Action beforeStart = null)
@@ -46,32 +43,12 @@ public class StartJobsTests : IDisposable
 
     static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Until(() => false, 0.3); }
 
-    // Job 5: every song of Music.tsv as an installed Music/<name> bundle holding a 60 s MP3.
-    static void WriteSongBundles()
-    {
-        var mp3 = new byte[960000];
-        mp3[0] = 0xFF; mp3[1] = 0xFB; mp3[2] = 0x90; mp3[3] = 0x64;   // MPEG1 layer III, 128 kbit/s, 44.1 kHz
-        string apk = Singleton<Config>.instance.streamingPath;   // the APK folder Config keeps for the whole run
-        string dir = Path.Combine(apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length), "StreamingAssets/ttxw/Music");
-        Directory.CreateDirectory(dir);
-        foreach (string line in File.ReadAllLines(Path.Combine(Src, "Data/Music.tsv")))
-        {
-            string name = line.Split('\t')[1];
-            if (name.Contains(":")) continue;
-            using (var zip = new ZipOutputStream(File.Create(Path.Combine(dir, name + ".unity3d"))))
-            {
-                zip.PutNextEntry(new ZipEntry(name + ".mp3") { Size = mp3.Length });
-                zip.Write(mp3, 0, mp3.Length);
-            }
-        }
-    }
-
-    // Job 5: the login screen starts a background song from the table on the BGMusic source; with music off a
-    // newly loaded song is held paused.
+    // Job 5: the login screen starts a background song from the table (its silent placeholder bundle from the update)
+    // on the BGMusic source; with music off a newly loaded song is held paused.
     [Fact]
     public void LoginScreenPlaysBackgroundSongAndMusicOffHoldsItPaused()
     {
-        ToLoginScreen(WriteSongBundles);
+        ToLoginScreen();
         AudioSource bg = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
         MusicInfoManager songs = Singleton<MusicInfoManager>.instance;
         Assert.True(Until(() => bg.clip != null, 10));

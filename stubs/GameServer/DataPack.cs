@@ -1,5 +1,6 @@
 // Game-server stand-in: the update server's downloads built from the data folder: the asset zip (asset bundles
-// Data/<name>.unity3d, each a zip holding one asset), the config zip (GameConfigZipN.zip, one <Name>.bytes a table) and
+// Data/<name>.unity3d, each a zip holding one asset, and the silent placeholder clips Music/<song>.unity3d and
+// SoundEffect/<name>.unity3d, since no music is shipped), the config zip (GameConfigZipN.zip, one <Name>.bytes a table) and
 // the tables' packed form that BytesReader reads (i32 rows, i32 columns, a type byte a column, then the rows).
 using System;
 using System.Collections.Generic;
@@ -98,7 +99,36 @@ namespace GameServer
             return ms.ToArray();
         }
 
-        /// <summary>The asset zip VersionUpdate unpacks into its asset root: Data/<bundle>.unity3d entries.</summary>
+        // The sound effects the code loads from SoundEffect/ (PromptDlg, StateStatis), two seconds each.
+        static readonly string[] SoundEffects = { "arenagot", "you win ", "you lose" };
+
+        /// <summary>Placeholder clips: each song of Music.tsv (its name, endTime seconds long) and each sound effect, as
+        /// "<folder>/<name>" -> seconds.</summary>
+        static Dictionary<string, int> Clips(Settings s)
+        {
+            var clips = new Dictionary<string, int>();
+            string[] lines = File.ReadAllLines(Path.Combine(s.DataDir, "Music.tsv"), Encoding.UTF8);
+            var head = lines[0].Split('\t').Select(h => h.Split(':')[0]).ToList();
+            foreach (string row in lines.Skip(1).Where(l => l.Trim().Length > 0))
+            {
+                string[] cells = row.Split('\t');
+                clips["Music/" + cells[head.IndexOf("name")]] = int.Parse(cells[head.IndexOf("endTime")], CultureInfo.InvariantCulture);
+            }
+            foreach (string effect in SoundEffects) clips["SoundEffect/" + effect] = 2;
+            return clips;
+        }
+
+        /// <summary>A silent MP3: MPEG-1 layer III frames (32 kbit/s, 44.1 kHz, mono) whose side info and data are all zero.</summary>
+        static byte[] SilentMp3(int seconds)
+        {
+            const int frame = 104;   // 144 * 32000 / 44100 bytes; 4000 bytes a second
+            var b = new byte[(seconds * 4000 + frame - 1) / frame * frame];
+            for (int i = 0; i < b.Length; i += frame) { b[i] = 0xFF; b[i + 1] = 0xFB; b[i + 2] = 0x10; b[i + 3] = 0xC4; }
+            return b;
+        }
+
+        /// <summary>The asset zip VersionUpdate unpacks into its asset root: Data/<bundle>.unity3d entries and the
+        /// placeholder clips' bundles.</summary>
         public static byte[] AssetZip(Settings s)
         {
             var bundles = Bundles(s);
@@ -111,6 +141,11 @@ namespace GameServer
                 byte[] data = Content(f, out ext);
                 byte[] bundleZip = Zip(new[] { new KeyValuePair<string, byte[]>(bundle + ext, data) });
                 entries.Add(new KeyValuePair<string, byte[]>("Data/" + bundle + ".unity3d", bundleZip));
+            }
+            foreach (var clip in Clips(s))
+            {
+                byte[] bundleZip = Zip(new[] { new KeyValuePair<string, byte[]>(Path.GetFileName(clip.Key) + ".mp3", SilentMp3(clip.Value)) });
+                entries.Add(new KeyValuePair<string, byte[]>(clip.Key + ".unity3d", bundleZip));
             }
             return Zip(entries);
         }
@@ -135,6 +170,7 @@ namespace GameServer
         {
             var sb = new StringBuilder();
             foreach (string b in Bundles(s).Values) sb.Append("ttxw/Data/").Append(b).Append(".unity3d\n");
+            foreach (string clip in Clips(s).Keys) sb.Append("ttxw/").Append(clip).Append(".unity3d\n");
             return sb.ToString();
         }
     }

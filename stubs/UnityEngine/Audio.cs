@@ -107,7 +107,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays nothing audible; keeps Unity's play state, with the play position following Time.time.</summary>
+    /// <summary>Plays nothing audible; keeps Unity's play state, with the play position following Time.time, and logs
+    /// which clip it starts playing.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -145,6 +146,7 @@ namespace UnityEngine
             if (m_Playing || (clip != null && m_Position >= clip.length)) m_Position = 0f;
             m_Playing = true;
             m_Since = Time.time;
+            if (clip != null) Debug.Log("AudioSource " + gameObject.name + " plays " + clip.name + " (" + clip.length.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " s)");
         }
 
         public void Pause()
