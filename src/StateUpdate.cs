@@ -172,6 +172,10 @@ public class StateUpdate : EventBehaviour
             case "Compose": Singleton<ComposeInformationManager>.instance.streamReader = bytes; break;
             case "DanceList": Singleton<DanceListManager>.instance.streamReader = bytes; Singleton<DanceListManager>.instance.processData(); break;
             case "DancePath": Singleton<DancePathManager>.instance.streamReader = bytes; Singleton<DancePathManager>.instance.processData(); break;
+            case "Announce":
+                Singleton<AnnounceManager>.instance.streamReader = System.Text.Encoding.UTF8.GetString(bytes);
+                Singleton<LogManager>.instance.DebugLog("Announce: " + Singleton<AnnounceManager>.instance.AnnounceCount + " shown");
+                break;
         }
     }
 

@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
+// Jobs 5, 6, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
 // started as a process on free ports (as LoginTests does).
 [Collection("engine")]
 public class StartJobsTests : IDisposable
@@ -61,6 +61,18 @@ public class StartJobsTests : IDisposable
         Assert.True(Until(() => bg.clip != null && bg.clip.name == songs.GetSongNameByID(other).ToString(), 10));
         Assert.False(bg.isPlaying);
         UserMgr.getInstance.isMusicPlaying = true;
+    }
+
+    // Job 6: the start hands the config zip's announcement table to AnnounceManager, which keeps the shown rows and
+    // loads their pictures.
+    [Fact]
+    public void StartLoadsAnnouncementsFromConfigZip()
+    {
+        AnnounceManager announce = Singleton<AnnounceManager>.instance;
+        ToLoginScreen(() => { announce.clear(); announce.isLoadFinish = false; announce._curLoadPicIndex = 0; });
+        Assert.Equal(2, announce.AnnounceCount);
+        Assert.True(announce.isLoadFinish);
+        Assert.NotNull(announce[0].atlas);
     }
 
     // Job 7: the client patch shows the update panel and locks the login buttons; closing it unlocks them.

@@ -191,6 +191,12 @@ namespace GameServer
             sb.Append(Settings["host"]).Append('\n');
             File.WriteAllText(Path.Combine(folder, "patchlist"), sb.ToString());
             Log("wrote " + Path.Combine(folder, "patchlist"));
+            // The announcement pictures the phone keeps in AnnounceUnity (AnnounceManager only reads them there): a
+            // blank placeholder bundle for each picture of the announcement table.
+            Directory.CreateDirectory(Path.Combine(folder, "AnnounceUnity"));
+            string[] rows = File.ReadAllLines(Path.Combine(Settings.DataDir, "Announce.txt"));
+            for (int i = 1; i < rows.Length; i++)
+                if (rows[i].Trim().Length > 0) File.WriteAllBytes(Path.Combine(folder, "AnnounceUnity", rows[i].Split(',')[1] + ".unity3d"), new byte[0]);
         }
     }
 }
