@@ -170,6 +170,14 @@ public class StateLogin : EventBehaviour
 
         UserMgr.getInstance.ResetAvatar();
         Singleton<ActivityTaskInformationManager>.instance.Reset();
+
+        //客户端有新版本(配置里的版本号更大)：确定后下载(UpdatePatcher)
+        if (UserMgr.getInstance.IsJump())
+        {
+            PanelNotice.SetActive(true);
+            PanelNotice.SendMessage("SetFunctionName", "UpdatePatcher");
+            NoticeText.text = UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_TIP];
+        }
     }
 
     private void OnTextLoadFinish(TextAsset asset, object[] args)

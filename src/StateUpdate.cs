@@ -57,6 +57,7 @@ public class StateUpdate : EventBehaviour
 
     void OnDestroy()
     {
+        UserMgr.getInstance.UnloadLanguages();
         DownLoadHttp.onLanguageDownloadFinish = null;
         if (instance == this)
         {
@@ -98,6 +99,14 @@ public class StateUpdate : EventBehaviour
             ShowFailure(versionUpdate.updateStep);
             yield break;
         }
+
+        //更新后的语言表：登录界面一打开(Start)就要用
+        UserMgr.getInstance.ReadLanguages(this);
+        while (!Singleton<AssetManager<TextAsset>>.instance["Language"].isDone)
+        {
+            yield return 1;
+        }
+        yield return 1;
 
         Singleton<LogManager>.instance.DebugLog("CheckAssetVersion:Finish " + SingletonBehaviour<AssetUpdate>.instance.version);
         //StateNone 不能作为 PreState(AssetUpdate.LoadDependencies 按它取下标)

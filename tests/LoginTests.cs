@@ -190,13 +190,17 @@ public class LoginTests : IDisposable
         ToLoginScreen("--servers \"Aster,Birch\" --status 60,60");
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb");
         Run(0.5);
-        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : 1");
-        Assert.True(Shows("Birch"));
-        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/BtnClose");
-        LogIn("alice", "secret1");
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        Assert.Equal(2, Msg.serverID);
-        Assert.StartsWith("Birch\n", File.ReadAllText(Application.persistentDataPath + "/MyPatch.txt").Replace("\r", ""));
+        try
+        {
+            Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : 1");
+            Assert.True(Shows("Birch"));
+            Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/BtnClose");
+            LogIn("alice", "secret1");
+            Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+            Assert.Equal(2, Msg.serverID);
+            Assert.StartsWith("Birch\n", File.ReadAllText(Application.persistentDataPath + "/MyPatch.txt").Replace("\r", ""));
+        }
+        finally { PatchDlg.PatchIndex = 0; }   // the process's choice, which Config's update address reads
     }
 
     // Job 11: a new account is registered and logged in at once.

@@ -15,12 +15,12 @@ public class StartJobsTests : IDisposable
     Process server;
 
     // A fresh install with the server writing its patchlist, then the start scene until the login screen.
-    void ToLoginScreen(Action beforeStart = null)
+    void ToLoginScreen(Action beforeStart = null, string serverArgs = "")
     {
         string gameData = TestRepo.NewInstall("startjobs");
         if (beforeStart != null) beforeStart();
         int tcpPort, httpPort;
-        server = TestRepo.StartServer(gameData, "--account alice:secret1", null, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, null, out tcpPort, out httpPort);
         TestRepo.FreshClient();
         UserMgr.getInstance.isMusicPlaying = true;
         Application.LoadLevel("StateUpdate");
@@ -75,23 +75,22 @@ public class StartJobsTests : IDisposable
         Assert.NotNull(announce[0].atlas);
     }
 
-    // Job 7: the client patch shows the update panel and locks the login buttons; closing it unlocks them.
+    // Job 7: a config version above the client's asks to download the new version; OK starts the device's download,
+    // whose progress the update panel follows with the login buttons locked; when it is finished OBB.txt is written.
     [Fact]
-    public void ClientPatchShowsUpdatePanelAndLocksLoginButtons()
+    public void NewClientVersionDownloadsAndWritesObb()
     {
-        ToLoginScreen();
+        ToLoginScreen(null, "--ios-ver 1");
         StateLogin login = StateLogin.instance;
-        login.SendMessage("UpdatePatcher");   // the notice's OK names it
-        login.SendMessage("OnGUI");           // Unity's GUI pass, which the engine stand-in does not run
+        Assert.Equal(UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_TIP], login.NoticeText.text);
+        Tap("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+        Assert.True(Until(() => login.ProgressBar.sliderValue >= 0.2f, 10));
         Assert.True(login.PanelUpdate.activeSelf);
-        Assert.Equal(0f, login.ProgressBar.sliderValue);   // the device's Download answers 0 % and not finished
         Assert.False(login.BtnLogin.collider.enabled);
-        Assert.False(login.BtnChange.collider.enabled);
-        Assert.False(login.BtnWeb.collider.enabled);
-
-        login.SendMessage("CloseUpdate");
+        string obb = Application.persistentDataPath + "/OBB.txt";
+        Assert.True(Until(() => File.Exists(obb), 10));
         Assert.False(login.PanelUpdate.activeSelf);
-        Assert.True(login.BtnLogin.collider.enabled);
+        Assert.Equal(UserMgr.getInstance.ResVersion.ToString(), File.ReadAllText(obb).Trim());
     }
 
     // Job 16: from the hub, the channel screen lists the server's channels with their fullness; choosing one goes

@@ -34,6 +34,8 @@ namespace UnityEngine
 
         object Answer(string member, object[] args, Type type)
         {
+            object answer;
+            if (m_ClassName == "com.unity3d.util.Download" && ApkDownload.Answer(member, out answer)) return answer;
             Debug.Log("[AndroidJava] " + m_ClassName + "." + member + "(" + Join(args) + ")");
             if (m_ClassName == "android.os.Environment")
             {
@@ -47,8 +49,7 @@ namespace UnityEngine
                         return new AndroidJavaObject("java.io.File", Path.Combine(SdCard, Convert.ToString(args[0])));
                 }
             }
-            object sdk;
-            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && ChannelSdk.Answer(member, out sdk)) return sdk;
+            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && ChannelSdk.Answer(member, out answer)) return answer;
             if (m_ClassName == "java.io.File" && (member == "toString" || member == "getPath") && m_Args.Length > 0) return m_Args[0];
             if (m_ClassName == "com.unity3d.takephoto.TakePhotoActivity" && member == "TakePhoto") { TakePhoto(Convert.ToString(args[2])); return null; }
             if (type == typeof(AndroidJavaObject)) return new AndroidJavaObject(m_ClassName + "." + member);
@@ -123,6 +124,35 @@ namespace UnityEngine
         {
             GameObject listener = GameObject.Find("PlatformListener");
             if (listener != null) listener.SendMessage(method, json, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    /// <summary>
+    /// The client's own download of its new version (Java class com.unity3d.util.Download): downloadApk starts it, it
+    /// goes on by 20 % a second of the frame clock (each step is logged) and is then finished; StopPatch cancels it.
+    /// The progress polls (GetProgress, GetfinishUpdate) are answered without a log line.
+    /// </summary>
+    static class ApkDownload
+    {
+        static float s_Start = -1f;
+        static int s_Logged = -20;
+
+        static int Progress { get { return s_Start < 0f ? 0 : Math.Min(100, (int)((Time.time - s_Start) * 20f)); } }
+
+        internal static bool Answer(string member, out object answer)
+        {
+            answer = null;
+            switch (member)
+            {
+                case "downloadApk": s_Start = Time.time; s_Logged = -20; Debug.Log("[AndroidJava] Download: new version started"); return true;
+                case "StopPatch": s_Start = -1f; Debug.Log("[AndroidJava] Download: stopped"); return true;
+                case "GetProgress":
+                    answer = Progress;
+                    if (Progress / 20 != s_Logged / 20) { s_Logged = Progress; Debug.Log("[AndroidJava] Download: " + Progress + "%"); }
+                    return true;
+                case "GetfinishUpdate": answer = Progress >= 100; return true;
+            }
+            return false;
         }
     }
 

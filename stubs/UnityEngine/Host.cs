@@ -47,7 +47,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame, in Unity's order: pending Starts, FixedUpdate, Update, Invokes, coroutines, LateUpdate,
-        /// end-of-frame coroutines, due Destroys, then a pending scene load. (OnGUI is not called.)
+        /// OnGUI (once, as the repaint event), end-of-frame coroutines, due Destroys, then a pending scene load.
         /// </summary>
         public static void Frame(float deltaTime)
         {
@@ -67,6 +67,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(false);
             foreach (MonoBehaviour mb in behaviours) if (Live(mb) && mb.started) Message(mb, "LateUpdate");
+            foreach (MonoBehaviour mb in behaviours) if (Live(mb) && mb.started) Message(mb, "OnGUI");
             RunCoroutines(true);
             RunDestroys();
             RunLoads();
