@@ -131,4 +131,5 @@ public class StateCommunityHall : EventBehaviour
     void GoToStateTalent() { Preload.PreloadScene(State.StateTalent); }
     void GoToStateAchievement() { Preload.PreloadScene(State.StateAchievement); }
     void GoToStateRift() { Preload.PreloadScene(State.StateRift); }
+    void GoToStateLobbySel() { Preload.PreloadScene(State.StateLobbySel); }
 }

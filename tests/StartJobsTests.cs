@@ -93,7 +93,7 @@ public class StartJobsTests : IDisposable
         Assert.Equal(UserMgr.getInstance.ResVersion.ToString(), File.ReadAllText(obb).Trim());
     }
 
-    // Job 16: from the hub, the channel screen lists the server's channels with their fullness; choosing one goes
+    // Job 16: from the hub, its channel button opens the channel screen, which lists the server's channels with their fullness; choosing one goes
     // back to the hub.
     [Fact]
     public void ChannelScreenListsChannelsAndSwitchGoesToHub()
@@ -106,7 +106,7 @@ public class StartJobsTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Until(() => false, 1);   // the hub settles before the player leaves it
 
-        Preload.PreloadScene(State.StateLobbySel);
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");
         const string Row = "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_";
         Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel"
             && GameObject.Find(Row + "2/LabelName").GetComponent<UILabel>().text == "Channel 3", 20),
