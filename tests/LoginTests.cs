@@ -260,24 +260,23 @@ public class LoginTests : IDisposable
         finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
     }
 
-    // Job 20: while the waiting panel is on, a request stays pending until the scene's handler gets its reply.
+    // Job 20: on a slow server, the rank screen's charm tab shows the waiting panel until the page's reply closes it.
     [Fact]
-    public void RequestKeepsWaitingStateUntilReplyHandled()
+    public void WaitingPanelShowsUntilReply()
     {
-        ToLoginScreen();
-        ClientSocket client = Singleton<ClientSocket>.instance;
-        client.ConnectAsyncUntilSuccess(Msg.address, Msg.port);
-        Assert.True(Until(client.IsConnected, 30));
-        GlobalManager global = Singleton<GlobalManager>.instance;
-        global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "1" });
-        try
-        {
-            client.SendMessage(600, 2, "alice", "wrong12", 2, 5, "", "alice", "");
-            Assert.Contains(602, client.requestList);
-            Assert.True(client.waitingState);
-            Assert.True(Until(() => !client.waitingState, 30));
-        }
-        finally { global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "0" }); }
+        ToLoginScreen("--reply-delay 400");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Run(3);
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnRank");
+        Assert.True(Until(() => Application.loadedLevelName == "StateRank"));
+        Run(2);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm"));
+        Host.Frame(1 / 30f);
+        GameObject waiting = GameObject.Find("UI Root (2D)/Camera/StateRank").GetComponent<StateRank>().PanelWaiting;
+        Assert.True(waiting.activeSelf);
+        Assert.True(Singleton<ClientSocket>.instance.waitingState);
+        Assert.True(Until(() => !waiting.activeSelf, 10));
     }
 
     // Job 21, time sync: the room's 700/135 request (SynTime) is answered by 700/136 on NetControl, and the offset to

@@ -19,6 +19,7 @@ namespace GameServer
             new[] { "tcp-port", "9000", "game-server TCP port" },
             new[] { "http-port", "8080", "HTTP port (config, zips, file server; also the http_proxy)" },
             new[] { "game-server", "1", "0: the TCP game server is down (not started): a login's connect fails" },
+            new[] { "reply-delay", "0", "milliseconds waited before each frame sent (a slow network: the client's waiting panel shows)" },
             new[] { "host", "127.0.0.1", "address written into patchlist and the config JSON URLs" },
             new[] { "data", "", "data folder (default: src/Data found upward from the current folder)" },
             new[] { "save-dir", "", "file-server SaveDir (default: <temp>/GameServer/SaveDir)" },

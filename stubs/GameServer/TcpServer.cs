@@ -99,6 +99,7 @@ namespace GameServer
         public void Send(Writer w)
         {
             byte[] f = w.Frame();
+            if (Program.Settings.Int("reply-delay") > 0) System.Threading.Thread.Sleep(Program.Settings.Int("reply-delay"));
             try
             {
                 lock (sendLock) stream.Write(f, 0, f.Length);
