@@ -31,6 +31,8 @@ public class StateUpdate : EventBehaviour
         UserMgr.getInstance.HttpTxt = string.Empty;
         UserMgr.getInstance.DownLoadConfig = false;
 
+        //语言表：已装的资源里的，没有就用包里的(更新的提示要用)
+        UserMgr.getInstance.ReadLanguages(this);
         DownLoadHttp.onLanguageDownloadFinish = OnLanguageDownloadFinish;
         versionUpdate.onNewStep = OnNewStep;
         versionUpdate.onMakeSure = OnMakeSure;
@@ -101,6 +103,7 @@ public class StateUpdate : EventBehaviour
         }
 
         //更新后的语言表：登录界面一打开(Start)就要用
+        UserMgr.getInstance.UnloadLanguages();
         UserMgr.getInstance.ReadLanguages(this);
         while (!Singleton<AssetManager<TextAsset>>.instance["Language"].isDone)
         {
