@@ -136,4 +136,5 @@ public class StateCommunityHall : EventBehaviour
     void GoToStateRift() { Preload.PreloadScene(State.StateRift); }
     void GoToStateCompose() { Preload.PreloadScene(State.StateCompose); }
     void GoToStateGarden() { Preload.PreloadScene(State.StateGarden); }
+    void GoToStateLobbySel() { Preload.PreloadScene(State.StateLobbySel); }
 }

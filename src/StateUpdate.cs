@@ -31,6 +31,8 @@ public class StateUpdate : EventBehaviour
         UserMgr.getInstance.HttpTxt = string.Empty;
         UserMgr.getInstance.DownLoadConfig = false;
 
+        //语言表：已装的资源里的，没有就用包里的(更新的提示要用)
+        UserMgr.getInstance.ReadLanguages(this);
         DownLoadHttp.onLanguageDownloadFinish = OnLanguageDownloadFinish;
         versionUpdate.onNewStep = OnNewStep;
         versionUpdate.onMakeSure = OnMakeSure;
@@ -57,6 +59,7 @@ public class StateUpdate : EventBehaviour
 
     void OnDestroy()
     {
+        UserMgr.getInstance.UnloadLanguages();
         DownLoadHttp.onLanguageDownloadFinish = null;
         if (instance == this)
         {
@@ -98,6 +101,15 @@ public class StateUpdate : EventBehaviour
             ShowFailure(versionUpdate.updateStep);
             yield break;
         }
+
+        //更新后的语言表：登录界面一打开(Start)就要用
+        UserMgr.getInstance.UnloadLanguages();
+        UserMgr.getInstance.ReadLanguages(this);
+        while (!Singleton<AssetManager<TextAsset>>.instance["Language"].isDone)
+        {
+            yield return 1;
+        }
+        yield return 1;
 
         Singleton<LogManager>.instance.DebugLog("CheckAssetVersion:Finish " + SingletonBehaviour<AssetUpdate>.instance.version);
         //StateNone 不能作为 PreState(AssetUpdate.LoadDependencies 按它取下标)
@@ -173,6 +185,10 @@ public class StateUpdate : EventBehaviour
             case "Compose": Singleton<ComposeInformationManager>.instance.streamReader = bytes; break;
             case "DanceList": Singleton<DanceListManager>.instance.streamReader = bytes; Singleton<DanceListManager>.instance.processData(); break;
             case "DancePath": Singleton<DancePathManager>.instance.streamReader = bytes; Singleton<DancePathManager>.instance.processData(); break;
+            case "Announce":
+                Singleton<AnnounceManager>.instance.streamReader = System.Text.Encoding.UTF8.GetString(bytes);
+                Singleton<LogManager>.instance.DebugLog("Announce: " + Singleton<AnnounceManager>.instance.AnnounceCount + " shown");
+                break;
         }
     }
 

@@ -4,26 +4,23 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
+// Jobs 5, 6, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
 // started as a process on free ports (as LoginTests does).
 [Collection("engine")]
 public class StartJobsTests : IDisposable
 {
     Process server;
 
-    static string Src { get { return Path.Combine(TestRepo.Root, "src"); } }
-
     // A fresh install with the server writing its patchlist, then the start scene until the login screen.
-    void ToLoginScreen(Action beforeStart = null)
+    void ToLoginScreen(Action beforeStart = null, string serverArgs = "")
     {
         string gameData = TestRepo.NewInstall("startjobs");
         if (beforeStart != null) beforeStart();
         int tcpPort, httpPort;
-        server = TestRepo.StartServer(gameData, "--account alice:secret1", null, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, null, out tcpPort, out httpPort);
         TestRepo.FreshClient();
         UserMgr.getInstance.isMusicPlaying = true;
         Application.LoadLevel("StateUpdate");
@@ -46,32 +43,12 @@ public class StartJobsTests : IDisposable
 
     static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Until(() => false, 0.3); }
 
-    // Job 5: every song of Music.tsv as an installed Music/<name> bundle holding a 60 s MP3.
-    static void WriteSongBundles()
-    {
-        var mp3 = new byte[960000];
-        mp3[0] = 0xFF; mp3[1] = 0xFB; mp3[2] = 0x90; mp3[3] = 0x64;   // MPEG1 layer III, 128 kbit/s, 44.1 kHz
-        string apk = Singleton<Config>.instance.streamingPath;   // the APK folder Config keeps for the whole run
-        string dir = Path.Combine(apk.Substring("jar:file://".Length, apk.IndexOf("!/") - "jar:file://".Length), "StreamingAssets/ttxw/Music");
-        Directory.CreateDirectory(dir);
-        foreach (string line in File.ReadAllLines(Path.Combine(Src, "Data/Music.tsv")))
-        {
-            string name = line.Split('\t')[1];
-            if (name.Contains(":")) continue;
-            using (var zip = new ZipOutputStream(File.Create(Path.Combine(dir, name + ".unity3d"))))
-            {
-                zip.PutNextEntry(new ZipEntry(name + ".mp3") { Size = mp3.Length });
-                zip.Write(mp3, 0, mp3.Length);
-            }
-        }
-    }
-
-    // Job 5: the login screen starts a background song from the table on the BGMusic source; with music off a
-    // newly loaded song is held paused.
+    // Job 5: the login screen starts a background song from the table (its silent placeholder bundle from the update)
+    // on the BGMusic source; with music off a newly loaded song is held paused.
     [Fact]
     public void LoginScreenPlaysBackgroundSongAndMusicOffHoldsItPaused()
     {
-        ToLoginScreen(WriteSongBundles);
+        ToLoginScreen();
         AudioSource bg = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
         MusicInfoManager songs = Singleton<MusicInfoManager>.instance;
         Assert.True(Until(() => bg.clip != null, 10));
@@ -86,26 +63,37 @@ public class StartJobsTests : IDisposable
         UserMgr.getInstance.isMusicPlaying = true;
     }
 
-    // Job 7: the client patch shows the update panel and locks the login buttons; closing it unlocks them.
+    // Job 6: the start hands the config zip's announcement table to AnnounceManager, which keeps the shown rows and
+    // loads their pictures.
     [Fact]
-    public void ClientPatchShowsUpdatePanelAndLocksLoginButtons()
+    public void StartLoadsAnnouncementsFromConfigZip()
     {
-        ToLoginScreen();
-        StateLogin login = StateLogin.instance;
-        login.SendMessage("UpdatePatcher");   // the notice's OK names it
-        login.SendMessage("OnGUI");           // Unity's GUI pass, which the engine stand-in does not run
-        Assert.True(login.PanelUpdate.activeSelf);
-        Assert.Equal(0f, login.ProgressBar.sliderValue);   // the device's Download answers 0 % and not finished
-        Assert.False(login.BtnLogin.collider.enabled);
-        Assert.False(login.BtnChange.collider.enabled);
-        Assert.False(login.BtnWeb.collider.enabled);
-
-        login.SendMessage("CloseUpdate");
-        Assert.False(login.PanelUpdate.activeSelf);
-        Assert.True(login.BtnLogin.collider.enabled);
+        AnnounceManager announce = Singleton<AnnounceManager>.instance;
+        ToLoginScreen(() => { announce.clear(); announce.isLoadFinish = false; announce._curLoadPicIndex = 0; });
+        Assert.Equal(2, announce.AnnounceCount);
+        Assert.True(announce.isLoadFinish);
+        Assert.NotNull(announce[0].atlas);
     }
 
-    // Job 16: from the hub, the channel screen lists the server's channels with their fullness; choosing one goes
+    // Job 7: a config version above the client's asks to download the new version; OK starts the device's download,
+    // whose progress the update panel follows with the login buttons locked; when it is finished OBB.txt is written.
+    [Fact]
+    public void NewClientVersionDownloadsAndWritesObb()
+    {
+        ToLoginScreen(null, "--ios-ver 1");
+        StateLogin login = StateLogin.instance;
+        Assert.Equal(UserMgr.getInstance.languageReader[LanguageKey.VER_UPD_TIP], login.NoticeText.text);
+        Tap("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK");
+        Assert.True(Until(() => login.ProgressBar.sliderValue >= 0.2f, 10));
+        Assert.True(login.PanelUpdate.activeSelf);
+        Assert.False(login.BtnLogin.collider.enabled);
+        string obb = Application.persistentDataPath + "/OBB.txt";
+        Assert.True(Until(() => File.Exists(obb), 10));
+        Assert.False(login.PanelUpdate.activeSelf);
+        Assert.Equal(UserMgr.getInstance.ResVersion.ToString(), File.ReadAllText(obb).Trim());
+    }
+
+    // Job 16: from the hub, its channel button opens the channel screen, which lists the server's channels with their fullness; choosing one goes
     // back to the hub.
     [Fact]
     public void ChannelScreenListsChannelsAndSwitchGoesToHub()
@@ -118,7 +106,7 @@ public class StartJobsTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Until(() => false, 1);   // the hub settles before the player leaves it
 
-        Preload.PreloadScene(State.StateLobbySel);
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");
         const string Row = "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_";
         Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel"
             && GameObject.Find(Row + "2/LabelName").GetComponent<UILabel>().text == "Channel 3", 20),

@@ -19,6 +19,7 @@ namespace GameServer
             new[] { "tcp-port", "9000", "game-server TCP port" },
             new[] { "http-port", "8080", "HTTP port (config, zips, file server; also the http_proxy)" },
             new[] { "game-server", "1", "0: the TCP game server is down (not started): a login's connect fails" },
+            new[] { "reply-delay", "0", "milliseconds waited before each frame sent (a slow network: the client's waiting panel shows)" },
             new[] { "host", "127.0.0.1", "address written into patchlist and the config JSON URLs" },
             new[] { "data", "", "data folder (default: src/Data found upward from the current folder)" },
             new[] { "save-dir", "", "file-server SaveDir (default: <temp>/GameServer/SaveDir)" },
@@ -198,6 +199,12 @@ namespace GameServer
             sb.Append(Settings["host"]).Append('\n');
             File.WriteAllText(Path.Combine(folder, "patchlist"), sb.ToString());
             Log("wrote " + Path.Combine(folder, "patchlist"));
+            // The announcement pictures the phone keeps in AnnounceUnity (AnnounceManager only reads them there): a
+            // blank placeholder bundle for each picture of the announcement table.
+            Directory.CreateDirectory(Path.Combine(folder, "AnnounceUnity"));
+            string[] rows = File.ReadAllLines(Path.Combine(Settings.DataDir, "Announce.txt"));
+            for (int i = 1; i < rows.Length; i++)
+                if (rows[i].Trim().Length > 0) File.WriteAllBytes(Path.Combine(folder, "AnnounceUnity", rows[i].Split(',')[1] + ".unity3d"), new byte[0]);
         }
     }
 }
