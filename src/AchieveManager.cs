@@ -43,6 +43,25 @@ public class AchieveManager : Singleton<AchieveManager>
         get { return _states.Count; }
     }
 
+    /// <summary>The selected type's achievements as its page's rows show them: text (progress/goal) state.</summary>
+    public List<string> rows
+    {
+        get
+        {
+            List<string> list = new List<string>();
+            AchieveType achieveType = this[selectedType];
+            if (achieveType == null) return list;
+            LanguageKey[] states = { LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP2, LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP3, LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP4 };
+            foreach (int id in achieveType.achievementIDs)
+            {
+                AchieveInformationManager.AchieveInformation info = Singleton<AchieveInformationManager>.instance[id];
+                list.Add((info == null ? id.ToString() : info.content + " (" + _progress[id] + "/" + info.param02 + ")") + " "
+                    + UserMgr.getInstance.languageReader[states[(int)_states[id]]]);
+            }
+            return list;
+        }
+    }
+
     public void Clear()
     {
         _types.Clear();
@@ -82,28 +101,37 @@ public class AchieveManager : Singleton<AchieveManager>
         }
     }
 
-    /// <summary>Claims the first completed, unclaimed achievement of the selected type.</summary>
+    /// <summary>Claims the first completed, unclaimed achievement of the selected type; with none, says so.</summary>
     public void OnAchievementGetRewardReq()
     {
         AchieveType achieveType = this[selectedType];
-        if (achieveType == null) return;
-        foreach (int id in achieveType.achievementIDs)
+        if (achieveType != null)
         {
-            if (_states[id] != AchieveState.Completed) continue;
-            Singleton<ClientSocket>.instance.SendMessage(major_protocol, (int)ACHIEVEMENT_BASE.ACHIEVEMENT_GET_REWARD_REQ, id);
-            return;
+            foreach (int id in achieveType.achievementIDs)
+            {
+                if (_states[id] != AchieveState.Completed) continue;
+                Singleton<ClientSocket>.instance.SendMessage(major_protocol, (int)ACHIEVEMENT_BASE.ACHIEVEMENT_GET_REWARD_REQ, id);
+                return;
+            }
         }
+        PromptDlg.getInstance.initSimple(LanguageKey.ACHIEVE_TIP_01);
     }
 
-    /// <summary>Result 0 marks the achievement claimed and asks for the new money (700/113).</summary>
+    /// <summary>
+    /// Result 0 marks the achievement claimed, shows it and asks for the new money (700/113); result n (1 not reached,
+    /// 2 claimed before, 3 no such achievement) shows ACHIEVE_ERR_0(n-1).
+    /// </summary>
     public void OnAchievementGetRewardAck(Message message)
     {
         message.Clear();
         int result = 0;
         int id = 0;
         message.Pop(ref result).Pop(ref id);
+        if (result > 0 && result <= 3) PromptDlg.getInstance.initSimple(LanguageKey.ACHIEVE_ERR_00 + result - 1);
         if (result != 0 || !_states.ContainsKey(id)) return;
         _states[id] = AchieveState.Rewarded;
+        AchieveInformationManager.AchieveInformation info = Singleton<AchieveInformationManager>.instance[id];
+        PromptDlg.getInstance.initSimple(UserMgr.getInstance.languageReader[LanguageKey.ACHIEVE_TIP_00] + (info == null ? id.ToString() : info.content));
         Singleton<ClientSocket>.instance.SendMessage(700, 113);
     }
 }

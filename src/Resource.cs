@@ -29,7 +29,6 @@ public class Resource : MonoBehaviour {
 			if (_resource != null) {
 				int lastSlash = resourcePath.LastIndexOf("/");
 				int lastDot = resourcePath.LastIndexOf(".");
-				lastSlash = lastSlash == -1 ? 0 : lastSlash;
 				lastDot = lastDot == -1 ? resourcePath.Length : lastDot;
 				if (_resource.name != resourcePath.Substring(lastSlash + 1, lastDot - lastSlash - 1)) {
 					_resource = null;

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The scenes' binding of a list to a resource grid (the component the scenes used for it is not in the repository):
 /// each frame the grid's string contents are the list that source's member gives (PLayerListDlg.players ...), with a
-/// cell for each entry; a cell's ResourceGridReadReceiver reads its entry from these contents.
+/// cell for each entry; a cell's ResourceGridReadReceiver reads its entry from these contents. With no source, member
+/// names a manager's list as "Manager.member" (a Singleton's, as AchieveManager.rows).
 /// </summary>
 [RequireComponent(typeof(GridStringContents))]
 public class ResourceGridBinding : MonoBehaviour
@@ -14,14 +15,23 @@ public class ResourceGridBinding : MonoBehaviour
 
     void Update()
     {
-        List<string> list = source.GetType().GetProperty(member).GetValue(source, null) as List<string>;
+        object from = source;
+        string name = member;
+        if (source == null)
+        {
+            int dot = member.LastIndexOf('.');
+            from = typeof(Singleton<>).MakeGenericType(System.Type.GetType(member.Substring(0, dot))).GetProperty("instance").GetValue(null, null);
+            name = member.Substring(dot + 1);
+        }
+        List<string> list = from.GetType().GetProperty(name).GetValue(from, null) as List<string>;
         GridStringContents contents = GetComponent<GridStringContents>();
         contents.stringContents = list == null ? new List<string>() : new List<string>(list);
         contents.resourceGrid.resourceCount = contents.stringContents.Count;
     }
 }
 
-/// <summary>A grid cell's label showing the cell's entry; a tap on it sends functionName with the entry to target.</summary>
+/// <summary>A grid cell's label showing the cell's entry (of the grid's list with this id); a tap on it sends functionName
+/// with the entry to target.</summary>
 public class ResourceGridContentLabel : ResourceGridReadReceiver
 {
     public UILabel label;
@@ -30,7 +40,7 @@ public class ResourceGridContentLabel : ResourceGridReadReceiver
 
     void Update()
     {
-        if (label != null) label.text = content as string ?? string.Empty;
+        if (label != null) label.text = content == null ? string.Empty : content.ToString();
     }
 
     void OnClick()

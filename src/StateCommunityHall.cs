@@ -126,10 +126,12 @@ public class StateCommunityHall : EventBehaviour
         if (Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardAck(msg) == 0) OpenDailyTask();
     }
 
-    // The hub's ways to the other screens, each through the loading scene like every screen change.
+    // The hub's ways to the other screens, each through the loading scene like every screen change; the talent screen
+    // shows last week's talents (RankType 0) or the star-fashion ranking (1).
     void GoToStateLobby() { Preload.PreloadScene(State.StateLobby); }
     void GoToStateRank() { Preload.PreloadScene(State.StateRank); }
-    void GoToStateTalent() { Preload.PreloadScene(State.StateTalent); }
+    void GoToStateTalent() { ModelLocator.getInstance.RankType = 0; Preload.PreloadScene(State.StateTalent); }
+    void GoToStarRank() { ModelLocator.getInstance.RankType = 1; Preload.PreloadScene(State.StateTalent); }
     void GoToStateAchievement() { Preload.PreloadScene(State.StateAchievement); }
     void GoToStateRift() { Preload.PreloadScene(State.StateRift); }
 }

@@ -251,6 +251,16 @@ namespace GameServer
             s.Send(w);
         }
 
+        // 839 (StateTalent's GET_TALENT_REQ, one for each of last week's talents): str nick. 840: that player's details
+        //   in XG_USERDETAIL_ACK's layout (710), which the talent screen's profile panel (PlayerInfo) reads.
+        [Handles(839)]
+        static void TalentDetail(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 839)) return;
+            s.Send(HandlersSocial.Detail(840, s, State.FindNick(nick)));
+        }
+
         // ---- settings (job 33) ----
 
         // 727 XG_SAVECONFIG_REQ: u8 music volume, u8 forbid invitations. 728: i32 0, u8 volume, u8 forbid (as sent;

@@ -214,7 +214,7 @@ namespace GameServer
                 byte best;
                 a.BestStars.TryGetValue(room.SongId, out best);
                 a.BestStars[room.SongId] = Math.Max(best, stars);
-                a.Gold += gold; a.Exp += exp;
+                a.Gold += gold; Program.State.Gain(a, exp, 0);
                 rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
                     .I32(0).I32(0).I32(a.Vip).I32(0).I32(0).Str("").I32(x.Miss).I32(0).I32(x.Cool).Str("").I32(0)
                     .U8(0).U8(stars).I32(0).I32(gold).I32(exp).U8(grade).I32(x.MaxCombo));

@@ -104,7 +104,7 @@ namespace GameServer
         static void AllInfoReq(Session s, Reader r)
         {
             if (s.Room == null) return;
-            if (s.Room.Rounds.Remove(s)) { s.Send(new Writer(1006)); IntoReply(s, s.Room); return; }
+            if (s.Room.Rounds.Remove(s)) { s.Send(new Writer(1006)); IntoReply(s, s.Room); State.Notify(s); return; }
             AllInfo(s);
         }
 

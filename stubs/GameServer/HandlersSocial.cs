@@ -229,7 +229,9 @@ namespace GameServer
             int ret = to == null ? 1 : count <= 0 ? 2 : 0;
             if (ret == 0)
             {
-                to.Charm += count;
+                State.Gain(to, 0, count);
+                Session toSession = State.SessionOf(to);
+                if (toSession != null) State.Notify(toSession);
                 if (to != s.Account)
                 {
                     Mail m = State.Post(to, s.Account.Name, "Flowers", s.Account.Name + " sent you " + count + " flowers.");
@@ -478,8 +480,13 @@ namespace GameServer
         {
             string nick = r.Str();
             if (!LoggedIn(s, 709)) return;
-            Account a = State.FindNick(nick);
-            var w = new Writer(710).I32(a == null ? 1 : 0);
+            s.Send(Detail(710, s, State.FindNick(nick)));
+        }
+
+        // The details in 710's layout (also the talent screen's 840).
+        internal static Writer Detail(int reply, Session s, Account a)
+        {
+            var w = new Writer(reply).I32(a == null ? 1 : 0);
             if (a != null)
             {
                 w.I32(a.UserIndex).Str(a.UserId).Str(a.Name).U8(a.Sex).U8(a.Vip).U8(0).I32(0);
@@ -492,7 +499,7 @@ namespace GameServer
                 w.I32(0);
                 w.U8(s.Account.Friends.Contains(a.Name) ? 1 : 0).U8(0).U8(0).U16(0).U16(0).I32(a.Charm);
             }
-            s.Send(w);
+            return w;
         }
 
         // 5032 OTHER_SET_HEAD_REQ: str file (the uploaded avatar's name). 5033: i32 0, str old file, str head time

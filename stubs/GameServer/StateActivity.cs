@@ -20,6 +20,7 @@ namespace GameServer
         public int GuideBig, GuideSmall, GuideId;
         public int SongStars, Spent, StarFashion;
         public bool CommentRewarded;                                 // the store-rating reward is claimed once
+        public readonly List<Writer> Notices = new List<Writer>();   // level / charm rises not told yet
     }
 
     public partial class State
@@ -226,6 +227,38 @@ namespace GameServer
             a.CommentRewarded = true;
             a.Diamond += CommentReward;
             return true;
+        }
+
+        // --- level and charm rises (job 92): the level follows the exp by the client's table (ModelLocator, its first ten
+        //   levels), the charm level is 1 + charm / CharmStep ---
+        static readonly int[] LevelExp = { 0, 100, 400, 900, 1600, 2500, 3600, 4800, 6100, 7500, 9000 };
+        public const int CharmStep = 10;
+
+        public static int LevelOf(int exp) { int l = 1; while (l < LevelExp.Length && exp >= LevelExp[l]) l++; return l; }
+        public static int CharmLevelOf(int charm) { return 1 + charm / CharmStep; }
+
+        /// <summary>
+        /// Exp and charm gained. A rise is kept for the player until Notify: RM_LEVEL_UP_INFO_ACK (1021: u8 old charm
+        /// level, u8 new, i16 old level, i16 new), and on a level rise XG_USER_UPDATE_NOTIFY_ACK to the room (781: str
+        /// nick as the seats name him, u16 old level, u16 new).
+        /// </summary>
+        public void Gain(Account a, int exp, int charm)
+        {
+            int level = a.Level, charmLevel = CharmLevelOf(a.Charm);
+            a.Exp += exp;
+            a.Charm += charm;
+            a.Level = Math.Max(a.Level, LevelOf(a.Exp));
+            if (a.Level == level && CharmLevelOf(a.Charm) == charmLevel) return;
+            a.Notices.Add(new Writer(1021).U8(charmLevel).U8(CharmLevelOf(a.Charm)).I16(level).I16(a.Level));
+            if (a.Level != level) a.Notices.Add(new Writer(781).Str(a.DancerName).U16(level).U16(a.Level));
+        }
+
+        /// <summary>Tells the player his rises (in his room's screen: after a flower, or back from a round); 781 goes to the room.</summary>
+        public void Notify(Session s)
+        {
+            foreach (Writer w in s.Account.Notices)
+                foreach (Session to in w.Protocol == 781 && s.Room != null ? s.Room.Members : new[] { s }) to.Send(w);
+            s.Account.Notices.Clear();
         }
 
         // --- rankings over all accounts, best first (ties by name) ---

@@ -3,6 +3,8 @@
 //   obj <Path> [inactive] [tag=<Tag>] [layer=<n>]
 //   add <Path> <ComponentType>
 //   set <Path> <ComponentType>.<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object itself)
+// A component type may be written Type#n: the n-th component of that type on the object, from 0 (an object may hold
+// several, such as a grid's lists told apart by their ids); @Path:Type#n references it the same way.
 // In a prefab the first obj line names the root; later paths are relative to it, and the root itself is named by its
 // name (or "."); a path that starts with "<root name>/" is taken as relative too.
 using System;
@@ -237,6 +239,15 @@ namespace UnityEngine
                 return t;
             }
 
+            /// <summary>The component Type, or Type#n: the n-th of that type on go (null when there are fewer).</summary>
+            static Component Nth(GameObject go, string typeName)
+            {
+                int hash = typeName.IndexOf('#'), n = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                Type t = ComponentType(hash < 0 ? typeName : typeName.Substring(0, hash));
+                foreach (Component c in go.components) if (t.IsInstanceOfType(c) && n-- == 0) return c;
+                return null;
+            }
+
             void Add(string rest)
             {
                 int sp = rest.LastIndexOf(' ');
@@ -260,7 +271,7 @@ namespace UnityEngine
                 int dot = access.IndexOf('.');
                 if (dot < 0) throw new FormatException("no member in " + access);
                 string typeName = access.Substring(0, dot);
-                object target = typeName == "GameObject" ? (object)go : go.GetComponent(ComponentType(typeName));
+                object target = typeName == "GameObject" ? (object)go : Nth(go, typeName);
                 if (target == null) throw new FormatException(typeName + " is not on " + go.name);
 
                 var steps = new List<string>();
@@ -372,7 +383,7 @@ namespace UnityEngine
                 Object obj = go;
                 if (typeName != null)
                 {
-                    obj = go.GetComponent(ComponentType(typeName));
+                    obj = Nth(go, typeName);
                     if (obj == null) throw new FormatException(typeName + " is not on " + path);
                 }
                 if (type.IsInstanceOfType(obj)) return obj;
