@@ -2,9 +2,8 @@
 // scene and prefab files: <SceneDir>/<Scene>.txt and <SceneDir>/Prefabs/<asset name>.txt.
 //   obj <Path> [inactive] [tag=<Tag>] [layer=<n>]
 //   add <Path> <ComponentType>
-//   set <Path> <ComponentType>.<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object itself)
-// A component type may be written Type#n: the n-th component of that type on the object, from 0 (an object may hold
-// several, such as a grid's lists told apart by their ids); @Path:Type#n references it the same way.
+//   set <Path> <ComponentType>[#<n>].<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object
+//       itself; #n: the n-th component of that type, from 0)
 // In a prefab the first obj line names the root; later paths are relative to it, and the root itself is named by its
 // name (or "."); a path that starts with "<root name>/" is taken as relative too.
 using System;
@@ -239,15 +238,6 @@ namespace UnityEngine
                 return t;
             }
 
-            /// <summary>The component Type, or Type#n: the n-th of that type on go (null when there are fewer).</summary>
-            static Component Nth(GameObject go, string typeName)
-            {
-                int hash = typeName.IndexOf('#'), n = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
-                Type t = ComponentType(hash < 0 ? typeName : typeName.Substring(0, hash));
-                foreach (Component c in go.components) if (t.IsInstanceOfType(c) && n-- == 0) return c;
-                return null;
-            }
-
             void Add(string rest)
             {
                 int sp = rest.LastIndexOf(' ');
@@ -271,7 +261,11 @@ namespace UnityEngine
                 int dot = access.IndexOf('.');
                 if (dot < 0) throw new FormatException("no member in " + access);
                 string typeName = access.Substring(0, dot);
-                object target = typeName == "GameObject" ? (object)go : Nth(go, typeName);
+                // Type#n: the n-th component of that type on the object (0 the first).
+                int hash = typeName.IndexOf('#'), nth = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                if (hash >= 0) typeName = typeName.Substring(0, hash);
+                object target = typeName == "GameObject" ? (object)go
+                    : go.components.Where(ComponentType(typeName).IsInstanceOfType).ElementAtOrDefault(nth);
                 if (target == null) throw new FormatException(typeName + " is not on " + go.name);
 
                 var steps = new List<string>();
@@ -373,7 +367,7 @@ namespace UnityEngine
                 return sb.ToString();
             }
 
-            /// <summary>@Path (the object, or its component of the field's type) or @Path:Type (that component).</summary>
+            /// <summary>@Path (the object, or its component of the field's type) or @Path:Type[#n] (that component).</summary>
             object Reference(string text, Type type)
             {
                 string path = text, typeName = null;
@@ -383,7 +377,9 @@ namespace UnityEngine
                 Object obj = go;
                 if (typeName != null)
                 {
-                    obj = Nth(go, typeName);
+                    // Type#n: the n-th component of that type, as in a set line.
+                    int hash = typeName.IndexOf('#'), nth = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                    obj = go.components.Where(ComponentType(hash < 0 ? typeName : typeName.Substring(0, hash)).IsInstanceOfType).ElementAtOrDefault(nth);
                     if (obj == null) throw new FormatException(typeName + " is not on " + path);
                 }
                 if (type.IsInstanceOfType(obj)) return obj;
