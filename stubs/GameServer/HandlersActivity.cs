@@ -187,13 +187,16 @@ namespace GameServer
             s.Send(w);
         }
 
-        // 4302 ACHIEVEMENT_GET_REWARD_REQ: i32 id. 4303: i32 result (0; 1 not reached; 2 already; 3 unknown), i32 id
+        // 4302 ACHIEVEMENT_GET_REWARD_REQ: i32 id. 4303: i32 result (0; 1 not reached; 2 already; 3 unknown), i32 id.
+        //   A reward that raised the star fashion is followed by SH_GET_STARFAHSION_ACK (1513): i32 star, i32 rank.
         [Handles(4302)]
         static void AchievementClaim(Session s, Reader r)
         {
             if (!LoggedIn(s, 4302)) return;
-            int id = r.I32();
+            int id = r.I32(), star = s.Account.StarFashion;
             s.Send(new Writer(4303).I32(State.AchievementClaim(s.Account, id)).I32(id));
+            if (s.Account.StarFashion > star)
+                s.Send(new Writer(1513).I32(s.Account.StarFashion).I32(State.Ranked(a => a.StarFashion).IndexOf(s.Account) + 1));
         }
 
         // ---- rankings (RankManager): i32 page. Reply: i32 page, i32 maxPage, i32 n,

@@ -194,12 +194,13 @@ namespace GameServer
             return 0;
         }
 
-        // --- achievements: progress counted from the state; state 0 in progress, 1 can claim, 2 claimed ---
-        public class Achievement { public int Id, Goal, Gold; public Func<Account, int> Progress; }
+        // --- achievements: progress counted from the state; state 0 in progress, 1 can claim, 2 claimed. A reward is gold
+        //   or an item (as the Achieve table's rewardKey); an item's stars add to the star fashion ---
+        public class Achievement { public int Id, Goal, Gold, Item; public Func<Account, int> Progress; }
         public static readonly Achievement[] Achievements =
         {
             new Achievement { Id = 1, Goal = 1, Gold = 50, Progress = a => a.CheckIns.Count },
-            new Achievement { Id = 2, Goal = 7, Gold = 300, Progress = a => a.SevenSigned.Count(x => x) },
+            new Achievement { Id = 2, Goal = 7, Item = 110101, Progress = a => a.SevenSigned.Count(x => x) },
             new Achievement { Id = 3, Goal = 1, Gold = 50, Progress = a => a.Tasks.Count(t => t.Value == 3) },
         };
 
@@ -217,6 +218,8 @@ namespace GameServer
             if (s != 1) return s == 2 ? 2 : 1;
             a.AchievementsClaimed.Add(id);
             a.Gold += x.Gold;
+            ItemRow item;
+            if (x.Item != 0 && Items.TryGetValue(x.Item, out item)) { a.Give(x.Item, 1); a.StarFashion += item.Star; }
             return 0;
         }
 
@@ -239,8 +242,8 @@ namespace GameServer
 
         /// <summary>
         /// Exp and charm gained. A rise is kept for the player until Notify: RM_LEVEL_UP_INFO_ACK (1021: u8 old charm
-        /// level, u8 new, i16 old level, i16 new), and on a level rise XG_USER_UPDATE_NOTIFY_ACK to the room (781: str
-        /// nick as the seats name him, u16 old level, u16 new).
+        /// level, u8 new, i16 old level, i16 new), and on a level rise XG_USER_UPDATE_NOTIFY_ACK (781: str nick as the
+        /// seats name him, u16 old level, u16 new), which shows the rise over his seat.
         /// </summary>
         public void Gain(Account a, int exp, int charm)
         {
@@ -253,11 +256,15 @@ namespace GameServer
             if (a.Level != level) a.Notices.Add(new Writer(781).Str(a.DancerName).U16(level).U16(a.Level));
         }
 
-        /// <summary>Tells the player his rises (in his room's screen: after a flower, or back from a round); 781 goes to the room.</summary>
+        /// <summary>
+        /// Tells the rises (in the room's screen: after a flower, or back from a round): 1021 to the player, 781 to the
+        /// others in his room (the player has it only outside a room, as both open his level-up notice).
+        /// </summary>
         public void Notify(Session s)
         {
             foreach (Writer w in s.Account.Notices)
-                foreach (Session to in w.Protocol == 781 && s.Room != null ? s.Room.Members : new[] { s }) to.Send(w);
+                if (s.Room == null || w.Protocol == 1021) s.Send(w);
+                else foreach (Session to in s.Room.Members) if (to != s) to.Send(w);
             s.Account.Notices.Clear();
         }
 

@@ -73,7 +73,7 @@ namespace GameServer
 
     public partial class State
     {
-        public class ItemRow { public int Code, SmallType, Quality; public byte BigType; public string Name = ""; }
+        public class ItemRow { public int Code, SmallType, Quality, Star; public byte BigType; public string Name = ""; }
         public class ShopRow { public int Product, Item, CostType, Cost, Times, Days, CanDeduct; public int[] DeductTypes; }
 
         static Dictionary<int, ItemRow> items;
@@ -103,7 +103,7 @@ namespace GameServer
                 {
                     items = new Dictionary<int, ItemRow>();
                     foreach (string[] r in Rows("Item.tsv"))
-                        items[N(r, 0)] = new ItemRow { Code = N(r, 0), Name = r[1], BigType = (byte)N(r, 2), SmallType = N(r, 3), Quality = N(r, 4) };
+                        items[N(r, 0)] = new ItemRow { Code = N(r, 0), Name = r[1], BigType = (byte)N(r, 2), SmallType = N(r, 3), Quality = N(r, 4), Star = N(r, 5) };
                 }
                 return items;
             }
