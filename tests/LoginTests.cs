@@ -19,6 +19,7 @@ public class LoginTests : IDisposable
     Process server;
     int tcpPort, httpPort;
     string gameData;
+    readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
 
     static int FreePort() { return TestRepo.FreePort(); }
 
@@ -26,7 +27,7 @@ public class LoginTests : IDisposable
     void Start(string serverArgs = "")
     {
         gameData = TestRepo.NewInstall("login");
-        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, null, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--account alice:secret1 " + serverArgs, log, out tcpPort, out httpPort);
         TestRepo.FreshClient();
     }
 
@@ -92,6 +93,71 @@ public class LoginTests : IDisposable
         Assert.Equal("StateLogin", Application.loadedLevelName);
     }
 
+    // Job 12, retry: after "This account does not exist." the old connection's aborted receive must not close the
+    // new one, so the second try logs in with one login request on it.
+    [Fact]
+    public void RetryAfterRefusalLogsInOnce()
+    {
+        ToLoginScreen();
+        LogIn("carol", "secret3");
+        Assert.True(Until(() => Shows(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_176]), 30));
+        Type(Change + "UserNameLogin", "alice");
+        Type(Change + "PasswordLogin", "secret1");
+        Tap(Change + "BtnOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Run(1);
+        lock (log) Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log.ToString(), "<- 602 ").Count);
+    }
+
+    // Job 12, retry race: the receive still pending on a closed connection completes late (OperationAborted); that
+    // completion is the old connection's and leaves the new one open.
+    [Fact]
+    public void LateReceiveOfClosedConnectionLeavesNewOneOpen()
+    {
+        Start();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        var field = typeof(ClientSocket).GetField("_recieveAsyncEventArgs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        client.ConnectAsync("127.0.0.1", port);
+        using (listener.AcceptTcpClient())
+        {
+            Assert.True(Until(() => client.IsConnected() && field.GetValue(client) != null, 10));
+            var old = (SocketAsyncEventArgs)field.GetValue(client);
+            client.Close();
+            client.ConnectAsync("127.0.0.1", port);
+            using (listener.AcceptTcpClient())
+            {
+                Assert.True(Until(client.IsConnected, 10));
+                old.SocketError = SocketError.OperationAborted;
+                typeof(ClientSocket).GetMethod("RecieveCompleted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(client, new object[] { null, old });
+                Assert.True(client.IsConnected());
+                client.Close();
+            }
+        }
+        listener.Stop();
+    }
+
+    // Job 12, connect failure: with the game server down, logging in shows the notice of ServerErorr.txt's fifth line.
+    [Fact]
+    public void ConnectFailureShowsServerNotice()
+    {
+        ToLoginScreen("--game-server 0");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Shows("The game server can't be reached. Please try again later."), 30));
+    }
+
+    // Job 9: the phone's Back key on the login screen asks whether to quit.
+    [Fact]
+    public void BackKeyAsksToQuit()
+    {
+        ToLoginScreen();
+        Host.PressKey(KeyCode.Escape);
+        Run(0.2);
+        Assert.True(Shows(UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP]));
+    }
+
     // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
     [Fact]
     public void MaintenanceShowsBillboardAndReturnsToUpdate()
@@ -115,6 +181,22 @@ public class LoginTests : IDisposable
         Assert.True(Shows("North"));
         Assert.Equal("South", UserMgr.getInstance.ReadPatchInfo(1).name);
         Assert.Equal(3, UserMgr.getInstance.ServerStatus[1]);
+    }
+
+    // Job 10: a tap on the list's second row chooses that server; the login goes there and MyPatch.txt keeps it.
+    [Fact]
+    public void ServerChosenFromListIsLoggedInto()
+    {
+        ToLoginScreen("--servers \"Aster,Birch\" --status 60,60");
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb");
+        Run(0.5);
+        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : 1");
+        Assert.True(Shows("Birch"));
+        Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/BtnClose");
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.Equal(2, Msg.serverID);
+        Assert.StartsWith("Birch\n", File.ReadAllText(Application.persistentDataPath + "/MyPatch.txt").Replace("\r", ""));
     }
 
     // Job 11: a new account is registered and logged in at once.
@@ -192,6 +274,21 @@ public class LoginTests : IDisposable
             Assert.True(Until(() => !client.waitingState, 30));
         }
         finally { global.AddInformation("waitingOpen", new GlobalManager.GlobalData { key = "waitingOpen", value = "0" }); }
+    }
+
+    // Job 21, time sync: the room's 700/135 request (SynTime) is answered by 700/136 on NetControl, and the offset to
+    // the server's clock (its date two days on) is kept.
+    [Fact]
+    public void TimeSyncKeepsServerClockOffset()
+    {
+        ToLoginScreen("--date " + DateTime.Now.AddDays(2).ToString("yyyy-MM-dd"));
+        LogIn("alice", "secret1");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        var offset = typeof(TimeUtils).GetField("_offsetMilliseconds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        offset.SetValue(Singleton<TimeUtils>.instance, 0L);
+        Singleton<TimeUtils>.instance.SynTime();
+        Assert.True(Until(() => (long)offset.GetValue(Singleton<TimeUtils>.instance) != 0L, 10));
+        Assert.InRange((long)offset.GetValue(Singleton<TimeUtils>.instance), 2 * 86400000L - 7200000, 2 * 86400000L + 7200000);
     }
 
     // Job 21: the server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.

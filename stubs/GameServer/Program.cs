@@ -18,6 +18,7 @@ namespace GameServer
         {
             new[] { "tcp-port", "9000", "game-server TCP port" },
             new[] { "http-port", "8080", "HTTP port (config, zips, file server; also the http_proxy)" },
+            new[] { "game-server", "1", "0: the TCP game server is down (not started): a login's connect fails" },
             new[] { "host", "127.0.0.1", "address written into patchlist and the config JSON URLs" },
             new[] { "data", "", "data folder (default: src/Data found upward from the current folder)" },
             new[] { "save-dir", "", "file-server SaveDir (default: <temp>/GameServer/SaveDir)" },
@@ -56,6 +57,8 @@ namespace GameServer
             new[] { "new-seven-day", "1", "day of the seven-day gift a new account is on at its first visit (earlier days: re-sign)" },
             new[] { "redeem-codes", "WELCOME:300001:5", "redeem codes (code:item:count, comma-separated), each usable once an account" },
             new[] { "new-bills", "", "bills mailed to a new account (sender:shop product, comma-separated): \"pay for me\" mails" },
+            new[] { "families", "", "families (id:name:leader:member..., comma-separated); the client's own family is id 6" },
+            new[] { "mentors", "", "mentor relations (master:apprentice, comma-separated)" },
             new[] { "new-exp", "0", "exp of a new account (its level follows the client's exp table: 100 is level 2)" },
         };
 
@@ -165,7 +168,7 @@ namespace GameServer
             var http = new HttpServer(Settings);
             http.Start();
             var tcp = new TcpServer(Settings, State);
-            tcp.Start();
+            if (Settings["game-server"] == "1") tcp.Start();
             Log("SaveDir " + Settings.SaveDir + (Settings["state"].Length > 0 ? ", state " + Settings["state"] : ""));
             Log("TCP 127.0.0.1:" + Settings["tcp-port"] + ", HTTP 127.0.0.1:" + Settings["http-port"] + " (Ctrl+C stops)");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

@@ -4,6 +4,7 @@
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
 //   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
+//   key <name>                  presses a key for one frame (Escape: the phone's Back key)
 //   show                        prints the scene name, the text of every active label and the sounds playing
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
@@ -36,6 +37,7 @@ static class Program
                 case "wait": Frames(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": Show(); break;
                 case "quit": return 0;
+                case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Frames(0.1); break;
                 case "sdk":
                     new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call(rest);
                     Frames(0.1);
