@@ -107,6 +107,7 @@ public class ActivityTests
         Singleton<CheckmonthManger>.instance.streamReader = DataTests_Pack("Checkmonth.tsv");
         Singleton<DailyTaskManager>.instance.streamReader = DataTests_Pack("DailyTask.tsv");
         new GameObject("TaskText").AddComponent<TaskText>().importCSVStreamReader(File.ReadAllText(DataFile("Task.txt")));
+        new GameObject("TipsText").AddComponent<TipsText>().importCSVStreamReader(File.ReadAllText(DataFile("Tips.txt")));
         ClientSocket client = Singleton<ClientSocket>.instance;
         client.ConnectAsync("127.0.0.1", s.Port);
         for (int i = 0; i < 300 && !client.IsConnected(); i++) Thread.Sleep(10);
@@ -121,25 +122,31 @@ public class ActivityTests
     }
 
     // Job 86: a ranking tab asks for its first page, and the list asks for the next itself while pages are left (14
-    // accounts: two pages of 10), the rows best first.
+    // accounts: two pages of 10); the rows show place, name and value best first: the ten flowers bob sent p3 put him
+    // first, the others (no charm) follow by name.
     [Fact]
     public void RankingTabPagesThroughTheAccounts()
     {
         using (var s = new Server(12))
         {
             EnterHub(s);
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "p3", 800001, 10);
+            Run(0.3);
             Application.LoadLevel("StateRank");
             Run(0.5);
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm"));
             Run(1);
             RankManager ranks = RankManager.instance;
             Assert.Equal(new[] { 1, 1, 14 }, new[] { ranks.curPage, ranks.maxPage, ranks.nicknames.Count });
-            Assert.Equal(new[] { "alice", "p9" }, new[] { ranks.nicknames[0], ranks.nicknames[13] });
+            Assert.Equal(new[] { "p3", "alice", "p9" }, new[] { ranks.nicknames[0], ranks.nicknames[1], ranks.nicknames[13] });
+            Func<int, string, string> cell = (row, column) => ranks.rankGrid[row].transform.Find(column).GetComponent<UILabel>().text;
+            Assert.Equal(new[] { "1", "p3", "10", "2", "alice", "0", "14", "p9" }, new[] { cell(0, "Place"), cell(0, "Name"),
+                cell(0, "Value"), cell(1, "Place"), cell(1, "Name"), cell(1, "Value"), cell(13, "Place"), cell(13, "Name") });
         }
     }
 
     // Job 81: the check-in dialog marks the days before today signed and today open; signing today shows today's
-    // reward and marks it taken; a second sign for today is refused with the dialog's tip.
+    // reward and marks it taken; a second sign for today is refused with the dialog's tip; another day shows its tip.
     [Fact]
     public void CheckInFromTheHubSignsTodayOnce()
     {
@@ -160,6 +167,11 @@ public class ActivityTests
             Singleton<ClientSocket>.instance.SendMessage(5000, 30, DateTime.Now.Year, DateTime.Now.Month, today);
             Run(1);
             Assert.Equal(2, month[today].byState);
+            int other = today == 1 ? 2 : 1;                      // another day: its reward's tip instead
+            Find("PanelCheckMonth").GetComponentInChildren<UIResourceGrid>().selectionIndex = other - 1;
+            UICamera.Tap(Find("PanelCheckMonth/ButtonSign"));
+            Assert.True(Find("PanelItemTips").activeSelf);
+            Assert.Equal(ItemInformationManager.instance[month[other].nItemCode].itemName, Find("PanelItemTips/LabelName").GetComponent<UILabel>().text);
         }
     }
 
@@ -236,8 +248,8 @@ public class ActivityTests
         }
     }
 
-    // Jobs 88 and 90: six names in last week's talent ranking show the main panel; on the first visit the help picture
-    // shows and guide flag 25 is set so it does not show again; with fewer than six names the list panel shows instead.
+    // Jobs 88 and 90: six names in last week's talent ranking show the main panel with the talents' details; on the first
+    // visit the help picture shows and guide flag 25 is set; with fewer than six names the list panel shows instead.
     [Fact]
     public void TalentListShowsMainPanelOnlyWithSixNames()
     {
@@ -254,6 +266,8 @@ public class ActivityTests
                 Assert.Equal(extra == 0, talent.PanelTalentlist.activeSelf);
                 Assert.Equal(extra > 0, talent.NewPicture.activeSelf);
                 Assert.Equal(1, ModelLocator.getInstance.GetByState(25));
+                string shown = talent.PanelMain.transform.Find("PanelInfo/LabelLevel").GetComponent<UILabel>().text;
+                Assert.Equal(extra > 0 ? "Lv.1" : "", shown);       // a talent's details (840)
             }
     }
 
@@ -282,17 +296,18 @@ public class ActivityTests
         }
     }
 
-    // Job 87: the star-fashion list (the talent screen with RankType 1) marks rank 1 with the first-place sprites; a touch
-    // past row 1 of page 0 asks the next page of 50 while pages are left.
+    // Job 87: the hub's star-fashion button opens the talent screen on its star list (RankType 1), which marks rank 1 with
+    // the first-place sprites; a touch past row 1 of page 0 asks the next page of 50 while pages are left.
     [Fact]
     public void StarFashionListMarksFirstPlaceAndPagesOnTouch()
     {
         using (var s = new Server(50))
         {
             EnterHub(s);
-            ModelLocator.getInstance.RankType = 1;
+            ModelLocator.getInstance.RankType = 0;
             UserMgr.getInstance.StarFashionRank = 1;
-            Application.LoadLevel("StateTalent");
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnStarRank"));
+            Assert.True(TestRepo.Until(() => GameObject.Find("UI Root (2D)/Camera/StateTalent/PanelStar") != null, 15), Application.loadedLevelName + AssetUpdate.instance.waitingLoad);
             Run(1);
             PanelStarDlg star = GameObject.Find("UI Root (2D)/Camera/StateTalent/PanelStar").GetComponent<PanelStarDlg>();
             StarRankManager ranks = Singleton<StarRankManager>.instance;
@@ -387,8 +402,9 @@ public class ActivityTests
         Assert.Same(boxes[3], frame.curBoxCollider);
     }
 
-    // Job 85: after checking in, the achievement screen opened on type 1 shows that type's task page, and its reward
-    // button claims the completed "check in once" achievement, which is then marked rewarded.
+    // Jobs 85 and 95: after checking in, the achievement screen opened on type 1 shows that type's task page with a row
+    // an achievement, and its reward button claims the completed "check in once" achievement, which is then marked
+    // rewarded in its row.
     [Fact]
     public void AchievementIsClaimedFromItsTypePage()
     {
@@ -405,12 +421,115 @@ public class ActivityTests
             AchieveDialog dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve").GetComponent<AchieveDialog>();
             Assert.True(dialog.items[1].activeSelf);             // the task-type page
             Assert.Equal(new List<int> { 1, 2 }, achieve[1].achievementIDs);
+            Assert.NotNull(Singleton<BackpackManager>.instance[900006]);       // the wardrobe's coupons are known items
+            UIResourceGrid grid = dialog.items[1].GetComponentInChildren<UIResourceGrid>();
+            Func<int, string> state = k => UserMgr.getInstance.languageReader[LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP2 + k];
+            Assert.Equal("Check in once (1/1) " + state(1), grid[0].GetComponentInChildren<UILabel>().text);
             dialog.SendMessage("OnAchieveRewardClick");
             int res = 9, id = 0;
             Reply(4303).Clear().Pop(ref res).Pop(ref id);
             Assert.Equal(new[] { 0, 1 }, new[] { res, id });
             var states = (Dictionary<int, AchieveManager.AchieveState>)typeof(AchieveManager).GetField("_states", Any).GetValue(achieve);
             Assert.Equal(AchieveManager.AchieveState.Rewarded, states[1]);
+            Run(0.2);
+            Assert.Equal("Check in once (1/1) " + state(2), grid[0].GetComponentInChildren<UILabel>().text);
+        }
+    }
+
+    // Job 85: the seven-day achievement rewards a starred dress: the server tells the new star fashion (1513) and the
+    // achievement screen pops the star-fashion gain with the stars won and the rank; nothing left, a tap says so.
+    [Fact]
+    public void StarredAchievementRewardPopsTheStarFashionGain()
+    {
+        using (var s = new Server(0, "--new-seven-day 7"))
+        {
+            Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
+            EnterHub(s);
+            for (int day = 1; day <= 6; day++) Singleton<ClientSocket>.instance.SendMessage(5000, 10, day);
+            Singleton<ClientSocket>.instance.SendMessage(5000, 8, 7);
+            Singleton<AchieveManager>.instance.defalutTypeOpening = 1;
+            UserMgr.getInstance.StarFashion = 0;
+            Application.LoadLevel("StateAchievement");
+            Run(1);
+            GameObject dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve");
+            dialog.SendMessage("OnAchieveRewardClick");
+            Run(1.5);
+            PanelStarEft gain = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PopupParent").GetComponentInChildren<PanelStarEft>();
+            Assert.Equal(new[] { string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_1], 2),
+                string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_2], 1) }, new[] { gain.LabelGetStar.text, gain.LabelCurRank.text });
+            Assert.Equal(2, UserMgr.getInstance.StarFashion);
+            dialog.SendMessage("OnAchieveRewardClick");
+            Assert.Contains(PromptDlg.getInstance.gameObjects, g => g != null
+                && g.transform.Find("Label").GetComponent<UILabel>().text == UserMgr.getInstance.languageReader[LanguageKey.ACHIEVE_TIP_01]);
+        }
+    }
+
+    // The room screen as its creator enters it (the hub's way through the lobby is the room tests').
+    static StateRoom EnterRoom(Server s)
+    {
+        EnterHub(s);
+        ModelLocator.getInstance.MyCreateRoom = true;
+        // the room's seat badges, a dependency the start scene lists for the room
+        ((string[])typeof(AssetUpdate).GetField("gameObjectDependencies", Any).GetValue(AssetUpdate.instance))[(int)State.StateRoom] = "PlayerCharm/PlayerCharm";
+        ModelLocator.getInstance.CurState = State.StateCommunityHall;
+        Preload.PreloadScene(State.StateRoom);
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom", 15));
+        Run(1.5);
+        return GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>();
+    }
+
+    // Job 94: my dancer is built from my item codes: the body answers Create (its attachment points), the seat shows it,
+    // and the blank wait motions are on its animation.
+    [Fact]
+    public void RoomDancerIsBuiltWithItsMotions()
+    {
+        using (var s = new Server())
+        {
+            EnterRoom(s);
+            GameObject control = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/playerControl0");
+            GameObject dancer = control.GetComponent<PlayerControl>().player;
+            Assert.NotNull(dancer.GetComponent<Character>());
+            Assert.Same(dancer, GameObject.Find("gq - root/Player1").GetComponent<UIAvatarShow>().avatar);
+            Assert.NotNull(dancer.GetComponent<Animation>().GetClip("woman_daiji_00"));
+        }
+    }
+
+    // Job 92: a flower's charm lifts the charm level (1 + charm / 10): the server tells it (1021) and the room shows the
+    // charm-up effect and keeps the new level.
+    [Fact]
+    public void FlowerCharmRiseShowsTheCharmUp()
+    {
+        using (var s = new Server())
+        {
+            EnterRoom(s);
+            UserMgr.getInstance._byCharmLevel = 1;
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 10);
+            Reply(1021);
+            Run(0.5);
+            Assert.Equal(2, UserMgr.getInstance._byCharmLevel);
+            Assert.Equal("Charm up!", GameObject.Find("meili0024(Clone)").GetComponent<UILabel>().text);
+        }
+    }
+
+    // Job 33: the room's settings button opens the volume panel; closing it keeps the music volume (GameSetting.txt)
+    // and sends it with the invitation switch (727), whose answer carries both back.
+    [Fact]
+    public void RoomSettingsPanelKeepsTheVolume()
+    {
+        using (var s = new Server())
+        {
+            EnterRoom(s);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonMusic"));
+            GameObject panel = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelMusic");
+            Run(0.2);
+            panel.transform.Find("BarMusic").GetComponent<UIScrollBar>().scrollValue = 0.3f;
+            UICamera.Tap(panel.transform.Find("ButtonClose").gameObject);
+            Assert.False(panel.activeSelf);
+            Assert.Equal(30, UserMgr.getInstance.BGVolume);
+            Assert.Equal("30", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "GameSetting.txt"))[0]);
+            int res = 9; byte volume = 0;
+            Reply(728).Clear().Pop(ref res).Pop(ref volume);
+            Assert.Equal(new[] { 0, 30 }, new[] { res, volume });
         }
     }
 
@@ -529,10 +648,10 @@ public class ActivityTests
         readonly Process p;
         public readonly int Port = TestRepo.FreePort();
 
-        public Server(int extraAccounts = 0)
+        public Server(int extraAccounts = 0, string settings = "")
         {
             var args = new StringBuilder("\"" + TestRepo.ServerExe + "\" --tcp-port " + Port + " --http-port " + TestRepo.FreePort()
-                + " --alive-seconds 600 --data \"" + DataFile("") + "\" --account alice:a1 --account bob:b2");
+                + " --alive-seconds 600 --data \"" + DataFile("") + "\" --account alice:a1 --account bob:b2 " + settings);
             for (int i = 0; i < extraAccounts; i++) args.Append(" --account p" + i + ":x");
             p = Process.Start(new ProcessStartInfo("mono", args.ToString()) { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; ; i++)

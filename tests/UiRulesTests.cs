@@ -66,4 +66,44 @@ public class UiRulesTests
         Assert.Equal(1, rank.curPage);
         Assert.Equal(1, rank.maxPage);
     }
+
+    // Job 95: a row's labels show the entries of the grid's lists that carry their ids (Prefabs/Rank: place 3, name 0,
+    // value 1); new lists show at once, and the rows follow the count.
+    [Fact]
+    public void RowLabelsShowTheGridListsOfTheirIds()
+    {
+        Host.Reset();
+        Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
+        GameObject go = new GameObject("Grid");
+        go.AddComponent<Resource>().resourcePath = "Prefabs/Rank";
+        UIResourceGrid grid = go.AddComponent<UIResourceGrid>();
+        var lists = new GridStringContents[4];
+        for (int i = 0; i < 4; i++) { lists[i] = go.AddComponent<GridStringContents>(); lists[i].id = i; }
+        lists[0].stringContents = new System.Collections.Generic.List<string> { "alice", "bob" };
+        lists[1].stringContents = new System.Collections.Generic.List<string> { "30", "20" };
+        lists[3].stringContents = new System.Collections.Generic.List<string> { "1", "2" };
+        grid.refreshCount = 2;
+        Func<int, string, string> text = (row, column) => grid[row].transform.Find(column).GetComponent<UILabel>().text;
+        for (int i = 0; i < 3; i++) Host.Frame(1 / 30f);
+        Assert.Equal(new[] { "1", "alice", "30", "2", "bob", "20" },
+            new[] { text(0, "Place"), text(0, "Name"), text(0, "Value"), text(1, "Place"), text(1, "Name"), text(1, "Value") });
+        lists[0].stringContents = new System.Collections.Generic.List<string> { "carol" };
+        grid.refreshCount = 0;
+        grid.refreshCount = 1;
+        for (int i = 0; i < 3; i++) Host.Frame(1 / 30f);
+        Assert.Null(grid[1]);
+        Assert.Equal("carol", text(0, "Name"));
+    }
+
+    // Job 95: a grid's resource whose path names no folder, or nothing, keeps the object it loaded (the name check
+    // compares the whole file name) instead of failing each frame.
+    [Fact]
+    public void ResourceWithoutAFolderKeepsItsAsset()
+    {
+        Host.Reset();
+        Resource r = new GameObject("R").AddComponent<Resource>();
+        r.resourcePath = "";
+        UnityEngine.Object first = r.resource;
+        Assert.Same(first, r.resource);
+    }
 }
