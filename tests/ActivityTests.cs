@@ -494,8 +494,8 @@ public class ActivityTests
         }
     }
 
-    // Job 92: a flower's charm lifts the charm level (1 + charm / 10): the server tells it (1021) and the room shows the
-    // charm-up effect and keeps the new level.
+    // Job 92: flowers lift the charm level (a level a digit of the charm: ten flowers, level 3): the server tells it
+    // (1021) and the room shows the charm-up effect and keeps the new level.
     [Fact]
     public void FlowerCharmRiseShowsTheCharmUp()
     {
@@ -506,7 +506,7 @@ public class ActivityTests
             Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 10);
             Reply(1021);
             Run(0.5);
-            Assert.Equal(2, UserMgr.getInstance._byCharmLevel);
+            Assert.Equal(3, UserMgr.getInstance._byCharmLevel);
             Assert.Equal("Charm up!", GameObject.Find("meili0024(Clone)").GetComponent<UILabel>().text);
         }
     }

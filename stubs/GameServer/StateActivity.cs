@@ -233,12 +233,11 @@ namespace GameServer
         }
 
         // --- level and charm rises (job 92): the level follows the exp by the client's table (ModelLocator, its first ten
-        //   levels), the charm level is 1 + charm / CharmStep ---
+        //   levels), the charm level rises with each digit of the charm (0: 1, 1-9: 2, 10-99: 3 ...) ---
         static readonly int[] LevelExp = { 0, 100, 400, 900, 1600, 2500, 3600, 4800, 6100, 7500, 9000 };
-        public const int CharmStep = 10;
 
         public static int LevelOf(int exp) { int l = 1; while (l < LevelExp.Length && exp >= LevelExp[l]) l++; return l; }
-        public static int CharmLevelOf(int charm) { return 1 + charm / CharmStep; }
+        public static int CharmLevelOf(int charm) { return charm <= 0 ? 1 : 1 + charm.ToString().Length; }
 
         /// <summary>
         /// Exp and charm gained. A rise is kept for the player until Notify: RM_LEVEL_UP_INFO_ACK (1021: u8 old charm
