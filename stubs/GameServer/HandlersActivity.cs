@@ -187,13 +187,16 @@ namespace GameServer
             s.Send(w);
         }
 
-        // 4302 ACHIEVEMENT_GET_REWARD_REQ: i32 id. 4303: i32 result (0; 1 not reached; 2 already; 3 unknown), i32 id
+        // 4302 ACHIEVEMENT_GET_REWARD_REQ: i32 id. 4303: i32 result (0; 1 not reached; 2 already; 3 unknown), i32 id.
+        //   A reward that raised the star fashion is followed by SH_GET_STARFAHSION_ACK (1513): i32 star, i32 rank.
         [Handles(4302)]
         static void AchievementClaim(Session s, Reader r)
         {
             if (!LoggedIn(s, 4302)) return;
-            int id = r.I32();
+            int id = r.I32(), star = s.Account.StarFashion;
             s.Send(new Writer(4303).I32(State.AchievementClaim(s.Account, id)).I32(id));
+            if (s.Account.StarFashion > star)
+                s.Send(new Writer(1513).I32(s.Account.StarFashion).I32(State.Ranked(a => a.StarFashion).IndexOf(s.Account) + 1));
         }
 
         // ---- rankings (RankManager): i32 page. Reply: i32 page, i32 maxPage, i32 n,
@@ -249,6 +252,16 @@ namespace GameServer
             var w = new Writer(2025).I32(0).Str(name(0)).U8(Encoding.UTF8.GetByteCount(name(0)));
             for (int i = 1; i < 6; i++) w.I32(i + 1).Str(name(i)).U8(Encoding.UTF8.GetByteCount(name(i)));
             s.Send(w);
+        }
+
+        // 839 (StateTalent's GET_TALENT_REQ, one for each of last week's talents): str nick. 840: that player's details
+        //   in XG_USERDETAIL_ACK's layout (710), which the talent screen's profile panel (PlayerInfo) reads.
+        [Handles(839)]
+        static void TalentDetail(Session s, Reader r)
+        {
+            string nick = r.Str();
+            if (!LoggedIn(s, 839)) return;
+            s.Send(HandlersSocial.Detail(840, s, State.FindNick(nick)));
         }
 
         // ---- settings (job 33) ----

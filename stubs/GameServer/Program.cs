@@ -60,6 +60,7 @@ namespace GameServer
             new[] { "new-bills", "", "bills mailed to a new account (sender:shop product, comma-separated): \"pay for me\" mails" },
             new[] { "families", "", "families (id:name:leader:member..., comma-separated); the client's own family is id 6" },
             new[] { "mentors", "", "mentor relations (master:apprentice, comma-separated)" },
+            new[] { "new-exp", "0", "exp of a new account (its level follows the client's exp table: 100 is level 2)" },
         };
 
         public Settings(string[] args)

@@ -20,6 +20,7 @@ namespace GameServer
         public int GuideBig, GuideSmall, GuideId;
         public int SongStars, Spent, StarFashion;
         public bool CommentRewarded;                                 // the store-rating reward is claimed once
+        public readonly List<Writer> Notices = new List<Writer>();   // level / charm rises not told yet
     }
 
     public partial class State
@@ -193,12 +194,13 @@ namespace GameServer
             return 0;
         }
 
-        // --- achievements: progress counted from the state; state 0 in progress, 1 can claim, 2 claimed ---
-        public class Achievement { public int Id, Goal, Gold; public Func<Account, int> Progress; }
+        // --- achievements: progress counted from the state; state 0 in progress, 1 can claim, 2 claimed. A reward is gold
+        //   or an item (as the Achieve table's rewardKey); an item's stars add to the star fashion ---
+        public class Achievement { public int Id, Goal, Gold, Item; public Func<Account, int> Progress; }
         public static readonly Achievement[] Achievements =
         {
             new Achievement { Id = 1, Goal = 1, Gold = 50, Progress = a => a.CheckIns.Count },
-            new Achievement { Id = 2, Goal = 7, Gold = 300, Progress = a => a.SevenSigned.Count(x => x) },
+            new Achievement { Id = 2, Goal = 7, Item = 110101, Progress = a => a.SevenSigned.Count(x => x) },
             new Achievement { Id = 3, Goal = 1, Gold = 50, Progress = a => a.Tasks.Count(t => t.Value == 3) },
         };
 
@@ -216,6 +218,8 @@ namespace GameServer
             if (s != 1) return s == 2 ? 2 : 1;
             a.AchievementsClaimed.Add(id);
             a.Gold += x.Gold;
+            ItemRow item;
+            if (x.Item != 0 && Items.TryGetValue(x.Item, out item)) { a.Give(x.Item, 1); a.StarFashion += item.Star; }
             return 0;
         }
 
@@ -226,6 +230,41 @@ namespace GameServer
             a.CommentRewarded = true;
             a.Diamond += CommentReward;
             return true;
+        }
+
+        // --- level and charm rises (job 92): the level follows the exp by the client's table (ModelLocator, its first ten
+        //   levels), the charm level rises with each digit of the charm (0: 1, 1-9: 2, 10-99: 3 ...) ---
+        static readonly int[] LevelExp = { 0, 100, 400, 900, 1600, 2500, 3600, 4800, 6100, 7500, 9000 };
+
+        public static int LevelOf(int exp) { int l = 1; while (l < LevelExp.Length && exp >= LevelExp[l]) l++; return l; }
+        public static int CharmLevelOf(int charm) { return charm <= 0 ? 1 : 1 + charm.ToString().Length; }
+
+        /// <summary>
+        /// Exp and charm gained. A rise is kept for the player until Notify: RM_LEVEL_UP_INFO_ACK (1021: u8 old charm
+        /// level, u8 new, i16 old level, i16 new), and on a level rise XG_USER_UPDATE_NOTIFY_ACK (781: str nick as the
+        /// seats name him, u16 old level, u16 new), which shows the rise over his seat.
+        /// </summary>
+        public void Gain(Account a, int exp, int charm)
+        {
+            int level = a.Level, charmLevel = CharmLevelOf(a.Charm);
+            a.Exp += exp;
+            a.Charm += charm;
+            a.Level = Math.Max(a.Level, LevelOf(a.Exp));
+            if (a.Level == level && CharmLevelOf(a.Charm) == charmLevel) return;
+            a.Notices.Add(new Writer(1021).U8(charmLevel).U8(CharmLevelOf(a.Charm)).I16(level).I16(a.Level));
+            if (a.Level != level) a.Notices.Add(new Writer(781).Str(a.DancerName).U16(level).U16(a.Level));
+        }
+
+        /// <summary>
+        /// Tells the rises (in the room's screen: after a flower, or back from a round): 1021 to the player, 781 to the
+        /// others in his room (the player has it only outside a room, as both open his level-up notice).
+        /// </summary>
+        public void Notify(Session s)
+        {
+            foreach (Writer w in s.Account.Notices)
+                if (s.Room == null || w.Protocol == 1021) s.Send(w);
+                else foreach (Session to in s.Room.Members) if (to != s) to.Send(w);
+            s.Account.Notices.Clear();
         }
 
         // --- rankings over all accounts, best first (ties by name) ---

@@ -75,7 +75,7 @@ namespace GameServer
 
     public partial class State
     {
-        public class ItemRow { public int Code, SmallType, Quality, Conjoined; public byte BigType; public string Name = ""; }
+        public class ItemRow { public int Code, SmallType, Quality, Star, Conjoined; public byte BigType; public string Name = ""; }
         public class ShopRow { public int Product, Item, CostType, Cost, Times, Days, CanDeduct; public int[] DeductTypes; }
 
         static Dictionary<int, ItemRow> items;
@@ -105,7 +105,7 @@ namespace GameServer
                 {
                     items = new Dictionary<int, ItemRow>();
                     foreach (string[] r in Rows("Item.tsv"))
-                        items[N(r, 0)] = new ItemRow { Code = N(r, 0), Name = r[1], BigType = (byte)N(r, 2), SmallType = N(r, 3), Quality = N(r, 4), Conjoined = N(r, 8) };
+                        items[N(r, 0)] = new ItemRow { Code = N(r, 0), Name = r[1], BigType = (byte)N(r, 2), SmallType = N(r, 3), Quality = N(r, 4), Star = N(r, 5), Conjoined = N(r, 8) };
                 }
                 return items;
             }

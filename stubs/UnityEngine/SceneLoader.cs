@@ -367,7 +367,7 @@ namespace UnityEngine
                 return sb.ToString();
             }
 
-            /// <summary>@Path (the object, or its component of the field's type) or @Path:Type (that component).</summary>
+            /// <summary>@Path (the object, or its component of the field's type) or @Path:Type[#n] (that component).</summary>
             object Reference(string text, Type type)
             {
                 string path = text, typeName = null;
@@ -377,7 +377,9 @@ namespace UnityEngine
                 Object obj = go;
                 if (typeName != null)
                 {
-                    obj = go.GetComponent(ComponentType(typeName));
+                    // Type#n: the n-th component of that type, as in a set line.
+                    int hash = typeName.IndexOf('#'), nth = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1), CultureInfo.InvariantCulture);
+                    obj = go.components.Where(ComponentType(hash < 0 ? typeName : typeName.Substring(0, hash)).IsInstanceOfType).ElementAtOrDefault(nth);
                     if (obj == null) throw new FormatException(typeName + " is not on " + path);
                 }
                 if (type.IsInstanceOfType(obj)) return obj;
