@@ -171,6 +171,7 @@ public class DanceNetwork : EventBehaviour
         danceData["songNotes"] = notes;
         danceData["slots"] = slots;
         danceData["roles"] = roles;
+        if (slots.ContainsKey(UserMgr.getInstance.UserName)) danceData["my_slot"] = slots[UserMgr.getInstance.UserName];   // the club round's own seat
         EventControl<DanceControl, int>.instance.danceData = danceData.ToJson();
 
         JsonData initJson = new JsonData();

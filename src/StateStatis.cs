@@ -452,7 +452,7 @@ public class StateStatis : EventBehaviour {
                         GuanZhu[i].alpha = 0;
                     } else {
                         List<string> friends = PlayerInformationManagerNew.instance[PlayerInformationManagerNew.PlayerType.Friend];
-                        if (friends.Contains(_DiAchievement[i].strNick)) {
+                        if (friends != null && friends.Contains(_DiAchievement[i].strNick)) {
                             GuanZhu[i].alpha = 90;
                             UIButtonMessage button = GuanZhu[i].gameObject.GetComponent<UIButtonMessage>();
                             button.enabled = false;
@@ -515,7 +515,7 @@ public class StateStatis : EventBehaviour {
                         GuanZhu[i].alpha = 0;
                     } else {
                         List<string> friends = PlayerInformationManagerNew.instance[PlayerInformationManagerNew.PlayerType.Friend];
-                        if (friends.Contains(_DiAchievement[i].strNick)) {
+                        if (friends != null && friends.Contains(_DiAchievement[i].strNick)) {
                             GuanZhu[i].alpha = 90;
                             UIButtonMessage button = GuanZhu[i].gameObject.GetComponent<UIButtonMessage>();
                             button.enabled = false;
@@ -583,7 +583,7 @@ public class StateStatis : EventBehaviour {
                         GuanZhu[i].alpha = 0;
                     } else {
                         List<string> friends = PlayerInformationManagerNew.instance[PlayerInformationManagerNew.PlayerType.Friend];
-                        if (friends.Contains(_DiAchievement[i].strNick)) {
+                        if (friends != null && friends.Contains(_DiAchievement[i].strNick)) {
                             GuanZhu[i].alpha = 90;
                             UIButtonMessage button = GuanZhu[i].gameObject.GetComponent<UIButtonMessage>();
                             button.enabled = false;

@@ -11,9 +11,26 @@ namespace GameServer
 {
     public partial class Account
     {
-        public readonly Dictionary<int, byte> BestStars = new Dictionary<int, byte>();   // song id -> best stars (0-3)
+        // Song id -> the stars won on it over all rounds (0-3 a round); the song's stars (0-3) follow from that count as
+        // the song panel tells them (MSG_GX_SONG_STAR_INFO_ACK: "stars to next" 7 - count, then 24 - count).
+        Dictionary<int, int> songStars;
+        public Dictionary<int, int> SongStarCounts
+        {
+            get
+            {
+                if (songStars != null) return songStars;
+                songStars = new Dictionary<int, int>();
+                foreach (string e in Program.Settings.List("new-song-stars"))
+                {
+                    string[] f = e.Trim().Split(':');
+                    if (f.Length == 2) songStars[int.Parse(f[0])] = int.Parse(f[1]);
+                }
+                return songStars;
+            }
+        }
+        public static byte SongLevel(int count) { return (byte)(count <= 0 ? 0 : count < 7 ? 1 : count < 24 ? 2 : 3); }
         public readonly List<int> StarPrizes = new List<int>();                          // song-star prizes taken
-        public int TotalStars { get { return BestStars.Values.Sum(v => v); } }
+        public int TotalStars { get { return SongStarCounts.Values.Sum(v => SongLevel(v)); } }
     }
 
     static class HandlersGame
@@ -22,6 +39,7 @@ namespace GameServer
         const int Notes = 375;                           // notes of a classic round (StateGame keeps 375)
         static readonly int[] Points = { 100, 80, 50, 20, 0 };   // per note, by grade (0 best .. 4 miss)
 
+        static readonly Random Rng = new Random();
         static bool IsMaster(Session s) { return s.Room != null && s.Room.SlotOf(s) == s.Room.Master; }
         static void ToRoom(Session s, Writer w) { foreach (Session o in s.Room.Members) o.Send(w); }
 
@@ -39,13 +57,15 @@ namespace GameServer
         }
 
         // 1202 GX_SELMAP_REQ: i32 sceneIdx, i32 randFlag
-        // 1203 to the room: i32 ret (0 ok, 1 not the master or no such scene); 0 -> i32 mapId, u8 randFlag
+        // 1203 to the room: i32 ret (0 ok, 1 not the master or no such scene); 0 -> i32 mapId, u8 randFlag. The song
+        //   panel's scene strip offers 0-5 and 6, a random scene.
         [Handles(1202)]
         static void SelectMap(Session s, Reader r)
         {
             int map = r.I32(), rand = r.I32();
             if (s.Room == null) return;
-            if (!IsMaster(s) || map < 0 || map > 5) { s.Send(new Writer(1203).I32(1)); return; }
+            if (!IsMaster(s) || map < 0 || map > 6) { s.Send(new Writer(1203).I32(1)); return; }
+            if (map == 6) { map = Rng.Next(5); rand = 1; }       // the strip's last item: a random scene (as the Start does)
             s.Room.MapId = map; s.Room.MapRand = (byte)rand;
             ToRoom(s, new Writer(1203).I32(0).I32(map).U8(rand));
         }
@@ -128,9 +148,14 @@ namespace GameServer
             if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round) || round.Ended) return;
             grade = Math.Min(grade, 4);
             round.Score += Math.Max(notes, 1) * Points[grade] + bonus;
-            switch (grade) { case 0: round.Perfect++; break; case 1: round.Great++; break; case 2: round.Cool++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
+            Count(round, grade);
             round.MaxCombo = Math.Max(round.MaxCombo, combo);
             ToRoom(s, new Writer(1209).Str(s.Account.DancerName).U8(grade).I32(round.Score).U8(bonus));
+        }
+
+        static void Count(Round round, int grade)
+        {
+            switch (grade) { case 0: round.Perfect++; break; case 1: round.Great++; break; case 2: round.Cool++; break; case 3: round.Bad++; break; default: round.Miss++; break; }
         }
 
         // The club round (StateClubGame, ClubNetwork): the judgements carry the note's own score; a dancer chooses a
@@ -146,6 +171,7 @@ namespace GameServer
             if (s.Room == null || !s.Room.Rounds.TryGetValue(s, out round) || round.Ended) return;
             grade = Math.Min(grade, 4);
             round.Score += Math.Max(score, 0);
+            Count(round, grade);
             round.MaxCombo = Math.Max(round.MaxCombo, combo);
             ToRoom(s, new Writer(1319).Str(s.Account.DancerName).U8(grade).I32(combo).I32(round.Score).I32(level).Str(pas));
         }
@@ -195,6 +221,11 @@ namespace GameServer
         //   i32 energy, i32 vip, i32 vipExtraExp, i32 vipAddHeart, str expText, i32 miss, i32 vipExtraGold, i32 cool,
         //   str goldText, i32 rewards (none), u8 skillSkin, u8 nowStar, i32 skillBuff, i32 addGold, i32 addExp,
         //   u8 grade (enumPGrade), i32 maxCombo}, u8 isFail (1 when I scored nothing).
+        // The club round (song level 2, ClubNetwork.OnGXClubDanceAllEndAck) gets GX_CLUBDANCE_ALLEND_ACK (1327) instead:
+        //   i32 n, n x {i32 userIdx, str headTime, str nick, i32 score, i32 exp, i32 gold, i32 energy, i32 vipExtraExp1,
+        //   i32 vipExtraExp2, i32 extraExp, str extraExpInfo, i32 vipExtraGold1, i32 vipExtraGold2, i32 extraGold,
+        //   str extraGoldInfo, i32 rewards (none), u8 song stars before, u8 after, i32 innings (1), i32 diamonds won (0),
+        //   i32 diamonds}.
         // Gold and exp go to the accounts; the song's stars are kept for the song-star panel.
         static void AllEnd(Room room)
         {
@@ -211,11 +242,15 @@ namespace GameServer
                 int share = (x.Perfect + x.Great) * 100 / n;
                 int grade = share >= 90 ? 0 : share >= 80 ? 1 : share >= 70 ? 2 : share >= 60 ? 3 : share >= 50 ? 4 : share >= 30 ? 5 : 6;
                 byte stars = (byte)(share >= 90 ? 3 : share >= 70 ? 2 : share >= 50 ? 1 : 0);
-                byte best;
-                a.BestStars.TryGetValue(room.SongId, out best);
-                a.BestStars[room.SongId] = Math.Max(best, stars);
+                int count;
+                a.SongStarCounts.TryGetValue(room.SongId, out count);
+                a.SongStarCounts[room.SongId] = count + stars;
                 a.Gold += gold; a.Exp += exp;
-                rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
+                byte was = Account.SongLevel(count), now = Account.SongLevel(count + stars);
+                if (room.Level == 2)
+                    rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).I32(exp).I32(gold).I32(0)
+                        .I32(0).I32(0).I32(0).Str("").I32(0).I32(0).I32(0).Str("").I32(0).U8(was).U8(now).I32(1).I32(0).I32(a.Diamond));
+                else rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).U8(rank).I32(x.Great).I32(x.Perfect)
                     .I32(0).I32(0).I32(a.Vip).I32(0).I32(0).Str("").I32(x.Miss).I32(0).I32(x.Cool).Str("").I32(0)
                     .U8(0).U8(stars).I32(0).I32(gold).I32(exp).U8(grade).I32(x.MaxCombo));
             }
@@ -223,15 +258,16 @@ namespace GameServer
             for (int i = 0; i < Room.Seats; i++) room.Ready[i] = false;
             foreach (var p in ranked)
             {
-                var w = new Writer(1212).I32(rows.Count);
+                var w = new Writer(room.Level == 2 ? 1327 : 1212).I32(rows.Count);
                 foreach (var row in rows) row(w);
-                p.Key.Send(w.U8(p.Value.Score == 0 ? 1 : 0));
+                p.Key.Send(room.Level == 2 ? w : w.U8(p.Value.Score == 0 ? 1 : 0));
             }
         }
 
         // 1217 GX_SONG_STAR_INFO_REQ: -
-        // 1218 (as StateRoom.MSG_GX_SONG_STAR_INFO_ACK pops it): i32 n, n x {i32 songId, u8 best stars, i32 stars (same),
-        //   i32 open (1)} for every song of the song table in its order, then i32 3, 3 x {i32 prize gold, u8 taken}.
+        // 1218 (as StateRoom.MSG_GX_SONG_STAR_INFO_ACK pops it): i32 n, n x {i32 songId, u8 the song's stars (0-3),
+        //   i32 stars won on it, i32 open (1)} for every song of the song table in its order, then i32 3, 3 x {i32 prize
+        //   gold, u8 taken} for the prizes 0-2 (the panel's HaveGet[0..2]).
         [Handles(1217)]
         static void SongStarInfo(Session s, Reader r)
         {
@@ -240,14 +276,16 @@ namespace GameServer
             var w = new Writer(1218).I32(Songs.Count);
             foreach (int id in Songs)
             {
-                byte best;
-                a.BestStars.TryGetValue(id, out best);
-                w.I32(id).U8(best).I32(best).I32(1);
+                int count;
+                a.SongStarCounts.TryGetValue(id, out count);
+                w.I32(id).U8(Account.SongLevel(count)).I32(count).I32(1);
             }
             w.I32(3);
-            for (int id = 1; id <= 3; id++) w.I32(100 * id).U8(a.StarPrizes.Contains(id) ? 1 : 0);
+            for (int id = 0; id < 3; id++) w.I32(Prize(id)).U8(a.StarPrizes.Contains(id) ? 1 : 0);
             s.Send(w);
         }
+
+        static int Prize(int id) { return 100 * (id + 1); }
 
         // The song ids of the song table (Music.tsv, first column), in its order.
         static List<int> songs;
@@ -268,18 +306,17 @@ namespace GameServer
             }
         }
 
-        // 1219 GX_SONG_STAR_PRIZE_REQ: i32 id (1..3, needing 20 / 40 / 60 stars)
-        // 1220: i32 ret (0 ok, 1 too few stars, 2 already taken, 3 no such prize); 0 -> u8 id. The prize: 100 x id gold.
+        // 1219 GX_SONG_STAR_PRIZE_REQ: i32 id (0..2, the digit ending the button's name, needing 20 / 40 / 60 stars)
+        // 1220: i32 ret (0 ok, 1 too few stars, 2 already taken, 3 no such prize); 0 -> u8 id. The prize: its gold.
         [Handles(1219)]
         static void SongStarPrize(Session s, Reader r)
         {
             int id = r.I32();
             Account a = s.Account;
             if (a == null) return;
-            int need = id * 20;
-            int ret = id < 1 || id > 3 ? 3 : a.StarPrizes.Contains(id) ? 2 : a.TotalStars < need ? 1 : 0;
+            int ret = id < 0 || id > 2 ? 3 : a.StarPrizes.Contains(id) ? 2 : a.TotalStars < 20 * (id + 1) ? 1 : 0;
             var w = new Writer(1220).I32(ret);
-            if (ret == 0) { a.StarPrizes.Add(id); a.Gold += 100 * id; w.U8(id); }
+            if (ret == 0) { a.StarPrizes.Add(id); a.Gold += Prize(id); w.U8(id); }
             s.Send(w);
         }
     }

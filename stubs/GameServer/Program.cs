@@ -56,6 +56,7 @@ namespace GameServer
             new[] { "new-seven-day", "1", "day of the seven-day gift a new account is on at its first visit (earlier days: re-sign)" },
             new[] { "redeem-codes", "WELCOME:300001:5", "redeem codes (code:item:count, comma-separated), each usable once an account" },
             new[] { "new-bills", "", "bills mailed to a new account (sender:shop product, comma-separated): \"pay for me\" mails" },
+            new[] { "new-song-stars", "", "song stars of a new account (song id:star count, comma-separated; 7 and 24 reach the 2nd and 3rd star)" },
         };
 
         public Settings(string[] args)

@@ -2,6 +2,7 @@
 // the real clock and reads one command a line from a script file or standard input:
 //   type <object path> <text>   puts text into that object's UIInput
 //   click <object path>         delivers a tap as NGUI does (OnPress, OnClick)
+//   drag <object path> <dx> <dy> delivers a drag by that distance in the UI's units (OnPress, OnDrag, release)
 //   wait <seconds>              runs frames for that long
 //   show                        prints the scene name and the text of every active label
 //   quit                        stops
@@ -37,6 +38,17 @@ static class Program
                     GameObject target = GameObject.Find(rest);
                     if (target == null) Console.WriteLine("no object " + rest);
                     else { UICamera.Tap(target); Frames(0.1); }
+                    break;
+                case "drag":
+                    string[] d = rest.Split(' ');
+                    GameObject dragged = d.Length < 3 ? null : GameObject.Find(string.Join(" ", d, 0, d.Length - 2));
+                    if (dragged == null) Console.WriteLine("no object " + rest);
+                    else
+                    {
+                        UICamera.Drag(dragged, new Vector2(float.Parse(d[d.Length - 2], System.Globalization.CultureInfo.InvariantCulture),
+                            float.Parse(d[d.Length - 1], System.Globalization.CultureInfo.InvariantCulture)));
+                        Frames(0.1);
+                    }
                     break;
                 case "type":
                     string text;

@@ -90,6 +90,8 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         public AnimationClip clip;
+        /// <summary>The clips the object was given in the editor (a scene names them); each gets its state when first asked for.</summary>
+        [SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
         readonly List<AnimationState> m_States = new List<AnimationState>();
         readonly List<AnimationState> m_Queued = new List<AnimationState>();
         WrapMode m_WrapMode;
@@ -103,8 +105,9 @@ namespace UnityEngine
         AnimationState Find(string name)
         {
             foreach (var s in m_States) if (s.name == name) return s;
-            // The default clip always has a state of its own.
+            // The default clip always has a state of its own, as have the clips given in the editor.
             if (clip != null && clip.name == name) return Add(clip, name);
+            foreach (var c in m_Animations) if (c != null && c.name == name) return Add(c, name);
             return null;
         }
 

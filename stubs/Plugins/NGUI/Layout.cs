@@ -119,6 +119,16 @@ public class UIDraggablePanel : MonoBehaviour
 
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
 
+	public delegate void OnDragFinished();
+	/// <summary>Called when a drag of the content ends (UICenterOnChild recentres then).</summary>
+	public OnDragFinished onDragFinished;
+
+	/// <summary>A press on the content (from UIDragPanelContents); its release ends the drag.</summary>
+	public void Press(bool pressed) { if (!pressed && onDragFinished != null) onDragFinished(); }
+
+	/// <summary>A drag on the content moves it by the drag's delta.</summary>
+	public void Drag(Vector2 delta) { MoveRelative(new Vector3(delta.x, delta.y, 0f)); }
+
 	/// <summary>The content's box in the panel's space.</summary>
 	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
 
@@ -155,6 +165,9 @@ public class UIDraggablePanel : MonoBehaviour
 public class UIDragPanelContents : MonoBehaviour
 {
 	public UIDraggablePanel draggablePanel;
+
+	void OnPress(bool pressed) { if (enabled && draggablePanel != null) draggablePanel.Press(pressed); }
+	void OnDrag(Vector2 delta) { if (enabled && draggablePanel != null) draggablePanel.Drag(delta); }
 }
 
 /// <summary>Moves target by the drags it receives.</summary>
@@ -176,6 +189,12 @@ public class UICenterOnChild : MonoBehaviour
 	GameObject mCenteredObject;
 
 	public GameObject centeredObject { get { return mCenteredObject; } }
+
+	void OnEnable()
+	{
+		UIDraggablePanel drag = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
+		if (drag != null) drag.onDragFinished = Recenter;
+	}
 
 	void Start() { Recenter(); }
 

@@ -123,4 +123,22 @@ public class UICamera : MonoBehaviour
 		mLastTapTime = now;
 		currentTouch = null;
 	}
+
+	/// <summary>
+	/// Not NGUI API: how the host delivers a drag of one object by a distance (in the UI's units): OnPress(true), OnDrag
+	/// in ten steps, then OnPress(false), with no click, as a finger that moved.
+	/// </summary>
+	public static void Drag(GameObject go, Vector2 delta)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		currentTouch = new MouseOrTouch { current = go, pressed = go, totalDelta = delta };
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		for (int i = 0; i < 10; i++)
+		{
+			currentTouch.delta = delta / 10f;
+			go.SendMessage("OnDrag", delta / 10f, SendMessageOptions.DontRequireReceiver);
+		}
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		currentTouch = null;
+	}
 }
