@@ -54,9 +54,11 @@ public class EconomyTests : IDisposable
         Singleton<VIPNewManager>.instance.streamReader = Pack("VIPNew.tsv");
     }
 
-    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub.
-    void EnterHub(string serverArgs = "")
+    // From the program's start: update, log in as carol (500 diamonds, 1000 gold), reach the hub; with a platform
+    // (GAME_PLATFORM) its channel SDK signs its user in instead.
+    void EnterHub(string serverArgs = "", string platform = null)
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         int httpPort;
         server = TestRepo.StartServer(TestRepo.NewInstall("economy"), "--alive-seconds 600 --new-diamond 500 --account carol:c1 " + serverArgs,
             log, out tcpPort, out httpPort);
@@ -66,9 +68,12 @@ public class EconomyTests : IDisposable
         Run(0.5);
         UICamera.Tap(GameObject.Find(Login));
         Run(0.3);
-        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
-        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
-        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        if (platform == null)
+        {
+            GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "carol";
+            GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "c1";
+            UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        }
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Run(1);
     }
@@ -80,6 +85,7 @@ public class EconomyTests : IDisposable
 
     public void Dispose()
     {
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
         TestRepo.ClearAssets();
         Singleton<ClientSocket>.instance.Close();
         WebRequest.DefaultWebProxy = null;
@@ -107,10 +113,12 @@ public class EconomyTests : IDisposable
     }
 
     // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS.
+    // MCash is the balance the hub asked for at its start (700/113 -> 814).
     [Fact]
     public void EnergyIsBoughtWithDiamonds()
     {
         EnterHub();
+        Assert.Equal(500, UserMgr.getInstance.MCash);
         GameObject p = Open("PanelEnergy");
         int diamonds = UserMgr.getInstance.MCash;
         p.SendMessage("OnButtonSure");
@@ -120,7 +128,8 @@ public class EconomyTests : IDisposable
         Assert.Contains("BUYSUCCESS", Toast());
     }
 
-    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5.
+    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
+    // the seeded draw makes it a critical wish (x5): the badge is copied and the record shows it with the gold won.
     [Fact]
     public void AWishPaysOutGold()
     {
@@ -130,21 +139,24 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.True(UserMgr.getInstance.GCash > 1000, "gold " + UserMgr.getInstance.GCash);
         Assert.Contains("The wish brought you", Toast());
+        XuYuanLogic pool = p.GetComponent<XuYuanLogic>();
+        Assert.True(pool.Record01.activeSelf && pool.BaoJi01.activeSelf);
+        Assert.Equal("500", pool.CoinValueLabel01.text);
     }
 
-    // Job 75: a redeem code from the server's settings gives its item once (NOTICE_1); the second time NOTICE_3.
+    // Job 75: a redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
     [Fact]
     public void RedeemCodeWorksOnce()
     {
         EnterHub();
-        GameObject p = Open("PanelExchange");
-        p.GetComponent<ExchangeDialog>().exchangeCode = "WELCOME";
-        p.GetComponent<ExchangeDialog>().OnXGGetTypePrizeReq();
+        Open("PanelExchange");
+        GameObject.Find(Econ + "PanelExchange/InputCode").GetComponent<UIInput>().text = "WELCOME";
+        UICamera.Tap(GameObject.Find(Econ + "PanelExchange/ButtonRedeem"));
         Run(1);
         Assert.Contains("Star Stone", Toast());
-        p.GetComponent<ExchangeDialog>().OnXGGetTypePrizeReq();
+        UICamera.Tap(GameObject.Find(Econ + "PanelExchange/ButtonRedeem"));
         Run(1);
-        Assert.Contains("EXCHANGE_DIALOG_NOTICE_3", Toast());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_NOTICE_3], Toast());
     }
 
     // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs:
@@ -159,6 +171,7 @@ public class EconomyTests : IDisposable
         int gold = UserMgr.getInstance.GCash;
         p.SendMessage("StartSaoDang");
         Run(1);
+        lock (log) Assert.Contains("-> 4829", log.ToString());      // the confirm window's closing is noted
         Assert.Equal(30, UserMgr.getInstance.byEnergy);
         Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
     }
@@ -176,6 +189,10 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 2209", log.ToString());
         Assert.Equal(1000, UserMgr.getInstance.GCash);      // the server's money after the draw: it was free
         Assert.DoesNotContain("NIU_DAN_LOGIC_START_TIP", Toast());
+        NiuDanLogic machine = p.GetComponent<NiuDanLogic>();
+        Assert.EndsWith(" 7 days", machine.ItemNameFrontOne.text);
+        Assert.True(machine.YesFrontOne.activeInHierarchy);
+        Assert.Equal("Free draws: 0 / 1", machine.CoinLabelTime.text);
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
@@ -191,6 +208,45 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("<- 5072 (4 bytes)", log.ToString());
     }
 
+    // Jobs 64 and 65: the normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
+    // the halo with 10 coupons (-100); the coat's days button picks its next product (forever, 50 diamonds); Buy is
+    // charged once by the server (1501 0: TIP1, 120 - 100 + 50 diamonds); the dress (800 gold) is bought, a second
+    // one is refused for want of gold (TIP3) and the money stays.
+    [Fact]
+    public void ShopCartIsChargedOnceAndRefusedWithoutMoney()
+    {
+        EnterHub();
+        Open("PanelEnterShop").SendMessage("OnGotoNormalShop");
+        const string S = "UI Root (2D)/Camera/Anchor - Center/StateShop/";
+        Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall" && GameObject.Find(S + "Products/ItemShop : 2") != null, 15));
+        Run(0.5);
+        StateShop shop = GameObject.Find(S).GetComponent<StateShop>();
+        Assert.Equal(new List<int> { 110001, 110101, 200001 }, shop.productContents.intContents);
+        UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 0"));
+        UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 2"));
+        UICamera.Tap(GameObject.Find(S + "ButtonCart"));
+        Run(0.5);
+        Assert.Equal("500|20|-100", shop.LabelTotalG.text + "|" + shop.LabelTotalM.text + "|" + shop.LabelDeduction.text);
+        UICamera.Tap(GameObject.Find(S + "PanelCart/Rows/ItemCart : 0/ButtonLimit"));
+        Run(0.5);
+        Assert.Equal("0|70", shop.LabelTotalG.text + "|" + shop.LabelTotalM.text);
+        UICamera.Tap(GameObject.Find(S + "PanelCart/ButtonBuy"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.STATE_SHOP_SH_BUY_ITEM_ACK_TIP1], Toast());
+        Assert.Equal(500 - 70, UserMgr.getInstance.MCash);
+        Assert.Equal(0, Singleton<ShoppingCartManager>.instance.productCount);
+        Assert.Equal(5, UserMgr.getInstance.DeductionInformations[900006]);
+        for (int i = 0; i < 2; i++)
+        {
+            UICamera.Tap(GameObject.Find(S + "Products/ItemShop : 1"));
+            UICamera.Tap(GameObject.Find(S + "ButtonCart"));
+            UICamera.Tap(GameObject.Find(S + "PanelCart/ButtonBuy"));
+            Run(1);
+        }
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.STATE_SHOP_SH_BUY_ITEM_ACK_TIP3], Toast());
+        Assert.Equal(1000 - 800, UserMgr.getInstance.GCash);
+    }
+
     // Job 70: refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
     // and the dialog takes the 100 from MCash.
     [Fact]
@@ -204,6 +260,24 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 2203", log.ToString());
         Assert.Equal(diamonds - 100, UserMgr.getInstance.MCash);
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
+    }
+
+    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
+    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code).
+    [Fact]
+    public void CardIsDrawnFromTheLottery()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonLottery"));
+        Run(1);
+        LotteryDlg lottery = GameObject.Find(Econ + "PanelLottery").GetComponent<LotteryDlg>();
+        Assert.Equal(5, lottery.backpackContents.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Button"));
+        Run(1);
+        string[] prize;
+        lock (log) prize = System.Text.RegularExpressions.Regex.Match(log.ToString(), @"drew the card (\d):(\d+)").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
+        Assert.Equal(prize[0] == "0" ? int.Parse(prize[1]) : prize[0] == "1" ? 1 : 0, lottery.backpackContents.intContents[2]);
+        if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
     }
 
     // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
@@ -230,6 +304,23 @@ public class EconomyTests : IDisposable
         Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
     }
 
+    // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
+    // tap on it turns the filter off and every item shows again.
+    [Fact]
+    public void BackpackIsFilteredByQuality()
+    {
+        EnterHub("--new-items 110001:1,300001:10,800001:2,200001:1,110101:1");
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
+        Run(1);
+        GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
+        Assert.Equal(5, items.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(new List<int> { 110001, 110101 }, items.intContents);
+        UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
+        Assert.Equal(0, ModelLocator.getInstance.cabineQuality);
+        Assert.Equal(5, items.intContents.Count);
+    }
+
     // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
     // "0/10" to level 1; claiming level 1's reward (4816) is refused with REWARD_ACK_TIP2.
     [Fact]
@@ -240,24 +331,30 @@ public class EconomyTests : IDisposable
         Assert.Equal("0/10", p.GetComponent<PanelVIPNew>().LabelProcess.text);
         p.SendMessage("OnRechargeReceive");
         Run(1);
-        Assert.Contains("PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2", Toast());
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2], Toast());
     }
 
     // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
-    // the waiting panel shows; nothing is paid, so the server's VIP info (4800) still says no VIP; leaving for the
-    // store and coming back hides and shows the waiting panel as the code does.
+    // the waiting panel shows; leaving for the store and coming back hides and shows it as the code does; the store's
+    // refusal (purchaseFailed) closes it. Nothing is paid, so the server's VIP info (4800) still says no VIP. The
+    // panel's opening read the VIP info into its buttons and asked for the coin exchange value (4830), answered.
     [Fact]
     public void VipPurchaseAttemptStaysUnpaid()
     {
         EnterHub();
         GameObject p = Open("PanelVIP");
-        p.SendMessage("OnActivate1", true);
-        p.SendMessage("TopUp");
+        lock (log) Assert.Contains("-> 4831", log.ToString());
+        Assert.Equal("Top up", p.GetComponent<PanelVIP>().TopUpButtonUC.transform.GetChild(1).GetComponent<UILabel>().text);   // the VIP info (4801) was read
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonTopUp"));
         GameObject waiting = p.GetComponent<PanelVIP>().PanelWaiting;
         Assert.True(waiting.activeSelf);
         Host.ApplicationPause(true);
         Assert.False(waiting.activeSelf);
         Host.ApplicationPause(false);
+        Assert.True(waiting.activeSelf);
+        Run(1.5);
+        Assert.False(waiting.activeSelf);
         Singleton<ClientSocket>.instance.SendMessage(4800, 0);
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
@@ -271,6 +368,7 @@ public class EconomyTests : IDisposable
     {
         EnterHub();
         GameObject p = Open("PanelExchange");
+        Assert.False(p.GetComponent<ExchangeDialog>().XWVIPButton.gameObject.activeSelf);     // the popup instead
         p.SendMessage("lingquXW");
         Run(1);
         Assert.Equal(0, (int)UserMgr.getInstance.byVIP);
@@ -301,20 +399,50 @@ public class EconomyTests : IDisposable
         Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
     }
 
-    // Job 79: a channel recharge reported finished (837, sent here as the channel SDK would have it reported) starts
-    // the PlatformListener's polling (5064); the server never confirms a payment, so each answer is "not paid"
-    // (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
+    // Job 78, the limited-time pack: on offer (PropleManager holding the pack as the server's data would), the hub's pack
+    // button pops it with the count-down to its expiry, the pay button and the prize's name; when the time is up and
+    // it was not bought, it asks again (843, 819) and closes itself.
+    [Fact]
+    public void LimitedPackCountsDownAndClosesWhenOver()
+    {
+        EnterHub();
+        PropleManager pack = Singleton<PropleManager>.instance;
+        pack.Clear();
+        pack.itemcode.Add(110001); pack.timelimits.Add(-1); pack.datelimits.Add(-1);
+        pack.state = 0; pack.count = 1; pack.rechargeNum = 30;
+        pack.expiredTime = DateTime.Now.AddSeconds(90).ToString();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
+        Run(0.5);
+        PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
+        Assert.Matches("^01:(30|29)$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        Assert.True(dialog.ButtonPay.activeSelf && !dialog.ButtonGetReward.activeSelf);
+        Assert.Equal("Star Coat" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], dialog.itemNames[0].text);
+        pack.expiredTime = DateTime.Now.AddSeconds(-1).ToString();
+        Run(1);
+        Assert.Null(GameObject.Find("UI Root (2D)/PanelProple"));
+        lock (log) Assert.Contains("<- 843", log.ToString());
+        lock (log) Assert.Contains("<- 819", log.ToString());
+        pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
+    }
+
+    // Job 79 (GAME_PLATFORM=Mi:20001): a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order
+    // (OnRechargeSuccess), RechargeDialog hands it to the server (837), whose answer (838) starts PlatformListener's
+    // polling (5064) for the tier's price of the VIP table; the server never confirms a payment, so each answer is
+    // "not paid" (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
     [Fact]
     public void RechargeIsPolledButNeverConfirmed()
     {
-        EnterHub();
+        EnterHub("", "Mi:20001");
+        Open("PanelVIP");
         int diamonds = UserMgr.getInstance.MCash;
         Func<int> polls = () => { lock (log) return log.ToString().Split('\n').Count(l => l.Contains("<- 5064")); };
         int before = polls();
-        Singleton<ClientSocket>.instance.SendMessage(700, 137, (byte)1, "order-1");
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonRecharge"));
         Run(1);
-        lock (log) Assert.Contains("-> 838", log.ToString());
+        lock (log) Assert.Matches(@"recharge order Mi-\d+ noted, never confirmed", log.ToString());
         Assert.Equal(before + 1, polls());
+        Assert.Equal(300, UserMgr.getInstance.rechargeMoney);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.RCHG_RES_1], Toast());
         Assert.True(Until(() => polls() == before + 2, 8));
         Assert.Equal(diamonds, UserMgr.getInstance.MCash);
@@ -343,14 +471,14 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
     }
 
-    // Job 68: the compose screen asks for its products (5036); claiming before the conditions are done is refused
+    // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); claiming before the conditions are done is refused
     // (COMPOSE_ERR_02); completing all of them after the notice's OK (5068) costs the table's price and marks the
     // product completed; then the reward is given (COMPOSE_DES_00) and the product is received.
     [Fact]
     public void ComposeRewardAfterCompletingAllConditions()
     {
         EnterHub();
-        Preload.PreloadScene(State.StateCompose);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnCompose"));
         Assert.True(Until(() => Application.loadedLevelName == "StateCompose", 15));
         Run(1.5);
         const string C = "UI Root (2D)/Camera/Anchor - Center/StateCompose/";
@@ -372,20 +500,30 @@ public class EconomyTests : IDisposable
         Assert.Equal(ComposeManager.ComposeState.Received, compose[1].state);
     }
 
-    // Job 69: the garden shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot slot
-    // (800000); tapping it asks through the notice with the Global table's price; OK buys the pot (759): the diamonds
-    // go down by that price and a fourth empty pot appears before the buy-pot slot.
+    // Job 69: the hub's garden button shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot
+    // slot (800000). An empty pot's tap opens the flower list, a flower's tap plants it (749); the ripe flower's tap
+    // harvests it (790). Tapping the buy-pot slot asks through the notice with the Global table's price; OK buys the
+    // pot (759): the diamonds go down by that price and a fourth empty pot appears before the buy-pot slot.
     [Fact]
-    public void GardenPotIsBoughtThroughTheNotice()
+    public void GardenFlowerIsPlantedAndHarvestedAndAPotBought()
     {
         EnterHub();
-        Preload.PreloadScene(State.StateGarden);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnGarden"));
         Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
         Run(1.5);
         StateGarden garden = GameObject.Find("UI Root (2D)").GetComponent<StateGarden>();
         Assert.Equal(new List<int> { 0, 0, 0, 800000 }, garden.backpackContents.intContents);
-        GameObject pot = garden.backpackContents.transform.Cast<Transform>().First(c => c.name.EndsWith(": 3")).Find("Pot").gameObject;
-        garden.SendMessage("OpenSeedDlg", pot);     // the pot's tap
+        Func<int, GameObject> pot = i => garden.backpackContents.transform.Cast<Transform>().First(c => c.name.EndsWith(": " + i)).Find("Pot").gameObject;
+        UICamera.Tap(pot(0));
+        Run(0.3);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelGarden/PanelStudy/Flowers/ItemStudy : 0"));
+        Run(1);
+        Assert.Equal(800001, garden.backpackContents.intContents[0]);
+        UICamera.Tap(pot(0));
+        Run(1);
+        Assert.Equal(0, garden.backpackContents.intContents[0]);
+        lock (log) Assert.Contains("-> 791", log.ToString());
+        UICamera.Tap(pot(3));
         Assert.True(garden.PanelNotice.activeSelf);
         Assert.Contains("50", garden.NoticeText.text);
         int diamonds = UserMgr.getInstance.MCash;
@@ -393,6 +531,30 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
         Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+    }
+
+    // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted
+    // from the hub's task panel, which takes the player to the garden.
+    [Fact]
+    public void GardenTaskLeadsToTheGarden()
+    {
+        EnterHub("--date 2026-03-05");
+        const string C = "UI Root (2D)/Camera/Anchor - Center/";
+        UICamera.Tap(GameObject.Find(C + "PanelCheckMonth/GridDays/ItemCheckDay : 4"));
+        UICamera.Tap(GameObject.Find(C + "PanelCheckMonth/ButtonSign"));
+        Run(0.5);
+        for (int task = 0; task < 3; task++)
+        {
+            UICamera.Tap(GameObject.Find(C + "PanelTask/ButtonGet"));
+            Run(0.5);
+            if (task == 2) break;
+            UICamera.Tap(GameObject.Find(C + "PanelTask/ButtonGetReward"));
+            Run(0.5);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnTask"));
+            Run(0.5);
+        }
+        Assert.Equal(2004, TaskMgr.getInstance.nTaskID);
+        Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
     }
 
     // ---- shopping-cart rules (job 65) ----
@@ -425,6 +587,23 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, cart[200001].deductionValue);
         Assert.Equal("65", cart.allMoneyM_String);        // 50 + 120 - 100 - 5
         Assert.Equal("-105", cart.allMoneyM_DeductionString);
+    }
+
+    // What Buy sends: each product with the coupons its row offers (selectedDeductions, read in cart order as the
+    // screen shows them): the first takes 10 of the 15 coupons, the second the 5 left; a product without coupon
+    // types sends none.
+    [Fact]
+    public void BuyRequestCarriesEachRowsCoupons()
+    {
+        Cart(new Dictionary<int, int> { { 900006, 15 } });
+        var shop = Singleton<ShopInformationManager>.instance;
+        shop[2].canDeductionValue = 100; shop[2].deductionTypes = "7";
+        ShoppingCartManager cart = Singleton<ShoppingCartManager>.instance;
+        foreach (int item in new[] { 110001, 200001, 110101 }) cart.AddProduct(item, -1, -1);
+        cart[110001].selectedProductID = 2;
+        cart.initCart();
+        foreach (int item in cart.itemCodes) Assert.NotEmpty(cart[item].selectedDeductions);
+        Assert.Equal(new List<int> { 2, 7, 10, 4, 7, 5, 3, 0, 0 }, cart.selectedProductIDsWithDeduction);
     }
 
     // Gold and diamond totals are kept apart, unselected products do not count, and the limit flags pick the

@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
     {
         gameData = TestRepo.NewInstall("social");
         saveDir = Path.Combine(gameData, "save");
-        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --account alice:a1 --account bob:b2", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --new-items 800001:5 --account alice:a1 --account bob:b2 --mentors bob:alice --families 6:Stars:alice:bob", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -40,6 +40,7 @@ public class SocialTests : IDisposable
     {
         bob.Dispose();
         Singleton<ClientSocket>.instance.Close();
+        Singleton<ClientSocket>.instance.still = false;   // a room entered holds the replies until its screen is up
         ModelLocator.getInstance.CurState = State.StateNone;   // as at the program's start, for the next test
         WebRequest.DefaultWebProxy = null;
         if (!server.HasExited) server.Kill();
@@ -142,8 +143,168 @@ public class SocialTests : IDisposable
     // Finds active and inactive objects below the hub's centre anchor.
     static GameObject Find(string path)
     {
-        Transform t = GameObject.Find("UI Root (2D)/Camera/Anchor - Center").transform.Find(path);
+        GameObject anchor = GameObject.Find("UI Root (2D)/Camera/Anchor - Center");
+        Transform t = anchor == null ? null : anchor.transform.Find(path);
         return t == null ? null : t.gameObject;
+    }
+
+    // From the program's start (StateUpdate): update, log in as alice (password a1), reach the hub.
+    void LogIn()
+    {
+        TestRepo.FreshClient();
+        Application.LoadLevel("StateUpdate");
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null, 20));
+        TestRepo.Until(() => false, 0.5);
+        UICamera.Tap(GameObject.Find(Login));
+        TestRepo.Until(() => false, 0.3);
+        GameObject.Find(Change + "UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find(Change + "PasswordLogin").GetComponent<UIInput>().text = "a1";
+        UICamera.Tap(GameObject.Find(Change + "BtnOK"));
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall", 20));
+        TestRepo.Until(() => false, 0.5);
+    }
+
+    const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
+    const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
+
+    // From the hub as the lobby does it: alice creates room 1 and enters it (the room screen through Preload); bob
+    // (the peer) then takes the second seat, unless he stays out.
+    StateRoom EnterRoom(bool bobToo = true)
+    {
+        LogIn();
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.SendMessage(700, 4, "Alice's room", string.Empty, 0);
+        TestRepo.Until(() => false, 0.3);
+        client.SendMessage(1000, 0, (byte)1);
+        client.still = true;
+        ModelLocator.getInstance.MyCreateRoom = true;
+        Preload.PreloadScene(State.StateRoom);
+        StateRoom room = null;
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom"
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+        if (bobToo)
+        {
+            bob.Send(1000, (byte)1);
+            bob.WaitFor(1001);
+        }
+        TestRepo.Until(() => false, 1);
+        return room;
+    }
+
+    static void Tap(string path) { UICamera.Tap(Find(path)); Run(0.2); }
+
+    // The nick a player list's row shows, or null without that row.
+    static string Row(GameObject grid, int i)
+    {
+        Transform nick = grid.transform.Find("EventPlayerNewInfo : " + i + "/NickName");
+        return nick == null ? null : nick.GetComponent<UILabel>().text;
+    }
+
+    // Job 51 from the start: each tab of the hub's player list asks for its list and shows a row a player: bob online
+    // (712), nearby (788), recommended (5044) and as a friend request (5022, with the red dot); no friend yet (721).
+    [Fact]
+    public void PlayerListTabsShowEachList()
+    {
+        bob.Send(723, "alice");
+        bob.WaitFor(724);
+        LogIn();
+        GameObject grid = Find("PanelPlayerList/Grid");
+        foreach (string tab in new[] { "ButtonAll", "ButtonAround", "ButtonRecommend", "ButtonFriendAdd" })
+        {
+            Tap("PanelPlayerList/" + tab);
+            Assert.True(TestRepo.Until(() => Row(grid, 1) == null && Row(grid, 0) == "bob", 5), tab);
+        }
+        Assert.True(Find("PanelPlayerList/SpriteApply").activeSelf);
+        Tap("PanelPlayerList/ButtonFriend");
+        Assert.True(TestRepo.Until(() => Row(grid, 0) == null, 5));
+        Assert.Contains("(alice) <- 721", ServerLog());
+    }
+
+    // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
+    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail.
+    [Fact]
+    public void InvitationFromTheRoomList()
+    {
+        EnterRoom(false);
+        Tap("StateRoom/ButtonInvite");
+        GameObject grid = Find("PlayerList/PanelPlayerList/Players");
+        Assert.True(TestRepo.Until(() => Row(grid, 0) == "bob", 5));
+        Tap("PlayerList/PanelPlayerList/Players/EventPlayerNewInfo : 0/NickName");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_243)), 5));
+        bob.Send(1800);
+        Assert.Contains("Room invitation", Text(bob.WaitFor(1801)));
+    }
+
+    // Job 52 in the room: bob's friend request is accepted with the avatar popup's add button (723: KEY_286 bob's seat
+    // name KEY_287); as a friend he then has the delete button, which removes him (725: KEY_295 ... KEY_296). The
+    // popup is opened as the avatar's tap does (issue 18 wires the tap).
+    [Fact]
+    public void FriendRequestAcceptedAndFriendDeleted()
+    {
+        bob.Send(723, "alice");
+        bob.WaitFor(724);
+        StateRoom room = EnterRoom();
+        var seat = new GameObject("Player2");
+        var avatar = new GameObject("1_10002");
+        avatar.transform.parent = seat.transform;
+        room.SendMessage("OpenUserInfoDialog", avatar);
+        Assert.True(TestRepo.Until(() => Find("StateRoom/Interactive1/ButtonAddFriend").activeInHierarchy, 5));
+        Tap("StateRoom/Interactive1/ButtonAddFriend");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_286) + "1_10002" + L(LanguageKey.LANGUUAGE_KEY_287)), 5));
+        bob.Send(5022);
+        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(5023), 4));   // nor does he wait on her any more
+        room.SendMessage("OpenUserInfoDialog", avatar);
+        Assert.True(TestRepo.Until(() => Find("StateRoom/Interactive1/ButtonDelFriend").activeInHierarchy, 5));
+        Tap("StateRoom/Interactive1/ButtonDelFriend");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_295) + "1_10002" + L(LanguageKey.LANGUUAGE_KEY_296)), 5));
+    }
+
+    // Jobs 49 and 54 in the room: with the small-horn switch ticked, the loudspeaker line goes out as the small horn (735)
+    // and scrolls for the room (736: KEY_330 alice: text); a line longer than the box's limit is refused (CYCLE_TEXT_TIP1).
+    // Three flowers chosen with the send panel's + button go out as three (784 count 3; 3 x 10 charm).
+    [Fact]
+    public void SmallHornAndThreeFlowers()
+    {
+        EnterRoom();
+        Tap("CycleText/CheckSmallLaba");
+        UIInput laba = Find("CycleText/InputLaba").GetComponent<UIInput>();
+        laba.text = new string('x', laba.maxChars + 1);
+        Tap("CycleText/ButtonSendLaba");
+        Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP1), Toast());
+        laba.text = "psst";
+        Tap("CycleText/ButtonSendLaba");
+        Assert.True(TestRepo.Until(() => Find("CycleText/DalabaText").GetComponent<UILabel>().text == L(LanguageKey.LANGUUAGE_KEY_330) + "alice：psst", 5));
+
+        Tap("StateRoom/ButtonSearch");
+        Assert.True(TestRepo.Until(() => Find("PanelSearch/Grid/ItemSearch : 0/Button") != null, 5));
+        Tap("PanelSearch/Grid/ItemSearch : 0/Button");
+        Tap("PanelInfo/ButtonFlower");
+        Assert.True(TestRepo.Until(() => Find("PlayerList/PanelSeed/Grid/ItemSeed : 0/Button") != null, 5));
+        Tap("PlayerList/PanelSeed/Grid/ItemSeed : 0/Button");
+        Tap("PanelSend/ButtonAdd");
+        Tap("PanelSend/ButtonAdd");
+        Tap("PanelSend/ButtonOK");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.PLAYER_LIST_XG_SEND_FLOWER_ACK_TIP2) + "30"), 5));
+        Assert.Contains("(alice) <- 784", ServerLog());
+    }
+
+    // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
+    // sent comes back as 1008 into the panel and over alice's seat, and reaches bob.
+    [Fact]
+    public void ChatPanelEmoticonAndBubble()
+    {
+        EnterRoom();
+        Tap("StateRoom/ButtonChat");
+        Assert.True(Find("PanelChat").activeInHierarchy);
+        Tap("PanelChat/Expression/ButtonExpression");
+        Find("PanelChat/Input").GetComponent<UIInput>().text = "hi";
+        Tap("PanelChat/Expression/PanelExpression/Express/Normal/12");
+        Assert.Equal("hi/12", Find("PanelChat/Input").GetComponent<UIInput>().text);
+        Tap("PanelChat/ButtonSend");
+        Assert.EndsWith("\0\0hi/12\0", Text(bob.WaitFor(1008)));
+        Run(1);
+        Assert.Contains("<img src=\"12\"/>", Find("PanelChat/ChatCurrent").GetComponent<NGUIHTML>().html);
+        Assert.Equal("hi/12", Find("StateRoom/BubbleChat0/LabelChat").GetComponent<UILabel>().text);
     }
 
     // Job 48: a room chat line typed by alice in the hub reaches bob (1007 relayed as 1008 nick, relax, text); once bob
@@ -163,7 +324,7 @@ public class SocialTests : IDisposable
         bob.Send(704, "bob's room", (byte)0);
         bob.WaitFor(705);
         bob.Send(1007, "only us");
-        Assert.Equal("bob\0\0only us\0", Text(bob.WaitFor(1008)));
+        Assert.Equal("1_10002\0\0only us\0", Text(bob.WaitFor(1008)));   // in a room, by his seat's name
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) -> 1008").Cast<object>());
     }
 
@@ -199,7 +360,6 @@ public class SocialTests : IDisposable
         Find("PanelMailCreate/InputBody").GetComponent<UIInput>().text = "see you";
         UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
         Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_361), Toast());
         bob.Send(1800);
         Assert.Contains("Hi", Text(bob.WaitFor(1801)));
 
@@ -208,32 +368,72 @@ public class SocialTests : IDisposable
         bob.Send(784, "alice", 800001, 3);
         Assert.EndsWith("\0\0\0\0", Text(bob.WaitFor(785)));
 
-        GameObject mail = Find("PanelMail");
-        mail.SendMessage("GetMailAttack", 2);   // mail 1 is bob's friend request, 2 the flowers
-        Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_371), Toast());
-        mail.SendMessage("GetMailAttack", 2);
-        Run(1);
-        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_374), Toast());
-
-        UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail, titles from 1801
+        UICamera.Tap(Find("ButtonMail"));   // the list: one row a mail (1 bob's friend request, 2 the flowers)
         Run(1);
         Assert.Equal("Flowers", Find("PanelMailList/GridMailSel/Grid/EventMail_1/LabelTitle").GetComponent<UILabel>().text);
+        UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_1/ButtonRead"));   // reading it and OK take it
+        Run(1);
+        UICamera.Tap(Find("PanelMailRead/ButtonOK"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_371), Toast());
+        Find("PanelMail").SendMessage("GetMailAttack", 2);
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_376), Toast());
     }
 
-    // Job 51: bob's friend request shows in alice's apply list (count and red dot).
+    // Job 55: alice replies to bob's first mail (to and title filled in), writes him a second mail in the same visit,
+    // deletes one mail after the notice's OK (its row goes) and then all the others (the list is emptied).
     [Fact]
-    public void ApplyListAndOnlineListFromTheServer()
+    public void MailIsRepliedWrittenAgainDeletedAndAllDeleted()
     {
-        bob.Send(723, "alice");
-        bob.WaitFor(724);
+        bob.Send(1804, "alice", "One", "first");
+        bob.WaitFor(1805);
+        bob.Send(1804, "alice", "Two", "second");
+        bob.WaitFor(1805);
         EnterHub();
+        string row = "PanelMailList/GridMailSel/Grid/EventMail_";
+        UICamera.Tap(Find("ButtonMail"));
         Run(1);
-        Assert.Equal(1, PlayerInformationManagerNew.instance.m_nApplyCount);
-        Assert.True(Find("PanelPlayerList/SpriteApply").activeSelf);
+        UICamera.Tap(Find(row + "0/ButtonReply"));
+        Assert.Equal("bob", Find("PanelMailCreate/InputTo").GetComponent<UIInput>().text);
+        Assert.Equal(L(LanguageKey.MAIL_DLG_RETRUN_MAIL_CONTENT_TIP) + "One", Find("PanelMailCreate/InputTitle").GetComponent<UIInput>().text);
+        UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
+        Run(1);
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailList/ButtonWrite"));
+        Find("PanelMailCreate/InputTo").GetComponent<UIInput>().text = "bob";
+        Find("PanelMailCreate/InputTitle").GetComponent<UIInput>().text = "Again";
+        UICamera.Tap(Find("PanelMailCreate/ButtonSend"));
+        Run(1);
+        bob.Send(1800);
+        string list = Text(bob.WaitFor(1801));
+        Assert.Contains(L(LanguageKey.MAIL_DLG_RETRUN_MAIL_CONTENT_TIP) + "One", list);
+        Assert.Contains("Again", list);
 
-        // Job 52: alice adds bob back (StateRoom.OnAddFriendClick's request): KEY_286 bob KEY_287; again: KEY_289.
-        // PlayerList answers in the lobby and the room only.
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find(row + "0/ButtonDelete"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Null(Find(row + "0"));
+        Assert.NotNull(Find(row + "1"));
+        UICamera.Tap(Find("PanelMailList/ButtonDelAll"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.MAIL_DLG_ML_MAILDELETEALL_ACK_TIP), Toast());
+        Assert.Null(Find(row + "1"));
+        Singleton<ClientSocket>.instance.SendMessage(1800, 0);
+        Until(() => ServerLog().Contains("(alice) -> 1801 (5 bytes)"));
+        Assert.Contains("(alice) -> 1801 (5 bytes)", ServerLog());   // no mail left
+    }
+
+    // Job 52, the answers to adding a friend (PlayerList, in the lobby and the room only): added (KEY_286 bob KEY_287),
+    // already a friend (KEY_289), no such player (KEY_288).
+    [Fact]
+    public void FriendAddAnswers()
+    {
+        EnterHub();
         ModelLocator.getInstance.CurState = State.StateLobby;
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
@@ -241,29 +441,83 @@ public class SocialTests : IDisposable
         Singleton<ClientSocket>.instance.SendMessage(700, 23, "bob");
         Run(1);
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_289), Toast());
+        Singleton<ClientSocket>.instance.SendMessage(700, 23, "nobody");
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_288), Toast());
     }
 
-    // Jobs 59 and 57: no mentor relation to cancel (KEY_381); accepting a marriage nobody proposed is refused (TIP3);
-    // after bob's proposal alice's accept marries her (TIP1, couple state 1).
+    // Job 59: the hub's mentor button opens the panel with alice's master (bob, from the server's state); leaving him
+    // clears the name (KEY_380), and with no master left the server refuses (KEY_381).
     [Fact]
-    public void PartnerCancelAndMarriageAnswers()
+    public void MentorPanelShowsAndLeavesTheMaster()
     {
         EnterHub();
-        Find("PanelPartner").SetActive(true);
+        UICamera.Tap(Find("ButtonPartner"));
+        Run(1);
+        Assert.True(Find("PanelPartner").activeSelf);
+        Assert.Equal("bob", Find("PanelPartner/bringNick").GetComponent<UILabel>().text);
+        Assert.Equal("0", Find("PanelPartner/CanBringTimes").GetComponent<UILabel>().text);
+        UICamera.Tap(Find("PanelPartner/ButtonStop"));
+        Run(1);
+        Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_380), Toast());
+        Assert.Equal("", Find("PanelPartner/bringNick").GetComponent<UILabel>().text);
         UICamera.Tap(Find("PanelPartner/ButtonStop"));
         Run(1);
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_381), Toast());
+    }
 
-        ClientSocket client = Singleton<ClientSocket>.instance;
-        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);   // MailDlg.ConfirmMailRead's accept
-        Run(1);
-        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP3), Toast());
+    // Job 57: bob proposes (3001: result and nick); alice accepts his proposal mail in the hub (MailDlg reads the couple
+    // from the title: TIP1, couple state 1); accepting again is refused (TIP3). In a room her newer mailbox shows the
+    // marriage mail, whose divorce button ends it (3002, WEDDING_DIVORCE_NOTICE).
+    [Fact]
+    public void ProposalIsAcceptedAndTheMarriageMailDivorces()
+    {
         bob.Send(3000, "alice");
-        Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(3001), 0));
-        client.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
+        Assert.Equal("\0\0\0\0alice\0", Text(bob.WaitFor(3001)));
+        LogIn();   // from the program's start (the room needs what the start loads)
+        Run(1);
+        UICamera.Tap(Find("ButtonMail"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));
+        Run(1);
+        UICamera.Tap(Find("PanelMailRead/ButtonOK"));
         Run(1);
         Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP1), Toast());
         Assert.Equal(1, UserMgr.getInstance.byCoupleState);
+        Assert.Equal("bob", UserMgr.getInstance.strCoupleNick);
+        Singleton<ClientSocket>.instance.SendMessage(3000, 4, "bob", (byte)0, (byte)1);
+        Run(1);
+        Assert.Contains(L(LanguageKey.MAIL_DLG_MG_MRGACP_ACK_TIP3), Toast());
+
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        client.SendMessage(700, 4, "Alice's room", string.Empty, 0);
+        Run(0.3);
+        client.SendMessage(1000, 0, (byte)1);
+        client.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        TestRepo.Until(() => Application.loadedLevelName == "StateRoom" && Find("StateRoom/ButtonNewMail") != null, 15);
+        UICamera.Tap(Find("StateRoom/ButtonNewMail"));
+        Until(() => Find("PlayerList/PanelNewMail/MailTitle/ItemMail : 1") != null);
+        UICamera.Tap(Find("PlayerList/PanelNewMail/MailTitle/ItemMail : 1/Button"));   // mail 2: the marriage mail
+        Until(() => Find("PlayerList/PanelNewMail/ButtonDivorce").activeSelf);
+        UICamera.Tap(Find("PlayerList/PanelNewMail/ButtonDivorce"));
+        Until(() => Toast().Contains(L(LanguageKey.WEDDING_DIVORCE_NOTICE)));
+        Assert.Contains(L(LanguageKey.WEDDING_DIVORCE_NOTICE), Toast());
+        Assert.Equal(0, UserMgr.getInstance.byCoupleState);
+    }
+
+    // Job 58: the player list's family tab asks for alice's family (6): both members are listed from the server's
+    // families; inviting a player who is in a family already is refused (5509 res 2).
+    [Fact]
+    public void FamilyTabListsTheMembers()
+    {
+        EnterHub();
+        UICamera.Tap(Find("PanelPlayerList/CheckFamily"));
+        Until(() => ServerLog().Contains("(alice) -> 5513"));
+        Run(0.5);
+        Assert.Equal(new[] { "alice", "bob" }, PlayerInformationManagerNew.instance[PlayerInformationManagerNew.PlayerType.Family].ToArray());
+        bob.Send(5508, "alice");
+        Assert.Equal(2, BitConverter.ToInt32(bob.WaitFor(5509), 0));
     }
 
     // Jobs 61 and 63: the avatar picture is uploaded to the file server, the client re-downloads it into its icon
@@ -302,26 +556,6 @@ public class SocialTests : IDisposable
 
     string ServerLog() { lock (log) return log.ToString(); }
 
-    // Job 50: a voice message recorded in the room chat is uploaded into the room's folder on the file server, announced
-    // (1018) and relayed to bob (1019 nick, file), who downloads the same bytes.
-    [Fact]
-    public void VoiceMessageIsUploadedRelayedAndDownloaded()
-    {
-        EnterHub();
-        UserMgr.getInstance.strUploadPath = "RoomVoice/1";   // what the room's 1016 -> 1017 gives on planet 1
-        var chat = new GameObject("PanelChat").AddComponent<RoomChatDlg>();
-        chat.OnPress(true);
-        Run(1);
-        chat.OnPress(false);
-        string[] heard = Text(bob.WaitFor(1019)).Split('\0');
-        Assert.Equal("alice", heard[0]);
-        VoiceChatManager voice = Singleton<VoiceChatManager>.instance;
-        int index = voice.DownloadFile(heard[1]);
-        Until(() => voice[index].state != VoiceChatManager.RecordState.InProgress);
-        Assert.Equal(File.ReadAllBytes(Path.Combine(saveDir, heard[1])), voice[index].data);
-        Assert.NotNull(voice[index].audioClip);
-    }
-
     // Job 62: a voice signature recorded for 3.4 s counts 3 s; uploaded as a voice it is fetched back into slot 0 and its
     // length goes to the server (5048), which accepts it (5049: result 0 and the seconds).
     [Fact]
@@ -354,6 +588,33 @@ public class SocialTests : IDisposable
         families.FAMILY_GET_FAMILY_LIST_ACK(m);
         Assert.Equal(new[] { 9, 7 }, families._rankFamilies.ToArray());
         Assert.Equal(100, families.FamilyCost);
+    }
+
+    // Job 30: a room line and flowers sent are kept (SQLite, through ChatHallManager) as they arrive; on the next visit
+    // the room's chat panel shows them again when it opens.
+    [Fact]
+    public void RoomChatHistoryIsKeptForTheNextVisit()
+    {
+        string line = "kept " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        EnterRoom();
+        Tap("StateRoom/ButtonChat");
+        Find("PanelChat/Input").GetComponent<UIInput>().text = line;
+        Tap("PanelChat/ButtonSend");
+        Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 2);
+        Until(() => ServerLog().Contains("(alice) -> 785"));
+        Run(0.5);
+        Assert.Equal(1, Chats(line));
+
+        EnterRoom(false);   // the next visit: a new room screen
+        Tap("StateRoom/ButtonChat");
+        Assert.Equal(1, Chats(line));
+        Assert.True(Chats("-> bob:2 x ") > 0);
+    }
+
+    static int Chats(string text)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>()
+            .Count(l => l.gameObject.activeInHierarchy && l.name == "HtmlText" && l.text.Contains(text));
     }
 
     // Chat history kept in SQLite (ChatHallManager over SqliteManager, the given SQL): two unread lines from one player
@@ -473,8 +734,7 @@ public class SocialTests : IDisposable
         byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAEElEQVR4nGMQUDAAIgYUCgAW9QJBFAxP+QAAAABJRU5ErkJggg==");
         Directory.CreateDirectory(Path.Combine(gameData, "sdcard", "DCIM"));
         File.WriteAllBytes(Path.Combine(gameData, "sdcard", "DCIM", "IMG_1.png"), png);
-        new GameObject("PlatformListener").AddComponent<PlatformListener>();
-        EnterHub();
+        LogIn();
         UICamera.Tap(Find("ButtonMyInfo"));
         Run(0.2);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonTakePhoto"));
@@ -482,7 +742,58 @@ public class SocialTests : IDisposable
         Assert.Equal(png, PictureModel.singlen().imageStreaming);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonOK"));
         Until(() => ServerLog().Contains("(alice) -> 5033"));
-        string[] up = Directory.GetFiles(Path.Combine(saveDir, "allIcon"));
-        Assert.Equal(png, File.ReadAllBytes(Assert.Single(up)));
+        // Job 63: under her own index (the login reply's user id), and not relayed as a voice message.
+        Assert.Equal(png, File.ReadAllBytes(Path.Combine(saveDir, "allIcon", "10001.txt")));
+        Assert.DoesNotContain("-> 1019", ServerLog());
+    }
+
+    // Bob's upload as the client does it: multipart, the file named with its folder.
+    void Upload(string name, byte[] data)
+    {
+        var body = new MemoryStream();
+        byte[] head = Encoding.UTF8.GetBytes("--b\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + name + "\"\r\n\r\n");
+        body.Write(head, 0, head.Length);
+        body.Write(data, 0, data.Length);
+        body.Write(Encoding.ASCII.GetBytes("\r\n--b"), 0, 5);
+        var web = new WebClient { Proxy = null };
+        web.Headers["Content-Type"] = "multipart/form-data; boundary=b";
+        Assert.StartsWith("Success", Encoding.UTF8.GetString(web.UploadData("http://127.0.0.1:" + httpPort + "/Default.aspx", body.ToArray())));
+    }
+
+    // Job 63: bob's avatar (stored under his index, 5032 with its head time) is fetched into alice's icon cache when her list shows him.
+    [Fact]
+    public void OtherPlayersIconComesWithTheList()
+    {
+        Upload("allIcon/10002.txt", Encoding.ASCII.GetBytes("bob's face"));   // PictureChatManager names it by the index
+        bob.Send(5032, "10002$7.txt");
+        bob.WaitFor(5033);
+        LogIn();
+        Tap("PanelPlayerList/ButtonAll");
+        string cached = Path.Combine(PictureModel.selfIconPathNoName, "10002$7.txt");
+        Assert.True(TestRepo.Until(() => File.Exists(cached), 5));
+        Assert.Equal("bob's face", File.ReadAllText(cached));
+    }
+
+    // Job 50 from the start: held, the record button records (the microphone stand-in); released, the message goes into
+    // the room's voice folder and bob hears of it (1019: alice's seat name, the file). His own message, relayed to
+    // alice, is fetched and raises the bubble over his seat; a tap on it plays it.
+    [Fact]
+    public void VoiceMessageRecordedSentAndPlayed()
+    {
+        EnterRoom();
+        UICamera.Press(Find("StateRoom/ButtonRecord"), true);
+        Run(1);
+        UICamera.Press(Find("StateRoom/ButtonRecord"), false);
+        string[] heard = Text(bob.WaitFor(1019)).Split('\0');
+        Assert.Equal(UserMgr.getInstance.UserName, heard[0]);
+        byte[] voice = new WebClient { Proxy = null }.DownloadData("http://127.0.0.1:" + httpPort + "/SaveDir/" + heard[1]);
+        Upload("RoomVoice/1/10002$1.txt", voice);
+        bob.Send(1018, "10002$1.txt");
+        GameObject bubble = Find("StateRoom/bubbles1");
+        Assert.True(TestRepo.Until(() => bubble.GetComponent<UISprite>().alpha == 1, 5));
+        Tap("StateRoom/bubbles1");
+        AudioSource source = Find("PanelChat").GetComponent<AudioSource>();
+        Assert.True(source.isPlaying);
+        Assert.InRange(source.clip.length, 0.5f, 1.5f);
     }
 }

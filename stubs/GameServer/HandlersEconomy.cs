@@ -399,17 +399,20 @@ namespace GameServer
         }
 
         // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 neither a ticket nor the gold);
-        //   0 -> u8 first draw, i32 0, u8 prize type, i32 item or amount, i32 times, i32 days. A ticket is used first.
+        //   0 -> u8 1 when a ticket paid (the client counts its tickets down), i32 0, u8 prize type, i32 item or amount,
+        //   i32 times, i32 days. A ticket is used first.
         [Handles(2204)]
         static void LotteryDraw(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
             if (a.LotteryTickets == 0 && a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
-            if (a.LotteryTickets > 0) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
+            bool ticket = a.LotteryTickets > 0;
+            if (ticket) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
             Prize p = a.LotteryCards[State.Rng.Next(a.LotteryCards.Count)];
             Award(a, p);
-            s.Send(new Writer(2205).I32(0).U8(0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
+            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : " for " + LotteryDrawGold + " gold"));
+            s.Send(new Writer(2205).I32(0).U8(ticket ? 1 : 0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
         }
 
         static void Award(Account a, Prize p)
@@ -704,6 +707,32 @@ namespace GameServer
         [Handles(4812)]
         static void UcFirstPay(Session s, Reader r) { int t = r.U8(); s.Send(new Writer(4813).U8(t).U8(1)); }
 
+        // 4830 (GET_COIN_EXCHANGE_VALUE, sent as the VIP panel opens): - -> 4831: i32 gold one diamond is worth (the
+        //   rate of the wish's and NiuDan's prices). No screen of the client reads it.
+        const int GoldPerDiamond = WishGold / WishDiamonds;
+
+        [Handles(4830)]
+        static void CoinExchange(Session s, Reader r) { if (Me(s) != null) s.Send(new Writer(4831).I32(GoldPerDiamond)); }
+
+        // Notes from the client, each answered p+1: i32 0, noted; nothing is paid by them. 4806 (VIP_BUY, i32 money): a
+        //   VIP bought through the channel's recharge; 4828: the sweep's confirm window closed (no payload) or a channel
+        //   recharge started (VIP_RECHARGE, i32 money).
+        [Handles(4806)]
+        static void VipBuyNote(Session s, Reader r) { Note(s, 4807, " VIP purchase of " + r.I32() + " started"); }
+
+        [Handles(4828)]
+        static void ClientNote(Session s, Reader r)
+        {
+            Note(s, 4829, r.More ? " recharge of " + r.I32() + " started" : " closed the sweep window");
+        }
+
+        static void Note(Session s, int reply, string what)
+        {
+            if (Me(s) == null) return;
+            Program.Log(s.Name + what);
+            s.Send(new Writer(reply).I32(0));
+        }
+
         // Recharge-VIP levels from VIPNew.tsv: Lv, cost (total recharged needed), ..., gift (item) in the last column.
         static List<string[]> VipLevels()
         {
@@ -749,7 +778,7 @@ namespace GameServer
         }
         // ---- recharge tracking, bills ----
 
-        // 837 XG_PAY_FINISH_REQ: u8 channel, str serial, u64 timestamp (a channel's recharge reported finished)
+        // 837 XG_PAY_FINISH_REQ: u8 channel, str serial, u64 timestamp (a channel's recharge order placed)
         // 838 XG_PAY_FINISH_ACK: i32 0, the order is noted; the client then polls 5064, which this stand-in always
         //   answers "not paid", since it confirms no payment.
         [Handles(837)]
