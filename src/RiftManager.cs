@@ -125,12 +125,13 @@ public class RiftManager : Singleton<RiftManager>
         return result;
     }
 
-    /// <summary>TUITU_RESET_ACK: i32 result (the scene asks for a refresh by itself).</summary>
+    /// <summary>TUITU_RESET_ACK: i32 result; a reset done asks for the map anew (refresh, then the missions' NPCs).</summary>
     public int OnTuiTuResetAck(Message message)
     {
         message.Clear();
         int result = 0;
         message.Pop(ref result);
+        if (result == 0) OnTuiTuRefreshReq();
         return result;
     }
 

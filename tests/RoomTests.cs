@@ -15,6 +15,7 @@ public class RoomTests : IDisposable
 {
     readonly Process server;
     readonly int tcpPort;
+    readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
 
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
@@ -22,7 +23,8 @@ public class RoomTests : IDisposable
     public RoomTests()
     {
         int httpPort;
-        server = TestRepo.StartServer(TestRepo.NewInstall("room"), "--account alice:secret1", null, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(TestRepo.NewInstall("room"), "--account alice:secret1 --account bob:secret2 --channels 1"
+            + " --new-song-stars 101:24,102:24,103:24,104:24,105:24,106:24,107:24", log, out tcpPort, out httpPort);
         TestRepo.FreshClient();
         ModelLocator.getInstance.MyCreateRoom = false;
         UserMgr.getInstance.byMusicLev = 0;
@@ -42,6 +44,76 @@ public class RoomTests : IDisposable
     static void Run(double seconds) { Until(() => false, seconds); }
 
     static ClientSocket Client { get { return Singleton<ClientSocket>.instance; } }
+
+    // A second player on the server: a bare connection in the client's frame format (its own counter byte), logged in
+    // as bob; it sends requests and keeps what the server answers (protocol, payload).
+    sealed class Peer : IDisposable
+    {
+        readonly TcpClient tcp;
+        readonly NetworkStream stream;
+        byte counter;
+        public readonly System.Collections.Concurrent.ConcurrentQueue<Tuple<int, byte[]>> Got = new System.Collections.Concurrent.ConcurrentQueue<Tuple<int, byte[]>>();
+
+        public Peer(int port)
+        {
+            tcp = new TcpClient("127.0.0.1", port);
+            stream = tcp.GetStream();
+            new Thread(() =>
+            {
+                try
+                {
+                    var head = new byte[8];
+                    while (Read(head, 8))
+                    {
+                        var body = new byte[BitConverter.ToInt32(head, 0) - 8];
+                        if (!Read(body, body.Length)) break;
+                        Got.Enqueue(Tuple.Create(BitConverter.ToInt32(head, 4), body));
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            Send(new GameServer.Writer(602).Str("bob").Str("secret2").I32(0).I32(0).Str("").Str("bob").Str("dev-bob"));
+        }
+
+        bool Read(byte[] b, int n)
+        {
+            for (int got = 0; got < n; )
+            {
+                int r = stream.Read(b, got, n - got);
+                if (r <= 0) return false;
+                got += r;
+            }
+            return true;
+        }
+
+        public void Send(GameServer.Writer w)
+        {
+            byte[] f = w.Frame(), frame = new byte[f.Length + 1];
+            Array.Copy(f, frame, f.Length);
+            Array.Copy(BitConverter.GetBytes(frame.Length), frame, 4);
+            frame[f.Length] = counter++;
+            stream.Write(frame, 0, frame.Length);
+        }
+
+        /// <summary>The last answer of that protocol got so far (null: none yet).</summary>
+        public byte[] Answer(int protocol) { return Got.Where(g => g.Item1 == protocol).Select(g => g.Item2).LastOrDefault(); }
+
+        public void Dispose() { tcp.Close(); }
+    }
+
+    // bob comes into alice's room 1 (seat 1); her room screen shows him.
+    Peer BobJoins(StateRoom room)
+    {
+        var bob = new Peer(tcpPort);
+        Run(0.5);
+        bob.Send(new GameServer.Writer(1000).U8(1));
+        Assert.True(Until(() => room.name[1].text.EndsWith(Bob), 10));
+        return bob;
+    }
+
+    static string Bob { get { return "1_10002"; } }
+
+    static GameObject Avatar(int seat, string nick) { return GameObject.Find("gq - root/Player" + (seat + 1) + "/" + nick); }
 
     // From the program's start: update, log in as alice, reach the hub; then what the lobby does (StateLobby): create a
     // room (704), enter it (1000), hold the replies and go to the room screen through Preload, which handles 1001.
@@ -93,6 +165,194 @@ public class RoomTests : IDisposable
         room.gameObject.SendMessage(handler, new GameObject(buttonName), SendMessageOptions.DontRequireReceiver);
     }
 
+    const string Room = "UI Root (2D)/Camera/Anchor - Center/StateRoom/";
+
+    // Jobs 36 and 44: the song panel's strips are dragged to scene 3 and to the club mode; OK sends both, and the
+    // server's answers set the room's scene (no longer random) and the club level (2), which leads Start to StateClubGame.
+    [Fact]
+    public void ScenePickerAndClubModeChooseTheRound()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "SongBar/ButtonSong"));
+        Assert.True(Until(() => room.HaveGet[0].isEnabled, 5));
+        UICamera.Drag(GameObject.Find(Room + "PanelSongBase/DragSceneSelect/SceneSelect0"), new Vector2(2000, 0));
+        Run(0.5);
+        UICamera.Drag(GameObject.Find(Room + "PanelSongBase/DragSceneSelect/SceneSelect0"), new Vector2(-512, 0));
+        UICamera.Drag(GameObject.Find(Room + "PanelSongBase/DragModelSelect/0ModeFree"), new Vector2(-256, 0));
+        Run(0.5);
+        Assert.Equal("SceneSelect2", room.DragSceneSelect.centeredObject.name);
+        Assert.True(room.ModelLeft.activeSelf && room.ModelRight.activeSelf);
+        UICamera.Tap(GameObject.Find(Room + "PanelSongBase/TabAll"));
+        UICamera.Tap(GameObject.Find(Room + "PanelSongBase/SongList/Grid/ItemSong : 1/Button"));
+        UICamera.Tap(GameObject.Find(Room + "PanelSongBase/ButtonOK"));
+        Assert.True(Until(() => UserMgr.getInstance.byMusicLev == 2, 5));
+        Assert.True(Until(() => ModelLocator.getInstance.SceneIndex == 2 && ModelLocator.getInstance.byIsMapRand == 0, 5));
+        Assert.True(room.SceneBtn[2].activeSelf);
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => ModelLocator.getInstance.LoadName == "StateClubGame", 10));
+    }
+
+    // Job 37: alice has 21 song stars: the 20-star prize is taken (toast, the button off with "taken"); asked again,
+    // the server refuses it as taken.
+    [Fact]
+    public void SongStarPrizeIsTakenOnceThenRefused()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "SongBar/ButtonSong"));
+        Assert.True(Until(() => room.StarNum.text == "21", 5));
+        UICamera.Tap(GameObject.Find(Room + "PanelSongBase/BtnGet0"));
+        Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_250)), 5));
+        Assert.False(room.HaveGet[0].isEnabled);
+        Assert.False(room.HaveGet[1].isEnabled);
+        Client.SendMessage(1200, 19, 0);
+        Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_253)), 5));
+    }
+
+    // Job 39: the host closes and opens seat 3 from the seats list (the seat's markers follow); bob comes in, alice
+    // double-taps his avatar: he is sent out (1014) and his seat is cleared on her screen; he may not come back (1001: 4).
+    [Fact]
+    public void HostClosesAndOpensASeatAndBansAPlayer()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "ButtonSlots"));
+        Run(0.3);
+        UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat3/Open"));
+        Assert.True(Until(() => room.CloseSlotGo[3].activeSelf && !room.OpenSlotGo[3].activeSelf, 5));
+        UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat3/Close"));
+        Assert.True(Until(() => room.OpenSlotGo[3].activeSelf && !room.CloseSlotGo[3].activeSelf, 5));
+        using (Peer bob = BobJoins(room))
+        {
+            Assert.True(Until(() => Avatar(1, Bob) != null, 5));
+            UICamera.Tap(Avatar(1, Bob));
+            UICamera.Tap(Avatar(1, Bob));
+            Assert.True(Until(() => bob.Answer(1014) != null && room.name[1].text == "", 5));
+            Assert.Null(Avatar(1, Bob));
+            Assert.False(room.Interactive[1].activeSelf);
+            bob.Send(new GameServer.Writer(1000).U8(1));
+            Assert.True(Until(() => bob.Got.Count(g => g.Item1 == 1001) == 2, 5));
+            Assert.Equal(4, BitConverter.ToInt32(bob.Answer(1001), 0));
+        }
+    }
+
+    // Job 40: bob's avatar tapped: his seat's popup (710 answered); its profile opens a profile panel filled with his
+    // name; its flower asks for the backpack and opens the flower bag.
+    [Fact]
+    public void AvatarPopupOpensTheProfileAndTheFlowerBag()
+    {
+        StateRoom room = EnterRoom();
+        using (BobJoins(room))
+        {
+            Assert.True(Until(() => Avatar(1, Bob) != null, 5));
+            UICamera.Tap(Avatar(1, Bob));
+            GameObject popup = room.Interactive[1];
+            Assert.True(Until(() => popup.activeSelf, 5));
+            UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonInterView"));
+            Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType(typeof(PlayerInfo)).Cast<PlayerInfo>()
+                .Any(p => p.LabelNick.text == "bob"), 5));
+            UICamera.Tap(Avatar(1, Bob));
+            Assert.True(Until(() => popup.activeSelf, 5));
+            UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonFlower"));
+            Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PlayerList/PanelSeed") != null, 5));
+            Assert.Equal(Bob, UserMgr.getInstance.PlayerInfoName);
+        }
+    }
+
+    // Jobs 35 and 41: bob leaves (1003): alice's screen clears his seat (name, avatar) and shows it free again.
+    [Fact]
+    public void ALeaverIsClearedFromTheOthersScreens()
+    {
+        StateRoom room = EnterRoom();
+        Peer bob = BobJoins(room);
+        Assert.True(Until(() => Avatar(1, Bob) != null, 5));
+        bob.Send(new GameServer.Writer(1003));
+        Assert.True(Until(() => room.name[1].text == "" && Avatar(1, Bob) == null, 5));
+        Assert.True(room.OpenSlotGo[1].activeSelf);
+        bob.Dispose();
+        lock (log)
+        {
+            Assert.Contains("(alice) -> 701", log.ToString());
+            Assert.Contains("(alice) -> 4505", log.ToString());
+        }
+    }
+
+    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him): the results show both rows
+    // (names, counts, combo, grade, avatars); alice follows bob from his row (723): the 724 answer's toast.
+    [Fact]
+    public void BeatRoundResultsShowBothDancersAndTheFollowIsConfirmed()
+    {
+        StateRoom room = EnterRoom();
+        using (Peer bob = BobJoins(room))
+        {
+            bob.Send(new GameServer.Writer(1204));
+            Assert.True(Until(() => room.Ready[1].spriteName == "Readyhead", 5));
+            Press(room, "StartGameClick");
+            Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+            bob.Send(new GameServer.Writer(1213));
+            DanceControl hub = EventControl<DanceControl, int>.instance;
+            Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
+            for (int i = 0; i < 3; i++) Client.SendMessage(1200, 8, (byte)0, (ushort)(i + 1), (byte)1, (byte)0);
+            bob.Send(new GameServer.Writer(1208).U8(4).U16(0).U8(1).U8(0));
+            Run(0.5);
+            Client.SendMessage(1200, 10);
+            bob.Send(new GameServer.Writer(1210));
+            StateStatis statis = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis").GetComponent<StateStatis>();
+            Assert.True(Until(() => statis.nickName[1].text == Bob, 15));
+            Assert.Equal(UserMgr.getInstance.UserName, statis.nickName[0].text);
+            Assert.Equal("3", statis.Combo[0].text);
+            Assert.Equal("0", statis.Combo[1].text);
+            Assert.NotEqual(statis.Grade[0].spriteName, statis.Grade[1].spriteName);
+            Assert.NotNull(statis.head[1].GetComponent<UIExTexture>().textureName);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/GuanZhu1"));
+            Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_286) + Bob + Lang(LanguageKey.LANGUUAGE_KEY_287)), 5));
+        }
+    }
+
+    // Job 34: the round's 3D scene is built (Scene3D, after the room's scene); "hide scene" destroys it and marks the
+    // round (scene_flag 1), "stop camera" stops the camera's moves; both choices are kept for the next round.
+    [Fact]
+    public void SceneSwitchHidesTheDanceSceneAndCameraSwitchStopsTheCamera()
+    {
+        StateRoom room = EnterRoom();
+        UserMgr.getInstance._hideScene = 0;
+        UserMgr.getInstance._stopCamera = 0;
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+        Transform stage = GameObject.Find("Stage/Scene").transform;
+        Assert.True(Until(() => stage.childCount == 1, 5));
+        Assert.StartsWith("Scene00", stage.GetChild(0).name);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceUI/SceneSwitch"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceUI/CameraSwitch"));
+        Run(0.2);
+        Assert.Equal(0, stage.childCount);
+        DanceControl hub = EventControl<DanceControl, int>.instance;
+        Assert.Equal(1, hub.GetDanceData("scene_flag").ToInt());
+        Preload.PreloadScene(State.StateRoom);
+        Assert.True(Until(() => Application.loadedLevelName != "StateGame", 10));
+        Assert.Equal(1, UserMgr.getInstance._hideScene);
+        Assert.Equal(1, UserMgr.getInstance._stopCamera);
+    }
+
+    // Job 46: three won missions (12004 over the passing score) lead to the chest node, which opens; with both resets
+    // used, the map's Reset is refused with its toast.
+    [Fact]
+    public void RiftChestOpensAfterThreeWinsAndAResetIsRefusedWhenNoneIsLeft()
+    {
+        LogIn();
+        Client.SendMessage(12000, 6, (byte)1);
+        Client.SendMessage(12000, 6, (byte)1);
+        for (int i = 0; i < 3; i++) Client.SendMessage(12000, 4, 99999);
+        Run(0.5);
+        Preload.PreloadScene(State.StateRift);
+        Assert.True(Until(() => Application.loadedLevelName == "StateRift" && Singleton<RiftManager>.instance.missionIndex == 3, 15));
+        Run(0.5);
+        StateRift rift = GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift").GetComponent<StateRift>();
+        Assert.Equal(0, rift.resetTimes);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ChapterRoot/Node3"));
+        Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Chest") != null, 5));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ButtonReset"));
+        Assert.True(Until(() => Shows(Lang(LanguageKey.RIFT_ERR_01)), 2));
+    }
+
     // Job 35: the into reply fills the room name and number and seats alice in slot 0 as the master.
     [Fact]
     public void EnteringARoomShowsItsNameAndSeat()
@@ -130,7 +390,7 @@ public class RoomTests : IDisposable
     public void SongStarPrizeWithTooFewStarsIsRefused()
     {
         StateRoom room = EnterRoom();
-        Press(room, "GetSongReward", "BtnGet1");
+        Press(room, "GetSongReward", "BtnGet1");   // 40 stars: alice has 21
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_252)), 5));
     }
 
@@ -240,7 +500,8 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ButtonReset"));
         Assert.Equal(string.Format(Lang(LanguageKey.RIFT_DES_01), 30), NoticeDlg.instance.text.text);
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelNotice/ButtonOK"));
-        Run(0.5);
+        Assert.True(Until(() => rift.GetComponent<StateRift>().resetTimes == 1, 5));   // the map is asked for anew
+        Run(1.5);
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ChapterRoot/Node0"));
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Mission/ButtonPK"));
         Assert.True(Until(() => ModelLocator.getInstance.CurState == State.StateRiftGame, 5));
@@ -272,6 +533,12 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => accepted != null, 5));
         Assert.True(accepted.Value);
         Assert.Equal(0, hub.GetDanceData("club_group")[0][1].ToInt());
+
+        // The round's end (1210): the club's results (1327) open the results panel with my row.
+        Client.SendMessage(1200, 10);
+        Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel") != null, 5));
+        Assert.Equal(me, Singleton<DanceStatisManager>.instance[1].nickname);
+        Assert.Equal(450, Singleton<DanceStatisManager>.instance[1].score);
     }
 
     // Job 46: a lost mission (12004 below the passing score) leaves it to be fought again with a resurrection; after

@@ -30,6 +30,7 @@ namespace GameServer
         }
         public static byte SongLevel(int count) { return (byte)(count <= 0 ? 0 : count < 7 ? 1 : count < 24 ? 2 : 3); }
         public readonly List<int> StarPrizes = new List<int>();                          // song-star prizes taken
+        public string SharedOn = "";                                                     // the day of the last rewarded share
         public int TotalStars { get { return SongStarCounts.Values.Sum(v => SongLevel(v)); } }
     }
 
@@ -304,6 +305,20 @@ namespace GameServer
                     }
                 return songs;
             }
+        }
+
+        // 1316 GX_WECHAT_SHARE_REQ: -  (ShareSDKManger, once the share SDK reports the screenshot shared)
+        // 1317 GX_WECHAT_SHARE_ACK: i32 ret (0 rewarded, 1 already rewarded today), i32 gold given. One reward a day.
+        const int ShareGold = 20;
+        [Handles(1316)]
+        static void Share(Session s, Reader r)
+        {
+            Account a = s.Account;
+            if (a == null) return;
+            string today = State.Today().ToString("yyyy-MM-dd");
+            bool again = a.SharedOn == today;
+            if (!again) { a.SharedOn = today; a.Gold += ShareGold; }
+            s.Send(new Writer(1317).I32(again ? 1 : 0).I32(again ? 0 : ShareGold));
         }
 
         // 1219 GX_SONG_STAR_PRIZE_REQ: i32 id (0..2, the digit ending the button's name, needing 20 / 40 / 60 stars)

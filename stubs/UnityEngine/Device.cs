@@ -92,7 +92,8 @@ namespace UnityEngine
     /// GAME_PLATFORM=&lt;platformName&gt;:&lt;userId&gt; (e.g. UC:20001) makes it present; unset, there is none and
     /// every call answers the default. Its login window (login, autoShowLoginView) signs that user in at once and
     /// reports OnLoginSuccess to the PlatformListener object; switching the account and logging off report
-    /// OnLogoffSuccess, logging out OnLogoutSuccess. Its app id is the platform's name. Recharge is billing: its window
+    /// OnLogoffSuccess, logging out OnLogoutSuccess; its Facebook share is never authorised (it logs the refusal). Its
+    /// app id is the platform's name. Recharge is billing: its window
     /// takes the order and reports it placed (OnRechargeSuccess with the order's channel and serial); it never pays, so
     /// the game's server never confirms it.
     /// </summary>
@@ -114,6 +115,7 @@ namespace UnityEngine
                 case "switchAccount": Report("OnLogoffSuccess", "{\"isSwitchAccount\":true}"); break;
                 case "logoff": Report("OnLogoffSuccess", "{\"isLogout\":true}"); break;
                 case "logout": Report("OnLogoutSuccess", "{}"); break;
+                case "faceBookShare": Debug.Log("channel SDK: Facebook share of " + f[0] + ": not authorised"); break;
                 case "recharge": Report("OnRechargeSuccess", "{\"channel\":1,\"orderId\":\"" + f[0] + "-" + DateTime.UtcNow.Ticks + "\"}"); break;
                 default: return false;
             }
