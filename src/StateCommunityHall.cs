@@ -34,6 +34,7 @@ public class StateCommunityHall : EventBehaviour
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
         Singleton<ClientSocket>.instance.SendMessage(700, 113);     // the balance: 814 sets GCash and MCash (NiuDanLogic)
+        SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
     /// <summary>

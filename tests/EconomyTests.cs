@@ -196,7 +196,7 @@ public class EconomyTests : IDisposable
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
-    // screen loads through Preload with the hub as the screen before.
+    // screen loads through Preload with the hub as the screen before, showing the VIP tab's products.
     [Fact]
     public void VipShopIsEnteredFromTheHub()
     {
@@ -206,6 +206,8 @@ public class EconomyTests : IDisposable
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 10));
         lock (log) Assert.Contains("<- 5072 (4 bytes)", log.ToString());
+        Run(0.5);
+        Assert.Equal(new List<int> { 900001 }, GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateShop").GetComponent<StateShop>().productContents.intContents);
     }
 
     // Jobs 64 and 65: the normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
@@ -215,6 +217,8 @@ public class EconomyTests : IDisposable
     [Fact]
     public void ShopCartIsChargedOnceAndRefusedWithoutMoney()
     {
+        Singleton<ShoppingCartManager>.instance.RemoveAll();     // the process's cart and tables: the rule tests change them
+        Singleton<ShopInformationManager>.instance.Clear();
         EnterHub();
         Open("PanelEnterShop").SendMessage("OnGotoNormalShop");
         const string S = "UI Root (2D)/Camera/Anchor - Center/StateShop/";
@@ -280,11 +284,10 @@ public class EconomyTests : IDisposable
         if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
     }
 
-    // Jobs 66 and 67: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons
-    // in it become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it
-    // (1904); it is star-forced with star stones (1910): one star more.
+    // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
+    // become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it (1904).
     [Fact]
-    public void BackpackItemIsEquippedAndStarForced()
+    public void BackpackItemIsEquipped()
     {
         EnterHub();
         UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
@@ -296,12 +299,6 @@ public class EconomyTests : IDisposable
         UICamera.Tap(coat);
         Run(0.5);
         lock (log) Assert.Contains("(carol) 110001 equipped", log.ToString());
-        GameObject force = Open("PanelStarForce");
-        force.GetComponent<PanelStarForce>().setItemCode = 110001;
-        int stars = UserMgr.getInstance.StarFashion;
-        force.SendMessage("StarForceMat");
-        Run(1);
-        Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
     }
 
     // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
@@ -361,6 +358,27 @@ public class EconomyTests : IDisposable
         lock (log) Assert.DoesNotContain("<- 812", log.ToString());
     }
 
+    // Job 75 on the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
+    // its UC-VIP part; no UC VIP is confirmed here, so the claim button stays behind its popup, and a claim (4810) is
+    // refused from the server's state (REWARD_UC_TIP1).
+    [Fact]
+    public void UcVipRewardNeedsAUcVip()
+    {
+        try
+        {
+            EnterHub("", "UC:20001");
+            GameObject p = Open("PanelExchange");
+            ExchangeDialog dialog = p.GetComponent<ExchangeDialog>();
+            Assert.True(dialog.UCVIP.activeSelf);
+            Assert.True(dialog.UCVIPPopUp.gameObject.activeSelf);
+            Assert.False(dialog.UCVIPButton.gameObject.activeSelf);
+            p.SendMessage("lingquUC");
+            Run(1);
+            Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_UC_TIP1], Toast());
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+    }
+
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,
     // and the VIP reward claim is refused with REWARD_TIP2.
     [Fact]
@@ -380,16 +398,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void FirstPayPackOnTheRoomScreenNeedsAPayment()
     {
-        EnterHub();
-        Singleton<ClientSocket>.instance.SendMessage(700, 4, "Carol's room", string.Empty, 0);
-        Run(0.3);
-        Singleton<ClientSocket>.instance.SendMessage(1000, 0, (byte)1);
-        Singleton<ClientSocket>.instance.still = true;
-        Preload.PreloadScene(State.StateRoom);
-        const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
-        Assert.True(Until(() => Application.loadedLevelName == "StateRoom" && GameObject.Find(R) != null, 15));
-        Run(1);
-        StateRoom room = GameObject.Find(R).GetComponent<StateRoom>();
+        StateRoom room = EnterRoom();
         UICamera.Tap(GameObject.Find(R + "/ButtonFirstPay"));
         Run(1);
         Assert.True(room.PanelFirst.activeSelf);
@@ -423,6 +432,41 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("<- 843", log.ToString());
         lock (log) Assert.Contains("<- 819", log.ToString());
         pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
+    }
+
+    const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
+
+    // From the hub into a room of carol's own (create 704, the room list 1000 as the lobby asks it).
+    StateRoom EnterRoom(string serverArgs = "")
+    {
+        EnterHub(serverArgs);
+        Singleton<ClientSocket>.instance.SendMessage(700, 4, "Carol's room", string.Empty, 0);
+        Run(0.3);
+        Singleton<ClientSocket>.instance.SendMessage(1000, 0, (byte)1);
+        Singleton<ClientSocket>.instance.still = true;
+        Preload.PreloadScene(State.StateRoom);
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom" && GameObject.Find(R) != null, 15));
+        Run(1);
+        return GameObject.Find(R).GetComponent<StateRoom>();
+    }
+
+    // Job 67: the room's star-force button opens the bag in strengthen mode (items 1900, materials 1902); the coat's tap
+    // hands it to the star-force panel (6 Star Essence of the 2 needed); its gold button forces it (1910): one star more.
+    [Fact]
+    public void ItemIsStarForcedFromTheRoomsCabinet()
+    {
+        EnterRoom("--new-items 110001:1,900114:6,900112:3");
+        UICamera.Tap(GameObject.Find(R + "/ButtonForce"));
+        Run(1);
+        CabinetDlg cabinet = GameObject.Find(R + "/Bag/PanelCabinet").GetComponent<CabinetDlg>();
+        UICamera.Tap(GameObject.Find(R + "/Bag/PanelCabinet/Items/ItemBackpack : " + cabinet.backpackContents.intContents.IndexOf(110001)));
+        Run(0.3);
+        Assert.Equal("[00FF00]6/2", cabinet.starForce.LabelMatNum.text);          // the coat is conjoined: 2 + 1
+        int stars = UserMgr.getInstance.StarFashion;
+        UICamera.Tap(GameObject.Find(R + "/Bag/PanelStarForce/ButtonGB"));
+        Run(1);
+        Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
+        lock (log) Assert.Contains("-> 1911", log.ToString());
     }
 
     // Job 79 (GAME_PLATFORM=Mi:20001): a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order

@@ -43,7 +43,7 @@ namespace GameServer
             new[] { "config-start", "1", "first config zip version (config JSON \"version\" line 1)" },
             new[] { "config-version", "1", "current config zip version N (GameConfigZipN.zip)" },
             new[] { "asset-version", "301", "asset version in the version list (client base version is 300)" },
-            new[] { "bundles", "Language.tsv:Language,Charm.txt:Charm,Star.tsv:Star.bytes,Sensitivefilter.txt:Sensitivefilter,Tips.txt:Tips,Task.txt:Task",
+            new[] { "bundles", "Language.tsv:Language,Charm.txt:Charm,Star.tsv:Star.bytes,Sensitivefilter.txt:Sensitivefilter,Tips.txt:Tips,Task.txt:Task,Random_name.txt:Random_name",
                 "data files packed as asset bundles Data/<name>.unity3d (the rest go into the config zip)" },
             new[] { "ios-ver", "0", "config JSON ios_ver" },
             new[] { "alive-seconds", "30", "interval of the 150 keep-alive push; a session silent 3 intervals is closed" },
@@ -163,6 +163,11 @@ namespace GameServer
             catch (DirectoryNotFoundException e) { Console.Error.WriteLine(e.Message); return 2; }
             State = new State(Settings);
             Directory.CreateDirectory(Settings.SaveDir);
+            // The default avatar the client fetches for a player with none of his own (PictureModel's define.txt): blank.
+            string defaultIcon = Path.Combine(Settings.SaveDir, "allIcon", "define.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(defaultIcon));
+            if (!File.Exists(defaultIcon))
+                File.WriteAllBytes(defaultIcon, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
             if (Settings["patchlist"].Length > 0) WritePatchlist(Settings["patchlist"]);
 
             var http = new HttpServer(Settings);
