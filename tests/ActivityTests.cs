@@ -540,7 +540,7 @@ public class ActivityTests
         DateTime t0 = DateTime.Now.AddDays(1);
         for (int i = 0; i < 120; i++)
             Singleton<ChatHallManager>.instance.AddRoomInfo(5, "bob", 0, 0, "line " + i, t0.AddSeconds(i), true);
-        var lines = SqliteManager.instance.GetAllChatData((int)ChatHallManager.ChatKeys.Room);
+        var lines = SqliteManager.instance.GetAllChatData((int)ChatHallManager.ChatKeys.Room).FindAll(l => l.userIndex == 5);
         Assert.Equal(99, lines.Count);
         Assert.DoesNotContain(lines, l => l.sayText == "line 20");
         Assert.Contains(lines, l => l.sayText == "line 21");

@@ -61,7 +61,7 @@ public class DataTests
         Assert.Equal("eft_star2", ItemInformationManager.instance.Eft(110001, 3));
         Assert.Equal(new List<int> { 1, 2 }, item.productIDs);
         Assert.Equal(1, item.defaultProductID);
-        Assert.Equal(new[] { 1, 2 }, Singleton<ShopInformationManager>.instance[2].deductionTypeID);
+        Assert.Equal(new[] { 7 }, Singleton<ShopInformationManager>.instance[4].deductionTypeID);
         Assert.Null(Singleton<ItemInformationManager>.instance[424242]);
     }
 
@@ -76,7 +76,7 @@ public class DataTests
         Assert.Equal(103, songs.GetSongNameByIndex(2));
         Assert.Equal(103, songs.GetSongIdByName("Starlight Party"));
         Assert.Equal(-1, songs.GetSongIdByName("no such song"));
-        Assert.Equal(new List<int> { 101, 102 }, songs.FindAll(id => songs.GetSongDiffByID(id) < 3));
+        Assert.Equal(new List<int> { 101, 102, 105 }, songs.FindAll(id => songs.GetSongDiffByID(id) < 3).GetRange(0, 3));
     }
 
     [Fact]

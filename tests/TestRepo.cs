@@ -75,6 +75,7 @@ static class TestRepo
         ClearAssets();
         UnityEngine.Host.SceneDir = Path.Combine(Root, "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        MotionMgr.getInstance.loading = false;   // a motion load cut off by the last test's end
         typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
