@@ -490,7 +490,7 @@ public class ActivityTests
             GameObject dancer = control.GetComponent<PlayerControl>().player;
             Assert.NotNull(dancer.GetComponent<Character>());
             Assert.Same(dancer, GameObject.Find("gq - root/Player1").GetComponent<UIAvatarShow>().avatar);
-            Assert.NotNull(dancer.GetComponent<Animation>().GetClip("woman_daiji_00"));
+            Assert.True(TestRepo.Until(() => dancer.GetComponent<Animation>().GetClip("woman_daiji_00") != null, 10));
         }
     }
 

@@ -69,13 +69,14 @@ static class TestRepo
         Singleton<ClientSocket>.instance.Close();
         Singleton<ClientSocket>.instance.still = false;
         Singleton<AssetManager<UnityEngine.TextAsset>>.instance.UnloadAll();
+        Singleton<AssetManager<UnityEngine.AnimationClip>>.instance.UnloadAll();   // a motion load cut off by the last test's end
         UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
         UserMgr.getInstance.isbolt = true;
         UnityEngine.Host.Reset();
         ClearAssets();
         UnityEngine.Host.SceneDir = Path.Combine(Root, "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
-        MotionMgr.getInstance.loading = false;   // a motion load cut off by the last test's end
+        MotionMgr.getInstance.loading = false;
         typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
