@@ -39,7 +39,12 @@ public class DanceNetwork : EventBehaviour
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.CheckStartTime, new EventHandler(CheckStartTime));
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.JudgeResult, new EventHandler(JudgeResult));
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.EndDance, new EventHandler(EndDance));
+        EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.BuildNotesDone, new EventHandler(BuildNotesDone));
     }
+
+    // The note set on screen, which every dancer dances: the others' states dance its step.
+    string pasName = string.Empty;
+    void BuildNotesDone(object[] args) { pasName = JsonMapper.ToObject((string)args[0])["pasName"].ToString(); }
 
     /// <summary>Every part of the scene is loaded: tell the server (GX_FINISHLOADING_REQ).</summary>
     protected virtual void InitDance(object[] args)
@@ -115,7 +120,7 @@ public class DanceNetwork : EventBehaviour
         state["baseScore"] = score;
         state["unitScore"] = score;
         state["nowScore"] = score;
-        state["PasName"] = string.Empty;
+        state["PasName"] = pasName;
         state["UserName"] = userName;
         EventControl<DanceControl, int>.instance.TriggerEvent(DanceEvent.RoleState, state.ToJson());
     }
