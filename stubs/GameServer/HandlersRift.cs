@@ -11,7 +11,7 @@ namespace GameServer
 
         static int Mission(Account a) { return a.RiftChapter % 4; }
         static bool AtChest(Account a) { return Mission(a) == 3; }
-        static int PassingScore(Account a, int mission) { return 1000 * (a.RiftChapter / 4 + 1) + 500 * mission; }
+        static int PassingScore(Account a, int mission) { return 800 * (a.RiftChapter / 4 + 1) + 100 * mission; }
 
         // 12008 TUITU_REFRESH_REQ: -
         // 12009: i32 0, i32 chapter, i32 missionIndex, i32 missionCount (3), i32 resetsLeft, u8 state (1 may fight,
@@ -75,6 +75,7 @@ namespace GameServer
             int score = r.I32();
             Account a = s.Account;
             if (a == null) return;
+            Program.Log(s.Name + " rift mission " + Mission(a) + ": " + score + " of " + PassingScore(a, Mission(a)));
             if (score < PassingScore(a, Mission(a)))
             {
                 a.RiftState = 0;
