@@ -56,8 +56,7 @@ static class TestRepo
             server.OutputDataReceived += (o, e) => { lock (log) log.AppendLine(e.Data); };
             server.BeginOutputReadLine();
         }
-        for (int i = 0; i < 300 && !File.Exists(Path.Combine(gameData, "persistent", "patchlist")); i++) System.Threading.Thread.Sleep(20);
-        System.Threading.Thread.Sleep(300);
+        for (int i = 0; i < 300 && !Listens(httpPort); i++) System.Threading.Thread.Sleep(20);   // the patchlist is written before it listens
         WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + httpPort);
         return server;
     }
@@ -84,6 +83,12 @@ static class TestRepo
     {
         ((System.Collections.IDictionary)typeof(AssetManager<UnityEngine.GameObject>).GetField("_assets", System.Reflection.BindingFlags.Instance
             | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<AssetManager<UnityEngine.GameObject>>.instance)).Clear();
+    }
+
+    static bool Listens(int port)
+    {
+        try { using (new System.Net.Sockets.TcpClient("127.0.0.1", port)) return true; }
+        catch (System.Net.Sockets.SocketException) { return false; }
     }
 
     public static int FreePort()
