@@ -223,6 +223,19 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 721", ServerLog());
     }
 
+    // Job 51 from the start (issue 26): a tap on bob's row in the hub's list opens the profile dialog with his details (710).
+    [Fact]
+    public void PlayerListRowOpensTheProfile()
+    {
+        LogIn();
+        Tap("PanelPlayerList/ButtonAll");
+        Assert.True(TestRepo.Until(() => Row(Find("PanelPlayerList/Grid"), 0) == "bob", 5));
+        Tap("PanelPlayerList/Grid/EventPlayerNewInfo : 0/Button");
+        Assert.True(TestRepo.Until(() => Find("PanelPlayerInfo/LabelLevel").GetComponent<UILabel>().text == "Lv.1", 5));
+        Assert.Equal("bob", Find("PanelPlayerInfo/LabelNick").GetComponent<UILabel>().text);
+        Assert.Equal("0", Find("PanelPlayerInfo/LabelCharm").GetComponent<UILabel>().text);
+    }
+
     // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
     // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail.
     [Fact]
