@@ -236,6 +236,22 @@ public class SocialTests : IDisposable
         Assert.Equal("0", Find("PanelPlayerInfo/LabelCharm").GetComponent<UILabel>().text);
     }
 
+    // Job 57 from the start (issue 26): alice refuses bob's proposal with the refuse button of the room's newer mailbox
+    // (3004, agree 0); bob, the proposer, finds the refusal in his mail.
+    [Fact]
+    public void ProposalIsRefusedAndTheProposerIsTold()
+    {
+        bob.Send(3000, "alice");
+        bob.WaitFor(3001);
+        EnterRoom(false);
+        Tap("StateRoom/ButtonNewMail");
+        Assert.True(TestRepo.Until(() => Find("PlayerList/PanelNewMail/ButtonRefuse").activeSelf, 5));
+        Tap("PlayerList/PanelNewMail/ButtonRefuse");
+        Run(0.5);
+        bob.Send(1800);
+        Assert.Contains("alice-Refused", Text(bob.WaitFor(1801)));
+    }
+
     // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
     // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail.
     [Fact]

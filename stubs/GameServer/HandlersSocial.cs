@@ -414,7 +414,9 @@ namespace GameServer
                         m.FriendNick = from.Name;
                     }
             }
-            // MailDlg reads (0,1) as "now married" and (1,1) as "divorce agreed"; a refusal changes nothing.
+            else if (op == 0)   // a refused proposal: the proposer gets the refusal mail (both mailboxes' kind 7)
+                State.Post(other, me.Name, me.Name + "-Refused", "\"" + me.Name + "\" declined your proposal.").Flag = 7;
+            // MailDlg reads (0,1) as "now married" and (1,1) as "divorce agreed"; a refusal changes no couple.
             s.Send(w.I32(0).Str(couple).U8(op).U8(agree));
         }
 
