@@ -311,7 +311,7 @@ public class PanelStarForce : EventBehaviour {
 		qualityforAnim = quality;
 
 		Singleton<ClientSocket>.instance.SendMessage( 700, 113,  new object[0]);
-
+		change();
 	}
 	
 	void change()

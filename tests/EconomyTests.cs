@@ -451,7 +451,8 @@ public class EconomyTests : IDisposable
     }
 
     // Job 67: the room's star-force button opens the bag in strengthen mode (items 1900, materials 1902); the coat's tap
-    // hands it to the star-force panel (6 Star Essence of the 2 needed); its gold button forces it (1910): one star more.
+    // hands it to the star-force panel (6 Star Essence of the 2 needed); its gold button forces it (1910): one star more,
+    // the materials left shown (change()) and the room's header showing the gold the server holds (814: 1000 - 300).
     [Fact]
     public void ItemIsStarForcedFromTheRoomsCabinet()
     {
@@ -466,6 +467,8 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(R + "/Bag/PanelStarForce/ButtonGB"));
         Run(1);
         Assert.Equal(stars + 1, UserMgr.getInstance.StarFashion);
+        Assert.Equal("[00FF00]4/2", cabinet.starForce.LabelMatNum.text);
+        Assert.Equal("700", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelGcash").GetComponent<UILabel>().text);
         lock (log) Assert.Contains("-> 1911", log.ToString());
     }
 
