@@ -37,6 +37,11 @@ public class StateCommunityHall : EventBehaviour
         SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
+    void Update()
+    {
+        AssetUpdate.instance.UpdateBGMusic();   // the next song when one has ended, as the other screens do
+    }
+
     /// <summary>
     /// SEVEN_DAY_GET_INFO_ACK: i32 state of days 1..7, then of the all-days gift. The button shows
     /// until the all-days gift is claimed and glows while a day can be signed.

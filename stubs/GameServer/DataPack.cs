@@ -112,7 +112,8 @@ namespace GameServer
             foreach (string row in lines.Skip(1).Where(l => l.Trim().Length > 0))
             {
                 string[] cells = row.Split('\t');
-                clips["Music/" + cells[head.IndexOf("name")]] = int.Parse(cells[head.IndexOf("endTime")], CultureInfo.InvariantCulture);
+                clips["Music/" + cells[head.IndexOf("name")]] = s.Int("song-seconds") > 0 ? s.Int("song-seconds")
+                    : int.Parse(cells[head.IndexOf("endTime")], CultureInfo.InvariantCulture);
             }
             foreach (string effect in SoundEffects) clips["SoundEffect/" + effect] = 2;
             return clips;
