@@ -199,6 +199,10 @@ public class PatchDlg : MonoBehaviour
         patchname[0] = patchname[UserMgr.getInstance.RecommendServer];
         patchname[UserMgr.getInstance.RecommendServer] = tempName;
 
+        string tempState = patchState[0];
+        patchState[0] = patchState[UserMgr.getInstance.RecommendServer];
+        patchState[UserMgr.getInstance.RecommendServer] = tempState;
+
         byte tempNew = isNew[0];
         isNew[0] = isNew[UserMgr.getInstance.RecommendServer];
         isNew[UserMgr.getInstance.RecommendServer] = tempNew;

@@ -49,3 +49,15 @@ public class ResourceGridContentLabel : ResourceGridReadReceiver
             target.SendMessage(functionName, content, SendMessageOptions.DontRequireReceiver);
     }
 }
+
+/// <summary>A grid cell's mark (a server row's "new" flag), shown while the cell's entry of the grid's byte list with
+/// this id is not 0.</summary>
+public class ResourceGridContentFlag : ResourceGridReadReceiver
+{
+    public GameObject mark;
+
+    void Update()
+    {
+        if (mark != null) mark.SetActive(content is byte && (byte)content != 0);
+    }
+}
