@@ -203,6 +203,37 @@ public class LoginTests : IDisposable
         finally { PatchDlg.PatchIndex = 0; }   // the process's choice, which Config's update address reads
     }
 
+    // Job 10: the opened list's rows show each server's name, state and new-flag; the recommended server (the least
+    // busy new one) comes first with its own state.
+    [Fact]
+    public void ServerListRowsShowNameStateAndNewFlag()
+    {
+        ToLoginScreen("--servers \"Aster,Birch\" --status 30,60 --is-new 0,1");
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb");
+        Run(0.5);
+        try
+        {
+            const string Row = "UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : ";
+            Assert.Equal("Birch", GameObject.Find(Row + "0/Name").GetComponent<UILabel>().text);
+            Assert.Equal("busy", GameObject.Find(Row + "0/State").GetComponent<UILabel>().text);
+            Assert.NotNull(GameObject.Find(Row + "0/New/Mark"));
+            Assert.Equal("Aster", GameObject.Find(Row + "1/Name").GetComponent<UILabel>().text);
+            Assert.Equal("free", GameObject.Find(Row + "1/State").GetComponent<UILabel>().text);
+            Assert.Null(GameObject.Find(Row + "1/New/Mark"));
+        }
+        finally { PatchDlg.PatchIndex = 0; }
+    }
+
+    // Job 12: an empty form sends nothing; the prompt asks for the account name and password.
+    [Fact]
+    public void EmptyLoginFormAsksForNameAndPassword()
+    {
+        ToLoginScreen();
+        LogIn("", "");
+        Assert.True(Shows("Please enter the account name and password."));
+        Assert.False(Singleton<ClientSocket>.instance.IsConnected());
+    }
+
     // Job 11: a new account is registered and logged in at once.
     [Fact]
     public void RegisterLogsTheNewAccountIn()

@@ -115,6 +115,48 @@ public class NewPlayerTests : IDisposable
         Assert.Null(GameObject.Find(Center + "TipTool"));
     }
 
+    // Job 90: at step 45 planting a flower in the garden shows the guide's hint; the hint moves the step to 46.
+    [Fact]
+    public void GardenGuideHintMovesTheStepOn()
+    {
+        ToLoginScreen("--new-player-step 45");
+        LogIn();
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        TestRepo.Until(() => false, 1);
+        Tap(Base + "BtnGarden");
+        const string Garden = "UI Root (2D)/Camera/Anchor - Center/PanelGarden/";
+        Assert.True(Until(() => GameObject.Find(Garden + "Pots/GardenPot : 0/Pot") != null, 20));
+        Tap(Garden + "Pots/GardenPot : 0/Pot");
+        Tap(Garden + "PanelStudy/Flowers/ItemStudy : 0");
+        Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor - Center/TipTool") != null, 5));
+        Tap("UI Root (2D)/Camera/Anchor - Center/TipTool");
+        Assert.True(Logged("(alice) new-player step 46"));
+    }
+
+    // Job 90 in the hub: the first NiuDan visit shows its help picture and the free capsule's hint (a draw hides it);
+    // at step 23 closing the card lottery shows the guide's hint, which moves the step to 24.
+    [Fact]
+    public void NiuDanFirstUseHelpAndLotteryGuideHint()
+    {
+        ToLoginScreen("--new-player-step 23");
+        LogIn();
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        TestRepo.Until(() => false, 1);
+        const string Economy = "UI Root (2D)/Camera/Anchor - Center/Economy/";
+        Tap(Economy + "ButtonNiuDan");
+        Assert.NotNull(GameObject.Find(Economy + "PanelNiuDan/NewPicture"));
+        Assert.NotNull(GameObject.Find(Economy + "PanelNiuDan/ShowTip"));
+        Tap(Economy + "PanelNiuDan/NewPicture/ButtonClose");
+        Assert.Null(GameObject.Find(Economy + "PanelNiuDan/NewPicture"));
+        Tap(Economy + "PanelNiuDan/ButtonCoinOne");
+        Assert.Null(GameObject.Find(Economy + "PanelNiuDan/ShowTip"));
+        Tap(Economy + "PanelNiuDan/ButtonReturn");
+        Tap(Economy + "ButtonLottery");
+        Tap(Economy + "PanelLottery/ButtonClose");
+        Tap("UI Root (2D)/Camera/Anchor - Center/TipTool");
+        Assert.True(Logged("(alice) new-player step 24"));
+    }
+
     // MotionMgr loads 8 waiting motions for the new dancer (its VIP and miss motions too), 7 on other screens.
     [Fact]
     public void NewDancerLoadsEightWaitingMotionsOtherScreensSeven()

@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 6, 7 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
+// Jobs 5, 6, 7, 9 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
 // started as a process on free ports (as LoginTests does).
 [Collection("engine")]
 public class StartJobsTests : IDisposable
@@ -63,6 +63,82 @@ public class StartJobsTests : IDisposable
         UserMgr.getInstance.isMusicPlaying = true;
     }
 
+    // Job 5: in the hub, once a song has ended the hub starts the next one (songs of 3 s).
+    [Fact]
+    public void HubPlaysTheNextSongWhenOneEnds()
+    {
+        ToLoginScreen(null, "--song-seconds 3");
+        LogInToHub();
+        AudioSource bg = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
+        Assert.True(Until(() => bg.clip != null && bg.time / bg.clip.length > 0.9f, 10));
+        Assert.True(Until(() => bg.isPlaying && bg.time < 1f, 5));
+    }
+
+    // Job 9: Back on the rank, talent, channel and room screens asks whether to quit; Cancel closes the question and
+    // OK reaches that screen's ExitGame (the application quits).
+    [Fact]
+    public void BackKeyOnRankTalentChannelAndRoomAsksToQuit()
+    {
+        ToLoginScreen();
+        LogInToHub();
+        const string Notice = "UI Root (2D)/Camera/Anchor/PanelNotice";
+        string[][] ways =
+        {
+            new[] { "BtnRank", "StateRank", "UI Root (2D)/Camera/StateRank/ButtonBack" },
+            new[] { "BtnTalent", "StateTalent", "UI Root (2D)/Camera/StateTalent/ButtonBack" },
+            new[] { "BtnChannel", "StateLobbySel", "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_1/Button" },
+        };
+        try
+        {
+            foreach (string[] way in ways)
+            {
+                Tap("UI Root (2D)/Camera/Anchor/PanelBase/" + way[0]);
+                Assert.True(Until(() => At(way[1]), 20), way[1]);
+                Until(() => false, 1);
+                BackAsksToQuit(Notice);
+                Tap(way[2]);
+                Assert.True(Until(() => At("StateCommunityHall"), 20));
+                Until(() => false, 1);
+            }
+            Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnLobby");
+            Assert.True(Until(() => At("StateLobby") && GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonCreate") != null, 20));
+            Until(() => false, 1);
+            Tap("UI Root (2D)/Camera/Anchor/ButtonCreate");
+            Assert.True(Until(() => At("StateRoom"), 20));
+            Until(() => false, 1);
+            BackAsksToQuit("UI Root (2D)/Camera/Anchor - Center/PanelNotice");
+        }
+        finally { Application.quitRequested = false; }
+    }
+
+    static bool At(string scene) { return Application.loadedLevelName == scene && !ModelLocator.getInstance.isLoadingLevel; }
+
+    static void BackAsksToQuit(string notice)
+    {
+        Host.PressKey(KeyCode.Escape);
+        Until(() => false, 0.2);
+        GameObject panel = GameObject.Find(notice);
+        Assert.Equal(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_197], panel.GetComponent<NoticeDlg>().text.text);
+        Tap(notice + "/ButtonCancel");
+        Assert.False(panel.activeSelf);
+        Assert.False(Application.quitRequested);
+        Host.PressKey(KeyCode.Escape);
+        Until(() => false, 0.2);
+        Tap(notice + "/ButtonOK");
+        Assert.True(Application.quitRequested, Application.loadedLevelName);
+        Application.quitRequested = false;
+    }
+
+    void LogInToHub()
+    {
+        Tap(Login);
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/PasswordLogin").GetComponent<UIInput>().text = "secret1";
+        Tap("UI Root (2D)/Camera/Anchor/PanelChange/BtnOK");
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Until(() => false, 1);   // the hub settles before the player leaves it
+    }
+
     // Job 6: the start hands the config zip's announcement table to AnnounceManager, which keeps the shown rows and
     // loads their pictures.
     [Fact]
@@ -99,12 +175,7 @@ public class StartJobsTests : IDisposable
     public void ChannelScreenListsChannelsAndSwitchGoesToHub()
     {
         ToLoginScreen();
-        Tap(Login);
-        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/UserNameLogin").GetComponent<UIInput>().text = "alice";
-        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/PasswordLogin").GetComponent<UIInput>().text = "secret1";
-        Tap("UI Root (2D)/Camera/Anchor/PanelChange/BtnOK");
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        Until(() => false, 1);   // the hub settles before the player leaves it
+        LogInToHub();
 
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");
         const string Row = "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_";
