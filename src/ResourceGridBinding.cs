@@ -49,3 +49,26 @@ public class ResourceGridContentLabel : ResourceGridReadReceiver
             target.SendMessage(functionName, content, SendMessageOptions.DontRequireReceiver);
     }
 }
+
+/// <summary>A grid cell's label showing a member of a collection singleton's entry at the cell's index (its
+/// CollectionSingletonData names them: StarRankManager[index].nickname ...).</summary>
+[RequireComponent(typeof(UILabel), typeof(CollectionSingletonData))]
+public class ResourceGridCollectionLabel : ResourceGridReadReceiver
+{
+    void Update()
+    {
+        CollectionSingletonData data = GetComponent<CollectionSingletonData>();
+        data.index = gridIndex;
+        GetComponent<UILabel>().text = data.dataValue == null ? string.Empty : data.dataValue.ToString();
+    }
+}
+
+/// <summary>Keeps a grid's cell count at a singleton's count (its SingletonData names it: StarRankManager.count ...).</summary>
+[RequireComponent(typeof(UIResourceGrid), typeof(SingletonData))]
+public class ResourceGridSingletonCount : MonoBehaviour
+{
+    void Update()
+    {
+        GetComponent<UIResourceGrid>().resourceCount = (int)GetComponent<SingletonData>().dataValue;
+    }
+}

@@ -297,7 +297,8 @@ public class ActivityTests
     }
 
     // Job 87: the hub's star-fashion button opens the talent screen on its star list (RankType 1), which marks rank 1 with
-    // the first-place sprites; a touch past row 1 of page 0 asks the next page of 50 while pages are left.
+    // the first-place sprites and shows a row each ranked player; a tap on a row past row 1 of page 0 asks the next page
+    // of 50 while pages are left, and shows that row's player.
     [Fact]
     public void StarFashionListMarksFirstPlaceAndPagesOnTouch()
     {
@@ -315,10 +316,12 @@ public class ActivityTests
             Assert.True(star.transform.Find("ItemRankStar/OnList").gameObject.activeSelf);
             Assert.Equal(new[] { 0, 1 }, new[] { ranks.curPage, ranks.maxPage });
             Assert.NotNull(ranks[49]);
-            typeof(UIResourceGrid).GetField("_touchIndex", Any).SetValue(star.grid, 2);
+            Assert.Equal(ranks[2].nickname, star.grid[2].transform.Find("Name").GetComponent<UILabel>().text);
+            UICamera.Tap(star.grid[2]);
             Run(0.5);
             Assert.Equal(1, ranks.curPage);
-            Assert.NotNull(ranks[51]);
+            Assert.Equal("52", star.grid[51].transform.Find("Place").GetComponent<UILabel>().text);
+            Assert.Equal(ranks[2].nickname, star.transform.Find("PanelInfo/LabelNick").GetComponent<UILabel>().text);
         }
     }
 
