@@ -475,6 +475,20 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 300, 5));
     }
 
+    // Job 94: in a round my dancer is built from the dancers' body (Prefabs/Dancer), as in the room: an active copy that
+    // answers Create with its attachment points.
+    [Fact]
+    public void RoundDancerIsBuiltWithItsBody()
+    {
+        StateRoom room = EnterRoom();
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+        PlayerControl control = GameObject.Find("Stage/Role0").GetComponent<PlayerControl>();
+        Assert.True(Until(() => control.player != null && control.player.GetComponent<Character>() != null, 10));
+        Assert.True(control.player.activeInHierarchy);
+        Assert.Equal(20, control.player.GetComponentsInChildren<Attachment>().Length);
+    }
+
     // Job 47: sharing to WeChat Moments when WeChat is not there (the ShareSDK stand-in knows no valid platform):
     // the notice says so and nothing is shared.
     [Fact]

@@ -5,7 +5,8 @@
 //   set <Path> <ComponentType>[#<n>].<member>[.<member>|[<i>]]... = <value>     (ComponentType "GameObject": the object
 //       itself; #n: the n-th component of that type, from 0)
 // In a prefab the first obj line names the root; later paths are relative to it, and the root itself is named by its
-// name (or "."); a path that starts with "<root name>/" is taken as relative too.
+// name (or "."); a path that starts with "<root name>/" is taken as relative too. A scene's @Prefabs/<name> that names
+// none of its objects is the prefab asset Prefabs/<name>.txt, as a Unity scene refers to a prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -226,6 +227,7 @@ namespace UnityEngine
                 if (m_Prefab && key == "") return m_Root;
                 GameObject go;
                 if (m_ByPath.TryGetValue(key, out go)) return go;
+                if (!m_Prefab && key.StartsWith("Prefabs/") && (go = LoadPrefab(key.Substring(8))) != null) return go;
                 // A scene may name an object that lives on from an earlier scene (DontDestroyOnLoad).
                 if (!m_Prefab && (go = GameObject.Find(path)) != null) return go;
                 throw new FormatException("no object " + path);
