@@ -72,3 +72,13 @@ public class ResourceGridSingletonCount : MonoBehaviour
         GetComponent<UIResourceGrid>().resourceCount = (int)GetComponent<SingletonData>().dataValue;
     }
 }
+
+/// <summary>A grid cell's item icon: its ResourceLoad (basePath Avatar2D/) shows the cell's entry, an item code.</summary>
+[RequireComponent(typeof(ResourceLoad))]
+public class ResourceGridContentIcon : ResourceGridReadReceiver
+{
+    void Update()
+    {
+        if (content != null) GetComponent<ResourceLoad>().resourceName = content.ToString();
+    }
+}

@@ -301,6 +301,19 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("(carol) 110001 equipped", log.ToString());
     }
 
+    // Job 95: the backpack's cells show their items' icons: the coat's cell loads the coat's icon bundle (Avatar2D/110001).
+    [Fact]
+    public void BackpackCellsShowTheItemsIcons()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
+        Run(1);
+        GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
+        Transform icon = GameObject.Find(Econ + "PanelCabinet/Items/ItemCabinet : " + items.intContents.IndexOf(110001)).transform.Find("Icon");
+        Assert.True(Until(() => icon.childCount == 1, 5));
+        Assert.Equal("110001", icon.GetChild(0).name);
+    }
+
     // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
     // tap on it turns the filter off and every item shows again.
     [Fact]
