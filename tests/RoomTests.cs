@@ -487,6 +487,34 @@ public class RoomTests : IDisposable
         Assert.False(ShareSDKManger.getInstance.isShare);
     }
 
+    // Job 47 on the LANRARO_GOOGLE platform: a beat round's results show the Share button; its tap (the button's own
+    // ShareSDKButton) shares through the channel SDK's Facebook share, which its stand-in refuses (its log line).
+    [Fact]
+    public void ResultsShareGoesToTheChannelSdksFacebookShare()
+    {
+        StateRoom room = EnterRoom();
+        TextWriter stdout = Console.Out;
+        var seen = new StringWriter();
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", "LANRARO_GOOGLE:30001");
+        try
+        {
+            Press(room, "StartGameClick");
+            Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+            Assert.True(Until(() => EventControl<DanceControl, int>.instance.GetDanceData("slots") != null, 5));
+            Client.SendMessage(1200, 10);
+            GameObject share = null;
+            Assert.True(Until(() => (share = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/ButtonShare")) != null, 10));
+            Console.SetOut(seen);
+            UICamera.Tap(share);
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+        }
+        Assert.Contains("channel SDK: Facebook share of LANRARO_GOOGLE: not authorised", seen.ToString());
+    }
+
     // Job 46: the rift map loads (refresh + the three opponents); a reset with resets left asks first, with the cost,
     // and goes out on OK; the mission node opens its dialog, whose PK on a mission that can be fought starts the round.
     [Fact]
