@@ -11,6 +11,7 @@ public class DanceNetwork : EventBehaviour
 {
     public string[] extraFields;
     public GameObject[] extraItems;
+    public GameObject results;
 
     protected void Awake()
     {
@@ -75,6 +76,16 @@ public class DanceNetwork : EventBehaviour
     protected virtual void EndDance(object[] args)
     {
         Singleton<ClientSocket>.instance.SendMessage(1200, (int)GX_BASE.GX_END_REQ);
+    }
+
+    /// <summary>
+    /// GX_ALLEND_ACK, before StateStatis reads it: the results open (closed while the round runs); as StateGame does, the
+    /// replies are held until StateStatis has started (its Start lets them on), so the results fill it then.
+    /// </summary>
+    protected void OnGXAllEndAck(Message message)
+    {
+        Singleton<ClientSocket>.instance.still = true;
+        results.SetActive(true);
     }
 
     /// <summary>

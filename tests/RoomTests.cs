@@ -275,8 +275,9 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him): the results show both rows
-    // (names, counts, combo, grade, avatars); alice follows bob from his row (723): the 724 answer's toast.
+    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him): no results (nor their Back)
+    // while the round runs; then they show both rows (names, counts, combo, grade, avatars); alice follows bob from his
+    // row (723): the 724 answer's toast.
     [Fact]
     public void BeatRoundResultsShowBothDancersAndTheFollowIsConfirmed()
     {
@@ -293,10 +294,13 @@ public class RoomTests : IDisposable
             for (int i = 0; i < 3; i++) Client.SendMessage(1200, 8, (byte)0, (ushort)(i + 1), (byte)1, (byte)0);
             bob.Send(new GameServer.Writer(1208).U8(4).U16(0).U8(1).U8(0));
             Run(0.5);
+            Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/ButtonBack"));
             Client.SendMessage(1200, 10);
             bob.Send(new GameServer.Writer(1210));
-            StateStatis statis = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis").GetComponent<StateStatis>();
-            Assert.True(Until(() => statis.nickName[1].text == Bob, 15));
+            GameObject panel = null;
+            Assert.True(Until(() => (panel = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis")) != null
+                && panel.GetComponent<StateStatis>().nickName[1].text == Bob, 15));
+            StateStatis statis = panel.GetComponent<StateStatis>();
             Assert.Equal(UserMgr.getInstance.UserName, statis.nickName[0].text);
             Assert.Equal("3", statis.Combo[0].text);
             Assert.Equal("0", statis.Combo[1].text);
