@@ -410,7 +410,7 @@ public class ClubRoleControl : MonoBehaviour
 
 		if (chooseSlot == _roleSlots.IndexOf(_chooseSlot))
 		{
-			foreach(int realApproveSlot in _roleSlots)
+			foreach(int realApproveSlot in _roleSlots.ToArray())
 			{
 				if (realApproveSlot == _roleSlots[approveSlot])
 				{

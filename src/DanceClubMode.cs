@@ -146,7 +146,7 @@ public class DanceClubMode : DanceMode
         }
         if (_clubState == ClubState.Show && !_showMine && !_onlooker)
         {
-            string baseName = curPasName.Remove(curPasName.LastIndexOf("_") + 1);
+            string baseName = curPasName.Substring(0, curPasName.LastIndexOf("_") + 1);
             curPasName = baseName + GlobalManager.instance.clubCheerMotion + (_beats % 2 == 0 ? string.Empty : "1");
         }
         #endregion

@@ -188,6 +188,7 @@ public class DanceNetwork : EventBehaviour
         danceData["slots"] = slots;
         danceData["roles"] = roles;
         if (slots.ContainsKey(UserMgr.getInstance.UserName)) danceData["my_slot"] = slots[UserMgr.getInstance.UserName];   // the club round's own seat
+        danceData["club_group"] = JsonMapper.ToObject("[]");   // the club round's pairs, none yet (ClubNetwork adds them)
         EventControl<DanceControl, int>.instance.danceData = danceData.ToJson();
 
         JsonData initJson = new JsonData();

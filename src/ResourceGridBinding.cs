@@ -49,3 +49,38 @@ public class ResourceGridContentLabel : ResourceGridReadReceiver
             target.SendMessage(functionName, content, SendMessageOptions.DontRequireReceiver);
     }
 }
+
+/// <summary>The binding of a table's rows to a grid (DanceStatisManager's, by rank): each frame the grid's byte contents
+/// are the keys of the CollectionSingleton that collection names, in order, but 0 (the empty row ShowStatis adds last).</summary>
+[RequireComponent(typeof(GridByteContents))]
+public class ResourceGridKeysBinding : MonoBehaviour
+{
+    public string collection;
+
+    void Update()
+    {
+        object rows = typeof(Singleton<>).MakeGenericType(System.Type.GetType(collection)).GetProperty("instance").GetValue(null, null);
+        List<byte> keys = (List<byte>)rows.GetType().GetProperty("keys").GetValue(rows, null);
+        keys.Remove(0);
+        keys.Sort();
+        GridByteContents contents = GetComponent<GridByteContents>();
+        contents.byteContents = keys;
+        contents.resourceGrid.resourceCount = keys.Count;
+    }
+}
+
+/// <summary>A grid cell's label showing a field of the cell's row: its CollectionSingletonData reads the field of the
+/// row that the cell's entry keys.</summary>
+[RequireComponent(typeof(CollectionSingletonData))]
+public class ResourceGridContentData : ResourceGridReadReceiver
+{
+    public UILabel label;
+
+    void Update()
+    {
+        CollectionSingletonData data = GetComponent<CollectionSingletonData>();
+        data.index = content;
+        object value = data.dataValue;
+        label.text = value == null ? string.Empty : value.ToString();
+    }
+}

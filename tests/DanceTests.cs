@@ -126,6 +126,19 @@ public class DanceTests
         Assert.Equal(305, r["unitScore"].ToInt());
     }
 
+    // The club round's first beat comes before the first note set is built (its name still empty): the dancer who is
+    // not showing (slot 1; slot 0 shows first) cheers all the same.
+    [Fact]
+    public void ClubDancerNotShowingCheersOnTheFirstBeat()
+    {
+        Singleton<GlobalManager>.instance.streamReader = DataTests.Pack("Global.tsv");
+        DanceControl hub = NewHub();
+        hub.danceData = "{\"slots\":{\"a\":0,\"b\":1},\"roles\":{\"0\":{\"name\":\"a\"},\"1\":{\"name\":\"b\"}},\"my_slot\":1}";
+        DanceClubMode mode = hub.gameObject.AddComponent<DanceClubMode>();
+        typeof(DanceClubMode).GetMethod("OnBeatStart", Any).Invoke(mode, null);
+        Assert.Equal("cheer", typeof(DanceMode).GetProperty("curPasName", Any).GetValue(mode, null));
+    }
+
     // A frame as the game server sends it: i32 length, i32 protocol, fields, trailing counter byte.
     static Message Frame(int protocol, params object[] fields)
     {

@@ -540,37 +540,49 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
     }
 
-    // Job 44: the club round (the song's mode 2, as the song panel's mode picker sends it, leads to StateClubGame): my
-    // judgement goes out as 1318 with the note's own score and my total comes back (1319); I choose a partner (1320) and
-    // approve her (1322): she had chosen me, so the ack accepts and the pair goes into club_group.
+    // Job 44: a club round of alice and bob (the song's mode 2, as the song panel's mode picker sends it, leads to
+    // StateClubGame; bob ready, on a bare connection): my judgement goes out as 1318 and my total comes back (1319); the
+    // beats run on (the round's clock set forward) through both shows to my match, where bob chooses me (1320): I tap
+    // the approve button over him (1322) and the pair forms; at the end the results list the pair's row and I take a
+    // reward card (1329).
     [Fact]
-    public void ClubRoundScoresAndPairsAnApprovedChoice()
+    public void ClubRoundPairsAChoiceIApproveAndTakesARewardCard()
     {
         StateRoom room = EnterRoom();
-        Client.SendMessage(1200, 0, 101, (byte)2, (byte)0, (byte)96);
-        Assert.True(Until(() => UserMgr.getInstance.byMusicLev == 2, 5));
-        Press(room, "StartGameClick");
-        Assert.True(Until(() => Application.loadedLevelName == "StateClubGame", 15));
-        DanceControl hub = EventControl<DanceControl, int>.instance;
-        Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
-        string me = UserMgr.getInstance.UserName;
-        hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3,\"baseScore\":450,\"unitScore\":450,"
-            + "\"PasName\":\"turn_a\",\"UserName\":\"" + me + "\"}");
-        Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 450, 5));
-        bool? accepted = null;
-        hub.AddEventHanlder(ClubEvent.ApproveResult, a => accepted = MyJSON.JsonMapper.ToObject((string)a[0])["success"].ToBoolean());
-        hub.TriggerEvent(ClubEvent.ChooseRequest, "{\"roleName\":\"" + me + "\"}");
-        Run(0.5);
-        hub.TriggerEvent(ClubEvent.ApproveRequest, "{\"roleName\":\"" + me + "\"}");
-        Assert.True(Until(() => accepted != null, 5));
-        Assert.True(accepted.Value);
-        Assert.Equal(0, hub.GetDanceData("club_group")[0][1].ToInt());
+        using (Peer bob = BobJoins(room))
+        {
+            bob.Send(new GameServer.Writer(1204));
+            Assert.True(Until(() => room.Ready[1].spriteName == "Readyhead", 5));
+            Client.SendMessage(1200, 0, 101, (byte)2, (byte)0, (byte)96);
+            Assert.True(Until(() => UserMgr.getInstance.byMusicLev == 2, 5));
+            Press(room, "StartGameClick");
+            Assert.True(Until(() => Application.loadedLevelName == "StateClubGame", 15));
+            bob.Send(new GameServer.Writer(1213));
+            DanceControl hub = EventControl<DanceControl, int>.instance;
+            Assert.True(Until(() => hub.startDance, 10));
+            string me = UserMgr.getInstance.UserName;
+            hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3,\"baseScore\":450,\"unitScore\":450,"
+                + "\"PasName\":\"turn_a\",\"UserName\":\"" + me + "\"}");
+            Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 450, 5));
+            for (int beat = 4; beat <= 8; beat += 4)   // song 101: notes from 8 s, a beat 2.5 s, a show 4 beats
+            {
+                hub.startGameTime = hub.realTime - (8.1f + 2.5f * beat);
+                Run(0.5);
+            }
+            bob.Send(new GameServer.Writer(1320).Str(me));
+            GameObject approve = null;
+            Assert.True(Until(() => (approve = GameObject.Find("UI Root (2D)/Camera/Anchor/ClubGameUI/Approve1")) != null, 5));
+            UICamera.Tap(approve);
+            Assert.True(Until(() => hub.GetDanceData("club_group").Count == 1, 5));
 
-        // The round's end (1210): the club's results (1327) open the results panel with my row.
-        Client.SendMessage(1200, 10);
-        Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel") != null, 5));
-        Assert.Equal(me, Singleton<DanceStatisManager>.instance[1].nickname);
-        Assert.Equal(450, Singleton<DanceStatisManager>.instance[1].score);
+            Client.SendMessage(1200, 10);
+            bob.Send(new GameServer.Writer(1210));
+            Assert.True(Until(() => Shows(me + "&" + Bob), 10));
+            GameObject card = null;
+            Assert.True(Until(() => (card = GameObject.Find("UI Root (2D)/Camera/Anchor/ClubStatis/Cards/Card1")) != null, 5));
+            UICamera.Tap(card);
+            Assert.Equal(3, Singleton<ClubRewardsManager>.instance.count);
+        }
     }
 
     // Job 46: a lost mission (12004 below the passing score) leaves it to be fought again with a resurrection; after

@@ -262,8 +262,19 @@ namespace GameServer
                 var w = new Writer(room.Level == 2 ? 1327 : 1212).I32(rows.Count);
                 foreach (var row in rows) row(w);
                 p.Key.Send(room.Level == 2 ? w : w.U8(p.Value.Score == 0 ? 1 : 0));
+                if (room.Level != 2) continue;
+                // 1329 GX_CLUBDANCE_REWARD_ACK after it: 3 (Global clubRewardCount) x {i32 item, i32 times, i32 days}, the
+                // reward cards; the tapped card shows the first (ClubStatis), which goes to the backpack.
+                Program.State.Economy(p.Key.Account);
+                p.Key.Account.Give(ClubCards[0], 1);
+                Program.Log(p.Key.Name + " club reward card: " + ClubCards[0]);
+                var cards = new Writer(1329);
+                foreach (int item in ClubCards) cards.I32(item).I32(1).I32(-1);
+                p.Key.Send(cards);
             }
         }
+
+        static readonly int[] ClubCards = { 800001, 300001, 900006 };
 
         // 1217 GX_SONG_STAR_INFO_REQ: -
         // 1218 (as StateRoom.MSG_GX_SONG_STAR_INFO_ACK pops it): i32 n, n x {i32 songId, u8 the song's stars (0-3),
