@@ -187,6 +187,8 @@ namespace UnityEngine
             list.Add(go);
             foreach (Transform child in go.transform.children)
                 if (!onlyActive || child.m_GameObject.m_Active) CollectTree(child.m_GameObject, list, onlyActive);
+            foreach (Transform p in go.transform.placeholders)
+                if (!onlyActive || p.m_GameObject.m_Active) CollectTree(p.m_GameObject, list, onlyActive);
         }
 
         /// <summary>A Unity message with no argument (Awake, Start, Update...); exceptions are printed.</summary>
@@ -320,7 +322,7 @@ namespace UnityEngine
             }
             Kill(go);
             Transform parent = go.transform.m_Parent;
-            if (parent != null) { parent.children.Remove(go.transform); go.transform.m_Parent = null; }
+            if (parent != null) { if (!parent.children.Remove(go.transform)) parent.placeholders.Remove(go.transform); go.transform.m_Parent = null; }
         }
 
         /// <summary>Marks a tree destroyed without any message.</summary>

@@ -81,6 +81,12 @@ namespace UnityEngine
                 map[c] = nc;
             }
             foreach (Transform child in st.children.ToArray()) CloneTree(child.gameObject, go, map);
+            foreach (Transform p in st.placeholders.ToArray())
+            {
+                Transform c = CloneTree(p.gameObject, go, map).transform;
+                t.children.Remove(c);
+                t.placeholders.Add(c);
+            }
             return go;
         }
 

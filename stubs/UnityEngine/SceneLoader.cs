@@ -398,7 +398,8 @@ namespace UnityEngine
             /// <summary>
             /// Unity's loading rules for a component's serialized fields the file left null: strings "", arrays and
             /// lists empty, [Serializable] objects made; GameObject/Component/asset references get a blank placeholder
-            /// (a new inactive child named after the field) while depth is at most 2.
+            /// (a new inactive object named after the field, kept in the owner's Transform.placeholders: not a child the
+            /// code counts, finds or messages) while depth is at most 2.
             /// </summary>
             void Fill(Component c, int depth)
             {
@@ -435,7 +436,9 @@ namespace UnityEngine
                 if (t.IsAbstract || t.IsInterface || t == typeof(Object)) return null;
                 if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
-                    GameObject go = New(name, owner);
+                    GameObject go = New(name, null);
+                    go.transform.m_Parent = owner.transform;
+                    owner.transform.placeholders.Add(go.transform);
                     go.m_Active = false;
                     if (t == typeof(GameObject)) return go;
                     if (t == typeof(Transform)) return go.transform;

@@ -8,6 +8,9 @@ namespace UnityEngine
     {
         internal Transform m_Parent;
         internal readonly List<Transform> children = new List<Transform>();
+        /// <summary>The scene loader's blank stand-ins for unset fields: they go with this object (destroyed, copied), but no
+        /// child count, Find, enumeration or broadcast sees them.</summary>
+        internal readonly List<Transform> placeholders = new List<Transform>();
         internal Vector3 m_LocalPosition;
         internal Quaternion m_LocalRotation = Quaternion.identity;
         internal Vector3 m_LocalScale = Vector3.one;
@@ -25,7 +28,7 @@ namespace UnityEngine
                 bool wasActive = go.activeInHierarchy;
                 Vector3 p = position, s = lossyScale;
                 Quaternion r = rotation;
-                if (m_Parent != null) m_Parent.children.Remove(this);
+                if (m_Parent != null && !m_Parent.children.Remove(this)) m_Parent.placeholders.Remove(this);
                 m_Parent = value;
                 if (value != null) value.children.Add(this);
                 position = p;
