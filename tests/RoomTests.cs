@@ -208,6 +208,25 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_253)), 5));
     }
 
+    // Job 36: the song panel shows alice's star total, and a song row its title, stars, level, BPM and time (the grid's
+    // lists, found by the row's labels by id).
+    [Fact]
+    public void SongRowsShowTitleStarsLevelBpmAndTime()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "SongBar/ButtonSong"));
+        Assert.True(Until(() => room.StarNum.gameObject.activeInHierarchy && room.StarNum.text == "21", 5));
+        UICamera.Tap(GameObject.Find(Room + "PanelSongBase/TabAll"));
+        Run(0.5);
+        Func<string, string> cell = n => GameObject.Find(Room + "PanelSongBase/SongList/Grid/ItemSong : 1/" + n).GetComponent<UILabel>().text;
+        MusicInfoManager music = Singleton<MusicInfoManager>.instance;
+        Assert.Equal(music.GetSongTitleByIndex(0), cell("Title"));
+        Assert.Equal("3", cell("Stars"));
+        Assert.Equal(music.GetSongDiffByIndex(0).ToString(), cell("Level"));
+        Assert.Equal(music.GetSongBPMByIndex(0).ToString(), cell("BPM"));
+        Assert.StartsWith(music.GetSongEndTimeByIndex(0).ToString(), cell("Time"));
+    }
+
     // Job 39: the host closes and opens seat 3 from the seats list (the seat's markers follow); bob comes in, alice
     // double-taps his avatar: he is sent out (1014) and his seat is cleared on her screen; he may not come back (1001: 4).
     [Fact]
@@ -234,6 +253,27 @@ public class RoomTests : IDisposable
         }
     }
 
+    // Job 39: each row of the seats list acts on its own seat (the loader's placeholders are no rows): seat 1's "Close
+    // seat" closes seat 1 only, so bob comes into seat 2, and seat 2's Kick sends him out (1014).
+    [Fact]
+    public void EachSeatRowActsOnItsOwnSeat()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "ButtonSlots"));
+        Run(0.3);
+        UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat1/Open"));
+        Assert.True(Until(() => room.CloseSlotGo[1].activeSelf, 5));
+        Assert.True(room.OpenSlotGo[3].activeSelf);
+        using (var bob = new Peer(tcpPort))
+        {
+            Run(0.5);
+            bob.Send(new GameServer.Writer(1000).U8(1));
+            Assert.True(Until(() => room.name[2].text.EndsWith(Bob), 10));
+            UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat2/Kick"));
+            Assert.True(Until(() => bob.Answer(1014) != null && room.name[2].text == "", 5));
+        }
+    }
+
     // Job 40: bob's avatar tapped: his seat's popup (710 answered); its profile opens a profile panel filled with his
     // name; its flower asks for the backpack and opens the flower bag.
     [Fact]
@@ -254,6 +294,29 @@ public class RoomTests : IDisposable
             UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonFlower"));
             Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PlayerList/PanelSeed") != null, 5));
             Assert.Equal(Bob, UserMgr.getInstance.PlayerInfoName);
+        }
+    }
+
+    // Job 40: the popup's Chat opens the room chat with a line to bob, which he gets (1008); its Family invites him
+    // (5508; alice is in no family: the answer's notice says so).
+    [Fact]
+    public void AvatarPopupChatsToTheDancerAndInvitesHimToTheFamily()
+    {
+        StateRoom room = EnterRoom();
+        using (Peer bob = BobJoins(room))
+        {
+            Assert.True(Until(() => Avatar(1, Bob) != null, 5));
+            UICamera.Tap(Avatar(1, Bob));
+            Assert.True(Until(() => room.Interactive[1].activeSelf, 5));
+            UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonChat"));
+            Assert.Equal("@" + Bob + " ", room.PanelChat.InputText.text);
+            room.PanelChat.InputText.text += "hi";
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelChat/ButtonSend"));
+            Assert.True(Until(() => bob.Answer(1008) != null && System.Text.Encoding.UTF8.GetString(bob.Answer(1008)).Contains("@" + Bob + " hi"), 5));
+            UICamera.Tap(Avatar(1, Bob));
+            Assert.True(Until(() => room.Interactive[1].activeSelf, 5));
+            UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonFamily"));
+            Assert.True(Until(() => Shows(Lang(LanguageKey.STATE_LOBBY_FAMILY_INVITE_ACK_TIP2)), 5));
         }
     }
 

@@ -627,7 +627,7 @@ public class SocialTests : IDisposable
     {
         ChatHallManager hall = Singleton<ChatHallManager>.instance;
         hall.InitChatInfo();
-        int who = new System.Random().Next(100000, 900000);
+        int who = new System.Random().Next(20000, 30000);   // the history reads user indexes as Int16 (a later room chat reads them all)
         hall.AddPrivateInfo(who, "bob", 0, 0, "hi 'alice'", DateTime.Now.AddSeconds(-1), false);
         hall.AddPrivateInfo(who, "bob", 0, 0, "there?", DateTime.Now, false);
         ChatHallManager.ChatSimple chat = hall.GetChatSimpleList().Single(c => c.chatData.userIndex == who);
