@@ -16,9 +16,10 @@ public class DanceNetwork : EventBehaviour
     protected void Awake()
     {
         // The chosen song from the song table, read by DanceMode.Start; the server's start time comes with
-        // GX_FINISHLOADING_ACK. Until this object has started, the scene counts as loading. A round starts with empty data.
+        // GX_FINISHLOADING_ACK. Until this object has started, the scene counts as loading. A round starts with empty data
+        // (the club round's pairs: none yet, ClubNetwork adds them).
         DanceControl hub = EventControl<DanceControl, int>.instance;
-        hub.danceData = "{}";
+        hub.danceData = "{\"club_group\":[]}";
         int song = ModelLocator.getInstance.SongIndex;
         hub.SetDanceData("songStartTime", 0);
         hub.SetDanceData("songTitle", Singleton<MusicInfoManager>.instance.GetSongTitleByIndex(song));
@@ -188,7 +189,6 @@ public class DanceNetwork : EventBehaviour
         danceData["slots"] = slots;
         danceData["roles"] = roles;
         if (slots.ContainsKey(UserMgr.getInstance.UserName)) danceData["my_slot"] = slots[UserMgr.getInstance.UserName];   // the club round's own seat
-        danceData["club_group"] = JsonMapper.ToObject("[]");   // the club round's pairs, none yet (ClubNetwork adds them)
         EventControl<DanceControl, int>.instance.danceData = danceData.ToJson();
 
         JsonData initJson = new JsonData();
