@@ -31,6 +31,17 @@ public class ActivityTests
         Assert.Equal(0.5f, m.GetExpProgress(2, 250));
     }
 
+    // Job 32: a new account's level follows its exp by that table: 1234 exp, the hub's header shows Lv.4.
+    [Fact]
+    public void NewAccountsLevelFollowsItsExp()
+    {
+        using (var s = new Server(0, "--new-exp 1234"))
+        {
+            EnterHub(s);
+            Assert.Equal("Lv.4", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelLv").GetComponent<UILabel>().text);
+        }
+    }
+
     // Job 32: one energy point comes back every 6 minutes while below the VIP level's cap, none at the cap.
     [Fact]
     public void EnergyRegainsOnePointPerSixMinutesBelowTheVipCap()
