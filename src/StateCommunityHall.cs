@@ -17,6 +17,7 @@ public class StateCommunityHall : EventBehaviour
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
     public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
     public GameObject PanelNotice;      // the hub's notice dialog (toasts of its panels hang under its parent)
+    public SoundControl PanelMusic;     // the settings panel (job 33)
 
     void Awake()
     {
@@ -126,6 +127,18 @@ public class StateCommunityHall : EventBehaviour
     void MSG_DAILY_TASK_GET_REWARD_ACK(Message msg)
     {
         if (Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardAck(msg) == 0) OpenDailyTask();
+    }
+
+    /// <summary>Closes the settings panel as the room's CloseMusicPanel does: the music volume is sent with the invitation
+    /// switch (727) and both volumes are kept in GameSetting.txt.</summary>
+    void CloseMusicPanel()
+    {
+        UserMgr u = UserMgr.getInstance;
+        u.BGVolume = (byte)(PanelMusic.musicControl.GetComponent<UIScrollBar>().scrollValue * 100);
+        u.SoundVolume = (byte)(PanelMusic.soundControl.GetComponent<UIScrollBar>().scrollValue * 100);
+        Singleton<ClientSocket>.instance.SendMessage(700, 27, (byte)u.BGVolume, u.byForbidInvite);
+        PanelMusic.gameObject.SetActive(false);
+        u.WriteGameSetting();
     }
 
     // The hub's ways to the other screens, each through the loading scene like every screen change; the talent screen

@@ -182,7 +182,6 @@ public class UserMgr
     public int VIPGiftsCount;
     public bool isCabinet = true;
 
-    private string _userID = string.Empty;
     private string _dateExperience = string.Empty;
     private bool _isHaveExperience;
     public int buyLabaCount = 0;
@@ -1332,8 +1331,8 @@ public class UserMgr
 
     public string userID
     {
-        get { return _userID; }
-        set { _userID = value; }
+        get { return userId; }
+        set { userId = value; }
     }
 
     public string dateExperience

@@ -385,6 +385,32 @@ public class ActivityTests
         }
     }
 
+    // Job 33: the hub's settings panel shows the login's user id; its bars move when dragged along them (200 wide);
+    // closing it keeps both volumes in GameSetting.txt and sends the music's (727), whose answer (728) sets the music.
+    [Fact]
+    public void HubSettingsBarsAreDraggedAndKept()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            UserMgr.getInstance.userId = "1_10002";             // as the login's answer keeps it
+            UserMgr.getInstance.BGVolume = UserMgr.getInstance.SoundVolume = 50;
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnMusic"));
+            Run(0.2);
+            Assert.Equal("1_10002", Find("PanelMusic/LabelUID").GetComponent<UILabel>().text);
+            UICamera.Drag(Find("PanelMusic/BarMusic"), new Vector2(-20, 0));
+            UICamera.Drag(Find("PanelMusic/BarSound"), new Vector2(-30, 0));
+            UICamera.Tap(Find("PanelMusic/ButtonClose"));
+            AudioSource music = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
+            music.volume = 1f;
+            Reply(728);
+            Run(0.2);
+            Assert.Equal(0.4f, music.volume);
+            string[] kept = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "GameSetting.txt"));
+            Assert.Equal(new[] { "40", "35" }, new[] { kept[0], kept[1] });
+        }
+    }
+
     // Job 96 (developer tool): the focus frame moves right to the nearest collider in line, wraps round to the far left
     // after the last one, and moves up to the one above.
     [Fact]

@@ -6,7 +6,8 @@
 //   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
 //   key <name>                  presses a key for one frame (Escape: the phone's Back key)
-//   show                        prints the scene name, the text of every active label and the sounds playing
+//   show                        prints the scene name, the text of every active label, the position of every active
+//                               scroll bar (<name> 0.30) and the sounds playing
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
@@ -111,6 +112,8 @@ static class Program
             if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.processedText))
                 Console.WriteLine("  [" + label.name + "] " + label.processedText);
         }
+        foreach (UIScrollBar bar in UnityEngine.Object.FindObjectsOfType(typeof(UIScrollBar)))
+            if (bar.gameObject.activeInHierarchy) Console.WriteLine("  <" + bar.name + "> " + bar.scrollValue.ToString("0.00"));
         foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
         {
             if (source.isPlaying)
