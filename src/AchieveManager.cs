@@ -135,3 +135,12 @@ public class AchieveManager : Singleton<AchieveManager>
         Singleton<ClientSocket>.instance.SendMessage(700, 113);
     }
 }
+
+/// <summary>A type button of the achievement dialog's type panel (a scene part the repository lacks): a tap selects its
+/// type, and the button's UIButtonMessage after it opens that type's page (AchieveDialog.OnAchieveTypeClick).</summary>
+public class AchieveTypeButton : UnityEngine.MonoBehaviour
+{
+    public int type;
+
+    void OnClick() { Singleton<AchieveManager>.instance.selectedType = type; }
+}

@@ -35,6 +35,7 @@ public class StateCommunityHall : EventBehaviour
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
         Singleton<ClientSocket>.instance.SendMessage(700, 113);     // the balance: 814 sets GCash and MCash (NiuDanLogic)
+        Singleton<ClientSocket>.instance.SendMessage(1500, 12);     // the star fashion and its place: 1513
         SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
@@ -62,6 +63,14 @@ public class StateCommunityHall : EventBehaviour
         bool canSign = System.Array.IndexOf(states, (int)SevenGiftState.SevenGiftState_CanSign, 0, 7) >= 0;
         if (ButtonSevenGift != null) ButtonSevenGift.SetActive(gifts.canSeeGift);
         if (SevenGiftEffect != null) SevenGiftEffect.SetActive(gifts.canSeeGift && canSign);
+    }
+
+    /// <summary>SH_GET_STARFAHSION_ACK: i32 star fashion, i32 its place, which a later rise is counted from (StateAchievement,
+    /// StateCompose) and the star-fashion ranking shows.</summary>
+    void SH_GET_STARFAHSION_ACK(Message msg)
+    {
+        msg.Clear();
+        msg.Pop(ref UserMgr.getInstance.StarFashion).Pop(ref UserMgr.getInstance.StarFashionRank);
     }
 
     /// <summary>Shows the tip of a gift item.</summary>

@@ -474,18 +474,18 @@ public class ActivityTests
     }
 
     // Job 85: the seven-day achievement rewards a starred dress: the server tells the new star fashion (1513) and the
-    // achievement screen pops the star-fashion gain with the stars won and the rank; nothing left, a tap says so.
+    // achievement screen pops the star-fashion gain with the stars won, the rank and the rise from the rank the hub was
+    // told on entry (4th after a0, a1 and alice); nothing left, a tap says so.
     [Fact]
     public void StarredAchievementRewardPopsTheStarFashionGain()
     {
-        using (var s = new Server(0, "--new-seven-day 7"))
+        using (var s = new Server(0, "--new-seven-day 7 --account a0:x --account a1:x"))
         {
             Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
             EnterHub(s);
             for (int day = 1; day <= 6; day++) Singleton<ClientSocket>.instance.SendMessage(5000, 10, day);
             Singleton<ClientSocket>.instance.SendMessage(5000, 8, 7);
             Singleton<AchieveManager>.instance.defalutTypeOpening = 1;
-            UserMgr.getInstance.StarFashion = 0;
             Application.LoadLevel("StateAchievement");
             Run(1);
             GameObject dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve");
@@ -493,11 +493,36 @@ public class ActivityTests
             Run(1.5);
             PanelStarEft gain = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PopupParent").GetComponentInChildren<PanelStarEft>();
             Assert.Equal(new[] { string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_1], 2),
-                string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_2], 1) }, new[] { gain.LabelGetStar.text, gain.LabelCurRank.text });
+                string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_2], 1), string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_3], 3) },
+                new[] { gain.LabelGetStar.text, gain.LabelCurRank.text, gain.LabelRankUP.text });
             Assert.Equal(2, UserMgr.getInstance.StarFashion);
             dialog.SendMessage("OnAchieveRewardClick");
             Assert.Contains(PromptDlg.getInstance.gameObjects, g => g != null
                 && g.transform.Find("Label").GetComponent<UILabel>().text == UserMgr.getInstance.languageReader[LanguageKey.ACHIEVE_TIP_01]);
+        }
+    }
+
+    // Job 85: the type page has a button a type: once the main task is claimed, the second type's button (Achieve type 2)
+    // opens that type's page, whose reward button claims "Claim a main task".
+    [Fact]
+    public void AchievementOfTheSecondTypeIsClaimedFromItsButton()
+    {
+        using (var s = new Server())
+        {
+            Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
+            Singleton<SystemOpenManager>.instance.streamReader = DataTests_Pack("SystemOpen.tsv");
+            EnterHub(s);
+            UICamera.Tap(Find("PanelTask/ButtonGet"));
+            Run(0.5);
+            Find("PanelTask").SendMessage("GetReward");
+            Singleton<AchieveManager>.instance.defalutTypeOpening = 0xff;
+            Application.LoadLevel("StateAchievement");
+            Run(1);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/PanelType/ButtonType2"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/ButtonReward"));
+            int res = 9, id = 0;
+            Reply(4303).Clear().Pop(ref res).Pop(ref id);
+            Assert.Equal(new[] { 0, 3 }, new[] { res, id });
         }
     }
 

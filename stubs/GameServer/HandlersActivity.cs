@@ -195,8 +195,15 @@ namespace GameServer
             if (!LoggedIn(s, 4302)) return;
             int id = r.I32(), star = s.Account.StarFashion;
             s.Send(new Writer(4303).I32(State.AchievementClaim(s.Account, id)).I32(id));
-            if (s.Account.StarFashion > star)
-                s.Send(new Writer(1513).I32(s.Account.StarFashion).I32(State.Ranked(a => a.StarFashion).IndexOf(s.Account) + 1));
+            if (s.Account.StarFashion > star) StarFashion(s, r);
+        }
+
+        // 1512 SH_GET_STARFAHSION_REQ (the hub on entry): -. 1513: i32 star fashion, i32 its place among the accounts.
+        [Handles(1512)]
+        static void StarFashion(Session s, Reader r)
+        {
+            if (!LoggedIn(s, 1512)) return;
+            s.Send(new Writer(1513).I32(s.Account.StarFashion).I32(State.Ranked(a => a.StarFashion).IndexOf(s.Account) + 1));
         }
 
         // ---- rankings (RankManager): i32 page. Reply: i32 page, i32 maxPage, i32 n,
