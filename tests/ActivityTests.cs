@@ -132,27 +132,39 @@ public class ActivityTests
         Run(1);
     }
 
-    // Job 86: a ranking tab asks for its first page, and the list asks for the next itself while pages are left (14
-    // accounts: two pages of 10); the rows show place, name and value best first: the ten flowers bob sent p3 put him
-    // first, the others (no charm) follow by name.
+    // Job 86: the ranking opens on the level tab; a tab asks for its first page, and the list asks for the next itself
+    // while pages are left (14 accounts: two pages of 10); the rows show place, name and value best first: the rose bob
+    // sent p3 (10 charm, as the send panel says) puts him first, the others (no charm) follow by name. The tabs are one
+    // radio group (a checked tab stays checked); the skill tab counts the song stars, the spending tab the diamonds paid.
     [Fact]
     public void RankingTabPagesThroughTheAccounts()
     {
-        using (var s = new Server(12))
+        using (var s = new Server(12, "--new-song-stars 1:7 --new-diamond 100"))
         {
             EnterHub(s);
-            Singleton<ClientSocket>.instance.SendMessage(700, 84, "p3", 800001, 10);
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "p3", 800001, 1);
+            Singleton<ClientSocket>.instance.SendMessage(4800, 20);              // energy bought: 20 diamonds
             Run(0.3);
             Application.LoadLevel("StateRank");
-            Run(0.5);
-            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm"));
             Run(1);
             RankManager ranks = RankManager.instance;
+            Assert.Equal(new[] { (int)RankManager.RankKind.Level, 14 }, new[] { (int)ranks.kind, ranks.nicknames.Count });
+            UICheckbox charm = GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm").GetComponent<UICheckbox>();
+            UICamera.Tap(charm.gameObject);
+            Run(1);
+            UICamera.Tap(charm.gameObject);
+            Assert.True(charm.isChecked);
             Assert.Equal(new[] { 1, 1, 14 }, new[] { ranks.curPage, ranks.maxPage, ranks.nicknames.Count });
             Assert.Equal(new[] { "p3", "alice", "p9" }, new[] { ranks.nicknames[0], ranks.nicknames[1], ranks.nicknames[13] });
             Func<int, string, string> cell = (row, column) => ranks.rankGrid[row].transform.Find(column).GetComponent<UILabel>().text;
             Assert.Equal(new[] { "1", "p3", "10", "2", "alice", "0", "14", "p9" }, new[] { cell(0, "Place"), cell(0, "Name"),
                 cell(0, "Value"), cell(1, "Place"), cell(1, "Name"), cell(1, "Value"), cell(13, "Place"), cell(13, "Name") });
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabSkill"));
+            Run(1);
+            Assert.Equal("2", cell(0, "Value"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabConsumption"));
+            Run(1);
+            Assert.Equal(new[] { "bob", "20" }, new[] { cell(0, "Name"), cell(0, "Value") });
         }
     }
 
@@ -556,7 +568,7 @@ public class ActivityTests
         }
     }
 
-    // Job 92: flowers lift the charm level (a level a digit of the charm: ten flowers, level 3): the server tells it
+    // Job 92: flowers lift the charm level (a level a digit of the charm: a rose, 10 charm, level 3): the server tells it
     // (1021) and the room shows the charm-up effect and keeps the new level.
     [Fact]
     public void FlowerCharmRiseShowsTheCharmUp()
@@ -565,7 +577,7 @@ public class ActivityTests
         {
             EnterRoom(s);
             UserMgr.getInstance._byCharmLevel = 1;
-            Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 10);
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 1);
             Reply(1021);
             Run(0.5);
             Assert.Equal(3, UserMgr.getInstance._byCharmLevel);

@@ -230,7 +230,7 @@ namespace GameServer
 
         [Handles(2000)] static void RankLevel(Session s, Reader r) { RankPage(s, r, 2001, a => a.Level, false); }
         [Handles(2004)] static void RankCharm(Session s, Reader r) { RankPage(s, r, 2005, a => a.Charm, false); }
-        [Handles(2006)] static void RankSkill(Session s, Reader r) { RankPage(s, r, 2007, a => a.SongStars, false); }
+        [Handles(2006)] static void RankSkill(Session s, Reader r) { RankPage(s, r, 2007, a => a.TotalStars, false); }
         [Handles(2010)] static void RankCouple(Session s, Reader r) { RankPage(s, r, 2011, a => a.Charm, true); }
         [Handles(2012)] static void RankSpent(Session s, Reader r) { RankPage(s, r, 2013, a => a.Spent, false); }
 

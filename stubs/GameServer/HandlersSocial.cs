@@ -218,7 +218,9 @@ namespace GameServer
 
         // 784 XG_SEND_FLOWER_REQ: str nick, i32 itemCode, i32 count. 785 to the sender: str nick, i32 itemCode,
         //   i32 count, i32 ret: 0 sent, 1 no such player, 2 no count. Sent to another player they arrive as a gift
-        //   mail with the flowers attached; sent to oneself (dressing up) they only add charm.
+        //   mail with the flowers attached; sent to oneself (dressing up) they only add charm. Each flower adds the
+        //   charm the send panel shows for it (PlayerList's CHARM_VALUE by item code % 10: a rose 10).
+        static readonly int[] FlowerCharm = { 0, 10, 20, 60, 120, 300, 60, 120, 300 };
         [Handles(784)]
         static void SendFlower(Session s, Reader r)
         {
@@ -229,7 +231,7 @@ namespace GameServer
             int ret = to == null ? 1 : count <= 0 ? 2 : 0;
             if (ret == 0)
             {
-                State.Gain(to, 0, count);
+                State.Gain(to, 0, count * (item % 10 < FlowerCharm.Length ? FlowerCharm[item % 10] : 0));
                 Session toSession = State.SessionOf(to);
                 if (toSession != null) State.Notify(toSession);
                 if (to != s.Account)

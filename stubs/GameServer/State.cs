@@ -21,7 +21,7 @@ namespace GameServer
         public string Name = "", Password = "", UserId = "", DeviceId = "";
         public string Status = "";          // "", "banned" or "frozen"
         public bool Guest;
-        public int FirstInit, NewPlayerStep, Gold, Diamond, Level = 1, Logins;
+        public int FirstInit, NewPlayerStep, Gold, Level = 1, Logins;
     }
 
     public class Channel

@@ -18,7 +18,9 @@ namespace GameServer
         public readonly HashSet<int> AchievementsClaimed = new HashSet<int>();
         public readonly byte[] GuideFlags = new byte[64];            // ModelLocator's byState flags (700/98)
         public int GuideBig, GuideSmall, GuideId;
-        public int SongStars, Spent, StarFashion;
+        public int Spent, StarFashion;                               // Spent: the diamonds paid out (the spending ranking)
+        int diamond;
+        public int Diamond { get { return diamond; } set { if (value < diamond) Spent += diamond - value; diamond = value; } }
         public bool CommentRewarded;                                 // the store-rating reward is claimed once
         public readonly List<Writer> Notices = new List<Writer>();   // level / charm rises not told yet
     }
