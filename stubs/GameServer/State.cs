@@ -73,7 +73,8 @@ namespace GameServer
                 // The client splits the user id at '_' (openappid), so it holds one.
                 UserId = "1_" + nextUser++,
                 FirstInit = settings.Int("new-first-init"), NewPlayerStep = settings.Int("new-player-step"),
-                Gold = settings.Int("new-gold"), Diamond = settings.Int("new-diamond"), Exp = settings.Int("new-exp"), Level = LevelOf(settings.Int("new-exp")),
+                Gold = settings.Int("new-gold"), Diamond = settings.Int("new-diamond"), Exp = settings.Int("new-exp"),
+                Level = LevelOf(settings.Int("new-exp")),
             };
             if (a.Name == null) a.Name = "guest_" + a.UserId;   // a guest is known by its device, not by a name
             Accounts.Add(a);
