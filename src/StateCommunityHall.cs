@@ -17,6 +17,7 @@ public class StateCommunityHall : EventBehaviour
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
     public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
     public GameObject PanelNotice;      // the hub's notice dialog (toasts of its panels hang under its parent)
+    public SoundControl PanelMusic;     // the settings panel (job 33)
 
     void Awake()
     {
@@ -34,6 +35,7 @@ public class StateCommunityHall : EventBehaviour
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
         Singleton<ClientSocket>.instance.SendMessage(700, 113);     // the balance: 814 sets GCash and MCash (NiuDanLogic)
+        Singleton<ClientSocket>.instance.SendMessage(1500, 12);     // the star fashion and its place: 1513
         SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
@@ -66,6 +68,14 @@ public class StateCommunityHall : EventBehaviour
         bool canSign = System.Array.IndexOf(states, (int)SevenGiftState.SevenGiftState_CanSign, 0, 7) >= 0;
         if (ButtonSevenGift != null) ButtonSevenGift.SetActive(gifts.canSeeGift);
         if (SevenGiftEffect != null) SevenGiftEffect.SetActive(gifts.canSeeGift && canSign);
+    }
+
+    /// <summary>SH_GET_STARFAHSION_ACK: i32 star fashion, i32 its place, which a later rise is counted from (StateAchievement,
+    /// StateCompose) and the star-fashion ranking shows.</summary>
+    void SH_GET_STARFAHSION_ACK(Message msg)
+    {
+        msg.Clear();
+        msg.Pop(ref UserMgr.getInstance.StarFashion).Pop(ref UserMgr.getInstance.StarFashionRank);
     }
 
     /// <summary>Shows the tip of a gift item.</summary>
@@ -131,6 +141,18 @@ public class StateCommunityHall : EventBehaviour
     void MSG_DAILY_TASK_GET_REWARD_ACK(Message msg)
     {
         if (Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardAck(msg) == 0) OpenDailyTask();
+    }
+
+    /// <summary>Closes the settings panel as the room's CloseMusicPanel does: the music volume is sent with the invitation
+    /// switch (727) and both volumes are kept in GameSetting.txt.</summary>
+    void CloseMusicPanel()
+    {
+        UserMgr u = UserMgr.getInstance;
+        u.BGVolume = (byte)(PanelMusic.musicControl.GetComponent<UIScrollBar>().scrollValue * 100);
+        u.SoundVolume = (byte)(PanelMusic.soundControl.GetComponent<UIScrollBar>().scrollValue * 100);
+        Singleton<ClientSocket>.instance.SendMessage(700, 27, (byte)u.BGVolume, u.byForbidInvite);
+        PanelMusic.gameObject.SetActive(false);
+        u.WriteGameSetting();
     }
 
     // The hub's ways to the other screens, each through the loading scene like every screen change; the talent screen

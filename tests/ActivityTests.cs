@@ -31,6 +31,17 @@ public class ActivityTests
         Assert.Equal(0.5f, m.GetExpProgress(2, 250));
     }
 
+    // Job 32: a new account's level follows its exp by that table: 1234 exp, the hub's header shows Lv.4.
+    [Fact]
+    public void NewAccountsLevelFollowsItsExp()
+    {
+        using (var s = new Server(0, "--new-exp 1234"))
+        {
+            EnterHub(s);
+            Assert.Equal("Lv.4", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelLv").GetComponent<UILabel>().text);
+        }
+    }
+
     // Job 32: one energy point comes back every 6 minutes while below the VIP level's cap, none at the cap.
     [Fact]
     public void EnergyRegainsOnePointPerSixMinutesBelowTheVipCap()
@@ -121,27 +132,39 @@ public class ActivityTests
         Run(1);
     }
 
-    // Job 86: a ranking tab asks for its first page, and the list asks for the next itself while pages are left (14
-    // accounts: two pages of 10); the rows show place, name and value best first: the ten flowers bob sent p3 put him
-    // first, the others (no charm) follow by name.
+    // Job 86: the ranking opens on the level tab; a tab asks for its first page, and the list asks for the next itself
+    // while pages are left (14 accounts: two pages of 10); the rows show place, name and value best first: the rose bob
+    // sent p3 (10 charm, as the send panel says) puts him first, the others (no charm) follow by name. The tabs are one
+    // radio group (a checked tab stays checked); the skill tab counts the song stars, the spending tab the diamonds paid.
     [Fact]
     public void RankingTabPagesThroughTheAccounts()
     {
-        using (var s = new Server(12))
+        using (var s = new Server(12, "--new-song-stars 1:7 --new-diamond 100"))
         {
             EnterHub(s);
-            Singleton<ClientSocket>.instance.SendMessage(700, 84, "p3", 800001, 10);
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "p3", 800001, 1);
+            Singleton<ClientSocket>.instance.SendMessage(4800, 20);              // energy bought: 20 diamonds
             Run(0.3);
             Application.LoadLevel("StateRank");
-            Run(0.5);
-            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm"));
             Run(1);
             RankManager ranks = RankManager.instance;
+            Assert.Equal(new[] { (int)RankManager.RankKind.Level, 14 }, new[] { (int)ranks.kind, ranks.nicknames.Count });
+            UICheckbox charm = GameObject.Find("UI Root (2D)/Camera/StateRank/TabCharm").GetComponent<UICheckbox>();
+            UICamera.Tap(charm.gameObject);
+            Run(1);
+            UICamera.Tap(charm.gameObject);
+            Assert.True(charm.isChecked);
             Assert.Equal(new[] { 1, 1, 14 }, new[] { ranks.curPage, ranks.maxPage, ranks.nicknames.Count });
             Assert.Equal(new[] { "p3", "alice", "p9" }, new[] { ranks.nicknames[0], ranks.nicknames[1], ranks.nicknames[13] });
             Func<int, string, string> cell = (row, column) => ranks.rankGrid[row].transform.Find(column).GetComponent<UILabel>().text;
             Assert.Equal(new[] { "1", "p3", "10", "2", "alice", "0", "14", "p9" }, new[] { cell(0, "Place"), cell(0, "Name"),
                 cell(0, "Value"), cell(1, "Place"), cell(1, "Name"), cell(1, "Value"), cell(13, "Place"), cell(13, "Name") });
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabSkill"));
+            Run(1);
+            Assert.Equal("2", cell(0, "Value"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabConsumption"));
+            Run(1);
+            Assert.Equal(new[] { "bob", "20" }, new[] { cell(0, "Name"), cell(0, "Value") });
         }
     }
 
@@ -377,6 +400,32 @@ public class ActivityTests
         }
     }
 
+    // Job 33: the hub's settings panel shows the login's user id; its bars move when dragged along them (200 wide);
+    // closing it keeps both volumes in GameSetting.txt and sends the music's (727), whose answer (728) sets the music.
+    [Fact]
+    public void HubSettingsBarsAreDraggedAndKept()
+    {
+        using (var s = new Server())
+        {
+            EnterHub(s);
+            UserMgr.getInstance.userId = "1_10002";             // as the login's answer keeps it
+            UserMgr.getInstance.BGVolume = UserMgr.getInstance.SoundVolume = 50;
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnMusic"));
+            Run(0.2);
+            Assert.Equal("1_10002", Find("PanelMusic/LabelUID").GetComponent<UILabel>().text);
+            UICamera.Drag(Find("PanelMusic/BarMusic"), new Vector2(-20, 0));
+            UICamera.Drag(Find("PanelMusic/BarSound"), new Vector2(-30, 0));
+            UICamera.Tap(Find("PanelMusic/ButtonClose"));
+            AudioSource music = GameObject.FindGameObjectWithTag("BGMusic").GetComponent<AudioSource>();
+            music.volume = 1f;
+            Reply(728);
+            Run(0.2);
+            Assert.Equal(0.4f, music.volume);
+            string[] kept = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "GameSetting.txt"));
+            Assert.Equal(new[] { "40", "35" }, new[] { kept[0], kept[1] });
+        }
+    }
+
     // Job 96 (developer tool): the focus frame moves right to the nearest collider in line, wraps round to the far left
     // after the last one, and moves up to the one above.
     [Fact]
@@ -440,18 +489,18 @@ public class ActivityTests
     }
 
     // Job 85: the seven-day achievement rewards a starred dress: the server tells the new star fashion (1513) and the
-    // achievement screen pops the star-fashion gain with the stars won and the rank; nothing left, a tap says so.
+    // achievement screen pops the star-fashion gain with the stars won, the rank and the rise from the rank the hub was
+    // told on entry (4th after a0, a1 and alice); nothing left, a tap says so.
     [Fact]
     public void StarredAchievementRewardPopsTheStarFashionGain()
     {
-        using (var s = new Server(0, "--new-seven-day 7"))
+        using (var s = new Server(0, "--new-seven-day 7 --account a0:x --account a1:x"))
         {
             Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
             EnterHub(s);
             for (int day = 1; day <= 6; day++) Singleton<ClientSocket>.instance.SendMessage(5000, 10, day);
             Singleton<ClientSocket>.instance.SendMessage(5000, 8, 7);
             Singleton<AchieveManager>.instance.defalutTypeOpening = 1;
-            UserMgr.getInstance.StarFashion = 0;
             Application.LoadLevel("StateAchievement");
             Run(1);
             GameObject dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve");
@@ -459,11 +508,36 @@ public class ActivityTests
             Run(1.5);
             PanelStarEft gain = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PopupParent").GetComponentInChildren<PanelStarEft>();
             Assert.Equal(new[] { string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_1], 2),
-                string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_2], 1) }, new[] { gain.LabelGetStar.text, gain.LabelCurRank.text });
+                string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_2], 1), string.Format(UserMgr.getInstance.languageReader[LanguageKey.STAR_UP_3], 3) },
+                new[] { gain.LabelGetStar.text, gain.LabelCurRank.text, gain.LabelRankUP.text });
             Assert.Equal(2, UserMgr.getInstance.StarFashion);
             dialog.SendMessage("OnAchieveRewardClick");
             Assert.Contains(PromptDlg.getInstance.gameObjects, g => g != null
                 && g.transform.Find("Label").GetComponent<UILabel>().text == UserMgr.getInstance.languageReader[LanguageKey.ACHIEVE_TIP_01]);
+        }
+    }
+
+    // Job 85: the type page has a button a type: once the main task is claimed, the second type's button (Achieve type 2)
+    // opens that type's page, whose reward button claims "Claim a main task".
+    [Fact]
+    public void AchievementOfTheSecondTypeIsClaimedFromItsButton()
+    {
+        using (var s = new Server())
+        {
+            Singleton<AchieveInformationManager>.instance.streamReader = DataTests_Pack("Achieve.tsv");
+            Singleton<SystemOpenManager>.instance.streamReader = DataTests_Pack("SystemOpen.tsv");
+            EnterHub(s);
+            UICamera.Tap(Find("PanelTask/ButtonGet"));
+            Run(0.5);
+            Find("PanelTask").SendMessage("GetReward");
+            Singleton<AchieveManager>.instance.defalutTypeOpening = 0xff;
+            Application.LoadLevel("StateAchievement");
+            Run(1);
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/PanelType/ButtonType2"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/ButtonReward"));
+            int res = 9, id = 0;
+            Reply(4303).Clear().Pop(ref res).Pop(ref id);
+            Assert.Equal(new[] { 0, 3 }, new[] { res, id });
         }
     }
 
@@ -497,7 +571,7 @@ public class ActivityTests
         }
     }
 
-    // Job 92: flowers lift the charm level (a level a digit of the charm: ten flowers, level 3): the server tells it
+    // Job 92: flowers lift the charm level (a level a digit of the charm: a rose, 10 charm, level 3): the server tells it
     // (1021) and the room shows the charm-up effect and keeps the new level.
     [Fact]
     public void FlowerCharmRiseShowsTheCharmUp()
@@ -506,7 +580,7 @@ public class ActivityTests
         {
             EnterRoom(s);
             UserMgr.getInstance._byCharmLevel = 1;
-            Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 10);
+            Singleton<ClientSocket>.instance.SendMessage(700, 84, "bob", 800001, 1);
             Reply(1021);
             Run(0.5);
             Assert.Equal(3, UserMgr.getInstance._byCharmLevel);

@@ -21,7 +21,7 @@ namespace GameServer
         public string Name = "", Password = "", UserId = "", DeviceId = "";
         public string Status = "";          // "", "banned" or "frozen"
         public bool Guest;
-        public int FirstInit, NewPlayerStep, Gold, Diamond, Level = 1, Logins;
+        public int FirstInit, NewPlayerStep, Gold, Level = 1, Logins;
     }
 
     public class Channel
@@ -74,6 +74,7 @@ namespace GameServer
                 UserId = "1_" + nextUser++,
                 FirstInit = settings.Int("new-first-init"), NewPlayerStep = settings.Int("new-player-step"),
                 Gold = settings.Int("new-gold"), Diamond = settings.Int("new-diamond"), Exp = settings.Int("new-exp"),
+                Level = LevelOf(settings.Int("new-exp")),
             };
             if (a.Name == null) a.Name = "guest_" + a.UserId;   // a guest is known by its device, not by a name
             Accounts.Add(a);

@@ -7,7 +7,8 @@
 //   wait <seconds>              runs frames for that long
 //   key <name>                  presses a key for one frame (Escape: the phone's Back key)
 //   show                        prints the scene name, the text of every active label, the pictures ResourceLoad
-//                               shows ({object} picture) and the sounds playing
+//                               shows ({object} picture), the position of every active scroll bar (<name> 0.30) and
+//                               the sounds playing
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
@@ -117,6 +118,8 @@ static class Program
             if (icon.gameObject.activeInHierarchy && icon.transform.childCount > 0)
                 Console.WriteLine("  {" + icon.name + "} " + icon.transform.GetChild(0).name);
         }
+        foreach (UIScrollBar bar in UnityEngine.Object.FindObjectsOfType(typeof(UIScrollBar)))
+            if (bar.gameObject.activeInHierarchy) Console.WriteLine("  <" + bar.name + "> " + bar.scrollValue.ToString("0.00"));
         foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
         {
             if (source.isPlaying)
