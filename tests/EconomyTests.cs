@@ -112,7 +112,7 @@ public class EconomyTests : IDisposable
         return go;
     }
 
-    // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS.
+    // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS's text.
     // MCash is the balance the hub asked for at its start (700/113 -> 814).
     [Fact]
     public void EnergyIsBoughtWithDiamonds()
@@ -125,7 +125,7 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(70, UserMgr.getInstance.byEnergy);
         Assert.Equal(diamonds - 20, UserMgr.getInstance.MCash);
-        Assert.Contains("BUYSUCCESS", Toast());
+        Assert.Contains("Energy bought.", Toast());      // the text, not the raw key
     }
 
     // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
