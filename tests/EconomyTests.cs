@@ -144,6 +144,26 @@ public class EconomyTests : IDisposable
         Assert.Equal("500", pool.CoinValueLabel01.text);
     }
 
+    // Job 72, one rule: after one wish 4 are left; the many-wish is announced (2211) as 4 x 10 diamonds, which the
+    // client takes, and the server charges the same: the balance it sends (814) is the one shown.
+    [Fact]
+    public void ManyWishCostsWhatItAnnounces()
+    {
+        EnterHub();
+        GameObject p = Open("PanelXuYuan");
+        p.SendMessage("OnOneXuYuanClick");
+        Run(1);
+        p.SendMessage("OnMoreXuYuanClick");
+        Assert.Equal("× 40", p.GetComponent<XuYuanLogic>().CenterLabel.text);
+        p.SendMessage("OnOkButtonClick");
+        Run(1);
+        int shown = UserMgr.getInstance.MCash;
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);
+        Run(1);
+        Assert.Equal(500 - 50, shown);
+        Assert.Equal(shown, UserMgr.getInstance.MCash);
+    }
+
     // Job 75: a redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
     [Fact]
     public void RedeemCodeWorksOnce()

@@ -521,15 +521,18 @@ namespace GameServer
 
         const int WishesPerDay = 5, WishDiamonds = 10, WishGold = 100, ManyWishes = 5;
 
+        // Wishes a many-wish makes now: as many as are left, up to five (Pray charges 10 diamonds for each).
+        static int ManyNow(Account a) { return Math.Max(0, Math.Min(ManyWishes, WishesPerDay - a.Wishes)); }
+
         // 2210 LOTTERY_GET_PRAY_INFO_REQ: - -> 2211: i32 used, i32 all, i32 diamonds for one, i32 gold for one,
-        //   i32 wishes in a many-wish, i32 diamonds for many, i32 gold for many
+        //   i32 wishes in a many-wish, i32 diamonds for many, i32 gold for many (the client takes the diamonds it is told)
         [Handles(2210)]
         static void PrayInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
             s.Send(new Writer(2211).I32(a.Wishes).I32(WishesPerDay).I32(WishDiamonds).I32(WishGold)
-                .I32(ManyWishes).I32(WishDiamonds * ManyWishes).I32(WishGold * ManyWishes));
+                .I32(ManyNow(a)).I32(WishDiamonds * ManyNow(a)).I32(WishGold * ManyNow(a)));
         }
 
         // 2212 LOTTERY_GET_PRAY_PRIZE_REQ: u8 1 (one wish) or 2 (as many as left, up to five)
