@@ -287,7 +287,8 @@ public class EconomyTests : IDisposable
     }
 
     // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
-    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code).
+    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code),
+    // its label shows the prize, and the gold shown after the draw is the server's.
     [Fact]
     public void CardIsDrawnFromTheLottery()
     {
@@ -302,6 +303,11 @@ public class EconomyTests : IDisposable
         lock (log) prize = System.Text.RegularExpressions.Regex.Match(log.ToString(), @"drew the card (\d):(\d+)").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
         Assert.Equal(prize[0] == "0" ? int.Parse(prize[1]) : prize[0] == "1" ? 1 : 0, lottery.backpackContents.intContents[2]);
         if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
+        Assert.Equal(lottery.Count.stringContents[2], GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Count").GetComponent<UILabel>().text);
+        int gold = UserMgr.getInstance.GCash;           // the client took 100 gold for the ticket draw; so did the server
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);
+        Run(1);
+        Assert.Equal(gold, UserMgr.getInstance.GCash);
     }
 
     // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it

@@ -416,21 +416,24 @@ namespace GameServer
             s.Send(Cards(new Writer(2203).I32(0).U8(0).I32(a.Diamond).U8(a.LotteryTickets > 0 ? 1 : 0), a).I32(FreeRefreshIn(a)));
         }
 
-        // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 neither a ticket nor the gold);
-        //   0 -> u8 1 when a ticket paid (the client counts its tickets down), i32 0, u8 prize type, i32 item or amount,
-        //   i32 times, i32 days. A ticket is used first.
+        // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 not enough gold);
+        //   0 -> u8 1 when a ticket was used (the client counts its tickets down), i32 0, u8 prize type, i32 item or
+        //   amount, i32 times, i32 days. Every draw costs 100 gold, as the client takes them (LotteryDlg); a ticket,
+        //   when there is one, is used as well.
         [Handles(2204)]
         static void LotteryDraw(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            if (a.LotteryTickets == 0 && a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
+            if (a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
             bool ticket = a.LotteryTickets > 0;
-            if (ticket) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
+            if (ticket) a.LotteryTickets--;
+            a.Gold -= LotteryDrawGold;
             Prize p = a.LotteryCards[State.Rng.Next(a.LotteryCards.Count)];
             Award(a, p);
-            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : " for " + LotteryDrawGold + " gold"));
+            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : "") + " for " + LotteryDrawGold + " gold");
             s.Send(new Writer(2205).I32(0).U8(ticket ? 1 : 0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
+            if (p.Type != 0) Money(s);       // gold or diamonds won: the client adds none itself, the balance follows (814)
         }
 
         static void Award(Account a, Prize p)
