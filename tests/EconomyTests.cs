@@ -386,7 +386,7 @@ public class EconomyTests : IDisposable
 
     // Job 75 on the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
     // its UC-VIP part; no UC VIP is confirmed here, so the claim button stays behind its popup, and a claim (4810) is
-    // refused from the server's state (REWARD_UC_TIP1).
+    // refused from the server's state (REWARD_UC_TIP1); the popup's Go opens the VIP panel at its UC page.
     [Fact]
     public void UcVipRewardNeedsAUcVip()
     {
@@ -401,8 +401,28 @@ public class EconomyTests : IDisposable
             p.SendMessage("lingquUC");
             Run(1);
             Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_UC_TIP1], Toast());
+            UICamera.Tap(GameObject.Find(Econ + "PanelExchange/UCVIP/UCVIPPopUp/ButtonGo"));
+            Run(1);
+            Assert.True(GameObject.Find(Econ + "PanelVIP").GetComponent<PanelVIP>().PanelUCVIP.activeInHierarchy);   // OnActivateUC
         }
         finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+    }
+
+    // Job 75, the UC page (GAME_PLATFORM=UC:20001 and a UC VIP as the channel reports it, --new-uc-vip 1): its checkbox
+    // opens it; its UC-VIP reward is given (4808 -> 4809 0), its first-pay reward refused, nothing being paid (4812 ->
+    // 4813 3).
+    [Fact]
+    public void UcPageRewardsAreAsked()
+    {
+        EnterHub("--new-uc-vip 1", "UC:20001");
+        Open("PanelVIP");
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxUC"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/PanelUCVIP/ButtonZS"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_VIP_SPECIFIC_REWARD_REQ_TIP1], Toast());
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/PanelUCVIP/ButtonSC"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4], Toast());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,

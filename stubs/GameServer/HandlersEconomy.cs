@@ -700,16 +700,18 @@ namespace GameServer
 
         // ---- VIP ----
 
-        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 0, u8 0 (rewards), u8 platform 0,
-        //   u8 UC VIP 0, u8 0, u8 0, u8 0, u8 0, u8 0, u8 0, u8 0. The same fields read as ExchangeDialog's layout.
+        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 0, u8 0 (rewards), u8 platform (1 UC
+        //   with a UC VIP, else 0), u8 UC VIP (0/1), u8 0, u8 0, u8 first-pay reward claimable (0/1), u8 0, u8 UC-VIP
+        //   reward claimable (0/1), u8 0. The same fields read as ExchangeDialog's layout.
         [Handles(4800)]
         static void VipInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            var w = new Writer(4801).U8(a.VipDaysLeft > 0 ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire);
-            for (int i = 0; i < 10; i++) w.U8(0);
-            s.Send(w);
+            int uc = a.PlatformVip > 0 ? 1 : 0;
+            s.Send(new Writer(4801).U8(a.VipDaysLeft > 0 ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire).U8(0).U8(0)
+                .U8(uc).U8(uc).U8(0).U8(0).U8(uc == 1 && !a.UcClaimed.Contains(4813) ? 1 : 0).U8(0)
+                .U8(uc == 1 && !a.UcClaimed.Contains(4809) ? 1 : 0).U8(0));
         }
 
         // 4802 GET_VIP_REWARD_REQ: - -> 4803: u8 0 given, 1 not a VIP, 2 already taken
@@ -722,22 +724,22 @@ namespace GameServer
 
         // 4808 GET_UC_VIP_SPECIFIC_REWARD_REQ / 4810 GET_UC_VIP_REWARD_REQ / 4812 GET_UC_FIRST_PAY_REWARD_REQ:
         //   u8 platformVip -> 4809 / 4811 / 4813: u8 platformVip, u8 result (0 given: the UC reward item 210012; 1 no
-        //   UC VIP, or for 4812 no first payment; 2 already taken). The account's channel VIP level stays 0 (no channel
-        //   confirms it here) and its first payment is never confirmed, so each is refused until the state says so.
+        //   UC VIP; 2 already taken; for 4812, 3 no first payment). The account's channel VIP level is the
+        //   new-uc-vip setting (0 by default: no channel confirms one here) and its first payment is never confirmed.
         [Handles(4808)]
-        static void UcSpecific(Session s, Reader r) { UcClaim(s, r.U8(), 4809, a => a.PlatformVip > 0); }
+        static void UcSpecific(Session s, Reader r) { UcClaim(s, r.U8(), 4809, a => true); }
 
         [Handles(4810)]
-        static void UcReward(Session s, Reader r) { UcClaim(s, r.U8(), 4811, a => a.PlatformVip > 0); }
+        static void UcReward(Session s, Reader r) { UcClaim(s, r.U8(), 4811, a => true); }
 
         [Handles(4812)]
-        static void UcFirstPay(Session s, Reader r) { UcClaim(s, r.U8(), 4813, a => a.PlatformVip > 0 && a.FirstPayState > 0); }
+        static void UcFirstPay(Session s, Reader r) { UcClaim(s, r.U8(), 4813, a => a.FirstPayState > 0); }
 
         static void UcClaim(Session s, int platformVip, int reply, Func<Account, bool> may)
         {
             Account a = Me(s);
             if (a == null) return;
-            int result = !may(a) ? 1 : a.UcClaimed.Contains(reply) ? 2 : 0;
+            int result = a.PlatformVip == 0 ? 1 : !may(a) ? 3 : a.UcClaimed.Contains(reply) ? 2 : 0;
             if (result == 0) { a.UcClaimed.Add(reply); a.Give(210012, 1); }
             s.Send(new Writer(reply).U8(platformVip).U8(result));
         }
