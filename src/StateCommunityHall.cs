@@ -17,6 +17,7 @@ public class StateCommunityHall : EventBehaviour
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
     public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
     public GameObject PanelNotice;      // the hub's notice dialog (toasts of its panels hang under its parent)
+    public GameObject PanelVIP;         // the recharge page, which the limited-time pack's pay button opens
 
     void Awake()
     {
@@ -34,6 +35,7 @@ public class StateCommunityHall : EventBehaviour
         NoticeDlg.instance = PanelNotice.GetComponent<NoticeDlg>();
         Singleton<ClientSocket>.instance.SendMessage(5000, (int)OTHER_BASE.SEVEN_DAY_GET_INFO_REQ);
         Singleton<ClientSocket>.instance.SendMessage(700, 113);     // the balance: 814 sets GCash and MCash (NiuDanLogic)
+        Singleton<ClientSocket>.instance.SendMessage((short)SocketReqMsg.CMD_MSG, (byte)CmdMSG.FIRST_PAY_MUCH_DATA_ST_REQ);  // the limited-time pack
         SocialInfoManager.instance.initXinGe();   // the push registration, once a session
     }
 
@@ -127,6 +129,31 @@ public class StateCommunityHall : EventBehaviour
     {
         if (Singleton<DailyTaskManager>.instance.OnDailyTaskGetRewardAck(msg) == 0) OpenDailyTask();
     }
+
+    /// <summary>
+    /// The answer to FIRST_PAY_MUCH_DATA_ST_REQ: the limited-time pack, kept in PropleManager for its dialog (PropleDialog,
+    /// Calculagraph): u8 first-pay state, i32 price (rechargeNum), i32 count, count x {i32 item, i32 times, i32 days},
+    /// i32 state, str expiry time.
+    /// </summary>
+    void FIRST_PAY_MUCH_DATA_ST_ACK(Message msg)
+    {
+        PropleManager pack = Singleton<PropleManager>.instance;
+        int item = 0, times = 0, days = 0;
+        msg.Clear();
+        pack.Clear();
+        msg.Pop(ref pack.firstPayState).Pop(ref pack.rechargeNum).Pop(ref pack.count);
+        for (int i = 0; i < pack.count; i++)
+        {
+            msg.Pop(ref item).Pop(ref times).Pop(ref days);
+            pack.itemcode.Add(item);
+            pack.timelimits.Add(times);
+            pack.datelimits.Add(days);
+        }
+        msg.Pop(ref pack.state).Pop(ref pack.expiredTime);
+    }
+
+    /// <summary>The limited-time pack's pay button (its dialog closes): the recharge page.</summary>
+    void OpenPanelVIP() { PanelVIP.SetActive(true); }
 
     // The hub's ways to the other screens, each through the loading scene like every screen change; the talent screen
     // shows last week's talents (RankType 0) or the star-fashion ranking (1).

@@ -480,6 +480,29 @@ public class EconomyTests : IDisposable
         pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
     }
 
+    // Job 78, the limited-time pack from the server: the hub asks for it (843); the answer (844) fills PropleManager, so
+    // the pack shows the server's prizes, price (digits 3 0) and time left (30 minutes); its pay button closes it and
+    // opens the recharge page; nothing is paid, so asked again the server still offers it unbought.
+    [Fact]
+    public void LimitedPackComesFromTheServerAndStaysUnpaid()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
+        Run(0.5);
+        PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
+        Assert.Equal("Star Stone\nx5", dialog.itemNames[1].text);
+        Assert.Equal("30", dialog.rechargeNums[0].spriteName + dialog.rechargeNums[1].spriteName);
+        Assert.Matches("^(30:00|29:[0-9]{2})$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        UICamera.Tap(dialog.ButtonPay);
+        Run(0.5);
+        Assert.True(GameObject.Find(Econ + "PanelVIP").activeSelf);
+        Singleton<PropleManager>.instance.state = -1;
+        Singleton<ClientSocket>.instance.SendMessage(700, 143);
+        Run(1);
+        Assert.Equal(0, Singleton<PropleManager>.instance.state);
+        Assert.Equal(0, (int)Singleton<PropleManager>.instance.firstPayState);
+    }
+
     const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
 
     // From the hub into a room of carol's own (create 704, the room list 1000 as the lobby asks it).

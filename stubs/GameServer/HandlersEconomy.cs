@@ -1,10 +1,12 @@
 // Game-server stand-in: economy requests (shop, backpack, star-force, compose, garden, card lottery, NiuDan, wishing,
-// sweep, energy, redeem codes, VIP and recharge queries). Replies are laid out as the client's handlers pop them
-// (BackpackManager, PanelStarForce, ComposeManager, StateGarden, LotteryDlg, NiuDanLogic, XuYuanLogic, SaoDangLogic,
-// EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom.8). Money is the account's; no payment is ever
-// confirmed, so VIP days, recharge totals and the first-pay state only change by the server's own state.
+// sweep, energy, redeem codes, the packs, VIP and recharge queries). Replies are laid out as the client's handlers pop
+// them (BackpackManager, PanelStarForce, ComposeManager, StateGarden, LotteryDlg, NiuDanLogic, XuYuanLogic,
+// SaoDangLogic, EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom.8, PropleManager). Money is the account's;
+// no payment is ever confirmed, so VIP days, recharge totals and the first-pay state only change by the server's own
+// state.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace GameServer
@@ -696,6 +698,24 @@ namespace GameServer
         {
             Account a = Me(s);
             if (a != null) s.Send(new Writer(820).U8(a.FirstPayState).I32(1).I32(110101).I32(-1).I32(-1));
+        }
+
+        // The limited-time pack: two prizes for a recharge of 30, on offer for 30 minutes from the account's first
+        // economy request. Bought only by a recharge, which no channel confirms here, so it stays unpaid (state 0) and
+        // then runs out (state 2).
+        const int PackPrice = 30;
+        static readonly int[][] PackItems = { new[] { 110101, -1, -1 }, new[] { 300001, 5, -1 } };
+
+        // 843 FIRST_PAY_MUCH_DATA_ST_REQ: - -> 844 (PropleManager's fields): u8 first-pay state, i32 price, i32 n,
+        //   n x {i32 item, i32 times, i32 days}, i32 state (0 on offer, 2 over), str expiry (local time)
+        [Handles(843)]
+        static void PackInfo(Session s, Reader r)
+        {
+            Account a = Me(s);
+            if (a == null) return;
+            var w = new Writer(844).U8(a.FirstPayState).I32(PackPrice).I32(PackItems.Length);
+            foreach (int[] i in PackItems) w.I32(i[0]).I32(i[1]).I32(i[2]);
+            s.Send(w.I32(DateTime.Now < a.PackUntil ? 0 : 2).Str(a.PackUntil.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
         }
 
         // ---- VIP ----

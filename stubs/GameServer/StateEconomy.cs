@@ -44,6 +44,7 @@ namespace GameServer
         public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
         public string VipExpire = "";
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
+        public DateTime PackUntil;                   // the limited-time pack's end (local time)
         public int PlatformVip;                      // the channel's (UC) VIP level: the new-uc-vip setting
         public readonly List<int> UcClaimed = new List<int>();   // the UC rewards taken (by reply id)
         public readonly List<string> Redeemed = new List<string>();
@@ -152,6 +153,7 @@ namespace GameServer
             a.LotteryTickets = 1;
             a.NiuDanFree = 1;
             a.Wishes = 0;
+            a.PackUntil = DateTime.Now.AddMinutes(30);
             a.PlatformVip = settings.Int("new-uc-vip");
             for (int p = 0; p < 3; p++) a.ComposeProgress.Add(new int[6]);
             foreach (string e in settings.List("new-bills"))

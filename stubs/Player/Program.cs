@@ -6,7 +6,8 @@
 //   press / release <object path>  holds a finger on that object / lifts it (OnPress true / false)
 //   wait <seconds>              runs frames for that long
 //   key <name>                  presses a key for one frame (Escape: the phone's Back key)
-//   show                        prints the scene name, the text of every active label and the sounds playing
+//   show                        prints the scene name, the text of every active label, the name of every active
+//                               sprite that has one (as "<object> name": digits drawn as sprites) and the sounds playing
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
@@ -110,6 +111,11 @@ static class Program
         {
             if (label.gameObject.activeInHierarchy && label.enabled && !string.IsNullOrEmpty(label.processedText))
                 Console.WriteLine("  [" + label.name + "] " + label.processedText);
+        }
+        foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)))
+        {
+            if (sprite.gameObject.activeInHierarchy && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
+                Console.WriteLine("  <" + sprite.name + "> " + sprite.spriteName);
         }
         foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
         {
