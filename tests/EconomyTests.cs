@@ -78,6 +78,18 @@ public class EconomyTests : IDisposable
         Run(1);
     }
 
+    // A second account online (a bare client logged in, 602): the lists that show the others list it.
+    TcpClient LogInBob()
+    {
+        var bob = new TcpClient("127.0.0.1", tcpPort);
+        byte[] f = new GameServer.Writer(602).Str("bob").Str("b1").I32(0).I32(0).Str("").Str("bob").Str("dev-bob").Frame();
+        byte[] frame = new byte[f.Length + 1];
+        Array.Copy(f, frame, f.Length);
+        Array.Copy(BitConverter.GetBytes(frame.Length), frame, 4);
+        bob.GetStream().Write(frame, 0, frame.Length);
+        return bob;
+    }
+
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
@@ -644,6 +656,36 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
         Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+    }
+
+    // Job 69, sending a flower: the planted pot shows its time left (the pot's Time label); the flower bag's rose opens
+    // the sending panel, whose OK opens the player list (bob online); bob's tap sends him the rose (784): "Flowers sent.
+    // Charm +10", and the list closes.
+    [Fact]
+    public void GardenShowsTimeLeftAndSendsAFlower()
+    {
+        EnterHub("--garden-grow-seconds 60 --account bob:b1");
+        using (LogInBob())
+        {
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnGarden"));
+            Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
+            Run(1.5);
+            const string G = "UI Root (2D)/Camera/Anchor - Center/";
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Pot"));
+            Run(0.3);
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelStudy/Flowers/ItemStudy : 0"));
+            Run(1.5);
+            Assert.Matches("^00:00:5[0-9]$", GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Time").GetComponent<UILabel>().text);
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/ButtonFlowerBag"));
+            Run(0.3);
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelSeed/Seeds/ItemSeed : 0"));
+            UICamera.Tap(GameObject.Find(G + "PanelSend/ButtonOK"));
+            Run(1);
+            UICamera.Tap(GameObject.Find(G + "PanelPlayerList/Grid/EventPlayerNewInfo : 0/Button"));
+            Run(1);
+            Assert.Contains("Flowers sent. Charm +10", Toast());
+            Assert.Null(GameObject.Find(G + "PanelPlayerList"));
+        }
     }
 
     // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted

@@ -43,14 +43,23 @@ namespace GameServer
             s.Send(new Writer(5031).I32(State.CheckIn(s.Account, y, m, d)));
         }
 
+        // 803 XG_EVERYDAY_SIGN_PRIZE_INFO_REQ (the garden asks it at its start): - -> 804: u8 today's check-in status
+        //   (as 5029's); the garden reads nothing of it.
+        [Handles(803)]
+        static void EverydaySignInfo(Session s, Reader r)
+        {
+            if (LoggedIn(s, 803)) s.Send(new Writer(804).U8(State.CheckInStatus(s.Account, State.Today())));
+        }
+
         // ---- seven-day gift ----
 
-        // 5006 SEVEN_DAY_GET_INFO_REQ: -
+        // 5006 SEVEN_DAY_GET_INFO_REQ (the hub's start, which ends a visit to the garden): -
         // 5007: 8 x i32 SevenGiftState (days 1..7, then the all-days gift): 0 CanNotSign, 1 CanSign, 2 Signed, 3 CanResign
         //   (the all-days gift: 1 when all seven are signed, 2 when claimed, else 0)
         [Handles(5006)]
         static void SevenInfo(Session s, Reader r)
         {
+            s.InGarden = false;
             if (!LoggedIn(s, 5006)) return;
             Account a = s.Account;
             var w = new Writer(5007);

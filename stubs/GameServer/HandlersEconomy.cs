@@ -281,11 +281,12 @@ namespace GameServer
 
         static int SecondsLeft(Flower f) { return Math.Max(0, (int)Math.Ceiling((f.Ripe - DateTime.UtcNow).TotalSeconds)); }
 
-        // 743 XG_GARDEN_INFO_REQ: - -> 744: i32 0, u16 pots
+        // 743 XG_GARDEN_INFO_REQ (the garden's start): - -> 744: i32 0, u16 pots
         [Handles(743)]
         static void GardenInfo(Session s, Reader r)
         {
             Account a = Me(s);
+            s.InGarden = true;
             if (a != null) s.Send(new Writer(744).I32(0).U16(a.GardenSlots));
         }
 

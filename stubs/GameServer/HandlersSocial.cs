@@ -123,16 +123,21 @@ namespace GameServer
         // 788 XG_SEARCH_AROUND_REQ: -. 789 (PlayerInformationManagerNew's layout): i32 n, n x {str nick, u8 sex,
         //   u16 level, i32 distance, i32 charm, u8 vip, u8 vipNew, i32 userIndex, str headTime}. Asked from a room, the
         //   room's search panel reads it (StateRoom's layout): u8 n, n x {str nick, u8 sex, u16 level, i32 charm
-        //   received, i32 charm given, u8 war level, i32 vip}.
+        //   received, i32 charm given, u8 war level, i32 vip}; from the garden, the garden's search panel (StateGarden's
+        //   layout): the room's, each row followed by str headTime and i32 userIndex.
         [Handles(788)]
         static void Around(Session s, Reader r)
         {
             if (!LoggedIn(s, 788)) return;
             List<Account> list = OthersOnline(s).ToList();
-            if (s.Room != null)
+            if (s.Room != null || s.InGarden)
             {
                 var room = new Writer(789).U8(Math.Min(list.Count, 255));
-                foreach (Account a in list.Take(255)) room.Str(a.Name).U8(a.Sex).U16(a.Level).I32(a.Charm).I32(0).U8(0).I32(a.Vip);
+                foreach (Account a in list.Take(255))
+                {
+                    room.Str(a.Name).U8(a.Sex).U16(a.Level).I32(a.Charm).I32(0).U8(0).I32(a.Vip);
+                    if (s.Room == null) room.Str(a.HeadTime).I32(a.UserIndex);
+                }
                 s.Send(room);
                 return;
             }

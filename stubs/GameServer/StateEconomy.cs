@@ -22,6 +22,11 @@ namespace GameServer
         public DateTime Ripe;
     }
 
+    public partial class Session
+    {
+        public bool InGarden;                  // from the garden's start (743) to the hub's (5006): 788 in its layout
+    }
+
     /// <summary>One prize of a lottery card or capsule: item (type 0), gold (1) or diamonds (2).</summary>
     public class Prize
     {
