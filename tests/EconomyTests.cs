@@ -674,8 +674,8 @@ public class EconomyTests : IDisposable
             UICamera.Tap(GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Pot"));
             Run(0.3);
             UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelStudy/Flowers/ItemStudy : 0"));
-            Run(1.5);
-            Assert.Matches("^00:00:5[0-9]$", GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Time").GetComponent<UILabel>().text);
+            Func<string> time = () => GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Time").GetComponent<UILabel>().text;
+            Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(time(), "^00:00:5[0-9]$"), 3), time());   // once a second
             UICamera.Tap(GameObject.Find(G + "PanelGarden/ButtonFlowerBag"));
             Run(0.3);
             UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelSeed/Seeds/ItemSeed : 0"));
