@@ -78,6 +78,18 @@ public class EconomyTests : IDisposable
         Run(1);
     }
 
+    // A second account online (a bare client logged in, 602): the lists that show the others list it.
+    TcpClient LogInBob()
+    {
+        var bob = new TcpClient("127.0.0.1", tcpPort);
+        byte[] f = new GameServer.Writer(602).Str("bob").Str("b1").I32(0).I32(0).Str("").Str("bob").Str("dev-bob").Frame();
+        byte[] frame = new byte[f.Length + 1];
+        Array.Copy(f, frame, f.Length);
+        Array.Copy(BitConverter.GetBytes(frame.Length), frame, 4);
+        bob.GetStream().Write(frame, 0, frame.Length);
+        return bob;
+    }
+
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
     const string Change = "UI Root (2D)/Camera/Anchor/PanelChange/";
 
@@ -112,7 +124,7 @@ public class EconomyTests : IDisposable
         return go;
     }
 
-    // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS.
+    // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS's text.
     // MCash is the balance the hub asked for at its start (700/113 -> 814).
     [Fact]
     public void EnergyIsBoughtWithDiamonds()
@@ -125,7 +137,7 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(70, UserMgr.getInstance.byEnergy);
         Assert.Equal(diamonds - 20, UserMgr.getInstance.MCash);
-        Assert.Contains("BUYSUCCESS", Toast());
+        Assert.Contains("Energy bought.", Toast());      // the text, not the raw key
     }
 
     // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
@@ -142,6 +154,26 @@ public class EconomyTests : IDisposable
         XuYuanLogic pool = p.GetComponent<XuYuanLogic>();
         Assert.True(pool.Record01.activeSelf && pool.BaoJi01.activeSelf);
         Assert.Equal("500", pool.CoinValueLabel01.text);
+    }
+
+    // Job 72, one rule: after one wish 4 are left; the many-wish is announced (2211) as 4 x 10 diamonds, which the
+    // client takes, and the server charges the same: the balance it sends (814) is the one shown.
+    [Fact]
+    public void ManyWishCostsWhatItAnnounces()
+    {
+        EnterHub();
+        GameObject p = Open("PanelXuYuan");
+        p.SendMessage("OnOneXuYuanClick");
+        Run(1);
+        p.SendMessage("OnMoreXuYuanClick");
+        Assert.Equal("× 40", p.GetComponent<XuYuanLogic>().CenterLabel.text);
+        p.SendMessage("OnOkButtonClick");
+        Run(1);
+        int shown = UserMgr.getInstance.MCash;
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);
+        Run(1);
+        Assert.Equal(500 - 50, shown);
+        Assert.Equal(shown, UserMgr.getInstance.MCash);
     }
 
     // Job 75: a redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
@@ -267,7 +299,8 @@ public class EconomyTests : IDisposable
     }
 
     // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
-    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code).
+    // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code),
+    // its label shows the prize, and the gold shown after the draw is the server's.
     [Fact]
     public void CardIsDrawnFromTheLottery()
     {
@@ -282,6 +315,11 @@ public class EconomyTests : IDisposable
         lock (log) prize = System.Text.RegularExpressions.Regex.Match(log.ToString(), @"drew the card (\d):(\d+)").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
         Assert.Equal(prize[0] == "0" ? int.Parse(prize[1]) : prize[0] == "1" ? 1 : 0, lottery.backpackContents.intContents[2]);
         if (prize[0] != "0") Assert.Equal(prize[1], lottery.Count.stringContents[2]);
+        Assert.Equal(lottery.Count.stringContents[2], GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Count").GetComponent<UILabel>().text);
+        int gold = UserMgr.getInstance.GCash;           // the client took 100 gold for the ticket draw; so did the server
+        Singleton<ClientSocket>.instance.SendMessage(700, 113);
+        Run(1);
+        Assert.Equal(gold, UserMgr.getInstance.GCash);
     }
 
     // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
@@ -373,7 +411,7 @@ public class EconomyTests : IDisposable
 
     // Job 75 on the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
     // its UC-VIP part; no UC VIP is confirmed here, so the claim button stays behind its popup, and a claim (4810) is
-    // refused from the server's state (REWARD_UC_TIP1).
+    // refused from the server's state (REWARD_UC_TIP1); the popup's Go opens the VIP panel at its UC page.
     [Fact]
     public void UcVipRewardNeedsAUcVip()
     {
@@ -388,8 +426,28 @@ public class EconomyTests : IDisposable
             p.SendMessage("lingquUC");
             Run(1);
             Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_UC_TIP1], Toast());
+            UICamera.Tap(GameObject.Find(Econ + "PanelExchange/UCVIP/UCVIPPopUp/ButtonGo"));
+            Run(1);
+            Assert.True(GameObject.Find(Econ + "PanelVIP").GetComponent<PanelVIP>().PanelUCVIP.activeInHierarchy);   // OnActivateUC
         }
         finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+    }
+
+    // Job 75, the UC page (GAME_PLATFORM=UC:20001 and a UC VIP as the channel reports it, --new-uc-vip 1): its checkbox
+    // opens it; its UC-VIP reward is given (4808 -> 4809 0), its first-pay reward refused, nothing being paid (4812 ->
+    // 4813 3).
+    [Fact]
+    public void UcPageRewardsAreAsked()
+    {
+        EnterHub("--new-uc-vip 1", "UC:20001");
+        Open("PanelVIP");
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxUC"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/PanelUCVIP/ButtonZS"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_VIP_SPECIFIC_REWARD_REQ_TIP1], Toast());
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIP/PanelUCVIP/ButtonSC"));
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4], Toast());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,
@@ -445,6 +503,29 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("<- 843", log.ToString());
         lock (log) Assert.Contains("<- 819", log.ToString());
         pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
+    }
+
+    // Job 78, the limited-time pack from the server: the hub asks for it (843); the answer (844) fills PropleManager, so
+    // the pack shows the server's prizes, price (digits 3 0) and time left (30 minutes); its pay button closes it and
+    // opens the recharge page; nothing is paid, so asked again the server still offers it unbought.
+    [Fact]
+    public void LimitedPackComesFromTheServerAndStaysUnpaid()
+    {
+        EnterHub();
+        UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
+        Run(0.5);
+        PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
+        Assert.Equal("Star Stone\nx5", dialog.itemNames[1].text);
+        Assert.Equal("30", dialog.rechargeNums[0].spriteName + dialog.rechargeNums[1].spriteName);
+        Assert.Matches("^(30:00|29:[0-9]{2})$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        UICamera.Tap(dialog.ButtonPay);
+        Run(0.5);
+        Assert.True(GameObject.Find(Econ + "PanelVIP").activeSelf);
+        Singleton<PropleManager>.instance.state = -1;
+        Singleton<ClientSocket>.instance.SendMessage(700, 143);
+        Run(1);
+        Assert.Equal(0, Singleton<PropleManager>.instance.state);
+        Assert.Equal(0, (int)Singleton<PropleManager>.instance.firstPayState);
     }
 
     const string R = "UI Root (2D)/Camera/Anchor - Center/StateRoom";
@@ -591,6 +672,36 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
         Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+    }
+
+    // Job 69, sending a flower: the planted pot shows its time left (the pot's Time label); the flower bag's rose opens
+    // the sending panel, whose OK opens the player list (bob online); bob's tap sends him the rose (784): "Flowers sent.
+    // Charm +10", and the list closes.
+    [Fact]
+    public void GardenShowsTimeLeftAndSendsAFlower()
+    {
+        EnterHub("--garden-grow-seconds 60 --account bob:b1");
+        using (LogInBob())
+        {
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnGarden"));
+            Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
+            Run(1.5);
+            const string G = "UI Root (2D)/Camera/Anchor - Center/";
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Pot"));
+            Run(0.3);
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelStudy/Flowers/ItemStudy : 0"));
+            Func<string> time = () => GameObject.Find(G + "PanelGarden/Pots/GardenPot : 0/Time").GetComponent<UILabel>().text;
+            Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(time(), "^00:00:5[0-9]$"), 3), time());   // once a second
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/ButtonFlowerBag"));
+            Run(0.3);
+            UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelSeed/Seeds/ItemSeed : 0"));
+            UICamera.Tap(GameObject.Find(G + "PanelSend/ButtonOK"));
+            Run(1);
+            UICamera.Tap(GameObject.Find(G + "PanelPlayerList/Grid/EventPlayerNewInfo : 0/Button"));
+            Run(1);
+            Assert.Contains("Flowers sent. Charm +10", Toast());
+            Assert.Null(GameObject.Find(G + "PanelPlayerList"));
+        }
     }
 
     // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted

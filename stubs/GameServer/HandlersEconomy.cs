@@ -1,10 +1,12 @@
 // Game-server stand-in: economy requests (shop, backpack, star-force, compose, garden, card lottery, NiuDan, wishing,
-// sweep, energy, redeem codes, VIP and recharge queries). Replies are laid out as the client's handlers pop them
-// (BackpackManager, PanelStarForce, ComposeManager, StateGarden, LotteryDlg, NiuDanLogic, XuYuanLogic, SaoDangLogic,
-// EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom.8). Money is the account's; no payment is ever
-// confirmed, so VIP days, recharge totals and the first-pay state only change by the server's own state.
+// sweep, energy, redeem codes, the packs, VIP and recharge queries). Replies are laid out as the client's handlers pop
+// them (BackpackManager, PanelStarForce, ComposeManager, StateGarden, LotteryDlg, NiuDanLogic, XuYuanLogic,
+// SaoDangLogic, EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom.8, PropleManager). Money is the account's;
+// no payment is ever confirmed, so VIP days, recharge totals and the first-pay state only change by the server's own
+// state.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace GameServer
@@ -279,11 +281,12 @@ namespace GameServer
 
         static int SecondsLeft(Flower f) { return Math.Max(0, (int)Math.Ceiling((f.Ripe - DateTime.UtcNow).TotalSeconds)); }
 
-        // 743 XG_GARDEN_INFO_REQ: - -> 744: i32 0, u16 pots
+        // 743 XG_GARDEN_INFO_REQ (the garden's start): - -> 744: i32 0, u16 pots
         [Handles(743)]
         static void GardenInfo(Session s, Reader r)
         {
             Account a = Me(s);
+            s.InGarden = true;
             if (a != null) s.Send(new Writer(744).I32(0).U16(a.GardenSlots));
         }
 
@@ -416,21 +419,24 @@ namespace GameServer
             s.Send(Cards(new Writer(2203).I32(0).U8(0).I32(a.Diamond).U8(a.LotteryTickets > 0 ? 1 : 0), a).I32(FreeRefreshIn(a)));
         }
 
-        // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 neither a ticket nor the gold);
-        //   0 -> u8 1 when a ticket paid (the client counts its tickets down), i32 0, u8 prize type, i32 item or amount,
-        //   i32 times, i32 days. A ticket is used first.
+        // 2204 LOTTERY_GET_PRIZE_REQ: - -> 2205: i32 result (0; 1 not enough gold);
+        //   0 -> u8 1 when a ticket was used (the client counts its tickets down), i32 0, u8 prize type, i32 item or
+        //   amount, i32 times, i32 days. Every draw costs 100 gold, as the client takes them (LotteryDlg); a ticket,
+        //   when there is one, is used as well.
         [Handles(2204)]
         static void LotteryDraw(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            if (a.LotteryTickets == 0 && a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
+            if (a.Gold < LotteryDrawGold) { s.Send(new Writer(2205).I32(1)); return; }
             bool ticket = a.LotteryTickets > 0;
-            if (ticket) a.LotteryTickets--; else a.Gold -= LotteryDrawGold;
+            if (ticket) a.LotteryTickets--;
+            a.Gold -= LotteryDrawGold;
             Prize p = a.LotteryCards[State.Rng.Next(a.LotteryCards.Count)];
             Award(a, p);
-            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : " for " + LotteryDrawGold + " gold"));
+            Program.Log(s.Name + " drew the card " + p.Type + ":" + p.Code + (ticket ? " with a ticket" : "") + " for " + LotteryDrawGold + " gold");
             s.Send(new Writer(2205).I32(0).U8(ticket ? 1 : 0).I32(0).U8(p.Type).I32(p.Code).I32(p.Times).I32(p.Days));
+            if (p.Type != 0) Money(s);       // gold or diamonds won: the client adds none itself, the balance follows (814)
         }
 
         static void Award(Account a, Prize p)
@@ -521,15 +527,18 @@ namespace GameServer
 
         const int WishesPerDay = 5, WishDiamonds = 10, WishGold = 100, ManyWishes = 5;
 
+        // Wishes a many-wish makes now: as many as are left, up to five (Pray charges 10 diamonds for each).
+        static int ManyNow(Account a) { return Math.Max(0, Math.Min(ManyWishes, WishesPerDay - a.Wishes)); }
+
         // 2210 LOTTERY_GET_PRAY_INFO_REQ: - -> 2211: i32 used, i32 all, i32 diamonds for one, i32 gold for one,
-        //   i32 wishes in a many-wish, i32 diamonds for many, i32 gold for many
+        //   i32 wishes in a many-wish, i32 diamonds for many, i32 gold for many (the client takes the diamonds it is told)
         [Handles(2210)]
         static void PrayInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
             s.Send(new Writer(2211).I32(a.Wishes).I32(WishesPerDay).I32(WishDiamonds).I32(WishGold)
-                .I32(ManyWishes).I32(WishDiamonds * ManyWishes).I32(WishGold * ManyWishes));
+                .I32(ManyNow(a)).I32(WishDiamonds * ManyNow(a)).I32(WishGold * ManyNow(a)));
         }
 
         // 2212 LOTTERY_GET_PRAY_PRIZE_REQ: u8 1 (one wish) or 2 (as many as left, up to five)
@@ -692,18 +701,38 @@ namespace GameServer
             if (a != null) s.Send(new Writer(820).U8(a.FirstPayState).I32(1).I32(110101).I32(-1).I32(-1));
         }
 
+        // The limited-time pack: two prizes for a recharge of 30, on offer for 30 minutes from the account's first
+        // economy request. Bought only by a recharge, which no channel confirms here, so it stays unpaid (state 0) and
+        // then runs out (state 2).
+        const int PackPrice = 30;
+        static readonly int[][] PackItems = { new[] { 110101, -1, -1 }, new[] { 300001, 5, -1 } };
+
+        // 843 FIRST_PAY_MUCH_DATA_ST_REQ: - -> 844 (PropleManager's fields): u8 first-pay state, i32 price, i32 n,
+        //   n x {i32 item, i32 times, i32 days}, i32 state (0 on offer, 2 over), str expiry (local time)
+        [Handles(843)]
+        static void PackInfo(Session s, Reader r)
+        {
+            Account a = Me(s);
+            if (a == null) return;
+            var w = new Writer(844).U8(a.FirstPayState).I32(PackPrice).I32(PackItems.Length);
+            foreach (int[] i in PackItems) w.I32(i[0]).I32(i[1]).I32(i[2]);
+            s.Send(w.I32(DateTime.Now < a.PackUntil ? 0 : 2).Str(a.PackUntil.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
+        }
+
         // ---- VIP ----
 
-        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 0, u8 0 (rewards), u8 platform 0,
-        //   u8 UC VIP 0, u8 0, u8 0, u8 0, u8 0, u8 0, u8 0, u8 0. The same fields read as ExchangeDialog's layout.
+        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 0, u8 0 (rewards), u8 platform (1 UC
+        //   with a UC VIP, else 0), u8 UC VIP (0/1), u8 0, u8 0, u8 first-pay reward claimable (0/1), u8 0, u8 UC-VIP
+        //   reward claimable (0/1), u8 0. The same fields read as ExchangeDialog's layout.
         [Handles(4800)]
         static void VipInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            var w = new Writer(4801).U8(a.VipDaysLeft > 0 ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire);
-            for (int i = 0; i < 10; i++) w.U8(0);
-            s.Send(w);
+            int uc = a.PlatformVip > 0 ? 1 : 0;
+            s.Send(new Writer(4801).U8(a.VipDaysLeft > 0 ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire).U8(0).U8(0)
+                .U8(uc).U8(uc).U8(0).U8(0).U8(uc == 1 && !a.UcClaimed.Contains(4813) ? 1 : 0).U8(0)
+                .U8(uc == 1 && !a.UcClaimed.Contains(4809) ? 1 : 0).U8(0));
         }
 
         // 4802 GET_VIP_REWARD_REQ: - -> 4803: u8 0 given, 1 not a VIP, 2 already taken
@@ -716,22 +745,22 @@ namespace GameServer
 
         // 4808 GET_UC_VIP_SPECIFIC_REWARD_REQ / 4810 GET_UC_VIP_REWARD_REQ / 4812 GET_UC_FIRST_PAY_REWARD_REQ:
         //   u8 platformVip -> 4809 / 4811 / 4813: u8 platformVip, u8 result (0 given: the UC reward item 210012; 1 no
-        //   UC VIP, or for 4812 no first payment; 2 already taken). The account's channel VIP level stays 0 (no channel
-        //   confirms it here) and its first payment is never confirmed, so each is refused until the state says so.
+        //   UC VIP; 2 already taken; for 4812, 3 no first payment). The account's channel VIP level is the
+        //   new-uc-vip setting (0 by default: no channel confirms one here) and its first payment is never confirmed.
         [Handles(4808)]
-        static void UcSpecific(Session s, Reader r) { UcClaim(s, r.U8(), 4809, a => a.PlatformVip > 0); }
+        static void UcSpecific(Session s, Reader r) { UcClaim(s, r.U8(), 4809, a => true); }
 
         [Handles(4810)]
-        static void UcReward(Session s, Reader r) { UcClaim(s, r.U8(), 4811, a => a.PlatformVip > 0); }
+        static void UcReward(Session s, Reader r) { UcClaim(s, r.U8(), 4811, a => true); }
 
         [Handles(4812)]
-        static void UcFirstPay(Session s, Reader r) { UcClaim(s, r.U8(), 4813, a => a.PlatformVip > 0 && a.FirstPayState > 0); }
+        static void UcFirstPay(Session s, Reader r) { UcClaim(s, r.U8(), 4813, a => a.FirstPayState > 0); }
 
         static void UcClaim(Session s, int platformVip, int reply, Func<Account, bool> may)
         {
             Account a = Me(s);
             if (a == null) return;
-            int result = !may(a) ? 1 : a.UcClaimed.Contains(reply) ? 2 : 0;
+            int result = a.PlatformVip == 0 ? 1 : !may(a) ? 3 : a.UcClaimed.Contains(reply) ? 2 : 0;
             if (result == 0) { a.UcClaimed.Add(reply); a.Give(210012, 1); }
             s.Send(new Writer(reply).U8(platformVip).U8(result));
         }

@@ -22,6 +22,11 @@ namespace GameServer
         public DateTime Ripe;
     }
 
+    public partial class Session
+    {
+        public bool InGarden;                  // from the garden's start (743) to the hub's (5006): 788 in its layout
+    }
+
     /// <summary>One prize of a lottery card or capsule: item (type 0), gold (1) or diamonds (2).</summary>
     public class Prize
     {
@@ -44,7 +49,8 @@ namespace GameServer
         public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
         public string VipExpire = "";
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
-        public int PlatformVip;                      // the channel's (UC) VIP level: no channel confirms one here
+        public DateTime PackUntil;                   // the limited-time pack's end (local time)
+        public int PlatformVip;                      // the channel's (UC) VIP level: the new-uc-vip setting
         public readonly List<int> UcClaimed = new List<int>();   // the UC rewards taken (by reply id)
         public readonly List<string> Redeemed = new List<string>();
         public readonly Dictionary<int, int> Bills = new Dictionary<int, int>();   // bill mail index -> shop product
@@ -152,6 +158,8 @@ namespace GameServer
             a.LotteryTickets = 1;
             a.NiuDanFree = 1;
             a.Wishes = 0;
+            a.PackUntil = DateTime.Now.AddMinutes(30);
+            a.PlatformVip = settings.Int("new-uc-vip");
             for (int p = 0; p < 3; p++) a.ComposeProgress.Add(new int[6]);
             foreach (string e in settings.List("new-bills"))
             {
