@@ -62,15 +62,17 @@ public class ResourceGridContentFlag : ResourceGridReadReceiver
     }
 }
 
-/// <summary>A grid cell's label showing a member of a collection singleton's entry at the cell's index (its
-/// CollectionSingletonData names them: StarRankManager[index].nickname ...).</summary>
+/// <summary>A grid cell's label showing a member of a collection singleton's entry at the cell's index, or (keyed) at
+/// the key that is the cell's entry (its CollectionSingletonData names them: StarRankManager[index].nickname ...).</summary>
 [RequireComponent(typeof(UILabel), typeof(CollectionSingletonData))]
 public class ResourceGridCollectionLabel : ResourceGridReadReceiver
 {
+    public bool keyed;
+
     void Update()
     {
         CollectionSingletonData data = GetComponent<CollectionSingletonData>();
-        data.index = gridIndex;
+        data.index = keyed ? content : gridIndex;
         GetComponent<UILabel>().text = data.dataValue == null ? string.Empty : data.dataValue.ToString();
     }
 }
@@ -111,21 +113,5 @@ public class ResourceGridKeysBinding : MonoBehaviour
         GridByteContents contents = GetComponent<GridByteContents>();
         contents.byteContents = keys;
         contents.resourceGrid.resourceCount = keys.Count;
-    }
-}
-
-/// <summary>A grid cell's label showing a field of the cell's row: its CollectionSingletonData reads the field of the
-/// row that the cell's entry keys.</summary>
-[RequireComponent(typeof(CollectionSingletonData))]
-public class ResourceGridContentData : ResourceGridReadReceiver
-{
-    public UILabel label;
-
-    void Update()
-    {
-        CollectionSingletonData data = GetComponent<CollectionSingletonData>();
-        data.index = content;
-        object value = data.dataValue;
-        label.text = value == null ? string.Empty : value.ToString();
     }
 }

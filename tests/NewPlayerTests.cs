@@ -43,6 +43,15 @@ public class NewPlayerTests : IDisposable
         TestRepo.Until(() => false, 0.5);
     }
 
+    // Logged in at that new-player step, a second into the hub.
+    void InHubAtStep(int step)
+    {
+        ToLoginScreen("--new-player-step " + step);
+        LogIn();
+        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        TestRepo.Until(() => false, 1);
+    }
+
     void LogIn()
     {
         Tap(Base + "BtnLogin");
@@ -100,10 +109,7 @@ public class NewPlayerTests : IDisposable
     [Fact]
     public void HubGuideHintMovesTheStepOn()
     {
-        ToLoginScreen("--new-player-step 9");
-        LogIn();
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        TestRepo.Until(() => false, 1);
+        InHubAtStep(9);
         const string Center = "UI Root (2D)/Camera/Anchor - Center/";
         Tap(Center + "ButtonMail");
         TestRepo.Until(() => false, 1);
@@ -119,10 +125,7 @@ public class NewPlayerTests : IDisposable
     [Fact]
     public void GardenGuideHintMovesTheStepOn()
     {
-        ToLoginScreen("--new-player-step 45");
-        LogIn();
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        TestRepo.Until(() => false, 1);
+        InHubAtStep(45);
         Tap(Base + "BtnGarden");
         const string Garden = "UI Root (2D)/Camera/Anchor - Center/PanelGarden/";
         Assert.True(Until(() => GameObject.Find(Garden + "Pots/GardenPot : 0/Pot") != null, 20));
@@ -138,10 +141,7 @@ public class NewPlayerTests : IDisposable
     [Fact]
     public void NiuDanFirstUseHelpAndLotteryGuideHint()
     {
-        ToLoginScreen("--new-player-step 23");
-        LogIn();
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
-        TestRepo.Until(() => false, 1);
+        InHubAtStep(23);
         const string Economy = "UI Root (2D)/Camera/Anchor - Center/Economy/";
         Tap(Economy + "ButtonNiuDan");
         Assert.NotNull(GameObject.Find(Economy + "PanelNiuDan/NewPicture"));
