@@ -110,9 +110,7 @@ public class ActivityTests
     static void EnterHub(Server s)
     {
         TestRepo.NewInstall("act");
-        Host.Reset();
-        Assets().Clear();
-        Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
+        TestRepo.FreshClient();
         UnityEngine.Object.DontDestroyOnLoad(new GameObject("AssetUpdate").AddComponent<AssetUpdate>().gameObject);
         Singleton<ItemInformationManager>.instance.streamReader = DataTests_Pack("Item.tsv");
         Singleton<CheckmonthManger>.instance.streamReader = DataTests_Pack("Checkmonth.tsv");
@@ -738,6 +736,10 @@ public class ActivityTests
             }
         }
 
-        public void Dispose() { if (!p.HasExited) p.Kill(); }
+        public void Dispose()
+        {
+            Singleton<ClientSocket>.instance.Close();       // before the server goes, so its end is not read as a drop
+            if (!p.HasExited) p.Kill();
+        }
     }
 }

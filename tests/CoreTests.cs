@@ -65,6 +65,7 @@ public class CoreTests
                 received.Clear().Pop(out int ret).Pop(out byte flag);
                 Assert.Equal(0, ret);
                 Assert.Equal(1, flag);
+                client.Close();                   // before the server's end, which the client would also close on
             }
         }
         finally
