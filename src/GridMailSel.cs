@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The mail list grid. Its first child is the row template; SetGridSort makes the rows
-/// EventMail_0 .. EventMail_(count-1) from it and lays them out.
+/// A grid whose rows are made from its first child, an inactive row template (the mail list's EventMail, the channel
+/// screen's EventPlant and EventLobby). SetGridSort makes the rows &lt;template&gt;_0 .. &lt;template&gt;_(count-1) from
+/// it and lays them out; DestroyChildren removes the rows and keeps the template.
 /// </summary>
 public class GridMailSel : UIGrid
 {
@@ -11,11 +12,17 @@ public class GridMailSel : UIGrid
         GameObject template = transform.GetChild(0).gameObject;
         for (int i = 0; i < count; i++)
         {
-            if (transform.Find("EventMail_" + i) != null) continue;
+            if (transform.Find(template.name + "_" + i) != null) continue;
             GameObject row = NGUITools.AddChild(gameObject, template);
-            row.name = "EventMail_" + i;
+            row.name = template.name + "_" + i;
             row.SetActive(true);
         }
         Reposition();
+    }
+
+    void DestroyChildren()
+    {
+        for (int i = transform.childCount - 1; i >= 1; i--)
+            DestroyImmediate(transform.GetChild(i).gameObject);
     }
 }

@@ -169,24 +169,32 @@ public class StartJobsTests : IDisposable
         Assert.Equal(UserMgr.getInstance.ResVersion.ToString(), File.ReadAllText(obb).Trim());
     }
 
-    // Job 16: from the hub, its channel button opens the channel screen, which lists the server's channels with their fullness; choosing one goes
-    // back to the hub.
+    // Job 16: from the hub, its channel button opens the channel screen, whose grids make a row for each of the server's
+    // planets and of the first planet's channels, with their fullness; a planet with fewer channels shows fewer rows;
+    // choosing one goes back to the hub.
     [Fact]
     public void ChannelScreenListsChannelsAndSwitchGoesToHub()
     {
-        ToLoginScreen();
+        ToLoginScreen(null, "--planets Orchid,Tulip,Lotus,Daisy --channels 9,9,9,4");
         LogInToHub();
 
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");
+        const string Planet = "UI Root (2D)/Camera/Anchor/PanelPlant/GridPlant/EventPlant_";
         const string Row = "UI Root (2D)/Camera/Anchor/PanelLobby/Grid/EventLobby_";
-        Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel"
-            && GameObject.Find(Row + "2/LabelName").GetComponent<UILabel>().text == "Channel 3", 20),
+        Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel" && GameObject.Find(Row + "8/LabelName") != null
+            && GameObject.Find(Row + "8/LabelName").GetComponent<UILabel>().text == "Channel 9", 20),
             Application.loadedLevelName + " " + ModelLocator.getInstance.isLoadingLevel + " " + ModelLocator.getInstance.LoadName);
+        Assert.Equal("Daisy", GameObject.Find(Planet + "3/Label").GetComponent<UILabel>().text);
         Assert.Equal(2, GameObject.Find(Row + "1/LabelNum").GetComponent<TweenRoll>().to);
         Assert.Equal(1f / 200, GameObject.Find(Row + "0/Plane").GetComponent<Cycle>().precentage);
         Assert.Equal(0f, GameObject.Find(Row + "1/Plane").GetComponent<Cycle>().precentage);
 
-        Tap(Row + "1/Button");
+        Tap(Planet + "3/Button");
+        Assert.Equal(4, GameObject.Find(Row + "3/LabelNum").GetComponent<TweenRoll>().to);
+        Assert.Null(GameObject.Find(Row + "4"));
+        Tap(Planet + "1/Button");
+        Assert.Equal(9, GameObject.Find(Row + "8/LabelNum").GetComponent<TweenRoll>().to);
+        Tap(Row + "8/Button");
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
     }

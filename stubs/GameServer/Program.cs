@@ -32,7 +32,7 @@ namespace GameServer
             new[] { "billboard", "The server is under maintenance.", "BillboardText2 text" },
             new[] { "server-error-file", "", "file served as ServerTip/ServerErorr.txt (default: built-in lines)" },
             new[] { "planets", "Planet 1", "planet names, comma-separated (ids 1..n)" },
-            new[] { "channels", "3", "channels per planet (ids 1..n)" },
+            new[] { "channels", "3", "channels per planet (ids 1..n), comma-separated per planet (the last one for the rest)" },
             new[] { "channel-max", "200", "players per channel" },
             new[] { "register", "1", "0: registration is disabled (601 DISABLED)" },
             new[] { "banned-devices", "", "device ids refused at register/try-play (BAN), comma-separated" },

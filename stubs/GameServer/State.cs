@@ -46,7 +46,7 @@ namespace GameServer
             file = settings["state"];
             foreach (string p in settings.List("planets")) Planets.Add(p.Trim());
             for (int p = 1; p <= Planets.Count; p++)
-                for (int c = 1; c <= settings.Int("channels"); c++)
+                for (int c = 1; c <= settings.ListInt("channels", p - 1, 3); c++)
                     Channels.Add(new Channel { Planet = p, Id = c, Max = settings.Int("channel-max"), Name = "Channel " + c });
             if (file.Length > 0 && File.Exists(file)) Load();
             // Accounts given in the settings: name:password[:banned|frozen]; they replace a stored one of that name.
