@@ -382,6 +382,24 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2], Toast());
     }
 
+    // Job 77: the level pages: the server's levels (4815) start at level 0, as the panel files entry i as level i, so
+    // level 1's page shows its own reward (VIPNew.tsv: 110001); its right arrow slides to level 2's page and the left back.
+    [Fact]
+    public void RechargeVipPagesShowEachLevelsReward()
+    {
+        EnterHub();
+        PanelVIPNew panel = Open("PanelVIPNew").GetComponent<PanelVIPNew>();
+        Func<string> page = () => panel.PanelVIPNewGameObject[2].GetComponent<UILabel>().text + ":"
+            + panel.Rewards[0].GetComponentInChildren<ResourceLoad>().resourceName;
+        Assert.Equal("1:110001", page());
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part1"));
+        Run(1.5);
+        Assert.Equal("2:200001", page());
+        UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part0"));
+        Run(1.5);
+        Assert.Equal("1:110001", page());
+    }
+
     // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
     // the waiting panel shows; leaving for the store and coming back hides and shows it as the code does; the store's
     // refusal (purchaseFailed) closes it. Nothing is paid, so the server's VIP info (4800) still says no VIP. The
@@ -448,6 +466,28 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(Econ + "PanelVIP/PanelUCVIP/ButtonSC"));
         Run(1);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4], Toast());
+    }
+
+    // Job 75, the exchange dialog of a UC VIP who is a VIP too (GAME_PLATFORM=UC:20001, --new-uc-vip 1 --new-vip 1): the
+    // VIP info (4801) shows both rewards claimable; each tap claims one (4802 -> 4803 0, 4810 -> 4811 0: the UC gift
+    // named) and the refreshed info shows both claimed; the VIP reward asked again is answered "already taken".
+    [Fact]
+    public void ExchangeDialogVipRewardsAreClaimedOnce()
+    {
+        EnterHub("--new-uc-vip 1 --new-vip 1", "UC:20001");
+        ExchangeDialog dialog = Open("PanelExchange").GetComponent<ExchangeDialog>();
+        Func<Transform, string> state = b => b.Find("Label").GetComponent<UILabel>().text + ":" + b.GetComponent<BoxCollider>().enabled;
+        Assert.Equal("Claim:True", state(dialog.XWVIPButton));
+        Assert.Equal("Claim:True", state(dialog.UCVIPButton));
+        UICamera.Tap(dialog.XWVIPButton.gameObject);
+        UICamera.Tap(dialog.UCVIPButton.gameObject);
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP1] + "UC VIP Gift", Toast());
+        Assert.Equal("Claimed:False", state(dialog.XWVIPButton));
+        Assert.Equal("Claimed:False", state(dialog.UCVIPButton));
+        Singleton<ClientSocket>.instance.SendMessage(4800, 2);
+        Run(1);
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP3], Toast());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,

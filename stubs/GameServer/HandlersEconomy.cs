@@ -721,26 +721,31 @@ namespace GameServer
 
         // ---- VIP ----
 
-        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 0, u8 0 (rewards), u8 platform (1 UC
-        //   with a UC VIP, else 0), u8 UC VIP (0/1), u8 0, u8 0, u8 first-pay reward claimable (0/1), u8 0, u8 UC-VIP
-        //   reward claimable (0/1), u8 0. The same fields read as ExchangeDialog's layout.
+        // 4800 GET_VIP_INFO_REQ: - -> 4801: u8 VIP type, i32 days left, str expiry, u8 VIP reward claimable (0/1: the
+        //   exchange dialog's XWHad), u8 0 (rewards), u8 platform (1 UC with a UC VIP, else 0), u8 UC VIP (0/1), u8 UC-VIP
+        //   reward of the exchange dialog claimable (0/1: its UCHad), u8 0, u8 first-pay reward claimable (0/1), u8 0,
+        //   u8 UC-VIP reward of the UC page claimable (0/1), u8 0. PanelVIP reads the same bytes under its own names.
         [Handles(4800)]
         static void VipInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
             int uc = a.PlatformVip > 0 ? 1 : 0;
-            s.Send(new Writer(4801).U8(a.VipDaysLeft > 0 ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire).U8(0).U8(0)
-                .U8(uc).U8(uc).U8(0).U8(0).U8(uc == 1 && !a.UcClaimed.Contains(4813) ? 1 : 0).U8(0)
+            bool vip = a.VipDaysLeft > 0;
+            s.Send(new Writer(4801).U8(vip ? a.VipType : 0).I32(a.VipDaysLeft).Str(a.VipExpire).U8(vip && !a.VipRewardTaken ? 1 : 0).U8(0)
+                .U8(uc).U8(uc).U8(uc == 1 && !a.UcClaimed.Contains(4811) ? 1 : 0).U8(0).U8(uc == 1 && !a.UcClaimed.Contains(4813) ? 1 : 0).U8(0)
                 .U8(uc == 1 && !a.UcClaimed.Contains(4809) ? 1 : 0).U8(0));
         }
 
-        // 4802 GET_VIP_REWARD_REQ: - -> 4803: u8 0 given, 1 not a VIP, 2 already taken
+        // 4802 GET_VIP_REWARD_REQ: - -> 4803: u8 0 given (the tier's gift of VIP.tsv), 1 not a VIP, 2 already taken
         [Handles(4802)]
         static void VipReward(Session s, Reader r)
         {
             Account a = Me(s);
-            if (a != null) s.Send(new Writer(4803).U8(a.VipDaysLeft > 0 ? 2 : 1));
+            if (a == null) return;
+            int result = a.VipDaysLeft <= 0 ? 1 : a.VipRewardTaken ? 2 : 0;
+            if (result == 0) { a.VipRewardTaken = true; a.Give(State.VipGift(a.VipType), 1); }
+            s.Send(new Writer(4803).U8(result));
         }
 
         // 4808 GET_UC_VIP_SPECIFIC_REWARD_REQ / 4810 GET_UC_VIP_REWARD_REQ / 4812 GET_UC_FIRST_PAY_REWARD_REQ:
@@ -791,7 +796,8 @@ namespace GameServer
             s.Send(new Writer(reply).I32(0));
         }
 
-        // Recharge-VIP levels from VIPNew.tsv: Lv, cost (total recharged needed), ..., gift (item) in the last column.
+        // Recharge-VIP levels from VIPNew.tsv, level 0 first (the client files entry i as level i): Lv, cost (total
+        //   recharged needed), ..., gift (item) in the last column.
         static List<string[]> VipLevels()
         {
             var rows = new List<string[]>();
@@ -799,7 +805,7 @@ namespace GameServer
             if (!System.IO.File.Exists(path)) return rows;
             foreach (string l in System.IO.File.ReadAllLines(path).Skip(1))
                 if (l.Trim().Length > 0) rows.Add(l.Split('\t'));
-            return rows.Where(x => int.Parse(x[0]) > 0).ToList();
+            return rows;
         }
 
         // 4814 GET_RECHARGE_VIP_INFO_REQ: - -> 4815: i32 total recharged, i32 n, n x {i32 level, u8 state (0 not

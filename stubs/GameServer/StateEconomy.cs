@@ -46,8 +46,9 @@ namespace GameServer
         public DateTime LotteryFreeAt;               // the card lottery's next free (timed) refresh
         public int NiuDanFree, NiuDanCoinTickets, NiuDanDiamondTickets;
         public int Wishes;
-        public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
+        public int VipType, VipDaysLeft;             // set only by the server's own state (new-vip); a recharge never raises them
         public string VipExpire = "";
+        public bool VipRewardTaken;                  // the VIP's reward of the exchange dialog (4802), once an account
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
         public DateTime PackUntil;                   // the limited-time pack's end (local time)
         public int PlatformVip;                      // the channel's (UC) VIP level: the new-uc-vip setting
@@ -160,6 +161,12 @@ namespace GameServer
             a.Wishes = 0;
             a.PackUntil = DateTime.Now.AddMinutes(30);
             a.PlatformVip = settings.Int("new-uc-vip");
+            a.VipType = settings.Int("new-vip");
+            if (a.VipType > 0)
+            {
+                a.VipDaysLeft = 30;
+                a.VipExpire = Today().AddDays(30).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            }
             for (int p = 0; p < 3; p++) a.ComposeProgress.Add(new int[6]);
             foreach (string e in settings.List("new-bills"))
             {
@@ -201,6 +208,13 @@ namespace GameServer
         }
 
         public int EconomySetting(string key) { return settings.Int(key); }
+
+        /// <summary>A VIP tier's gift: the item of VIP.tsv's dailyReward column (a row a tier), which the client names.</summary>
+        public static int VipGift(int type)
+        {
+            List<string[]> rows = Rows("VIP.tsv");
+            return type < rows.Count ? N(rows[type], 4) : 0;
+        }
 
         /// <summary>A number of the Global table (key / value rows, as the client reads it), or 0.</summary>
         public static int Global(string key)
