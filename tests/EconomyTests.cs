@@ -468,26 +468,19 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4], Toast());
     }
 
-    // Job 75, the exchange dialog of a UC VIP who is a VIP too (GAME_PLATFORM=UC:20001, --new-uc-vip 1 --new-vip 1): the
-    // VIP info (4801) shows both rewards claimable; each tap claims one (4802 -> 4803 0, 4810 -> 4811 0: the UC gift
-    // named) and the refreshed info shows both claimed; the VIP reward asked again is answered "already taken".
+    // Job 75, the exchange dialog of a UC VIP (GAME_PLATFORM=UC:20001, --new-uc-vip 1): the VIP info (4801) shows the
+    // UC-VIP reward claimable; a tap claims it (4810 -> 4811 0: the UC gift named) and the refreshed info shows it claimed.
     [Fact]
-    public void ExchangeDialogVipRewardsAreClaimedOnce()
+    public void ExchangeDialogUcVipRewardIsClaimedOnce()
     {
-        EnterHub("--new-uc-vip 1 --new-vip 1", "UC:20001");
+        EnterHub("--new-uc-vip 1", "UC:20001");
         ExchangeDialog dialog = Open("PanelExchange").GetComponent<ExchangeDialog>();
         Func<Transform, string> state = b => b.Find("Label").GetComponent<UILabel>().text + ":" + b.GetComponent<BoxCollider>().enabled;
-        Assert.Equal("Claim:True", state(dialog.XWVIPButton));
         Assert.Equal("Claim:True", state(dialog.UCVIPButton));
-        UICamera.Tap(dialog.XWVIPButton.gameObject);
         UICamera.Tap(dialog.UCVIPButton.gameObject);
         Run(1);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP1] + "UC VIP Gift", Toast());
-        Assert.Equal("Claimed:False", state(dialog.XWVIPButton));
         Assert.Equal("Claimed:False", state(dialog.UCVIPButton));
-        Singleton<ClientSocket>.instance.SendMessage(4800, 2);
-        Run(1);
-        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP3], Toast());
     }
 
     // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,

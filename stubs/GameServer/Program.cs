@@ -63,7 +63,6 @@ namespace GameServer
             new[] { "families", "", "families (id:name:leader:member..., comma-separated); the client's own family is id 6" },
             new[] { "mentors", "", "mentor relations (master:apprentice, comma-separated)" },
             new[] { "new-exp", "0", "exp of a new account (its level follows the client's exp table: 100 is level 2)" },
-            new[] { "new-vip", "0", "VIP type of a new account (0 none; 1-4: a VIP bought before, 30 days left); no payment here makes one" },
             new[] { "new-uc-vip", "0", "UC VIP level of a new account as the UC channel reports it (0 none; 1, 2); no payment confirms one" },
         };
 

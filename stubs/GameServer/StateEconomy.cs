@@ -46,7 +46,7 @@ namespace GameServer
         public DateTime LotteryFreeAt;               // the card lottery's next free (timed) refresh
         public int NiuDanFree, NiuDanCoinTickets, NiuDanDiamondTickets;
         public int Wishes;
-        public int VipType, VipDaysLeft;             // set only by the server's own state (new-vip); a recharge never raises them
+        public int VipType, VipDaysLeft;             // set only by the server's own state; a recharge never raises them
         public string VipExpire = "";
         public bool VipRewardTaken;                  // the VIP's reward of the exchange dialog (4802), once an account
         public int RechargeTotal, FirstPayState;     // 0: not paid, so the first-pay pack cannot be claimed
@@ -161,12 +161,6 @@ namespace GameServer
             a.Wishes = 0;
             a.PackUntil = DateTime.Now.AddMinutes(30);
             a.PlatformVip = settings.Int("new-uc-vip");
-            a.VipType = settings.Int("new-vip");
-            if (a.VipType > 0)
-            {
-                a.VipDaysLeft = 30;
-                a.VipExpire = Today().AddDays(30).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            }
             for (int p = 0; p < 3; p++) a.ComposeProgress.Add(new int[6]);
             foreach (string e in settings.List("new-bills"))
             {
