@@ -586,8 +586,9 @@ public class ActivityTests
         }
     }
 
-    // Job 33: the room's settings button opens the volume panel; closing it keeps the music volume (GameSetting.txt)
-    // and sends it with the invitation switch (727), whose answer carries both back.
+    // Job 33: the room's settings button opens the volume panel, which shows the user id once (in its clip, as the
+    // hub's); closing it keeps the music volume (GameSetting.txt) and sends it with the invitation switch (727), whose
+    // answer carries both back.
     [Fact]
     public void RoomSettingsPanelKeepsTheVolume()
     {
@@ -597,6 +598,7 @@ public class ActivityTests
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonMusic"));
             GameObject panel = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelMusic");
             Run(0.2);
+            Assert.Equal(UserMgr.getInstance.userID, panel.transform.Find("LabelUID").GetComponent<UILabel>().text);
             panel.transform.Find("BarMusic").GetComponent<UIScrollBar>().scrollValue = 0.3f;
             UICamera.Tap(panel.transform.Find("ButtonClose").gameObject);
             Assert.False(panel.activeSelf);
