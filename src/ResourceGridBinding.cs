@@ -63,7 +63,8 @@ public class ResourceGridContentFlag : ResourceGridReadReceiver
 }
 
 /// <summary>A grid cell's label showing a member of a collection singleton's entry at the cell's index, or (keyed) at
-/// the key that is the cell's entry (its CollectionSingletonData names them: StarRankManager[index].nickname ...).</summary>
+/// the key that is the cell's entry (its CollectionSingletonData names them: StarRankManager[index].nickname ...); with
+/// more CollectionSingletonData, their members joined by a space (ClubRewardsManager's itemName and unit: "Rose x1").</summary>
 [RequireComponent(typeof(UILabel), typeof(CollectionSingletonData))]
 public class ResourceGridCollectionLabel : ResourceGridReadReceiver
 {
@@ -71,9 +72,13 @@ public class ResourceGridCollectionLabel : ResourceGridReadReceiver
 
     void Update()
     {
-        CollectionSingletonData data = GetComponent<CollectionSingletonData>();
-        data.index = keyed ? content : gridIndex;
-        GetComponent<UILabel>().text = data.dataValue == null ? string.Empty : data.dataValue.ToString();
+        List<string> texts = new List<string>();
+        foreach (CollectionSingletonData data in GetComponents<CollectionSingletonData>())
+        {
+            data.index = keyed ? content : gridIndex;
+            if (data.dataValue != null) texts.Add(data.dataValue.ToString());
+        }
+        GetComponent<UILabel>().text = string.Join(" ", texts.ToArray());
     }
 }
 
@@ -98,8 +103,8 @@ public class ResourceGridContentIcon : ResourceGridReadReceiver
 }
 
 /// <summary>The binding of a table's rows to a grid (DanceStatisManager's, by rank): each frame the grid's byte contents
-/// are the keys of the CollectionSingleton that collection names, in order, but 0 (the empty row ShowStatis adds last).</summary>
-[RequireComponent(typeof(GridByteContents))]
+/// are the keys of the CollectionSingleton that collection names, in order, but 0 (the empty row ShowStatis adds last);
+/// or its int contents are the keys as they were added (ClubRewardsManager's, which ClubStatis adds in its cards' order).</summary>
 public class ResourceGridKeysBinding : MonoBehaviour
 {
     public string collection;
@@ -107,6 +112,11 @@ public class ResourceGridKeysBinding : MonoBehaviour
     void Update()
     {
         object rows = typeof(Singleton<>).MakeGenericType(System.Type.GetType(collection)).GetProperty("instance").GetValue(null, null);
+        if (GetComponent<GridIntContents>() != null)
+        {
+            GetComponent<GridIntContents>().intContents = (List<int>)rows.GetType().GetProperty("keys").GetValue(rows, null);
+            return;
+        }
         List<byte> keys = (List<byte>)rows.GetType().GetProperty("keys").GetValue(rows, null);
         keys.Remove(0);
         keys.Sort();

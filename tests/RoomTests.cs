@@ -621,7 +621,7 @@ public class RoomTests : IDisposable
     // StateClubGame; bob ready, on a bare connection): my judgement goes out as 1318 and my total comes back (1319); the
     // beats run on (the round's clock set forward) through both shows to my match, where bob chooses me (1320): I tap
     // the approve button over him (1322) and the pair forms; at the end the results list the pair's row and I take a
-    // reward card (1329).
+    // reward card (1329), which shows the reward the server gives (its first: Rose x1).
     [Fact]
     public void ClubRoundPairsAChoiceIApproveAndTakesARewardCard()
     {
@@ -659,6 +659,8 @@ public class RoomTests : IDisposable
             Assert.True(Until(() => (card = GameObject.Find("UI Root (2D)/Camera/Anchor/ClubStatis/Cards/Card1")) != null, 5));
             UICamera.Tap(card);
             Assert.Equal(3, Singleton<ClubRewardsManager>.instance.count);
+            Run(0.2);
+            Assert.Equal("Rose x1", card.transform.Find("Prize").GetComponent<UILabel>().text);
         }
     }
 
