@@ -704,6 +704,30 @@ public class EconomyTests : IDisposable
         }
     }
 
+    // Job 69, the outfit flowers: the flower bag lists the outfit flowers (800006-800008, bigType 1 smallType 4 in the
+    // item table) apart from the flowers; an outfit's tap opens PanelSendM, whose button puts it on (784 to oneself):
+    // "You wear the outfit. Charm +60", and the bag then holds one less.
+    [Fact]
+    public void GardenOutfitFlowerIsPutOn()
+    {
+        EnterHub("--new-items 800001:2,800006:3");
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnGarden"));
+        Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
+        Run(1.5);
+        const string G = "UI Root (2D)/Camera/Anchor - Center/";
+        StateGarden garden = GameObject.Find("UI Root (2D)").GetComponent<StateGarden>();
+        UICamera.Tap(GameObject.Find(G + "PanelGarden/ButtonFlowerBag"));
+        Run(0.3);
+        Assert.Equal(new List<int> { 800006 }, garden.seedContentsM.intContents);
+        UICamera.Tap(GameObject.Find(G + "PanelGarden/PanelSeed/SeedsM/ItemSeedM : 0"));
+        UICamera.Tap(GameObject.Find(G + "PanelSendM/ButtonDressUp"));
+        Run(1);
+        Assert.Contains("You wear the outfit. Charm +60", Toast());
+        UICamera.Tap(GameObject.Find(G + "PanelGarden/ButtonFlowerBag"));
+        Run(0.3);
+        Assert.Equal(new List<int> { 2 }, garden.seedCountsM.intContents);
+    }
+
     // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted
     // from the hub's task panel, which takes the player to the garden.
     [Fact]

@@ -222,8 +222,9 @@ namespace GameServer
         // ---- flowers ----
 
         // 784 XG_SEND_FLOWER_REQ: str nick, i32 itemCode, i32 count. 785 to the sender: str nick, i32 itemCode,
-        //   i32 count, i32 ret: 0 sent, 1 no such player, 2 no count. Sent to another player they arrive as a gift
-        //   mail with the flowers attached; sent to oneself (dressing up) they only add charm. Each flower adds the
+        //   i32 count, i32 ret: 0 sent (taken from the sender's backpack), 1 no such player, 2 no count or not that many
+        //   in the backpack. Sent to another player they arrive as a gift mail with the flowers attached; sent to
+        //   oneself (dressing up: the garden's outfit flowers) they only add charm. Each flower adds the
         //   charm the send panel shows for it (PlayerList's CHARM_VALUE by item code % 10: a rose 10).
         static readonly int[] FlowerCharm = { 0, 10, 20, 60, 120, 300, 60, 120, 300 };
         [Handles(784)]
@@ -232,8 +233,9 @@ namespace GameServer
             string nick = r.Str();
             int item = r.I32(), count = r.I32();
             if (!LoggedIn(s, 784)) return;
+            State.Economy(s.Account);
             Account to = State.FindNick(nick);
-            int ret = to == null ? 1 : count <= 0 ? 2 : 0;
+            int ret = to == null ? 1 : count <= 0 || !s.Account.Take(item, count) ? 2 : 0;
             if (ret == 0)
             {
                 State.Gain(to, 0, count * (item % 10 < FlowerCharm.Length ? FlowerCharm[item % 10] : 0));
