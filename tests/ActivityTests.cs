@@ -166,29 +166,33 @@ public class ActivityTests
         }
     }
 
-    // Job 81: the check-in dialog marks the days before today signed and today open; signing today shows today's
-    // reward and marks it taken; a second sign for today is refused with the dialog's tip; another day shows its tip.
+    // Job 81: the check-in dialog marks the days before today signed and today open; signing today (the server's date,
+    // the 3rd of March) shows today's reward, marks it taken and puts it in the backpack (the loudspeaker, 900001); a
+    // second sign for today is refused with the dialog's tip; another day shows its tip.
     [Fact]
     public void CheckInFromTheHubSignsTodayOnce()
     {
-        using (var s = new Server())
+        using (var s = new Server(0, "--date 2026-03-03"))
         {
             EnterHub(s);
             CheckmonthManger month = Singleton<CheckmonthManger>.instance;
-            int today = DateTime.Now.Day;
+            int today = 3;
             Assert.Equal(today, month.nCurDay);
             Assert.Equal(0, month[today].byState);
-            if (today > 1) Assert.Equal(1, month[today - 1].byState);
+            Assert.Equal(1, month[today - 1].byState);
             Find("PanelCheckMonth").GetComponentInChildren<UIResourceGrid>().selectionIndex = today - 1;
             UICamera.Tap(Find("PanelCheckMonth/ButtonSign"));
             Run(1);
             Assert.True(Find("PanelCheckMonth/PanelReward").activeSelf);
             Assert.Equal(2, month[today].byState);
-            Assert.StartsWith(ItemInformationManager.instance[month[today].nItemCode].itemName, Find("PanelCheckMonth/PanelReward/LabelReward").GetComponent<UILabel>().text);
-            Singleton<ClientSocket>.instance.SendMessage(5000, 30, DateTime.Now.Year, DateTime.Now.Month, today);
+            Assert.Equal("Loudspeaker ×1", Find("PanelCheckMonth/PanelReward/LabelReward").GetComponent<UILabel>().text);
+            UICamera.Tap(Find("Economy/ButtonCabinet"));
+            Run(1);
+            Assert.Contains(900001, Find("Economy/PanelCabinet").GetComponent<CabinetDlg>().backpackContents.intContents);
+            Singleton<ClientSocket>.instance.SendMessage(5000, 30, 2026, 3, today);
             Run(1);
             Assert.Equal(2, month[today].byState);
-            int other = today == 1 ? 2 : 1;                      // another day: its reward's tip instead
+            int other = 1;                                       // another day: its reward's tip instead
             Find("PanelCheckMonth").GetComponentInChildren<UIResourceGrid>().selectionIndex = other - 1;
             UICamera.Tap(Find("PanelCheckMonth/ButtonSign"));
             Assert.True(Find("PanelItemTips").activeSelf);

@@ -34,7 +34,8 @@ namespace GameServer
         }
 
         // 5030 MONTH_GIFT_GET_REWARD_REQ: i32 year, i32 month, i32 day
-        // 5031: i32 result (0 signed; 1 not today or already signed)
+        // 5031: i32 result (0 signed: the day's prize of Checkmonth.tsv is added to the account; 1 not today or already
+        //   signed)
         [Handles(5030)]
         static void CheckIn(Session s, Reader r)
         {

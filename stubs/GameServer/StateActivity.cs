@@ -48,7 +48,8 @@ namespace GameServer
             return a.CheckIns.TryGetValue(Key(day), out s) ? s : 0;
         }
 
-        /// <summary>0 signed; 1 refused (not today, or already signed; a VIP may sign a second time).</summary>
+        /// <summary>0 signed, the day's prize given; 1 refused (not today, or already signed; a VIP may sign a second
+        /// time).</summary>
         public int CheckIn(Account a, int year, int month, int day)
         {
             DateTime today = Today();
@@ -57,9 +58,21 @@ namespace GameServer
             if (s == 0 || (s == 1 && a.Vip > 0))
             {
                 a.CheckIns[Key(today)] = s + 1;
+                CheckInPrize(a, today, s);
                 return 0;
             }
             return 1;
+        }
+
+        /// <summary>The day's prize of Checkmonth.tsv as CheckmonthManger's RewardTime announces it: nItemTimes of the
+        /// item (twice on a VIP day for a VIP's first sign), or one of an item for nItemDays; item 1 is gold.</summary>
+        static void CheckInPrize(Account a, DateTime today, int status)
+        {
+            string[] row = Rows("Checkmonth.tsv").FirstOrDefault(r => N(r, 1) == today.Month && N(r, 2) == today.Day);
+            if (row == null || N(row, 6) == 0) return;
+            int times = N(row, 3) == -1 ? 1 : N(row, 3) * (N(row, 5) == 1 && a.Vip > 0 && status == 0 ? 2 : 1);
+            if (N(row, 6) == 1) a.Gold += times;
+            else a.Give(N(row, 6), times);
         }
 
         // --- seven-day gift: day d of the gift is the d-th day since it was first asked for ---
