@@ -569,7 +569,8 @@ public class RoomTests : IDisposable
     }
 
     // Job 47 on the LANRARO_GOOGLE platform: a beat round's results show the Share button; its tap (the button's own
-    // ShareSDKButton) shares through the channel SDK's Facebook share, which its stand-in refuses (its log line).
+    // ShareSDKButton) shares the language table's title, text and picture link (LANGUUAGE_KEY_ASIA_124, 123, 136)
+    // through the channel SDK's Facebook share, which its stand-in refuses (its log line).
     [Fact]
     public void ResultsShareGoesToTheChannelSdksFacebookShare()
     {
@@ -593,6 +594,9 @@ public class RoomTests : IDisposable
             Console.SetOut(stdout);
             Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
         }
+        Assert.Contains("currentActivity.faceBookShare(" + Lang(LanguageKey.LANGUUAGE_KEY_ASIA_124) + ", " + Lang(LanguageKey.LANGUUAGE_KEY_ASIA_123)
+            + ", " + Lang(LanguageKey.LANGUUAGE_KEY_ASIA_136) + ")", seen.ToString());
+        Assert.DoesNotContain("LANGUUAGE_KEY_ASIA_", seen.ToString());
         Assert.Contains("channel SDK: Facebook share of LANRARO_GOOGLE: not authorised", seen.ToString());
     }
 
