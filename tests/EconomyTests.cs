@@ -383,21 +383,22 @@ public class EconomyTests : IDisposable
     }
 
     // Job 77: the level pages: the server's levels (4815) start at level 0, as the panel files entry i as level i, so
-    // level 1's page shows its own reward (VIPNew.tsv: 110001); its right arrow slides to level 2's page and the left back.
+    // level 1's page shows its own reward (VIPNew.tsv: 110001); its right arrow slides to level 2's page (its reward and
+    // description, VIPNEW_DES_02) and the left back.
     [Fact]
     public void RechargeVipPagesShowEachLevelsReward()
     {
         EnterHub();
         PanelVIPNew panel = Open("PanelVIPNew").GetComponent<PanelVIPNew>();
         Func<string> page = () => panel.PanelVIPNewGameObject[2].GetComponent<UILabel>().text + ":"
-            + panel.Rewards[0].GetComponentInChildren<ResourceLoad>().resourceName;
-        Assert.Equal("1:110001", page());
+            + panel.Rewards[0].GetComponentInChildren<ResourceLoad>().resourceName + ":" + panel.labelDes[0].text;
+        Assert.Equal("1:110001:Energy up to 60", page());
         UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part1"));
         Run(1.5);
-        Assert.Equal("2:200001", page());
+        Assert.Equal("2:200001:Energy up to 80", page());
         UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part0"));
         Run(1.5);
-        Assert.Equal("1:110001", page());
+        Assert.Equal("1:110001:Energy up to 60", page());
     }
 
     // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
