@@ -112,12 +112,14 @@ public class ResourceGridKeysBinding : MonoBehaviour
     void Update()
     {
         object rows = typeof(Singleton<>).MakeGenericType(System.Type.GetType(collection)).GetProperty("instance").GetValue(null, null);
-        if (GetComponent<GridIntContents>() != null)
+        object rowKeys = rows.GetType().GetProperty("keys").GetValue(rows, null);
+        GridIntContents ints = GetComponent<GridIntContents>();
+        if (ints != null)
         {
-            GetComponent<GridIntContents>().intContents = (List<int>)rows.GetType().GetProperty("keys").GetValue(rows, null);
+            ints.intContents = (List<int>)rowKeys;
             return;
         }
-        List<byte> keys = (List<byte>)rows.GetType().GetProperty("keys").GetValue(rows, null);
+        List<byte> keys = (List<byte>)rowKeys;
         keys.Remove(0);
         keys.Sort();
         GridByteContents contents = GetComponent<GridByteContents>();
