@@ -384,27 +384,32 @@ public class EconomyTests : IDisposable
 
     // Job 77: the level pages: the server's levels (4815) start at level 0, as the panel files entry i as level i, so
     // level 1's page shows its own reward (VIPNew.tsv: 110001); its right arrow slides to level 2's page (its reward and
-    // description, VIPNEW_DES_02) and the left back.
+    // description, VIPNEW_DES_02) and the left back. The page shows level 0, the next level, 10 to go and the progress;
+    // the arrows' labels name the levels beside.
     [Fact]
     public void RechargeVipPagesShowEachLevelsReward()
     {
         EnterHub();
         PanelVIPNew panel = Open("PanelVIPNew").GetComponent<PanelVIPNew>();
-        Func<string> page = () => panel.PanelVIPNewGameObject[2].GetComponent<UILabel>().text + ":"
-            + panel.Rewards[0].GetComponentInChildren<ResourceLoad>().resourceName + ":" + panel.labelDes[0].text;
-        Assert.Equal("1:110001:Energy up to 60", page());
+        Func<string, string> text = n => GameObject.Find(Econ + "PanelVIPNew/" + n).GetComponent<UILabel>().text;
+        Assert.Equal("0>1 10 0/10 0", text("LabelVIPNow") + ">" + text("LabelVIPNext") + " " + text("LabelAdd") + " "
+            + text("LabelProcess") + " " + GameObject.Find(Econ + "PanelVIPNew/Process").GetComponent<UISlider>().sliderValue);
+        Func<string> page = () => text("LabelLastLevel") + "<" + panel.PanelVIPNewGameObject[2].GetComponent<UILabel>().text + ":"
+            + panel.Rewards[0].GetComponentInChildren<ResourceLoad>().resourceName + ":" + panel.labelDes[0].text + ">" + text("LabelNextLevel");
+        Assert.Equal("<1:110001:Energy up to 60>2", page());
         UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part1"));
         Run(1.5);
-        Assert.Equal("2:200001:Energy up to 80", page());
+        Assert.Equal("1<2:200001:Energy up to 80>", page());
         UICamera.Tap(GameObject.Find(Econ + "PanelVIPNew/Part0"));
         Run(1.5);
-        Assert.Equal("1:110001:Energy up to 60", page());
+        Assert.Equal("<1:110001:Energy up to 60>2", page());
     }
 
-    // Job 76: a never-paid player picks tier 1 and tops up: the store (StoreKit stand-in, billing) is asked and
-    // the waiting panel shows; leaving for the store and coming back hides and shows it as the code does; the store's
-    // refusal (purchaseFailed) closes it. Nothing is paid, so the server's VIP info (4800) still says no VIP. The
-    // panel's opening read the VIP info into its buttons and asked for the coin exchange value (4830), answered.
+    // Job 76: a never-paid player picks tier 1 (the tiers' page shows the player's name and the tier's price) and tops
+    // up: the store (StoreKit stand-in, billing) is asked and the waiting panel shows; leaving for the store and coming
+    // back hides and shows it as the code does; the store's refusal (purchaseFailed) closes it. Nothing is paid, so the
+    // server's VIP info (4800) still says no VIP. The panel's opening read the VIP info into its buttons and asked for
+    // the coin exchange value (4830), answered.
     [Fact]
     public void VipPurchaseAttemptStaysUnpaid()
     {
@@ -413,6 +418,8 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 4831", log.ToString());
         Assert.Equal("Top up", p.GetComponent<PanelVIP>().TopUpButtonUC.transform.GetChild(1).GetComponent<UILabel>().text);   // the VIP info (4801) was read
         UICamera.Tap(GameObject.Find(Econ + "PanelVIP/CheckboxTier1"));
+        Func<string, string> text = n => GameObject.Find(Econ + "PanelVIP/PanelWMVIP/" + n).GetComponent<UILabel>().text;
+        Assert.Equal(UserMgr.getInstance.UserName + ":3 USD", text("LabelName") + ":" + text("LabelPrice"));
         UICamera.Tap(GameObject.Find(Econ + "PanelVIP/ButtonTopUp"));
         GameObject waiting = p.GetComponent<PanelVIP>().PanelWaiting;
         Assert.True(waiting.activeSelf);
