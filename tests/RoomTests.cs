@@ -13,8 +13,8 @@ using Xunit;
 [Collection("engine")]
 public class RoomTests : IDisposable
 {
-    readonly Process server;
-    readonly int tcpPort;
+    Process server;
+    int tcpPort;
     readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
 
     const string Login = "UI Root (2D)/Camera/Anchor/PanelBase/BtnLogin";
@@ -23,14 +23,16 @@ public class RoomTests : IDisposable
     public RoomTests()
     {
         int httpPort;
-        server = TestRepo.StartServer(TestRepo.NewInstall("room"), "--account alice:secret1 --account bob:secret2 --channels 1"
-            + " --new-song-stars 101:24,102:24,103:24,104:24,105:24,106:24,107:24", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(TestRepo.NewInstall("room"), Args, log, out tcpPort, out httpPort);
         TestRepo.FreshClient();
         ModelLocator.getInstance.MyCreateRoom = false;
         UserMgr.getInstance.byMusicLev = 0;
         Singleton<ClientSocket>.instance.waitingClose = false;   // a round the last test left (DanceMode sets it)
         Singleton<RiftManager>.instance.Clear();
     }
+
+    const string Args = "--account alice:secret1 --account bob:secret2 --channels 1"
+        + " --new-song-stars 101:24,102:24,103:24,104:24,105:24,106:24,107:24";
 
     public void Dispose()
     {
@@ -339,8 +341,10 @@ public class RoomTests : IDisposable
     }
 
     // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him): no results (nor their Back)
-    // while the round runs; then they show both rows (names, counts, combo, grade, avatars); alice follows bob from his
-    // row (723): the 724 answer's toast.
+    // while the round runs; then they show both rows (names, counts, combo, grade, avatars) and my own lines: the exp
+    // and gold won (300 points: 16 and 13) and the energy the round took (a sweep run's 10); alice follows bob from his
+    // row (723): the 724 answer's toast. Back in the room, its header shows the balance the server sends (814): the
+    // gold the results added to mine.
     [Fact]
     public void BeatRoundResultsShowBothDancersAndTheFollowIsConfirmed()
     {
@@ -369,8 +373,19 @@ public class RoomTests : IDisposable
             Assert.Equal("0", statis.Combo[1].text);
             Assert.NotEqual(statis.Grade[0].spriteName, statis.Grade[1].spriteName);
             Assert.NotNull(statis.head[1].GetComponent<UIExTexture>().textureName);
+            const string P = "UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/";
+            Assert.Equal("+16", GameObject.Find(P + "ExpSprite/ExpLabel").GetComponent<UILabel>().text);
+            Assert.Equal("+13", GameObject.Find(P + "GCoinSprite/GCoinLabel").GetComponent<UILabel>().text);
+            Assert.Equal("-10", GameObject.Find(P + "TiLiSprite/TiLiLabel").GetComponent<UILabel>().text);
+            Assert.Equal("13", statis.Perfect[0].text);     // the row's Perfect and Good columns read the gold and exp won
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/GuanZhu1"));
             Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_286) + Bob + Lang(LanguageKey.LANGUUAGE_KEY_287)), 5));
+            Func<int> balances = () => { lock (log) return log.ToString().Split(new[] { "(alice) -> 814 " }, StringSplitOptions.None).Length; };
+            int gold = UserMgr.getInstance.GCash, asked = balances();
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/ButtonBack"));
+            Assert.True(Until(() => balances() > asked, 15));
+            Run(0.5);
+            Assert.Equal(gold.ToString(), GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelGcash").GetComponent<UILabel>().text);
         }
     }
 
@@ -493,10 +508,13 @@ public class RoomTests : IDisposable
     // Jobs 42 and 45: the classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):
     // <=4 perfect, <=6 cool, <=8 great, <=10 bad, more miss; each grade goes out as a 1208 frame, and the server's
     // running score (100/80/50/20/0 a note) comes back to the score roll. The room's mode ack always answers the beat
-    // mode, so the speed mode is chosen here as the room's field.
+    // mode, so the speed mode is chosen here as the room's field. Alice has too little energy for a round (5 of 10).
     [Fact]
     public void SpeedRoundGradesByBarTime()
     {
+        server.Kill();
+        int httpPort;
+        server = TestRepo.StartServer(Environment.GetEnvironmentVariable("GAME_DATA"), Args + " --new-energy 5", log, out tcpPort, out httpPort);
         StateRoom room = EnterRoom();
         room.GetType().GetField("byGameMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(room, (byte)0);
         Press(room, "StartGameClick");
@@ -515,13 +533,15 @@ public class RoomTests : IDisposable
         Assert.Equal(250, game.GetComponent<StateGame>().ScoreAnim.GetComponent<TweenRoll>().to);
 
         // Job 45: the round's end (the 1210 StateGame sends 5 s before the song ends): 5 s on, the end panel shows the
-        // results (1212, held until then), me first with my score and counts.
+        // results (1212, held until then), me first with my score; without energy no gold (the Perfect column) and the
+        // energy line's refusal.
         Client.SendMessage(1200, 10);
         StateStatis statis = game.GetComponent<StateGame>().PanelEvent[1].GetComponent<StateStatis>();
         Until(() => statis.Score[0].text == "250", 10);
         Assert.Equal("250", statis.Score[0].text);
         Assert.Equal(UserMgr.getInstance.UserName, statis.nickName[0].text);
-        Assert.Equal("1", statis.Perfect[0].text);
+        Assert.Equal("0", statis.Perfect[0].text);
+        Assert.Equal(Lang(LanguageKey.ENERGY_NOT_ENOUGH_CAN_NOT_GET_REWARD), GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame/PanelEvent1/TiLiSprite/TiLiLabel").GetComponent<UILabel>().text);
     }
 
     // Job 43: the beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,

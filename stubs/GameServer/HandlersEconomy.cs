@@ -570,7 +570,7 @@ namespace GameServer
 
         // ---- sweep ----
 
-        const int SweepEnergy = 10, SweepDiamonds = 10, SweepTicket = 900015;
+        internal const int SweepEnergy = 10, SweepDiamonds = 10, SweepTicket = 900015;
 
         // 13002 CLEAN_NUMBER_REQ: - -> 13003: i32 sweep tickets (item 900015)
         [Handles(13002)]
