@@ -179,6 +179,7 @@ public class StateUpdate : EventBehaviour
             case "VIPNew": Singleton<VIPNewManager>.instance.streamReader = bytes; break;
             case "VIP": Singleton<VIPManager>.instance.streamReader = bytes; break;
             case "Checkmonth": Singleton<CheckmonthManger>.instance.streamReader = bytes; break;
+            case "Energy": Singleton<EnergyInfoManager>.instance.streamReader = bytes; break;
             case "DailyTask": Singleton<DailyTaskManager>.instance.streamReader = bytes; break;
             case "Achieve": Singleton<AchieveInformationManager>.instance.streamReader = bytes; break;
             case "Global": Singleton<GlobalManager>.instance.streamReader = UserMgr.getInstance.globalTxt = bytes; break;

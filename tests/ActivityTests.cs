@@ -322,8 +322,9 @@ public class ActivityTests
     }
 
     // Job 87: the hub's star-fashion button opens the talent screen on its star list (RankType 1), which marks rank 1 with
-    // the first-place sprites and shows a row each ranked player; a tap on a row past row 1 of page 0 asks the next page
-    // of 50 while pages are left, and shows that row's player.
+    // the first-place sprites and shows a row each ranked player; its help shows rank 1's reward (Star table: diamonds
+    // and a Star Stone); a tap on a row past row 1 of page 0 asks the next page of 50 while pages are left, and shows
+    // that row's player.
     [Fact]
     public void StarFashionListMarksFirstPlaceAndPagesOnTouch()
     {
@@ -332,12 +333,15 @@ public class ActivityTests
             EnterHub(s);
             ModelLocator.getInstance.RankType = 0;
             UserMgr.getInstance.StarFashionRank = 1;
+            Singleton<StarLevelManager>.instance.streamReader = DataTests_Pack("Star.tsv");     // as StarLevelText loads it
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnStarRank"));
             Assert.True(TestRepo.Until(() => GameObject.Find("UI Root (2D)/Camera/StateTalent/PanelStar") != null, 15), Application.loadedLevelName + AssetUpdate.instance.waitingLoad);
             Run(1);
             PanelStarDlg star = GameObject.Find("UI Root (2D)/Camera/StateTalent/PanelStar").GetComponent<PanelStarDlg>();
             StarRankManager ranks = Singleton<StarRankManager>.instance;
-            Assert.Equal(new[] { "no1", "" }, new[] { star.SlicedSpriteback.spriteName, star.index.text });
+            Assert.Equal(new[] { "no1", "" }, new[] { star.transform.Find("ItemRankStar/Back").GetComponent<UISprite>().spriteName, star.index.text });
+            UICamera.Tap(star.transform.Find("ButtonHelp").gameObject);
+            Assert.Equal("Star Stone", star.transform.Find("PanelHelpOnList/Reward1/Name").GetComponent<UILabel>().text);
             Assert.True(star.transform.Find("ItemRankStar/OnList").gameObject.activeSelf);
             Assert.Equal(new[] { 0, 1 }, new[] { ranks.curPage, ranks.maxPage });
             Assert.NotNull(ranks[49]);

@@ -124,8 +124,9 @@ public class EconomyTests : IDisposable
         return go;
     }
 
-    // Job 74: buying energy: 4820 -> byEnergy from the server (50 + 20), the price taken from MCash, BUYSUCCESS's text.
-    // MCash is the balance the hub asked for at its start (700/113 -> 814).
+    // Job 74: buying energy: Add shows the first purchase's price (Energy.tsv); 4820 -> byEnergy from the server
+    // (50 + 20), the price taken from MCash, BUYSUCCESS's text. MCash is the balance the hub asked for at its start
+    // (700/113 -> 814).
     [Fact]
     public void EnergyIsBoughtWithDiamonds()
     {
@@ -133,6 +134,8 @@ public class EconomyTests : IDisposable
         Assert.Equal(500, UserMgr.getInstance.MCash);
         GameObject p = Open("PanelEnergy");
         int diamonds = UserMgr.getInstance.MCash;
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ButtonAdd"));
+        Assert.Equal("Diamonds: 20", GameObject.Find(Econ + "PanelEnergy/ConfirmDlg/Label1").GetComponent<UILabel>().text);
         p.SendMessage("OnButtonSure");
         Run(1);
         Assert.Equal(70, UserMgr.getInstance.byEnergy);
@@ -191,8 +194,8 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_NOTICE_3], Toast());
     }
 
-    // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs:
-    // gold +100, energy -20.
+    // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs
+    // ("Uses 2 sweep tickets"): gold +100, energy -20.
     [Fact]
     public void SweepUsesTicketsAndEnergy()
     {
@@ -200,6 +203,7 @@ public class EconomyTests : IDisposable
         Open("PanelEnergy");
         Assert.Equal(50, UserMgr.getInstance.byEnergy);
         GameObject p = Open("PanelSaoDang");
+        Assert.Equal("Uses 2 sweep tickets", GameObject.Find(Econ + "PanelSaoDang/SaoDang_label2").GetComponent<UILabel>().text);
         int gold = UserMgr.getInstance.GCash;
         p.SendMessage("StartSaoDang");
         Run(1);
@@ -209,7 +213,7 @@ public class EconomyTests : IDisposable
     }
 
     // Job 71: the free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
-    // free draw is used up (the server's info says 0 free draws afterwards).
+    // free draw is used up (the server's info says 0 free draws afterwards). Then ten gold capsules (900 gold): ten cards.
     [Fact]
     public void NiuDanFreeCoinDraw()
     {
@@ -225,6 +229,10 @@ public class EconomyTests : IDisposable
         Assert.EndsWith(" 7 days", machine.ItemNameFrontOne.text);
         Assert.True(machine.YesFrontOne.activeInHierarchy);
         Assert.Equal("Free draws: 0 / 1", machine.CoinLabelTime.text);
+        UICamera.Tap(GameObject.Find(Econ + "PanelNiuDan/FrontOne/YesFrontOne"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelNiuDan/ButtonCoinTen"));
+        Run(3);
+        Assert.EndsWith(" 7 days", GameObject.Find(Econ + "PanelNiuDan/FrontTen/Card9/ItemName").GetComponent<UILabel>().text);
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
@@ -353,7 +361,7 @@ public class EconomyTests : IDisposable
     }
 
     // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
-    // tap on it turns the filter off and every item shows again.
+    // tap on it turns the filter off and every item shows again. Beside it, the player's star fashion (none yet).
     [Fact]
     public void BackpackIsFilteredByQuality()
     {
@@ -362,6 +370,7 @@ public class EconomyTests : IDisposable
         Run(1);
         GridIntContents items = GameObject.Find(Econ + "PanelCabinet").GetComponent<CabinetDlg>().backpackContents;
         Assert.Equal(5, items.intContents.Count);
+        Assert.Equal("0", GameObject.Find(Econ + "PanelCabinet/LabelStar").GetComponent<UILabel>().text);
         UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));
         Assert.Equal(new List<int> { 110001, 110101 }, items.intContents);
         UICamera.Tap(GameObject.Find(Econ + "PanelCabinet/Quality/Quality3"));

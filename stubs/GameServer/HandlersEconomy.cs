@@ -607,7 +607,7 @@ namespace GameServer
 
         // ---- energy ----
 
-        const int EnergyPerBuy = 20, FreeEnergy = 20;
+        const int FreeEnergy = 20;
 
         static int BuyLimit(Account a) { return 2 + a.VipType; }
 
@@ -620,21 +620,22 @@ namespace GameServer
         }
 
         // 4820 VIP_BUY_ENERGY_REQ: - -> 4821: i32 result (0; 1 not enough diamonds, 2 no purchases left);
-        //   0 -> i32 energy, i32 diamonds paid (the price grows with each purchase)
+        //   0 -> i32 energy, i32 diamonds paid (the price and energy of Energy.tsv's row for times bought + 1, which
+        //   EnergyLogic shows before the purchase)
         [Handles(4820)]
         static void BuyEnergy(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            int price = State.EconomySetting("energy-price") * (a.EnergyBought + 1);
-            int result = a.EnergyBought >= BuyLimit(a) ? 2 : a.Diamond < price ? 1 : 0;
+            int[] buy = State.EnergyBuy(a.EnergyBought + 1);
+            int result = a.EnergyBought >= BuyLimit(a) || buy == null ? 2 : a.Diamond < buy[0] ? 1 : 0;
             var w = new Writer(4821).I32(result);
             if (result == 0)
             {
-                a.Diamond -= price;
+                a.Diamond -= buy[0];
                 a.EnergyBought++;
-                a.Energy += EnergyPerBuy;
-                w.I32(a.Energy).I32(price);
+                a.Energy += buy[1];
+                w.I32(a.Energy).I32(buy[0]);
             }
             s.Send(w);
         }

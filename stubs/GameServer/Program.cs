@@ -52,7 +52,6 @@ namespace GameServer
             new[] { "economy-seed", "1", "seed of the lotteries' and wishes' random draws" },
             new[] { "new-items", "110001:1,300001:10,900006:15,800001:2,900015:2", "backpack of a new account (item:count, comma-separated)" },
             new[] { "new-energy", "50", "energy of a new account" },
-            new[] { "energy-price", "20", "diamonds per energy purchase (times bought + 1 times this)" },
             new[] { "garden-slots", "3", "garden pots of a new account" },
             new[] { "garden-grow-seconds", "0", "seconds from planting until a flower can be harvested" },
             new[] { "date", "", "the server's date yyyy-MM-dd for check-in and the seven-day gift (default: today)" },

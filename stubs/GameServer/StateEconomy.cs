@@ -210,6 +210,13 @@ namespace GameServer
             return type < rows.Count ? N(rows[type], 4) : 0;
         }
 
+        /// <summary>The n-th energy purchase of the day as Energy.tsv prices it (times, price, energy): {price, energy}, or null.</summary>
+        public static int[] EnergyBuy(int times)
+        {
+            string[] row = Rows("Energy.tsv").FirstOrDefault(r => N(r, 0) == times);
+            return row != null ? new[] { N(row, 1), N(row, 2) } : null;
+        }
+
         /// <summary>A number of the Global table (key / value rows, as the client reads it), or 0.</summary>
         public static int Global(string key)
         {

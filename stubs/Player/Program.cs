@@ -7,9 +7,9 @@
 //   wait <seconds>              runs frames for that long
 //   key <name>                  presses a key for one frame (Escape: the phone's Back key)
 //   show                        prints the scene name, the text of every active label, the pictures ResourceLoad
-//                               shows ({object} picture), the position of every active scroll bar (<name> 0.30), the
-//                               name of every active sprite that has one (as "<object> name": digits drawn as sprites)
-//                               and the sounds playing
+//                               shows ({object} picture), the position of every active scroll bar and slider
+//                               (<name> 0.30), the name of every active sprite that has one (as "<object> name":
+//                               digits drawn as sprites) and the sounds playing
 //   sdk <method>                a tap in the channel SDK's own window (its float bar): calls that method of the SDK in
 //                               the game's activity, e.g. "sdk logout" (GAME_PLATFORM=<platformName>:<userId>)
 //   quit                        stops
@@ -121,6 +121,8 @@ static class Program
         }
         foreach (UIScrollBar bar in UnityEngine.Object.FindObjectsOfType(typeof(UIScrollBar)))
             if (bar.gameObject.activeInHierarchy) Console.WriteLine("  <" + bar.name + "> " + bar.scrollValue.ToString("0.00"));
+        foreach (UISlider slider in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
+            if (slider.gameObject.activeInHierarchy) Console.WriteLine("  <" + slider.name + "> " + slider.sliderValue.ToString("0.00"));
         foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)))
         {
             if (sprite.gameObject.activeInHierarchy && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
