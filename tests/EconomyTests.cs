@@ -528,7 +528,7 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(Econ + "ButtonProple"));
         Run(0.5);
         PropleDialog dialog = GameObject.Find("UI Root (2D)/PanelProple").GetComponent<PropleDialog>();
-        Assert.Matches("^01:(30|29)$", dialog.GetComponent<Calculagraph>().timeLabel.text);
+        Assert.Matches("^01:(30|29)$", GameObject.Find("UI Root (2D)/PanelProple/LabelTime").GetComponent<UILabel>().text);
         Assert.True(dialog.ButtonPay.activeSelf && !dialog.ButtonGetReward.activeSelf);
         Assert.Equal("Star Coat" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], dialog.itemNames[0].text);
         pack.expiredTime = DateTime.Now.AddSeconds(-1).ToString();

@@ -461,13 +461,14 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_252)), 5));
     }
 
-    // Job 39: switching from dancer to onlooker moves me, the master, to the first onlooker seat.
+    // Job 39: switching from dancer to onlooker moves me, the master, to the first onlooker seat (one onlooker shown).
     [Fact]
     public void SwitchMovesTheDancerToAnOnlookerSeat()
     {
         StateRoom room = EnterRoom();
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonSwitch"));
         Assert.True(Until(() => UserMgr.getInstance.MasterSlot == 4, 5));
+        Assert.Equal("1", GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/LabelLookOnnum").GetComponent<UILabel>().text);
     }
 
     // Job 40: a proposal with no one chosen is refused on the spot.

@@ -237,12 +237,15 @@ public class SocialTests : IDisposable
     }
 
     // Job 57 from the start (issue 26): alice refuses bob's proposal with the refuse button of the room's newer mailbox
-    // (3004, agree 0); bob, the proposer, finds the refusal in his mail.
+    // (3004, agree 0); bob, the proposer, finds the refusal in his mail. Job 54: his flowers' mail, read there next,
+    // shows the attachment's count and name.
     [Fact]
     public void ProposalIsRefusedAndTheProposerIsTold()
     {
         bob.Send(3000, "alice");
         bob.WaitFor(3001);
+        bob.Send(784, "alice", 800001, 3);
+        bob.WaitFor(785);
         EnterRoom(false);
         Tap("StateRoom/ButtonNewMail");
         Assert.True(TestRepo.Until(() => Find("PlayerList/PanelNewMail/ButtonRefuse").activeSelf, 5));
@@ -250,6 +253,8 @@ public class SocialTests : IDisposable
         Run(0.5);
         bob.Send(1800);
         Assert.Contains("alice-Refused", Text(bob.WaitFor(1801)));
+        Tap("PlayerList/PanelNewMail/MailTitle/ItemMail : 1/Button");
+        Assert.True(TestRepo.Until(() => Find("PlayerList/PanelNewMail/LabelTimes").GetComponent<UILabel>().text + Find("PlayerList/PanelNewMail/LabelAvatarName").GetComponent<UILabel>().text == "X3Rose", 5));
     }
 
     // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
@@ -374,6 +379,7 @@ public class SocialTests : IDisposable
         Assert.Contains("*******", heard);
         Run(1);
         Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP3), Toast());
+        Assert.Equal("0", Find("CycleText/BigLabaCount").GetComponent<UILabel>().text);   // her big loudspeakers: none
 
         Find("CycleText/InputLaba").GetComponent<UIInput>().text = "";
         UICamera.Tap(Find("CycleText/ButtonSendLaba"));
