@@ -273,7 +273,6 @@ namespace GameServer
                 if (room.Level != 2) continue;
                 // 1329 GX_CLUBDANCE_REWARD_ACK after it: 3 (Global clubRewardCount) x {i32 item, i32 times, i32 days}, the
                 // reward cards; the tapped card shows the first (ClubStatis), which goes to the backpack.
-                Program.State.Economy(p.Key.Account);
                 p.Key.Account.Give(ClubCards[0], 1);
                 Program.Log(p.Key.Name + " club reward card: " + ClubCards[0]);
                 var cards = new Writer(1329);
