@@ -213,7 +213,8 @@ public class EconomyTests : IDisposable
     }
 
     // Job 71: the free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
-    // free draw is used up (the server's info says 0 free draws afterwards). Then ten gold capsules (900 gold): ten cards.
+    // free draw is used up (the server's info says 0 free draws afterwards). Then ten gold capsules (900 gold): ten cards,
+    // each prize in the form the client shows it: a worn item for 7 days, a material x1.
     [Fact]
     public void NiuDanFreeCoinDraw()
     {
@@ -232,7 +233,47 @@ public class EconomyTests : IDisposable
         UICamera.Tap(GameObject.Find(Econ + "PanelNiuDan/FrontOne/YesFrontOne"));
         UICamera.Tap(GameObject.Find(Econ + "PanelNiuDan/ButtonCoinTen"));
         Run(3);
-        Assert.EndsWith(" 7 days", GameObject.Find(Econ + "PanelNiuDan/FrontTen/Card9/ItemName").GetComponent<UILabel>().text);
+        Assert.Equal("Sneakers 7 days", GameObject.Find(Econ + "PanelNiuDan/FrontTen/Card0/ItemName").GetComponent<UILabel>().text);
+        Assert.Equal("Star Thread ×1", GameObject.Find(Econ + "PanelNiuDan/FrontTen/Card9/ItemName").GetComponent<UILabel>().text);
+    }
+
+    // Job 71's other machines (60 diamonds, --forever-capsules 100295 --economy-seed 24): the diamond help lists the
+    // diamond pool that 2207 announced (25; tab 3 its quality-3 items), the VIP help the VIP pool (27). After the free
+    // capsule one diamond capsule is the Jeans, kept for ever: the special card holds it until its mask is tapped, then
+    // the ordinary card shows it; the server charged 10. The VIP machine refuses a non-VIP (result 3's text), and ten
+    // diamond capsules are refused with 50 diamonds left.
+    [Fact]
+    public void NiuDanDiamondDrawOfAForeverPrize()
+    {
+        EnterHub("--new-diamond 60 --forever-capsules 100295 --economy-seed 24");
+        NiuDanLogic machine = Open("PanelNiuDan").GetComponent<NiuDanLogic>();
+        Action<string> tap = path => { UICamera.Tap(GameObject.Find(Econ + "PanelNiuDan/" + path)); Run(0.5); };
+        tap("DiamondNiuDan/ButtonHelp");
+        Assert.Equal(25, machine.helpdiamond.resourceCount);
+        tap("diamondHelp/Tabs/button03");
+        Assert.Equal("Star Coat", machine.helpdiamond[0].GetComponentInChildren<UILabel>().text);
+        tap("diamondHelp/ButtonClose");
+        tap("VipNiuDan/ButtonHelp");
+        Assert.Equal(27, machine.helpdiamondvip.resourceCount);
+        tap("vipHelp/ButtonClose");
+        Assert.False(machine.vipHelp.activeSelf);
+        tap("ButtonCoinOne");
+        Run(2);
+        tap("FrontOne/YesFrontOne");
+        tap("ButtonDiamondOne");
+        Run(2);
+        Assert.Equal("Jeans (forever)", machine.ItemNameFrontSpecial.text);
+        Assert.False(machine.YesFrontOne.activeInHierarchy);
+        tap("MaskSpecial");
+        Assert.False(machine.CardSpecial.activeSelf);
+        Assert.Equal("Jeans (forever)", machine.ItemNameFrontOne.text);
+        Assert.Equal(50, UserMgr.getInstance.MCash);
+        tap("FrontOne/YesFrontOne");
+        tap("ButtonVip");
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.NIU_DAN_LOGIC_START_TIP3], Toast());
+        tap("ButtonDiamondTen");
+        Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP2], Toast());
+        Assert.Equal(50, UserMgr.getInstance.MCash);
     }
 
     // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop

@@ -452,6 +452,20 @@ namespace GameServer
 
         static List<int> Capsules() { return State.Items.Keys.Where(c => c >= 100000).OrderBy(c => c).ToList(); }
 
+        // The diamond pool as the client reads it: whole lines of five.
+        static List<int> DiamondCapsules() { List<int> pool = Capsules(); return pool.Take(pool.Count / 5 * 5).ToList(); }
+
+        // A capsule prize {i32 item, i16 times, i16 days} in the form the client shows it: an item named by the
+        // forever-capsules setting for ever (-1, -1); one the backpack keeps by count (bigType 2 materials, 3
+        // consumables and tickets, 1 tools of a tool part such as flowers) as x1 (1, -1); a worn one for 7 days (-1, 7).
+        static Writer Capsule(Writer w, int code)
+        {
+            State.ItemRow row = State.Items[code];
+            if (Program.Settings.List("forever-capsules").Select(int.Parse).Contains(code)) return w.I32(code).I16(-1).I16(-1);
+            if (row.BigType >= 2 || row.BigType == 1 && row.SmallType < 9) return w.I32(code).I16(1).I16(-1);
+            return w.I32(code).I16(-1).I16(7);
+        }
+
         // 2214 LOTTERY_GET_EGG_QUAN_REQ: - -> 2215: i32 coin tickets, i32 diamond tickets
         [Handles(2214)]
         static void NiuDanTickets(Session s, Reader r)
@@ -462,21 +476,22 @@ namespace GameServer
 
         // 2206 LOTTERY_GET_NiuDan_INFO_REQ: - -> 2207: u8 firstGet, i32 gold price, i32 diamond price, i32 VIP price,
         //   i32 seconds to the free gold draw, i32 seconds to the free diamond draw, i32 free gold draws, i32 all free,
-        //   i32 n, n x {i32 item, i16 times, i16 days} (gold pool), i32 0 (diamond pool), u8 vipShow, [i32 0], u8 vipGet
+        //   i32 n, n x {i32 item, i16 times, i16 days} (gold pool), the diamond pool and, with vipShow 1, the VIP pool
+        //   (each i32 n and n prizes), u8 vipGet. The VIP machine is shown to all; only a VIP may draw from it.
         [Handles(2206)]
         static void NiuDanInfo(Session s, Reader r)
         {
             Account a = Me(s);
             if (a == null) return;
-            List<int> pool = Capsules();
+            List<int> pool = Capsules(), diamonds = DiamondCapsules();
             var w = new Writer(2207).U8(0).I32(NiuDanGold).I32(NiuDanDiamonds).I32(NiuDanVip).I32(0).I32(86400)
                 .I32(a.NiuDanFree).I32(1).I32(pool.Count);
-            foreach (int c in pool) w.I32(c).I16(-1).I16(7);
-            w.I32(0);
-            int vip = a.VipDaysLeft > 0 ? 1 : 0;
-            w.U8(vip);
-            if (vip == 1) w.I32(0);
-            s.Send(w.U8(vip));
+            foreach (int c in pool) Capsule(w, c);
+            w.I32(diamonds.Count);
+            foreach (int c in diamonds) Capsule(w, c);
+            w.U8(1).I32(pool.Count);
+            foreach (int c in pool) Capsule(w, c);
+            s.Send(w.U8(a.VipDaysLeft > 0 ? 1 : 0));
         }
 
         // 2208 LOTTERY_GET_NiuDan_EGG_PRIZE_REQ: u8 type (0 gold, 1 diamonds, 2 VIP), u8 kind (1 or 10)
@@ -511,13 +526,13 @@ namespace GameServer
             var w = new Writer(2209).I32(result);
             if (result == 0)
             {
-                List<int> pool = Capsules();
+                List<int> pool = type == 1 ? DiamondCapsules() : Capsules();
                 w.U8(type).U8(a.NiuDanFree).I32(0).U8(kind).I32(count);
                 for (int i = 0; i < count; i++)
                 {
                     int c = pool[State.Rng.Next(pool.Count)];
                     a.Give(c, 1);
-                    w.I32(c).I16(-1).I16(7);
+                    Capsule(w, c);
                 }
             }
             s.Send(w);

@@ -50,6 +50,7 @@ namespace GameServer
             new[] { "ios-ver", "0", "config JSON ios_ver" },
             new[] { "alive-seconds", "30", "interval of the 150 keep-alive push; a session silent 3 intervals is closed" },
             new[] { "economy-seed", "1", "seed of the lotteries' and wishes' random draws" },
+            new[] { "forever-capsules", "", "NiuDan capsule prizes kept for ever (item codes, comma-separated); the others: x1 or 7 days" },
             new[] { "new-items", "110001:1,300001:10,900006:15,800001:2,900015:2", "backpack of a new account (item:count, comma-separated)" },
             new[] { "new-energy", "50", "energy of a new account" },
             new[] { "garden-slots", "3", "garden pots of a new account" },
