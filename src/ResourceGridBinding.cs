@@ -127,3 +127,33 @@ public class ResourceGridKeysBinding : MonoBehaviour
         contents.resourceGrid.resourceCount = keys.Count;
     }
 }
+
+/// <summary>A grid cell's tap writes the cell's entry into the singleton member its SingletonData names
+/// (ComposeManager.selectedProductID) before the cell's UIButtonMessage, added after it, passes the tap on.</summary>
+[RequireComponent(typeof(SingletonData))]
+public class ResourceGridContentData : ResourceGridReadReceiver
+{
+    void OnClick()
+    {
+        GetComponent<SingletonData>().dataValue = content;
+    }
+}
+
+/// <summary>A label showing the singleton member its SingletonData names (ComposeManager.selectedCondition); with a
+/// CollectionSingletonData, that collection's member at the key the singleton member gives
+/// (ComposeManager[selectedProductID].condition0 ...).</summary>
+[RequireComponent(typeof(UILabel), typeof(SingletonData))]
+public class SingletonDataLabel : MonoBehaviour
+{
+    void Update()
+    {
+        object value = GetComponent<SingletonData>().dataValue;
+        CollectionSingletonData data = GetComponent<CollectionSingletonData>();
+        if (data != null)
+        {
+            data.index = value;
+            value = data.dataValue;
+        }
+        GetComponent<UILabel>().text = value == null ? string.Empty : value.ToString();
+    }
+}

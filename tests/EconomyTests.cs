@@ -662,9 +662,12 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
     }
 
-    // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); claiming before the conditions are done is refused
+    // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); a product's tap
+    // selects it and the dancer tries it on; a condition's tap opens the complete dialog with its text and progress,
+    // whose OK asks nothing for a condition without a price (all of them: ComposeInformationManager) and closes it.
+    // Claiming before the conditions are done is refused
     // (COMPOSE_ERR_02); completing all of them after the notice's OK (5068) costs the table's price and marks the
-    // product completed; then the reward is given (COMPOSE_DES_00) and the product is received.
+    // product completed, its conditions reading 1/1; then the reward is given (COMPOSE_DES_00) and the product is received.
     [Fact]
     public void ComposeRewardAfterCompletingAllConditions()
     {
@@ -675,6 +678,23 @@ public class EconomyTests : IDisposable
         const string C = "UI Root (2D)/Camera/Anchor - Center/StateCompose/";
         ComposeManager compose = Singleton<ComposeManager>.instance;
         Assert.Equal(ComposeManager.ComposeState.InProgress, compose[1].state);
+        Assert.Equal("Star CoatForever", GameObject.Find(C + "Products/Product1/Name").GetComponent<UILabel>().text);
+        System.Reflection.FieldInfo worn = typeof(PlayerControl).GetField("_playerField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        PlayerControl dancer = GameObject.Find(C + "Player").GetComponent<PlayerControl>();
+        UICamera.Tap(GameObject.Find(C + "Products/Product2"));
+        Assert.Equal(3, compose.selectedProductID);
+        Assert.Contains(110101, ((PlayerField)worn.GetValue(dancer)).parts);
+        UICamera.Tap(GameObject.Find(C + "Products/Product0"));
+        Assert.Equal(1, compose.selectedProductID);
+        Assert.Contains(110001, ((PlayerField)worn.GetValue(dancer)).parts);
+        UICamera.Tap(GameObject.Find(C + "Conditions/Condition2"));
+        Assert.Equal(2, compose.selectedConditionIndex);
+        Run(0.2);
+        Assert.Equal("Complete a task\n(0/1)", GameObject.Find(C + "CompleteDialog/Label").GetComponent<UILabel>().text);
+        UICamera.Tap(GameObject.Find(C + "CompleteDialog/ButtonOK"));
+        Run(0.5);
+        Assert.False(GameObject.Find(C).GetComponent<StateCompose>().items[3].activeSelf);
+        lock (log) Assert.DoesNotContain("<- 5042", log.ToString());
         UICamera.Tap(GameObject.Find(C + "ButtonReward"));
         Run(1);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.COMPOSE_ERR_02], Toast());
@@ -685,6 +705,7 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(ComposeManager.ComposeState.Completed, compose[1].state);
         Assert.Equal(diamonds - 60, UserMgr.getInstance.MCash);
+        Assert.Contains("1/1", GameObject.Find(C + "Conditions/Condition2/Label").GetComponent<UILabel>().text);
         UICamera.Tap(GameObject.Find(C + "ButtonReward"));
         Run(1);
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.COMPOSE_DES_00], Toast());

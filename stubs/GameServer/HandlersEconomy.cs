@@ -235,7 +235,7 @@ namespace GameServer
         }
 
         // 5042 COMPOSE_COMPLETE_TASK_REQ: i32 productId, i32 condition -> 5043: i32 result (0; 1 unknown, 2 not enough
-        //   diamonds); 0 -> i32 productId, i32 condition, i32 state (1 when all conditions are done)
+        //   diamonds); 0 -> i32 productId, i32 condition, i32 state (ComposeManager.ComposeState: 2 when all are done, else 1)
         [Handles(5042)]
         static void ComposeTask(Session s, Reader r)
         {
@@ -249,7 +249,7 @@ namespace GameServer
             {
                 a.Diamond -= ComposeTaskPrice;
                 p[cond] = ComposeTarget;
-                w.I32(id).I32(cond).I32(p.All(x => x >= ComposeTarget) ? 1 : 0);
+                w.I32(id).I32(cond).I32(p.All(x => x >= ComposeTarget) ? 2 : 1);
             }
             s.Send(w);
         }
