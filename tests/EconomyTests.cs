@@ -124,7 +124,8 @@ public class EconomyTests : IDisposable
         return go;
     }
 
-    // Job 74: buying energy: Add shows the first purchase's price (Energy.tsv); 4820 -> byEnergy from the server
+    // Job 74: buying energy: a tap on the bar shows its tips, a second hides them; Add shows the first purchase's price
+    // (Energy.tsv) and the dialog's return closes it; 4820 -> byEnergy from the server
     // (50 + 20), the price taken from MCash, BUYSUCCESS's text. MCash is the balance the hub asked for at its start
     // (700/113 -> 814).
     [Fact]
@@ -134,9 +135,17 @@ public class EconomyTests : IDisposable
         Assert.Equal(500, UserMgr.getInstance.MCash);
         GameObject p = Open("PanelEnergy");
         int diamonds = UserMgr.getInstance.MCash;
+        EnergyLogic energy = p.GetComponent<EnergyLogic>();
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ProgressBar"));
+        Assert.True(energy.TipsDlg.activeInHierarchy);
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ProgressBar"));
+        Assert.False(energy.TipsDlg.activeInHierarchy);
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ButtonAdd"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ConfirmDlg/ButtonReturn"));
+        Assert.False(energy.ConfirmDlg.activeSelf);
         UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ButtonAdd"));
         Assert.Equal("Diamonds: 20", GameObject.Find(Econ + "PanelEnergy/ConfirmDlg/Label1").GetComponent<UILabel>().text);
-        p.SendMessage("OnButtonSure");
+        UICamera.Tap(GameObject.Find(Econ + "PanelEnergy/ButtonSure"));
         Run(1);
         Assert.Equal(70, UserMgr.getInstance.byEnergy);
         Assert.Equal(diamonds - 20, UserMgr.getInstance.MCash);
@@ -194,22 +203,35 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_NOTICE_3], Toast());
     }
 
-    // Job 73: sweeping with tickets: two tickets and 50 energy (the energy panel asks the server) give two runs
-    // ("Uses 2 sweep tickets"): gold +100, energy -20.
+    // Job 73: sweeping with tickets: three tickets and 50 energy (the energy panel asks the server) give three runs
+    // ("Uses 3 sweep tickets"): gold +150, energy -30. The panel's return is refused while the runs come in (a record
+    // a spring's time), then clears the records; the confirm panel's return closes it (the hub's button shows it again).
     [Fact]
     public void SweepUsesTicketsAndEnergy()
     {
-        EnterHub();
+        EnterHub("--new-items 110001:1,300001:10,900006:15,800001:2,900015:3");
         Open("PanelEnergy");
         Assert.Equal(50, UserMgr.getInstance.byEnergy);
         GameObject p = Open("PanelSaoDang");
-        Assert.Equal("Uses 2 sweep tickets", GameObject.Find(Econ + "PanelSaoDang/SaoDang_label2").GetComponent<UILabel>().text);
+        Assert.Equal("Uses 3 sweep tickets", GameObject.Find(Econ + "PanelSaoDang/PanelSure/SaoDang_label2").GetComponent<UILabel>().text);
         int gold = UserMgr.getInstance.GCash;
-        p.SendMessage("StartSaoDang");
-        Run(1);
+        UICamera.Tap(GameObject.Find(Econ + "PanelSaoDang/PanelSure/ButtonStart"));
+        Transform records = GameObject.Find(Econ + "PanelSaoDang/RecordParent").transform;
+        Assert.True(Until(() => records.childCount == 3, 5));      // the template and two runs
+        UICamera.Tap(GameObject.Find(Econ + "PanelSaoDang/ButtonReturn"));
+        Run(0.1);
+        Assert.Contains("The sweep is still running.", Toast());
+        Run(2);
+        Assert.Equal(4, records.childCount);
+        UICamera.Tap(GameObject.Find(Econ + "PanelSaoDang/ButtonReturn"));
+        Run(0.2);
+        Assert.Equal(1, records.childCount);
         lock (log) Assert.Contains("-> 4829", log.ToString());      // the confirm window's closing is noted
-        Assert.Equal(30, UserMgr.getInstance.byEnergy);
-        Assert.Equal(gold + 100, UserMgr.getInstance.GCash);
+        Assert.Equal(20, UserMgr.getInstance.byEnergy);
+        Assert.Equal(gold + 150, UserMgr.getInstance.GCash);
+        UICamera.Tap(GameObject.Find(Econ + "ButtonSaoDang"));
+        UICamera.Tap(GameObject.Find(Econ + "PanelSaoDang/PanelSure/ButtonReturn"));
+        Assert.False(p.GetComponent<SaoDangLogic>().Panel_Sure.activeSelf);
     }
 
     // Job 71: the free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
@@ -306,9 +328,11 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
 
-    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); a tap on a card draws (2204):
+    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); the ticket start shuffles them
+    // under the mask, which lifts a second after the cards' move; a tap on a card draws (2204):
     // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code),
-    // its label shows the prize, and the gold shown after the draw is the server's.
+    // its label shows the prize, and the gold shown after the draw is the server's. The board over the dialog after the
+    // draw deals a new round when tapped (2200 again).
     [Fact]
     public void CardIsDrawnFromTheLottery()
     {
@@ -317,6 +341,10 @@ public class EconomyTests : IDisposable
         Run(1);
         LotteryDlg lottery = GameObject.Find(Econ + "PanelLottery").GetComponent<LotteryDlg>();
         Assert.Equal(5, lottery.backpackContents.intContents.Count);
+        UICamera.Tap(GameObject.Find(Econ + "PanelLottery/ButtonTicketStart"));
+        Run(1);
+        Assert.True(lottery.PanelMask.activeSelf);
+        Assert.True(Until(() => !lottery.PanelMask.activeSelf, 8));
         UICamera.Tap(GameObject.Find(Econ + "PanelLottery/Cards/Card : 2/Button"));
         Run(1);
         string[] prize;
@@ -328,10 +356,15 @@ public class EconomyTests : IDisposable
         Singleton<ClientSocket>.instance.SendMessage(700, 113);
         Run(1);
         Assert.Equal(gold, UserMgr.getInstance.GCash);
+        UICamera.Tap(lottery.BlackBoard);
+        Run(1.5);
+        Assert.False(lottery.BlackBoard.activeSelf);
+        lock (log) Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log.ToString(), "<- 2200 ").Count);
     }
 
     // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
     // become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it (1904).
+    // The tool tab hides the wardrobe and shows the tool panel; the backpack button shows the wardrobe again.
     [Fact]
     public void BackpackItemIsEquipped()
     {
@@ -345,6 +378,11 @@ public class EconomyTests : IDisposable
         UICamera.Tap(coat);
         Run(0.5);
         lock (log) Assert.Contains("(carol) 110001 equipped", log.ToString());
+        UICamera.Tap(GameObject.Find(Econ + "ButtonTool"));
+        PanelCabinetTool tabs = GameObject.Find(Econ + "PanelCabinetTool").GetComponent<PanelCabinetTool>();
+        Assert.True(tabs.PanelTool.activeSelf && !tabs.PanelCabinet.activeSelf);
+        UICamera.Tap(GameObject.Find(Econ + "ButtonCabinet"));
+        Assert.True(tabs.PanelCabinet.activeSelf && !tabs.PanelTool.activeSelf);
     }
 
     // Job 95: the backpack's cells show their items' icons: the coat's cell loads the coat's icon bundle (Avatar2D/110001).
