@@ -255,7 +255,7 @@ namespace GameServer
         }
 
         // 5068 COMPOSE_COMPLETE_ALL_TASK_REQ: i32 productId -> 5069: i32 result (0; 1 unknown, 2 not enough diamonds);
-        //   0 -> i32 productId. Each open condition costs the task price.
+        //   0 -> i32 productId. It costs the product's price (Compose.tsv).
         [Handles(5068)]
         static void ComposeAll(Session s, Reader r)
         {
@@ -263,7 +263,7 @@ namespace GameServer
             if (a == null) return;
             int id = r.I32();
             int[] p = Product(a, id);
-            int price = p == null ? 0 : p.Count(x => x < ComposeTarget) * ComposeTaskPrice;
+            int price = p == null ? 0 : State.ComposePrice(id);
             int result = p == null ? 1 : a.Diamond < price ? 2 : 0;
             var w = new Writer(5069).I32(result);
             if (result == 0)

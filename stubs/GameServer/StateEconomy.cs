@@ -210,6 +210,13 @@ namespace GameServer
             return type < rows.Count ? N(rows[type], 4) : 0;
         }
 
+        /// <summary>A compose product's price for completing all its conditions (Compose.tsv's price column, as the client shows it).</summary>
+        public static int ComposePrice(int product)
+        {
+            string[] row = Rows("Compose.tsv").FirstOrDefault(r => N(r, 0) == product);
+            return row == null ? 0 : N(row, row.Length - 1);
+        }
+
         /// <summary>The n-th energy purchase of the day as Energy.tsv prices it (times, price, energy): {price, energy}, or null.</summary>
         public static int[] EnergyBuy(int times)
         {
