@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.IO;
 using System.Collections;
+using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>
@@ -152,7 +153,8 @@ public class StateUpdate : EventBehaviour
 
             if (Directory.Exists(configDir))
             {
-                foreach (string file in Directory.GetFiles(configDir, "*.bytes"))
+                // The item table first: the achievements' collections name its items.
+                foreach (string file in Directory.GetFiles(configDir, "*.bytes").OrderBy(f => Path.GetFileName(f) != "Item.bytes"))
                 {
                     SetTable(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
                 }

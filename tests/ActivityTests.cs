@@ -136,6 +136,7 @@ public class ActivityTests
     // while pages are left (14 accounts: two pages of 10); the rows show place, name and value best first: the rose bob
     // sent p3 (10 charm, as the send panel says) puts him first, the others (no charm) follow by name. The tabs are one
     // radio group (a checked tab stays checked); the skill tab counts the song stars, the spending tab the diamonds paid.
+    // A row's tap opens that player's profile (709 -> 710).
     [Fact]
     public void RankingTabPagesThroughTheAccounts()
     {
@@ -165,12 +166,17 @@ public class ActivityTests
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateRank/TabConsumption"));
             Run(1);
             Assert.Equal(new[] { "bob", "20" }, new[] { cell(0, "Name"), cell(0, "Value") });
+            UICamera.Tap(ranks.rankGrid[1]);
+            Assert.True(TestRepo.Until(() => GameObject.Find("UI Root (2D)/Camera/StateRank/PanelPlayerInfo/LabelLevel") != null
+                && GameObject.Find("UI Root (2D)/Camera/StateRank/PanelPlayerInfo/LabelLevel").GetComponent<UILabel>().text == "Lv.1", 5));
+            Assert.Equal(ranks.nicknames[1], GameObject.Find("UI Root (2D)/Camera/StateRank/PanelPlayerInfo/LabelNick").GetComponent<UILabel>().text);
         }
     }
 
     // Job 81: the check-in dialog marks the days before today signed and today open; signing today (the server's date,
     // the 3rd of March) shows today's reward, marks it taken and puts it in the backpack (the loudspeaker, 900001); a
-    // second sign for today is refused with the dialog's tip; another day shows its tip.
+    // second sign for today is refused with the dialog's tip; another day shows its tip. Its help page opens over the
+    // popup mask and closes again, the mask back where it was.
     [Fact]
     public void CheckInFromTheHubSignsTodayOnce()
     {
@@ -199,6 +205,15 @@ public class ActivityTests
             UICamera.Tap(Find("PanelCheckMonth/ButtonSign"));
             Assert.True(Find("PanelItemTips").activeSelf);
             Assert.Equal(ItemInformationManager.instance[month[other].nItemCode].itemName, Find("PanelItemTips/LabelName").GetComponent<UILabel>().text);
+            UICamera.Tap(Find("PanelCheckMonth/PanelReward/ButtonOK"));
+            UIAnchor mask = GameObject.Find("UI Root (2D)/Camera/Anchor/PopupMaskPanel").GetComponent<UIAnchor>();
+            float depth = mask.depthOffset;
+            GameObject help = Find("PanelCheckMonth").transform.Find("PanelHelp").gameObject;
+            UICamera.Tap(Find("PanelCheckMonth/ButtonHelp"));
+            Assert.Equal(new[] { 1f, -0.89f }, new[] { help.activeSelf ? 1f : 0f, mask.depthOffset });
+            UICamera.Tap(Find("PanelCheckMonth/PanelHelp/ButtonClose"));
+            Run(0.2);
+            Assert.Equal(new[] { 0f, depth }, new[] { help.activeSelf ? 1f : 0f, mask.depthOffset });
         }
     }
 
@@ -214,7 +229,8 @@ public class ActivityTests
     }
 
     // Jobs 82 and 83: day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
-    // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once.
+    // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once. A
+    // gift's item cell shows that item's tip.
     [Fact]
     public void SevenDayGiftSignCompletesTheDailyTask()
     {
@@ -224,6 +240,8 @@ public class ActivityTests
             SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
             UICamera.Tap(Find("ButtonSevenGift"));
             Run(0.2);
+            UICamera.Tap(Find("PanelSevenGift/Gift8/Tip4"));
+            Assert.Equal(ItemInformationManager.instance[gifts.allGiftID4].itemName, Find("PanelItemTips/LabelName").GetComponent<UILabel>().text);
             UICamera.Tap(Find("PanelSevenGift/ButtonSign1"));
             Run(0.5);
             Assert.Equal((int)SevenGiftState.SevenGiftState_Signed, gifts.oneGiftState);
@@ -250,8 +268,9 @@ public class ActivityTests
         }
     }
 
-    // Jobs 84 and 92: the hub's task list shows the main line's current task; the login task is accepted, done at once,
-    // and its reward claimed, which pops the new-feature notice (it opens achievements); the list then shows the next.
+    // Jobs 84 and 92: the hub's task list shows the main line's current task, whose row shows its content and reward;
+    // the login task is accepted, done at once, and its reward claimed, which pops the new-feature notice (it opens
+    // achievements); the list then shows the next.
     [Fact]
     public void MainTaskIsAcceptedAndClaimedFromTheHubList()
     {
@@ -262,6 +281,11 @@ public class ActivityTests
             GameObject panel = Find("PanelTask");
             FieldInfo ids = typeof(StateTask).GetField("_taskID", Any);
             Assert.Equal(new List<int> { 2001 }, ids.GetValue(panel.GetComponent<StateTask>()));
+            StateTask task = panel.GetComponent<StateTask>();
+            task.LabelContent.text = task.LabelReward.text = "";
+            UICamera.Tap(Find("PanelTask/GridTask/ItemTask : 0/Name"));
+            Assert.Equal("Log in to the game.", task.LabelContent.text);
+            Assert.StartsWith(UserMgr.getInstance.languageReader[LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP5] + "100\n", task.LabelReward.text);
             UICamera.Tap(Find("PanelTask/ButtonGet"));
             Run(0.5);
             Assert.Equal(2001, TaskMgr.getInstance.nTaskID);
@@ -410,6 +434,8 @@ public class ActivityTests
 
     // Job 33: the hub's settings panel shows the login's user id; its bars move when dragged along them (200 wide);
     // closing it keeps both volumes in GameSetting.txt and sends the music's (727), whose answer (728) sets the music.
+    // On the Cmge channel it has the forum button, which hands the forum's address to the browser (the engine stand-in
+    // only logs it); its update button closes it and asks for the update notes (809 -> 810).
     [Fact]
     public void HubSettingsBarsAreDraggedAndKept()
     {
@@ -418,8 +444,19 @@ public class ActivityTests
             EnterHub(s);
             UserMgr.getInstance.userId = "1_10002";             // as the login's answer keeps it
             UserMgr.getInstance.BGVolume = UserMgr.getInstance.SoundVolume = 50;
-            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnMusic"));
-            Run(0.2);
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", "Cmge:20001");
+            try
+            {
+                UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnMusic"));
+                Run(0.2);
+            }
+            finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
+            TextWriter stdout = Console.Out;
+            var seen = new StringWriter();
+            Console.SetOut(seen);
+            try { UICamera.Tap(Find("PanelMusic/ButtonBBS")); }
+            finally { Console.SetOut(stdout); }
+            Assert.Contains("Application.OpenURL http://bbs.forum.example/forum.php?mod=forumdisplay&fid=62", seen.ToString());
             Assert.Equal("1_10002", Find("PanelMusic/LabelUID").GetComponent<UILabel>().text);
             UICamera.Drag(Find("PanelMusic/BarMusic"), new Vector2(-20, 0));
             UICamera.Drag(Find("PanelMusic/BarSound"), new Vector2(-30, 0));
@@ -431,6 +468,13 @@ public class ActivityTests
             Assert.Equal(0.4f, music.volume);
             string[] kept = File.ReadAllLines(Path.Combine(Application.persistentDataPath, "GameSetting.txt"));
             Assert.Equal(new[] { "40", "35" }, new[] { kept[0], kept[1] });
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnMusic"));
+            Run(0.2);
+            UICamera.Tap(Find("PanelMusic/ButtonUpdate"));
+            Assert.Null(Find("PanelMusic"));
+            byte server = 9, shown = 9;
+            Reply(810).Clear().Pop(ref server).Pop(ref shown);
+            Assert.Equal(new byte[] { 0, 0 }, new[] { server, shown });   // no notes set
         }
     }
 
@@ -526,7 +570,8 @@ public class ActivityTests
     }
 
     // Job 85: the type page has a button a type: once the main task is claimed, the second type's button (Achieve type 2)
-    // opens that type's page, whose reward button claims "Claim a main task".
+    // opens that type's page, whose reward button claims "Claim a main task". The third type is a collection (the coat,
+    // held, and the dress): its row opens the collection dialog, which its close button closes.
     [Fact]
     public void AchievementOfTheSecondTypeIsClaimedFromItsButton()
     {
@@ -546,6 +591,17 @@ public class ActivityTests
             int res = 9, id = 0;
             Reply(4303).Clear().Pop(ref res).Pop(ref id);
             Assert.Equal(new[] { 0, 3 }, new[] { res, id });
+            AchieveDialog dialog = GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve").GetComponent<AchieveDialog>();
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/ButtonBack"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/StateAchievement/PanelAchieve/PanelType/ButtonType3"));
+            Run(0.3);
+            UIResourceGrid grid = dialog.items[2].GetComponentInChildren<UIResourceGrid>();
+            Assert.Equal("Collect the Star Coat and the Star Dress (1/2) " + UserMgr.getInstance.languageReader[LanguageKey.STATE_STATIS_TASK_GET_LIST_ACK_TIP2],
+                grid[0].GetComponentInChildren<UILabel>().text);
+            UICamera.Tap(grid[0]);
+            Assert.True(dialog.items[3].activeSelf);
+            UICamera.Tap(dialog.items[3].transform.Find("ButtonClose").gameObject);
+            Assert.False(dialog.items[3].activeSelf);
         }
     }
 
@@ -598,11 +654,12 @@ public class ActivityTests
 
     // Job 33: the room's settings button opens the volume panel, which shows the user id once (in its clip, as the
     // hub's); closing it keeps the music volume (GameSetting.txt) and sends it with the invitation switch (727), whose
-    // answer carries both back.
+    // answer carries both back. Opened again, its update button closes it and the update panel shows the server's notes
+    // (810) until its close button.
     [Fact]
     public void RoomSettingsPanelKeepsTheVolume()
     {
-        using (var s = new Server())
+        using (var s = new Server(0, "--update-notice \"Version 301: new songs\""))
         {
             EnterRoom(s);
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonMusic"));
@@ -617,6 +674,14 @@ public class ActivityTests
             int res = 9; byte volume = 0;
             Reply(728).Clear().Pop(ref res).Pop(ref volume);
             Assert.Equal(new[] { 0, 30 }, new[] { res, volume });
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonMusic"));
+            UICamera.Tap(panel.transform.Find("ButtonUpdate").gameObject);
+            Assert.False(panel.activeSelf);
+            GameObject notes = panel.transform.parent.Find("PanelUpdate").gameObject;
+            Assert.True(TestRepo.Until(() => notes.activeSelf, 5));
+            Assert.Equal("Version 301: new songs", notes.transform.Find("Label").GetComponent<UILabel>().text);
+            UICamera.Tap(notes.transform.Find("ButtonClose").gameObject);
+            Assert.False(notes.activeSelf);
         }
     }
 

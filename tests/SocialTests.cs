@@ -25,7 +25,8 @@ public class SocialTests : IDisposable
     {
         gameData = TestRepo.NewInstall("social");
         saveDir = Path.Combine(gameData, "save");
-        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --new-items 800001:5 --account alice:a1 --account bob:b2 --mentors bob:alice --families 6:Stars:alice:bob", log, out tcpPort, out httpPort);
+        server = TestRepo.StartServer(gameData, "--alive-seconds 600 --channels 1 --new-items 800001:5 --account alice:a1 --account bob:b2 --mentors bob:alice --families 6:Stars:alice:bob"
+            + " --notice-seconds 2 --gm-notices \"Maintenance at midnight|Double exp tonight\" --announcements \"New season|The rift is open\"", log, out tcpPort, out httpPort);
         Host.Reset();
         Host.SceneDir = Path.Combine(TestRepo.Root, "src", "Scenes");
         Singleton<AssetManager<GameObject>>.instance.UnloadAll();   // prefabs kept from an earlier test died with its engine
@@ -298,6 +299,8 @@ public class SocialTests : IDisposable
 
     // Jobs 49 and 54 in the room: with the small-horn switch ticked, the loudspeaker line goes out as the small horn (735)
     // and scrolls for the room (736: KEY_330 alice: text); a line longer than the box's limit is refused (CYCLE_TEXT_TIP1).
+    // Bob's big horn queues behind it: with her loudspeaker dialog closed (CloseLabaDlg) the bar goes on, shows his line
+    // once hers has passed (its tween's end resets the bar) and hides after it; her loudspeaker button opens the dialog.
     // Three flowers chosen with the send panel's + button go out as three (784 count 3; 3 x 10 charm).
     [Fact]
     public void SmallHornAndThreeFlowers()
@@ -310,7 +313,15 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP1), Toast());
         laba.text = "psst";
         Tap("CycleText/ButtonSendLaba");
-        Assert.True(TestRepo.Until(() => Find("CycleText/DalabaText").GetComponent<UILabel>().text == L(LanguageKey.LANGUUAGE_KEY_330) + "alice：psst", 5));
+        UILabel line = Find("Broadcast/DalabaText").GetComponent<UILabel>();
+        Assert.True(TestRepo.Until(() => line.text == L(LanguageKey.LANGUUAGE_KEY_330) + "alice：psst", 30));
+        bob.Send(737, "hi all");
+        Tap("CycleText/ButtonClose");
+        Assert.False(Find("CycleText").activeSelf);
+        Assert.True(TestRepo.Until(() => line.text == "bob：hi all", 30));
+        Assert.True(TestRepo.Until(() => !Find("Broadcast/Banner").activeSelf && line.text == "", 30));
+        Tap("ButtonLaba");
+        Assert.True(Find("CycleText").activeSelf);
 
         Tap("StateRoom/ButtonSearch");
         Assert.True(TestRepo.Until(() => Find("PanelSearch/Grid/ItemSearch : 0/Button") != null, 5));
@@ -385,6 +396,21 @@ public class SocialTests : IDisposable
         UICamera.Tap(Find("CycleText/ButtonSendLaba"));
         Run(0.5);
         Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP2), Toast());
+    }
+
+    // Job 49, the operator's notices: the two GM notices the server sends after the login (716) scroll on the hub's bar
+    // one after the other, then its two announcements (822); each text's tween ends in its reset, which lets the next
+    // one scroll, and the bars hide after the last.
+    [Fact]
+    public void GmNoticesAndAnnouncementsScrollInTurn()
+    {
+        EnterHub();
+        UILabel gm = Find("Broadcast/GMText").GetComponent<UILabel>(), news = Find("Broadcast/AnnouncementText").GetComponent<UILabel>();
+        foreach (string text in new[] { "Maintenance at midnight", "Double exp tonight" })
+            Assert.True(TestRepo.Until(() => gm.text == text && Find("Broadcast/GMLabel").activeSelf, 60), text);
+        foreach (string text in new[] { "New season", "The rift is open" })
+            Assert.True(TestRepo.Until(() => news.text == text && Find("Broadcast/Announcement").activeSelf, 60), text);
+        Assert.True(TestRepo.Until(() => !Find("Broadcast/GMLabel").activeSelf && !Find("Broadcast/Announcement").activeSelf && news.text == "", 60));
     }
 
     // Jobs 52, 55, 54: alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which

@@ -85,6 +85,23 @@ namespace GameServer
         static void EnterChannel(Session s)
         {
             s.Send(new Writer(612).I32((int)State.Enter(s, null)));
+            Notices(s);
+        }
+
+        // The operator's notices, --notice-seconds after the login: each of --gm-notices as 716 XG_NOTICEMSG_ACK (str text),
+        // each of --announcements as 822 XG_BANNER_ACK (i32 0, u8 type 1: the plain banner, str text, then title, age,
+        // man and woman, which only a wedding's banner fills: empty).
+        static void Notices(Session s)
+        {
+            string[] gm = Settings.List("gm-notices", '|'), banners = Settings.List("announcements", '|');
+            if (gm.Length + banners.Length == 0) return;
+            new System.Threading.Thread(() =>
+            {
+                System.Threading.Thread.Sleep(Settings.Int("notice-seconds") * 1000);
+                if (s.Closed) return;
+                foreach (string text in gm) s.Send(new Writer(716).Str(text));
+                foreach (string text in banners) s.Send(new Writer(822).I32(0).U8(1).Str(text).Str("").Str("").Str("").Str(""));
+            }) { IsBackground = true }.Start();
         }
     }
 }

@@ -23,6 +23,16 @@ namespace GameServer
             s.Send(new Writer(836).I64((long)(now - new DateTime(1970, 1, 1)).TotalMilliseconds));
         }
 
+        // 809 XG_NOTICE_CONTENT_REQ: i32 0 (the settings panel's update-notes button). 810 XG_NOTCE_CONTENT_ACK: u8 server
+        //   type 0, then u8 1 and str the notes (--update-notice), which StateRoom shows; with none, u8 0 and an empty str.
+        [Handles(809)]
+        static void UpdateNotice(Session s, Reader r)
+        {
+            r.I32();
+            string notes = Program.Settings["update-notice"];
+            s.Send(new Writer(810).U8(0).U8(notes.Length > 0 ? 1 : 0).Str(notes));
+        }
+
         // 5064 PAY_INFO_REQ: i32 money (0 right after login; the amount while a recharge is pending)
         // 5065: i32 result; this stand-in never confirms a payment, so it is always 1 (nothing paid) and carries no
         //   more fields (memberCash, increase and transactionId follow only a 0).

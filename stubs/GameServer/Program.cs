@@ -63,6 +63,10 @@ namespace GameServer
             new[] { "mentors", "", "mentor relations (master:apprentice, comma-separated)" },
             new[] { "new-exp", "0", "exp of a new account (its level follows the client's exp table: 100 is level 2)" },
             new[] { "new-uc-vip", "0", "UC VIP level of a new account as the UC channel reports it (0 none; 1, 2); no payment confirms one" },
+            new[] { "gm-notices", "", "GM notices (716) each player gets --notice-seconds after his login, split by |" },
+            new[] { "announcements", "", "server-wide announcements (822, the plain banner) sent with the GM notices, split by |" },
+            new[] { "notice-seconds", "10", "seconds after a login that the GM notices and announcements come" },
+            new[] { "update-notice", "", "the update notes the settings panel asks for (809 -> 810; empty: none to show)" },
         };
 
         public Settings(string[] args)
@@ -106,9 +110,9 @@ namespace GameServer
 
         public string this[string key] { get { return values[key]; } }
         public int Int(string key) { return int.Parse(values[key]); }
-        public string[] List(string key)
+        public string[] List(string key, char separator = ',')
         {
-            return values[key].Length == 0 ? new string[0] : values[key].Split(',');
+            return values[key].Length == 0 ? new string[0] : values[key].Split(separator);
         }
         public int ListInt(string key, int index, int fallback)
         {
