@@ -112,6 +112,7 @@ public class Preload : MonoBehaviour
     }
     void OnDestroy()
     {
+        SingletonBehaviour<AssetUpdate>.instance.UnloadMask();
         SingletonBehaviour<AssetUpdate>.instance.StartCoroutine(UnloadPreload());
         if (www != null)
             www.Dispose();

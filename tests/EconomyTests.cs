@@ -662,6 +662,24 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
     }
 
+    // Job 80 in the room's newer mailbox: the bill shown there is taken only by a VIP whose tier pays (VIP.tsv); carol,
+    // no VIP, gets the VIP notice instead, whose OK closes it, and nothing is paid.
+    [Fact]
+    public void BillInTheRoomsMailboxNeedsAPayingVip()
+    {
+        EnterRoom("--new-bills bob:4");
+        const string M = "UI Root (2D)/Camera/Anchor - Center/PlayerList/PanelNewMail/";
+        UICamera.Tap(GameObject.Find(R + "/ButtonNewMail"));
+        Assert.True(Until(() => GameObject.Find(M + "ButtonGetMail") != null, 5));
+        UICamera.Tap(GameObject.Find(M + "ButtonGetMail"));
+        Run(0.5);
+        Assert.True(GameObject.Find(M + "PanelNoticeVIP") != null);
+        UICamera.Tap(GameObject.Find(M + "PanelNoticeVIP/ButtonOK"));
+        Run(0.5);
+        Assert.Null(GameObject.Find(M + "PanelNoticeVIP"));
+        lock (log) Assert.DoesNotContain("(carol) <- 1506", log.ToString());
+    }
+
     // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); claiming before the conditions are done is refused
     // (COMPOSE_ERR_02); completing all of them after the notice's OK (5068) costs the table's price and marks the
     // product completed; then the reward is given (COMPOSE_DES_00) and the product is received.
@@ -694,7 +712,8 @@ public class EconomyTests : IDisposable
     // Job 69: the hub's garden button shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot
     // slot (800000). An empty pot's tap opens the flower list, a flower's tap plants it (749); the ripe flower's tap
     // harvests it (790). Tapping the buy-pot slot asks through the notice with the Global table's price; OK buys the
-    // pot (759): the diamonds go down by that price and a fourth empty pot appears before the buy-pot slot.
+    // pot (759): the diamonds go down by that price and a fourth empty pot appears before the buy-pot slot. The help
+    // button opens the garden's help, its close button closes it; the shop button goes to the shop.
     [Fact]
     public void GardenFlowerIsPlantedAndHarvestedAndAPotBought()
     {
@@ -722,6 +741,12 @@ public class EconomyTests : IDisposable
         Run(1);
         Assert.Equal(diamonds - 50, UserMgr.getInstance.MCash);
         Assert.Equal(new List<int> { 0, 0, 0, 0, 800000 }, garden.backpackContents.intContents);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelGarden/ButtonHelp"));
+        Assert.True(garden.PanelHelp.activeSelf);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelGarden/PanelHelp/ButtonClose"));
+        Assert.False(garden.PanelHelp.activeSelf);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PanelGarden/ButtonShop"));
+        Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 15));
     }
 
     // Job 69, sending a flower: the planted pot shows its time left (the pot's Time label); the flower bag's rose opens

@@ -204,7 +204,8 @@ public class LoginTests : IDisposable
     }
 
     // Job 10: the opened list's rows show each server's name, state and new-flag; the recommended server (the least
-    // busy new one) comes first with its own state.
+    // busy new one) comes first with its own state. After another row's tap, the recommended-server button takes it
+    // again.
     [Fact]
     public void ServerListRowsShowNameStateAndNewFlag()
     {
@@ -220,6 +221,11 @@ public class LoginTests : IDisposable
             Assert.Equal("Aster", GameObject.Find(Row + "1/Name").GetComponent<UILabel>().text);
             Assert.Equal("free", GameObject.Find(Row + "1/State").GetComponent<UILabel>().text);
             Assert.Null(GameObject.Find(Row + "1/New/Mark"));
+            UILabel web = GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb/web").GetComponent<UILabel>();
+            Tap(Row + "1");
+            Assert.Equal(new object[] { "Aster", 1 }, new object[] { web.text, Msg.serverID });
+            Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/BtnRecommend");
+            Assert.Equal(new object[] { "Birch", 2 }, new object[] { web.text, Msg.serverID });
         }
         finally { PatchDlg.PatchIndex = 0; }
     }

@@ -105,11 +105,13 @@ public class NewPlayerTests : IDisposable
         Assert.False(ModelLocator.getInstance.isFirstInit);
     }
 
-    // Job 90: at step 9 the hub's mail list shows the guide's hint as it closes; the hint moves the step to 10.
+    // Job 90: at step 9 the hub's mail list shows the guide's hint as it closes; the hint moves the step to 10, and the
+    // header hears of the new step: at the force guide's first step (guide id 1) the account button is switched off.
     [Fact]
     public void HubGuideHintMovesTheStepOn()
     {
         InHubAtStep(9);
+        UserMgr.getInstance._nID = 1;   // as at the program's start (a garden visit reads the guide's id)
         const string Center = "UI Root (2D)/Camera/Anchor - Center/";
         Tap(Center + "ButtonMail");
         TestRepo.Until(() => false, 1);
@@ -119,14 +121,21 @@ public class NewPlayerTests : IDisposable
         Assert.True(Logged("(alice) new-player step 10"));
         Assert.True(Until(() => UserMgr.getInstance.NewPlayerStep == 10, 5));
         Assert.Null(GameObject.Find(Center + "TipTool"));
+        Assert.False(GameObject.Find(Center + "ButtonMyInfo").GetComponent<BoxCollider>().enabled);
     }
 
-    // Job 90: at step 45 planting a flower in the garden shows the guide's hint; the hint moves the step to 46.
+    // Job 90: at step 45 planting a flower in the garden shows the guide's hint; the hint moves the step to 46. The
+    // login screen's teaching button logs in through the form and goes straight to the garden.
     [Fact]
     public void GardenGuideHintMovesTheStepOn()
     {
-        InHubAtStep(45);
-        Tap(Base + "BtnGarden");
+        ToLoginScreen("--new-player-step 45");
+        File.Delete(Application.persistentDataPath + "/UserInfo.txt");   // no saved account, as at a first start
+        Tap(Base + "BtnTeach");
+        Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/UserNameLogin") != null, 10));
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/UserNameLogin").GetComponent<UIInput>().text = "alice";
+        GameObject.Find("UI Root (2D)/Camera/Anchor/PanelChange/PasswordLogin").GetComponent<UIInput>().text = "secret1";
+        Tap("UI Root (2D)/Camera/Anchor/PanelChange/BtnOK");
         const string Garden = "UI Root (2D)/Camera/Anchor - Center/PanelGarden/";
         Assert.True(Until(() => GameObject.Find(Garden + "Pots/GardenPot : 0/Pot") != null, 20));
         Tap(Garden + "Pots/GardenPot : 0/Pot");

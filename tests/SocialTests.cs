@@ -236,9 +236,10 @@ public class SocialTests : IDisposable
         Assert.Equal("0", Find("PanelPlayerInfo/LabelCharm").GetComponent<UILabel>().text);
     }
 
-    // Job 57 from the start (issue 26): alice refuses bob's proposal with the refuse button of the room's newer mailbox
-    // (3004, agree 0); bob, the proposer, finds the refusal in his mail. Job 54: his flowers' mail, read there next,
-    // shows the attachment's count and name.
+    // Job 57 from the start (issue 26): alice adds bob, who proposed, as a friend from his proposal mail in the room's
+    // newer mailbox (723: KEY_286 bob KEY_287) and refuses him with its refuse button (3004, agree 0); bob, the
+    // proposer, finds the refusal in his mail. Job 54: his flowers' mail, read there next, shows the attachment's count
+    // and name.
     [Fact]
     public void ProposalIsRefusedAndTheProposerIsTold()
     {
@@ -249,6 +250,8 @@ public class SocialTests : IDisposable
         EnterRoom(false);
         Tap("StateRoom/ButtonNewMail");
         Assert.True(TestRepo.Until(() => Find("PlayerList/PanelNewMail/ButtonRefuse").activeSelf, 5));
+        Tap("PlayerList/PanelNewMail/ButtonMarryFriend");
+        Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_286) + "bob" + L(LanguageKey.LANGUUAGE_KEY_287)), 5));
         Tap("PlayerList/PanelNewMail/ButtonRefuse");
         Run(0.5);
         bob.Send(1800);
@@ -258,7 +261,9 @@ public class SocialTests : IDisposable
     }
 
     // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
-    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail.
+    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail. Job 51 in the room:
+    // the friends button opens that list again to look players up (bob's row: his profile, which the mailbox's close
+    // button closes), the flowers button on the friends alone (721).
     [Fact]
     public void InvitationFromTheRoomList()
     {
@@ -270,6 +275,22 @@ public class SocialTests : IDisposable
         Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_243)), 5));
         bob.Send(1800);
         Assert.Contains("Room invitation", Text(bob.WaitFor(1801)));
+
+        Tap("StateRoom/ButtonFriends");   // the same list to look players up: bob's row opens his profile (700/9)
+        Assert.True(TestRepo.Until(() => Find("PlayerList/PanelPlayerList").activeSelf && Row(grid, 0) == "bob", 5));
+        Assert.True(Find("PlayerList/PanelPlayerList/CheckFamily").activeSelf);
+        Tap("PlayerList/PanelPlayerList/Players/EventPlayerNewInfo : 0/NickName");
+        Assert.True(TestRepo.Until(() => Find("PanelInfo").activeSelf && Find("PanelInfo/LabelLevel").GetComponent<UILabel>().text == "Lv.1", 5));
+        Assert.Equal("bob", Find("PanelInfo/LabelNick").GetComponent<UILabel>().text);
+        Assert.False(Find("PlayerList/PanelPlayerList").activeSelf);
+        Tap("StateRoom/ButtonNewMail");   // with the mailbox open, the profile's close button closes it
+        Tap("PanelInfo/ButtonClose");
+        Assert.False(Find("PanelInfo").activeSelf);
+        Tap("StateRoom/ButtonSendList");   // the flowers' list: friends alone (721)
+        Assert.True(Find("PlayerList/PanelPlayerList").activeSelf);
+        Assert.False(Find("PlayerList/PanelPlayerList/CheckFamily").activeSelf);
+        Tap("PlayerList/PanelPlayerList/CheckFriend");
+        Assert.True(TestRepo.Until(() => ServerLog().Contains("(alice) <- 721"), 5));
     }
 
     // Job 52 in the room: bob's friend request is accepted with the avatar popup's add button (723: KEY_286 bob's seat
@@ -388,7 +409,8 @@ public class SocialTests : IDisposable
     }
 
     // Jobs 52, 55, 54: alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which
-    // arrive as a gift mail; alice reads it and takes the attachment (KEY_371), a second take is refused.
+    // arrive as a gift mail; alice reads it and takes the attachment (KEY_371), a second take is refused. His friend
+    // request, read and closed, is left unanswered.
     [Fact]
     public void MailFriendAndFlowersRoundTrip()
     {
@@ -417,6 +439,12 @@ public class SocialTests : IDisposable
         Find("PanelMail").SendMessage("GetMailAttack", 2);
         Run(1);
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_376), Toast());
+        UICamera.Tap(Find("PanelMailList/GridMailSel/Grid/EventMail_0/ButtonRead"));   // the friend request, closed unanswered
+        Run(1);
+        UICamera.Tap(Find("PanelMailRead/ButtonClose"));
+        Run(1);
+        Assert.False(Find("PanelMailRead").activeSelf);
+        Assert.DoesNotContain("(alice) <- 723", ServerLog());
     }
 
     // Job 55: alice replies to bob's first mail (to and title filled in), writes him a second mail in the same visit,
@@ -800,7 +828,8 @@ public class SocialTests : IDisposable
     }
 
     // Job 61 (the device): "take photo" copies the newest picture of the phone's DCIM folder and reports success to the
-    // PlatformListener; the cut window loads it, and OK uploads those bytes to the file server.
+    // PlatformListener; the cut window loads it, cuts and rotates it, the camera button takes it again, and OK uploads
+    // those bytes to the file server.
     [Fact]
     public void PhotoFromTheGalleryIsLoadedAndUploaded()
     {
@@ -813,6 +842,23 @@ public class SocialTests : IDisposable
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonTakePhoto"));
         Until(() => PictureModel.singlen().imageStreaming != null);
         Assert.Equal(png, PictureModel.singlen().imageStreaming);
+        // The 2 x 3 picture fills the 230 frame with its short side; lifting the finger takes the square the frame
+        // covers (picture pixels 0-2 across, 0.5-2.5 down); rotated it is 3 x 2; the camera's picture replaces it.
+        Run(0.2);
+        GameObject picture = Find("PanelPlayerInfo/PanelCutWindow/Picture");
+        PicCutController cut = Find("PanelPlayerInfo/PanelCutWindow").GetComponent<PicCutController>();
+        UICamera.Drag(picture, Vector2.zero);
+        Func<string, Vector2> field = n => (Vector2)typeof(PicCutController).GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cut);
+        Assert.Equal(new Vector2(0f, 0.5f), field("leftTopPoint"));
+        Assert.Equal(new Vector2(2f, 2.5f), field("rightBottomPoint"));
+        UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonRotate"));
+        Run(0.2);
+        Texture shown = picture.GetComponent<UITexture>().mainTexture;
+        Assert.Equal(new[] { 3, 2, 345, 230 }, new[] { shown.width, shown.height, (int)picture.transform.localScale.x, (int)picture.transform.localScale.y });
+        PictureModel.singlen().imageStreaming = null;
+        UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonCamera"));
+        Until(() => PictureModel.singlen().imageStreaming != null);
+        Assert.Equal(2, picture.GetComponent<UITexture>().mainTexture.width);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonOK"));
         Until(() => ServerLog().Contains("(alice) -> 5033"));
         // Job 63: under her own index (the login reply's user id), and not relayed as a voice message.

@@ -171,7 +171,7 @@ public class StartJobsTests : IDisposable
 
     // Job 16: from the hub, its channel button opens the channel screen, whose grids make a row for each of the server's
     // planets and of the first planet's channels, with their fullness; a planet with fewer channels shows fewer rows;
-    // choosing one goes back to the hub.
+    // choosing one goes back to the hub. Its back button returns to the login screen.
     [Fact]
     public void ChannelScreenListsChannelsAndSwitchGoesToHub()
     {
@@ -197,5 +197,10 @@ public class StartJobsTests : IDisposable
         Tap(Row + "8/Button");
         Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
         Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
+
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");   // back from the channel screen: the login screen
+        Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel" && GameObject.Find(Row + "8") != null, 20));
+        Tap("UI Root (2D)/Camera/Anchor/ButtonBack");
+        Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
     }
 }

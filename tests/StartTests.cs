@@ -174,25 +174,35 @@ public class StartTests
     }
 
     // Job 3: a screen change goes through StatePreLoad to the target; a second change asked for meanwhile is dropped.
+    // The loading screen's mask for the target (AssetUpdate.loadingMasks) is held while it shows and let go after.
     [Fact]
     public void ScreenSwitchGoesThroughStatePreLoad()
     {
         NewGameData();
         TaskMgr.getInstance._discreteTips[1] = "tip";
-        new GameObject("AssetUpdate").AddComponent<AssetUpdate>();
+        var assetUpdate = new GameObject("AssetUpdate").AddComponent<AssetUpdate>();
+        var masks = new string[23];
+        masks[(int)State.StateCommunityHall] = "StartTestMask";
+        typeof(AssetUpdate).GetField("loadingMasks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(assetUpdate, masks);
+        Directory.CreateDirectory(Singleton<Config>.instance.assetRoot + "/Atlas");
+        File.WriteAllBytes(Singleton<Config>.instance.assetRoot + "/Atlas/StartTestMask.unity3d", Zip("StartTestMask.txt", "mask"));
         Preload.PreloadScene(State.StateCommunityHall);
         Preload.PreloadScene(State.StateLobby);
         Assert.Equal("StateCommunityHall", ModelLocator.getInstance.LoadName);
 
-        bool sawPreload = false;
+        bool sawPreload = false, sawMask = false;
         RunUntil(() =>
         {
             sawPreload |= Application.loadedLevelName == "StatePreLoad";
+            sawMask |= Singleton<AssetManager<UIAtlas>>.instance["StartTestMask"] != null;
             return Application.loadedLevelName == "StateCommunityHall";
         });
         Assert.True(sawPreload);
         Assert.Equal("StateCommunityHall", Application.loadedLevelName);
         Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.CurState);
+        Assert.True(sawMask);
+        RunUntil(() => Singleton<AssetManager<UIAtlas>>.instance["StartTestMask"] == null);
+        Assert.Null(Singleton<AssetManager<UIAtlas>>.instance["StartTestMask"]);
     }
 
     // Job 4: two loads of one bundle make one request and give both callers the same asset; unloading with both
