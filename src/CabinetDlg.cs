@@ -28,6 +28,12 @@ public class CabinetDlg : EventBehaviour
         SelectType();
     }
 
+    /// <summary>Opened as the room's tools panel (StateRoom.OpenToolDlg sends OnStart without a value): asks for the items.</summary>
+    void OnStart()
+    {
+        OnStart(true);
+    }
+
     /// <summary>HO_WARDROBE_ITEM_ACK: store the items and show them.</summary>
     void OnHoWardrobeItemAck(Message msg)
     {

@@ -55,6 +55,8 @@ public class ChannelDlg : EventBehaviour
 		// host chang
 		int x = Singleton<ChannelManager>.instance.selectChannel(ChannelDrag.GetComponent<UIResourceGrid>().selectionIndex).plant; 
 		int y = Singleton<ChannelManager>.instance.selectChannel(ChannelDrag.GetComponent<UIResourceGrid>().selectionIndex).channel;
+		UserMgr.getInstance.wPlanetID = (ushort)x;
+		UserMgr.getInstance.wChannelID = (ushort)y;
 
 		Singleton<ClientSocket>.instance.SendMessage(600, 11, (ushort)Singleton<ChannelManager>.instance.selectChannel(ChannelDrag.GetComponent<UIResourceGrid>().selectionIndex).plant,
 		                                             (ushort)Singleton<ChannelManager>.instance.selectChannel(ChannelDrag.GetComponent<UIResourceGrid>().selectionIndex).channel);

@@ -105,6 +105,8 @@ public class StateLobbySel : EventBehaviour
         TweenRoll TR = Num.gameObject.GetComponent<TweenRoll>();
         int wChannle = TR.to;
         PanelWaiting.SetActive(true);
+        UserMgr.getInstance.wPlanetID = PlantArray[wCurPlant];
+        UserMgr.getInstance.wChannelID = (ushort)wChannle;
         Singleton<ClientSocket>.instance.SendMessage((int)NetAck.NETCMD_ACK.ACK_SYS, (int)NetAck.NETCMD_ACK.ACK_CHANNELSEL, PlantArray[wCurPlant], (ushort)wChannle);
     }
 

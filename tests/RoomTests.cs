@@ -27,6 +27,7 @@ public class RoomTests : IDisposable
         TestRepo.FreshClient();
         ModelLocator.getInstance.MyCreateRoom = false;
         UserMgr.getInstance.byMusicLev = 0;
+        UserMgr.getInstance.IsSearch = false;                    // a search the last test left open (its close clears it)
         Singleton<ClientSocket>.instance.waitingClose = false;   // a round the last test left (DanceMode sets it)
         Singleton<RiftManager>.instance.Clear();
     }
@@ -168,6 +169,20 @@ public class RoomTests : IDisposable
     }
 
     const string Room = "UI Root (2D)/Camera/Anchor - Center/StateRoom/";
+    const string Center = "UI Root (2D)/Camera/Anchor - Center/";
+
+    // The room's menu opened (its extend button) and one of its buttons tapped.
+    static void FromMenu(string button)
+    {
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - TopLeft/Panel/ButtonExtend"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - TopLeft/Panel/ExtendLobby/" + button));
+    }
+
+    static string Text(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
 
     // Jobs 36 and 44: the song panel's strips are dragged to scene 3 and to the club mode; OK sends both, and the
     // server's answers set the room's scene (no longer random) and the club level (2), which leads Start to StateClubGame.
@@ -256,7 +271,8 @@ public class RoomTests : IDisposable
     }
 
     // Job 39: each row of the seats list acts on its own seat (the loader's placeholders are no rows): seat 1's "Close
-    // seat" closes seat 1 only, so bob comes into seat 2, and seat 2's Kick sends him out (1014).
+    // seat" closes seat 1 only, so bob comes into seat 2; seat 2's Profile shows his profile (709), its Kick sends him
+    // out (1014).
     [Fact]
     public void EachSeatRowActsOnItsOwnSeat()
     {
@@ -271,6 +287,8 @@ public class RoomTests : IDisposable
             Run(0.5);
             bob.Send(new GameServer.Writer(1000).U8(1));
             Assert.True(Until(() => room.name[2].text.EndsWith(Bob), 10));
+            UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat2/View"));
+            Assert.True(Until(() => Text(Center + "PanelPlayerInfo/LabelNick") == "bob", 5));
             UICamera.Tap(GameObject.Find(Room + "PanelLookOn/Grid/Seat2/Kick"));
             Assert.True(Until(() => bob.Answer(1014) != null && room.name[2].text == "", 5));
         }
@@ -296,6 +314,23 @@ public class RoomTests : IDisposable
             UICamera.Tap(GameObject.Find(Room + "Interactive1/ButtonFlower"));
             Assert.True(Until(() => GameObject.Find("UI Root (2D)/Camera/Anchor - Center/PlayerList/PanelSeed") != null, 5));
             Assert.Equal(Bob, UserMgr.getInstance.PlayerInfoName);
+        }
+    }
+
+    // Job 60 from the room's search: the profile panel's details open the full profile of the player it shows (the
+    // profile popup: 709, and his social page, 5058).
+    [Fact]
+    public void SearchedPlayersDetailsOpenHisFullProfile()
+    {
+        StateRoom room = EnterRoom();
+        using (BobJoins(room))
+        {
+            UICamera.Tap(GameObject.Find(Room + "ButtonSearch"));
+            Assert.True(Until(() => GameObject.Find(Center + "PanelSearch/Grid/ItemSearch : 0/Button") != null, 5));
+            UICamera.Tap(GameObject.Find(Center + "PanelSearch/Grid/ItemSearch : 0/Button"));
+            Assert.True(Until(() => Text(Center + "PanelInfo/LabelNick") == "bob", 5));
+            UICamera.Tap(GameObject.Find(Center + "PanelInfo/ButtonDetail"));
+            Assert.True(Until(() => Text(Center + "PanelPlayerInfo/LabelNick") == "bob" && log.ToString().Contains("<- 5058"), 5));
         }
     }
 
@@ -465,6 +500,29 @@ public class RoomTests : IDisposable
         StateRoom room = EnterRoom();
         UICamera.Tap(room.BtnReady);
         Assert.True(Until(() => room.BtnCancel.activeSelf, 5));
+        Assert.False(room.Charge.activeSelf);
+        UICamera.Tap(room.ChargeOff);
+        Assert.True(Until(() => Shows(Lang(LanguageKey.ROOM_READY_TIP)), 2));
+    }
+
+    // The room's panels close with their buttons: the first-recharge pack's close, the settings panel's Back (it holds
+    // the room's invitation switch: nothing is sent) and the charm notice's OK (shown as its broadcast shows it).
+    [Fact]
+    public void RoomPanelsCloseWithTheirButtons()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Room + "ButtonFirstPay"));
+        Assert.True(Until(() => room.PanelFirst.activeSelf, 5));
+        UICamera.Tap(GameObject.Find(Room + "PanelFirst/ButtonClose"));
+        Assert.False(room.PanelFirst.activeSelf);
+        UICamera.Tap(GameObject.Find(Room + "ButtonMusic"));
+        UICamera.Tap(GameObject.Find(Center + "PanelMusic/ButtonBack"));
+        Run(0.3);
+        Assert.False(room.PanelMusic.activeSelf);
+        Assert.DoesNotContain("<- 727", log.ToString());
+        room.PanelCharmUp.SetActive(true);
+        UICamera.Tap(GameObject.Find(Room + "PanelCharmUp/ButtonOK"));
+        Assert.False(room.PanelCharmUp.activeSelf);
     }
 
     // Job 37: a song-star prize with too few stars is refused (1220 ret 1).
@@ -504,6 +562,61 @@ public class RoomTests : IDisposable
         Assert.Equal(State.StateShop, ModelLocator.getInstance.CurState);
         Assert.Equal(State.StateRoom, ModelLocator.getInstance.PreState);
         Assert.True(Until(() => Application.loadedLevelName != "StateRoom", 10));
+    }
+
+    // Job 66 from the room's menu: the bag (not in star-force mode) shows the backpack's items (1902); the items' answer
+    // is the bag's, so the flower bag stays shut; the menu closes. The tools open the same bag and ask again.
+    [Fact]
+    public void MenuBagAndToolsShowTheBackpack()
+    {
+        StateRoom room = EnterRoom();
+        FromMenu("ButtonBag");
+        CabinetDlg bag = GameObject.Find(Room + "Bag/PanelCabinet").GetComponent<CabinetDlg>();
+        Assert.True(Until(() => bag.backpackContents.intContents.Contains(110001), 5));
+        Assert.False(ModelLocator.getInstance.isStrength);
+        Assert.False(room.ExtendLobby.activeSelf);
+        Assert.Null(GameObject.Find(Center + "PlayerList/PanelSeed"));
+        Func<int> asked = () => log.ToString().Split('\n').Count(l => l.Contains("<- 1902"));
+        int before = asked();
+        FromMenu("ButtonTool");
+        Assert.True(Until(() => asked() == before + 1 && bag.backpackContents.intContents.Contains(110001), 5));
+    }
+
+    // Jobs 71, 83, 85 and 59 from the room's menu: the capsule machines show their prices (2207), the task list its first
+    // task (4001), the achievements popup asks for its data (4301), the mentor panel shows its counts (734).
+    [Fact]
+    public void MenuOpensCapsulesTasksAchievementsAndMentor()
+    {
+        StateRoom room = EnterRoom();
+        FromMenu("ButtonNiuDan");
+        Assert.True(Until(() => Text(Center + "Balance/PanelNiuDan/CoinNiuDan/LabelCoin2") == "900", 5));
+        UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonReturn"));
+        FromMenu("ButtonTask");
+        Assert.True(Until(() => room.PanelTaskOnline.GetComponent<StateTask>().taskName.stringContents.Count > 0, 5));
+        UICamera.Tap(GameObject.Find(Center + "PanelTaskOnline/ButtonClose"));
+        Assert.False(room.PanelTaskOnline.activeSelf);
+        FromMenu("ButtonAch");
+        Assert.True(Until(() => GameObject.Find(Center + "PopupParent/PanelAchieve") != null && log.ToString().Contains("-> 4301"), 5));
+        FromMenu("ButtonPartner");
+        Assert.True(Until(() => room.PanelPartner.activeSelf && Text(Center + "PanelPartner/CanBringTimes") == "1", 5));
+    }
+
+    // Job 16 from the room's menu: the channel dialog lists the channels (606, 608) with the current one; a row's tap
+    // enters that channel (611): the room is left (bob sees alice's seat cleared, 1013) and that channel's hub loads.
+    [Fact]
+    public void MenuChannelDialogLeavesTheRoomForThatChannelsHub()
+    {
+        StateRoom room = EnterRoom();
+        UserMgr.getInstance.wPlanetID = UserMgr.getInstance.wChannelID = 1;   // as choosing it on the channel screen leaves them
+        using (Peer bob = BobJoins(room))
+        {
+            FromMenu("ButtonChannel");
+            string row = Center + "PopupParent/PanelChannel/Drag/Grid/ItemChannel : 0";
+            Assert.True(Until(() => GameObject.Find(row) != null, 5));
+            Assert.Equal("Channel 1", Text(Center + "PopupParent/PanelChannel/LocalLabel"));
+            UICamera.Tap(GameObject.Find(row));
+            Assert.True(Until(() => bob.Answer(1013) != null && Application.loadedLevelName == "StateCommunityHall", 10));
+        }
     }
 
     // Jobs 42 and 45: the classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):

@@ -30,13 +30,15 @@ namespace GameServer
         }
 
         // 611 GW_CHANNELSEL_REQ: u16 planetId, u16 channelId
-        // 612: i32 code (SUCCESS; CHANNEL_ERROR for an unknown channel; PLAYER_NUM_FULL; LOAD_FAILED before login)
+        // 612: i32 code (SUCCESS; CHANNEL_ERROR for an unknown channel; PLAYER_NUM_FULL; LOAD_FAILED before login).
+        //   Chosen from a room (the room's channel dialog), the client goes on to that channel's hub: the room is left.
         [Handles(611)]
         static void ChannelSelect(Session s, Reader r)
         {
             int planet = r.U16(), channel = r.U16();
             Channel c = State.FindChannel(planet, channel);
             Code code = c == null ? Code.CHANNEL_ERROR : State.Enter(s, c);
+            if (code == Code.SUCCESS && s.Room != null) State.Unseat(s);
             s.Send(new Writer(612).I32((int)code));
         }
     }
