@@ -47,8 +47,9 @@ public class StateCommunityHall : EventBehaviour
     }
 
     /// <summary>
-    /// SEVEN_DAY_GET_INFO_ACK: i32 state of days 1..7, then of the all-days gift. The button shows
-    /// until the all-days gift is claimed and glows while a day can be signed.
+    /// SEVEN_DAY_GET_INFO_ACK: i32 state of days 1..7, then of the all-days gift; the same eight gifts' four items each,
+    /// {i32 item code, i32 days, i32 times} (-1 none), which SevenGiftDlg's cells show; i32 re-sign cost of days 1..7.
+    /// The button shows until the all-days gift is claimed and glows while a day can be signed.
     /// </summary>
     void MSG_SEVEN_DAY_GET_INFO_ACK(Message msg)
     {
@@ -57,6 +58,9 @@ public class StateCommunityHall : EventBehaviour
         for (int i = 0; i < 8; i++) msg.Pop(ref states[i]);
 
         SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
+        int[] codes = new int[32];
+        for (int i = 0; i < 32; i++) msg.Pop(ref codes[i]).Pop(ref gifts.giftDay[i / 4, i % 4]).Pop(ref gifts.giftTime[i / 4, i % 4]);
+        for (int i = 0; i < 7; i++) msg.Pop(ref gifts.giftResign[i]);
         gifts.oneGiftState = states[0];
         gifts.twoGiftState = states[1];
         gifts.threeGiftState = states[2];
@@ -65,6 +69,14 @@ public class StateCommunityHall : EventBehaviour
         gifts.sixGiftState = states[5];
         gifts.sevenGiftState = states[6];
         gifts.allGiftState = states[7];
+        gifts.oneGiftID1 = codes[0]; gifts.oneGiftID2 = codes[1]; gifts.oneGiftID3 = codes[2]; gifts.oneGiftID4 = codes[3];
+        gifts.twoGiftID1 = codes[4]; gifts.twoGiftID2 = codes[5]; gifts.twoGiftID3 = codes[6]; gifts.twoGiftID4 = codes[7];
+        gifts.threeGiftID1 = codes[8]; gifts.threeGiftID2 = codes[9]; gifts.threeGiftID3 = codes[10]; gifts.threeGiftID4 = codes[11];
+        gifts.fourGiftID1 = codes[12]; gifts.fourGiftID2 = codes[13]; gifts.fourGiftID3 = codes[14]; gifts.fourGiftID4 = codes[15];
+        gifts.fiveGiftID1 = codes[16]; gifts.fiveGiftID2 = codes[17]; gifts.fiveGiftID3 = codes[18]; gifts.fiveGiftID4 = codes[19];
+        gifts.sixGiftID1 = codes[20]; gifts.sixGiftID2 = codes[21]; gifts.sixGiftID3 = codes[22]; gifts.sixGiftID4 = codes[23];
+        gifts.sevenGiftID1 = codes[24]; gifts.sevenGiftID2 = codes[25]; gifts.sevenGiftID3 = codes[26]; gifts.sevenGiftID4 = codes[27];
+        gifts.allGiftID1 = codes[28]; gifts.allGiftID2 = codes[29]; gifts.allGiftID3 = codes[30]; gifts.allGiftID4 = codes[31];
         gifts.canSeeGift = states[7] != (int)SevenGiftState.SevenGiftState_Signed;
 
         bool canSign = System.Array.IndexOf(states, (int)SevenGiftState.SevenGiftState_CanSign, 0, 7) >= 0;

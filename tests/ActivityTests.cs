@@ -229,8 +229,8 @@ public class ActivityTests
     }
 
     // Jobs 82 and 83: day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
-    // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once. A
-    // gift's item cell shows that item's tip.
+    // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once. Item
+    // cells of two gifts show their days or times and, tapped, their item's tip (SevenGift.tsv's contents, sent by 5007).
     [Fact]
     public void SevenDayGiftSignCompletesTheDailyTask()
     {
@@ -240,8 +240,12 @@ public class ActivityTests
             SevenGiftInfoManager gifts = Singleton<SevenGiftInfoManager>.instance;
             UICamera.Tap(Find("ButtonSevenGift"));
             Run(0.2);
-            UICamera.Tap(Find("PanelSevenGift/Gift8/Tip4"));
-            Assert.Equal(ItemInformationManager.instance[gifts.allGiftID4].itemName, Find("PanelItemTips/LabelName").GetComponent<UILabel>().text);
+            UILabel tipName = StateCommunityHall.instance.ItemTipsName;
+            string days = UserMgr.getInstance.languageReader[LanguageKey.SEVEN_GIFT_DLG_DES_3];
+            UICamera.Tap(Find("PanelSevenGift/Gift1/Tip4"));
+            Assert.Equal(new[] { "Pink Top", "7" + days }, new[] { tipName.text, Find("PanelSevenGift/Gift1/Tip4").GetComponent<UILabel>().text });
+            UICamera.Tap(Find("PanelSevenGift/Gift8/Tip3"));
+            Assert.Equal(new[] { "Star Stone", "×10" }, new[] { tipName.text, Find("PanelSevenGift/Gift8/Tip3").GetComponent<UILabel>().text });
             UICamera.Tap(Find("PanelSevenGift/ButtonSign1"));
             Run(0.5);
             Assert.Equal((int)SevenGiftState.SevenGiftState_Signed, gifts.oneGiftState);
@@ -322,12 +326,13 @@ public class ActivityTests
             }
     }
 
-    // Jobs 82 and 93: re-signing day 1 asks through the confirm dialog, whose OK calls ReSignOneFun on the gift panel;
-    // the server refuses (day 1 is today, not missed) and the refusal shows as a toast, once however often it comes.
+    // Jobs 82 and 93: re-signing a day asks through the confirm dialog, whose OK calls ReSign<Day>Fun on the gift panel;
+    // the server refuses day 2 (today, not missed) and the refusal shows as a toast, once however often it comes; missed
+    // day 1 is signed for the cost the dialog announced (SevenGift.tsv's, sent by 5007), which the gold shows.
     [Fact]
     public void ResignAsksFirstAndItsRefusalToastsOnce()
     {
-        using (var s = new Server())
+        using (var s = new Server(0, "--new-seven-day 2"))
         {
             EnterHub(s);
             GameObject notice = GameObject.Find("UI Root (2D)/Camera/Anchor").transform.Find("PanelNotice").gameObject;
@@ -337,13 +342,19 @@ public class ActivityTests
             Run(0.2);
             for (int i = 0; i < 2; i++)
             {
-                Find("PanelSevenGift").SendMessage("ReSignOne");
+                Find("PanelSevenGift").SendMessage("ReSignTwo");
                 Assert.True(notice.activeSelf);
                 UICamera.Tap(notice.transform.Find("ButtonOK").gameObject);
                 Run(0.5);
                 Assert.False(notice.activeSelf);
             }
             Assert.Single(PromptDlg.getInstance.gameObjects, g => g != null && g.transform.Find("Label").GetComponent<UILabel>().text == tip);
+            int gold = UserMgr.getInstance.GCash;
+            UICamera.Tap(Find("PanelSevenGift/ButtonResign1"));
+            Assert.Equal(string.Format(UserMgr.getInstance.languageReader[LanguageKey.SEVEN_GIFT_DLG_RESIGN_TIP], 100), NoticeDlg.instance.text.text);
+            UICamera.Tap(notice.transform.Find("ButtonOK").gameObject);
+            Run(0.5);
+            Assert.Equal(gold - 100, UserMgr.getInstance.GCash);
         }
     }
 

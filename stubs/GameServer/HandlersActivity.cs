@@ -56,7 +56,8 @@ namespace GameServer
 
         // 5006 SEVEN_DAY_GET_INFO_REQ (the hub's start, which ends a visit to the garden): -
         // 5007: 8 x i32 SevenGiftState (days 1..7, then the all-days gift): 0 CanNotSign, 1 CanSign, 2 Signed, 3 CanResign
-        //   (the all-days gift: 1 when all seven are signed, 2 when claimed, else 0)
+        //   (the all-days gift: 1 when all seven are signed, 2 when claimed, else 0); then the same eight gifts' items,
+        //   8 x 4 x {i32 item code, i32 days, i32 times}, and 7 x i32 the days' re-sign costs in gold (SevenGift.tsv)
         [Handles(5006)]
         static void SevenInfo(Session s, Reader r)
         {
@@ -67,6 +68,8 @@ namespace GameServer
             for (int d = 1; d <= 7; d++) w.I32((int)State.SevenState(a, d));
             bool all = a.SevenSigned.Skip(1).All(x => x);
             w.I32((int)(a.SevenClaimed ? State.Seven.Signed : all ? State.Seven.CanSign : State.Seven.CanNotSign));
+            for (int g = 1; g <= 8; g++) foreach (int[] i in State.SevenGift(g)) w.I32(i[0]).I32(i[1]).I32(i[2]);
+            for (int d = 1; d <= 7; d++) w.I32(State.ResignCost(d));
             s.Send(w);
         }
 

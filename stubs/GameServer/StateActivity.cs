@@ -29,7 +29,6 @@ namespace GameServer
     {
         public const int RankPage = 10;        // rows of one ranking page (RankManager)
         public const int StarRankPage = 50;    // rows of one star-fashion page (PanelStarDlg pages by 50)
-        public const int ResignCost = 100;     // gold for a missed seven-day sign
         public const int DailyBuyCost = 10;    // diamonds for finishing a daily task at once
         public const int CommentReward = 20;   // diamonds for rating the game in the store
 
@@ -70,9 +69,14 @@ namespace GameServer
         {
             string[] row = Rows("Checkmonth.tsv").FirstOrDefault(r => N(r, 1) == today.Month && N(r, 2) == today.Day);
             if (row == null || N(row, 6) == 0) return;
-            int times = N(row, 3) == -1 ? 1 : N(row, 3) * (N(row, 5) == 1 && a.Vip > 0 && status == 0 ? 2 : 1);
-            if (N(row, 6) == 1) a.Gold += times;
-            else a.Give(N(row, 6), times);
+            GivePrize(a, N(row, 6), N(row, 3) == -1 ? 1 : N(row, 3) * (N(row, 5) == 1 && a.Vip > 0 && status == 0 ? 2 : 1));
+        }
+
+        /// <summary>A prize into the backpack: item 1 is gold.</summary>
+        static void GivePrize(Account a, int code, int times)
+        {
+            if (code == 1) a.Gold += times;
+            else a.Give(code, times);
         }
 
         // --- seven-day gift: day d of the gift is the d-th day since it was first asked for ---
@@ -84,13 +88,29 @@ namespace GameServer
             return (int)(Today() - a.SevenStart).TotalDays + 1;
         }
 
+        /// <summary>The gift of a day (1..7; 8 the all-days gift) as SevenGift.tsv lists it, one row an item: {item code,
+        /// days, times (-1 none; both -1 for ever), the day's re-sign cost in gold}.</summary>
+        public static List<int[]> SevenGift(int day)
+        {
+            return Rows("SevenGift.tsv").Where(r => N(r, 0) == day).Select(r => new[] { N(r, 1), N(r, 2), N(r, 3), N(r, 4) }).ToList();
+        }
+
+        public static int ResignCost(int day) { return SevenGift(day).Select(i => i[3]).FirstOrDefault(); }
+
+        /// <summary>A signed day's or the claimed all-days gift's items go into the backpack (one of an item for days or
+        /// for ever), as the check-in's prize does.</summary>
+        static void GiveSevenGift(Account a, int day)
+        {
+            foreach (int[] i in SevenGift(day)) GivePrize(a, i[0], i[2] == -1 ? 1 : i[2]);
+        }
+
         public Seven SevenState(Account a, int day)
         {
             int now = SevenDay(a);
             return a.SevenSigned[day] ? Seven.Signed : day == now ? Seven.CanSign : day < now ? Seven.CanResign : Seven.CanNotSign;
         }
 
-        /// <summary>0 signed; 1 already signed; 2 that day has not come; 3 that day is past (re-sign it).</summary>
+        /// <summary>0 signed, its gift given; 1 already signed; 2 that day has not come; 3 that day is past (re-sign it).</summary>
         public int SevenSign(Account a, int day)
         {
             if (day < 1 || day > 7) return 2;
@@ -101,28 +121,33 @@ namespace GameServer
                 case Seven.CanResign: return 3;
             }
             a.SevenSigned[day] = true;
+            GiveSevenGift(a, day);
             return 0;
         }
 
-        /// <summary>0 signed for the cost; 1 already signed; 2 not a past day; 3 not enough gold.</summary>
+        /// <summary>0 signed for the day's cost that 5007 announces, its gift given; 1 already signed; 2 not a past day;
+        /// 3 not enough gold.</summary>
         public int SevenResign(Account a, int day)
         {
             if (day < 1 || day > 7) return 2;
             Seven s = SevenState(a, day);
             if (s == Seven.Signed) return 1;
             if (s != Seven.CanResign) return 2;
-            if (a.Gold < ResignCost) return 3;
-            a.Gold -= ResignCost;
+            int cost = ResignCost(day);
+            if (a.Gold < cost) return 3;
+            a.Gold -= cost;
             a.SevenSigned[day] = true;
+            GiveSevenGift(a, day);
             return 0;
         }
 
-        /// <summary>0 claimed; 1 not all seven days signed; 2 already claimed.</summary>
+        /// <summary>0 claimed, the all-days gift given; 1 not all seven days signed; 2 already claimed.</summary>
         public int SevenClaim(Account a)
         {
             if (a.SevenClaimed) return 2;
             for (int d = 1; d <= 7; d++) if (!a.SevenSigned[d]) return 1;
             a.SevenClaimed = true;
+            GiveSevenGift(a, 8);
             return 0;
         }
 
