@@ -246,6 +246,9 @@ public class ActivityTests
             Assert.Equal(new[] { "Pink Top", "7" + days }, new[] { tipName.text, Find("PanelSevenGift/Gift1/Tip4").GetComponent<UILabel>().text });
             UICamera.Tap(Find("PanelSevenGift/Gift8/Tip3"));
             Assert.Equal(new[] { "Star Stone", "×10" }, new[] { tipName.text, Find("PanelSevenGift/Gift8/Tip3").GetComponent<UILabel>().text });
+            UICamera.Tap(Find("PanelItemTips/ButtonClose"));
+            Run(0.5);
+            Assert.Null(Find("PanelItemTips"));
             UICamera.Tap(Find("PanelSevenGift/ButtonSign1"));
             Run(0.5);
             Assert.Equal((int)SevenGiftState.SevenGiftState_Signed, gifts.oneGiftState);
