@@ -42,6 +42,7 @@ public class DanceNetwork : EventBehaviour
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.JudgeResult, new EventHandler(JudgeResult));
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.EndDance, new EventHandler(EndDance));
         EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.BuildNotesDone, new EventHandler(BuildNotesDone));
+        EventControl<DanceControl, int>.instance.AddEventHanlder(DanceEvent.DanceLeave, new EventHandler(DanceLeave));
     }
 
     // The note set on screen, which every dancer dances: the others' states dance its step.
@@ -77,6 +78,22 @@ public class DanceNetwork : EventBehaviour
     protected virtual void EndDance(object[] args)
     {
         Singleton<ClientSocket>.instance.SendMessage(1200, (int)GX_BASE.GX_END_REQ);
+    }
+
+    /// <summary>An onlooker leaves the round (DanceUI's Back): he leaves the room (RM_OUTOF_REQ), as StateGame does.</summary>
+    void DanceLeave(object[] args)
+    {
+        Singleton<ClientSocket>.instance.SendMessage(1000, (int)RM_BASE.RM_OUTOF_REQ);
+    }
+
+    /// <summary>RM_OUTOF_ACK: i32 ret; 0 -> to the lobby (as StateGame.MSG_OUTOF_ACK), 1 -> the room may not be left now.</summary>
+    protected void OnRMOutOfAck(Message message)
+    {
+        message.Clear();
+        int ret = 0;
+        message.Pop(ref ret);
+        if (ret == 0) Preload.PreloadScene(State.StateLobby);
+        else PromptDlg.getInstance.initSimple(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_72]);
     }
 
     /// <summary>

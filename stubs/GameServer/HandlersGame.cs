@@ -223,12 +223,13 @@ namespace GameServer
         //   str goldText, i32 rewards (none), u8 skillSkin, u8 nowStar, i32 skillBuff, i32 addGold, i32 addExp,
         //   u8 grade (enumPGrade), i32 maxCombo}, u8 isFail (1 when I scored nothing). As StateStatis reads the row:
         //   good is the exp won, perfect the gold won (added to the client's gold), vipAddHeart and cool the extra exp
-        //   and gold (none here), energy what the round took (0: too little energy, so no exp or gold).
+        //   and gold of a bonus event (--round-bonus percent, in the exp and gold won) with expText and goldText their
+        //   detail lines, energy what the round took (0: too little energy, so no exp or gold).
         // The club round (song level 2, ClubNetwork.OnGXClubDanceAllEndAck) gets GX_CLUBDANCE_ALLEND_ACK (1327) instead:
         //   i32 n, n x {i32 userIdx, str headTime, str nick, i32 score, i32 exp, i32 gold, i32 energy, i32 vipExtraExp1,
         //   i32 vipExtraExp2, i32 extraExp, str extraExpInfo, i32 vipExtraGold1, i32 vipExtraGold2, i32 extraGold,
         //   str extraGoldInfo, i32 rewards (none), u8 song stars before, u8 after, i32 innings (1), i32 diamonds won (0),
-        //   i32 diamonds}.
+        //   i32 diamonds}; the event's extras go into extraExp/extraGold and their detail lines.
         // A round takes energy as a sweep run does; with too little it gives no exp or gold (energy 0 in both replies, as
         // StateStatis and ClubNetwork's DanceStatis read it). Gold and exp go to the accounts; the song's stars are kept
         // for the song-star panel.
@@ -246,6 +247,10 @@ namespace GameServer
                 Program.State.Economy(a);
                 int energy = a.Energy < HandlersEconomy.SweepEnergy ? 0 : HandlersEconomy.SweepEnergy;
                 if (energy == 0) gold = exp = 0;
+                int bonus = Program.Settings.Int("round-bonus"), extraExp = exp * bonus / 100, extraGold = gold * bonus / 100;
+                string expText = extraExp > 0 ? "Event +" + bonus + "%: " + extraExp + " exp" : "";
+                string goldText = extraGold > 0 ? "Event +" + bonus + "%: " + extraGold + " gold" : "";
+                exp += extraExp; gold += extraGold;
                 a.Energy -= energy;
                 // grade by the share of perfect/great notes: S >= 90%, A2 >= 80, A >= 70, B2 >= 60, B >= 50, C >= 30, D
                 int share = (x.Perfect + x.Great) * 100 / n;
@@ -258,9 +263,9 @@ namespace GameServer
                 byte was = Account.SongLevel(count), now = Account.SongLevel(count + stars);
                 if (room.Level == 2)
                     rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).I32(exp).I32(gold).I32(energy)
-                        .I32(0).I32(0).I32(0).Str("").I32(0).I32(0).I32(0).Str("").I32(0).U8(was).U8(now).I32(1).I32(0).I32(a.Diamond));
+                        .I32(0).I32(0).I32(extraExp).Str(expText).I32(0).I32(0).I32(extraGold).Str(goldText).I32(0).U8(was).U8(now).I32(1).I32(0).I32(a.Diamond));
                 else rows.Add(w => w.I32(a.UserIndex).Str(a.HeadTime).Str(a.DancerName).I32(x.Score).U8(rank).I32(exp).I32(gold)
-                    .I32(0).I32(energy).I32(a.Vip).I32(0).I32(0).Str("").I32(x.Miss).I32(0).I32(0).Str("").I32(0)
+                    .I32(0).I32(energy).I32(a.Vip).I32(0).I32(extraExp).Str(expText).I32(x.Miss).I32(0).I32(extraGold).Str(goldText).I32(0)
                     .U8(0).U8(stars).I32(0).I32(gold).I32(exp).U8(grade).I32(x.MaxCombo));
             }
             room.Playing = false;

@@ -45,6 +45,7 @@ namespace GameServer
             new[] { "config-version", "1", "current config zip version N (GameConfigZipN.zip)" },
             new[] { "asset-version", "301", "asset version in the version list (client base version is 300)" },
             new[] { "song-seconds", "0", "length of every song's placeholder clip (0: the song's endTime in Music.tsv)" },
+            new[] { "round-bonus", "0", "a bonus event: the extra exp and gold a round gives, in percent (the results' extras and their detail lines)" },
             new[] { "bundles", "Language.tsv:Language,Charm.txt:Charm,Star.tsv:Star.bytes,Sensitivefilter.txt:Sensitivefilter,Tips.txt:Tips,Task.txt:Task,Random_name.txt:Random_name",
                 "data files packed as asset bundles Data/<name>.unity3d (the rest go into the config zip)" },
             new[] { "ios-ver", "0", "config JSON ios_ver" },
