@@ -340,14 +340,18 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him): no results (nor their Back)
-    // while the round runs; then they show both rows (names, counts, combo, grade, avatars) and my own lines: the exp
-    // and gold won (300 points: 16 and 13) and the energy the round took (a sweep run's 10); alice follows bob from his
-    // row (723): the 724 answer's toast. Back in the room, its header shows the balance the server sends (814): the
-    // gold the results added to mine.
+    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him) during a 20% bonus event: no
+    // results (nor their Back) while the round runs; then they show both rows (names, counts, combo, grade, avatars)
+    // and my own lines: the exp and gold won (300 points: 16 and 13, and the event's 3 and 2) and the energy the round
+    // took (a sweep run's 10); the extras' buttons open and close their detail lines; alice follows bob from his row
+    // (723): the 724 answer's toast. Back in the room, its header shows the balance the server sends (814): the gold
+    // the results added to mine.
     [Fact]
     public void BeatRoundResultsShowBothDancersAndTheFollowIsConfirmed()
     {
+        server.Kill();
+        int httpPort;
+        server = TestRepo.StartServer(Environment.GetEnvironmentVariable("GAME_DATA"), Args + " --round-bonus 20", log, out tcpPort, out httpPort);
         StateRoom room = EnterRoom();
         using (Peer bob = BobJoins(room))
         {
@@ -374,10 +378,17 @@ public class RoomTests : IDisposable
             Assert.NotEqual(statis.Grade[0].spriteName, statis.Grade[1].spriteName);
             Assert.NotNull(statis.head[1].GetComponent<UIExTexture>().textureName);
             const string P = "UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/";
-            Assert.Equal("+16", GameObject.Find(P + "ExpSprite/ExpLabel").GetComponent<UILabel>().text);
-            Assert.Equal("+13", GameObject.Find(P + "GCoinSprite/GCoinLabel").GetComponent<UILabel>().text);
+            Assert.Equal("+19", GameObject.Find(P + "ExpSprite/ExpLabel").GetComponent<UILabel>().text);
+            Assert.Equal("+15", GameObject.Find(P + "GCoinSprite/GCoinLabel").GetComponent<UILabel>().text);
             Assert.Equal("-10", GameObject.Find(P + "TiLiSprite/TiLiLabel").GetComponent<UILabel>().text);
-            Assert.Equal("13", statis.Perfect[0].text);     // the row's Perfect and Good columns read the gold and exp won
+            Assert.Equal("15", statis.Perfect[0].text);     // the row's Perfect and Good columns read the gold and exp won
+            UICamera.Tap(GameObject.Find(P + "EXPButton"));
+            Assert.True(Shows("Event +20%: 3 exp"));
+            UICamera.Tap(GameObject.Find(P + "GCoinButton"));
+            Assert.False(Shows("Event +20%: 3 exp"));
+            Assert.True(Shows("Event +20%: 2 gold"));
+            UICamera.Tap(GameObject.Find(P + "GCoinButton"));
+            Assert.False(Shows("Event +20%: 2 gold"));
             UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/PanelStatis/GuanZhu1"));
             Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_286) + Bob + Lang(LanguageKey.LANGUUAGE_KEY_287)), 5));
             Func<int> balances = () => { lock (log) return log.ToString().Split(new[] { "(alice) -> 814 " }, StringSplitOptions.None).Length; };
@@ -477,6 +488,8 @@ public class RoomTests : IDisposable
     }
 
     // Job 39: switching from dancer to onlooker moves me, the master, to the first onlooker seat (one onlooker shown).
+    // Bob sits in seat 0 and gets ready; I start and watch the round (not one of its dancers): once the notes start,
+    // the round's Back (DanceUI) takes me out of the room (1003) to the lobby.
     [Fact]
     public void SwitchMovesTheDancerToAnOnlookerSeat()
     {
@@ -484,6 +497,23 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/ButtonSwitch"));
         Assert.True(Until(() => UserMgr.getInstance.MasterSlot == 4, 5));
         Assert.Equal("1", GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom/LabelLookOnnum").GetComponent<UILabel>().text);
+        using (var bob = new Peer(tcpPort))
+        {
+            Run(0.5);
+            bob.Send(new GameServer.Writer(1000).U8(1));
+            bob.Send(new GameServer.Writer(1204));
+            Assert.True(Until(() => room.Ready[0].spriteName == "Readyhead", 10));
+            Press(room, "StartGameClick");
+            Assert.True(Until(() => Application.loadedLevelName == "StateGame", 15));
+            bob.Send(new GameServer.Writer(1213));
+            DanceControl hub = EventControl<DanceControl, int>.instance;
+            Assert.True(Until(() => hub.startDance, 10));
+            hub.startGameTime = hub.realTime - 8.1f;
+            GameObject back = null;
+            Assert.True(Until(() => (back = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceUI/ButtonBack")) != null, 5));
+            UICamera.Tap(back);
+            Assert.True(Until(() => Application.loadedLevelName == "StateLobby", 15));
+        }
     }
 
     // Job 40: a proposal with no one chosen is refused on the spot.
@@ -543,10 +573,27 @@ public class RoomTests : IDisposable
         Assert.Equal(UserMgr.getInstance.UserName, statis.nickName[0].text);
         Assert.Equal("0", statis.Perfect[0].text);
         Assert.Equal(Lang(LanguageKey.ENERGY_NOT_ENOUGH_CAN_NOT_GET_REWARD), GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame/PanelEvent1/TiLiSprite/TiLiLabel").GetComponent<UILabel>().text);
+        // The results' Back (GoToStateRoom: 1010) leads back to the room (1006, then the room's 1001).
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame/PanelEvent1/ButtonBack"));
+        Assert.True(Until(() => Application.loadedLevelName == "StateRoom", 15));
+    }
+
+    // Job 42: the classic round's own Back (GoToLobby, shown while the round runs) leaves the room (1003): the lobby.
+    [Fact]
+    public void SpeedRoundBackLeavesTheRoomForTheLobby()
+    {
+        StateRoom room = EnterRoom();
+        room.GetType().GetField("byGameMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(room, (byte)0);
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGameSpeed", 15));
+        Run(0.5);
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame/RelaxBack"));
+        Assert.True(Until(() => Application.loadedLevelName == "StateLobby", 15));
     }
 
     // Job 43: the beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,
-    // my seat); a judged note (DanceMode's JudgeResult) goes out as 1208 and my total comes back into the data.
+    // my seat); the start banner shows the song and hides at its fade's end; a judged note (DanceMode's JudgeResult)
+    // goes out as 1208 and my total comes back into the data.
     [Fact]
     public void BeatRoundBuildsItsDataAndScoresAJudgedNote()
     {
@@ -558,6 +605,10 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => hub.GetDanceData("slots") != null, 5));
         Assert.Equal(8, hub.GetDanceData("songStartTime").ToInt());
         Assert.Equal(0, hub.GetDanceData("slots")[UserMgr.getInstance.UserName].ToInt());
+        GameObject banner = null;
+        Assert.True(Until(() => (banner = GameObject.Find("UI Root (2D)/Camera/Anchor/DanceUI/StartUI")) != null, 10));
+        Assert.Equal(hub.GetDanceData("songTitle").ToString(), banner.transform.Find("Info/Song/LabelSongName").GetComponent<UILabel>().text);
+        Assert.True(Until(() => !banner.activeSelf, 8));
         hub.TriggerEvent(DanceEvent.JudgeResult, "{\"grade\":0,\"combo\":1,\"notesLevel\":3,\"baseScore\":450,\"unitScore\":450,"
             + "\"PasName\":\"turn_a\",\"UserName\":\"" + UserMgr.getInstance.UserName + "\"}");
         Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 300, 5));
@@ -621,14 +672,18 @@ public class RoomTests : IDisposable
         Assert.Contains("channel SDK: Facebook share of LANRARO_GOOGLE: not authorised", seen.ToString());
     }
 
-    // Job 46: the rift map loads (refresh + the three opponents); a reset with resets left asks first, with the cost,
-    // and goes out on OK; the mission node opens its dialog, whose PK on a mission that can be fought starts the round.
+    // Job 46: the rift map loads (refresh + the three opponents) with its first-visit picture, which closes; a reset
+    // with resets left asks first, with the cost, and goes out on OK; the mission node opens its dialog, whose PK on a
+    // mission that can be fought starts the round.
     [Fact]
     public void RiftResetAsksAndAPKStartsTheRound()
     {
         LogIn();
         Preload.PreloadScene(State.StateRift);
         Assert.True(Until(() => Application.loadedLevelName == "StateRift" && Singleton<RiftManager>.instance.misson != null, 15));
+        Assert.NotNull(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/NewPicture"));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/NewPicture/ButtonClose"));
+        Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/NewPicture"));
         GameObject rift = GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift");
         Assert.Equal(2, rift.GetComponent<StateRift>().resetTimes);
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ButtonReset"));
@@ -639,7 +694,15 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/ChapterRoot/Node0"));
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateRift/Mission/ButtonPK"));
         Assert.True(Until(() => ModelLocator.getInstance.CurState == State.StateRiftGame, 5));
-        Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
+        // The song over with no note danced, the round is lost (12004 under the passing score): its failure panel leads
+        // to the shop.
+        DanceControl hub = null;
+        Assert.True(Until(() => Application.loadedLevelName == "StateRiftGame" && (hub = EventControl<DanceControl, int>.instance) != null && hub.startDance, 20));
+        hub.startGameTime = hub.realTime - hub.GetDanceData("songEndTime").ToFloat();   // the song played out
+        GameObject shop = null;
+        Assert.True(Until(() => (shop = GameObject.Find("UI Root (2D)/Camera/Anchor/RiftStatis/Failure/ButtonShop")) != null, 5));
+        UICamera.Tap(shop);
+        Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 15));
     }
 
     // Job 44: a club round of alice and bob (the song's mode 2, as the song panel's mode picker sends it, leads to
@@ -686,6 +749,11 @@ public class RoomTests : IDisposable
             Assert.Equal(3, Singleton<ClubRewardsManager>.instance.count);
             Run(0.2);
             Assert.Equal("Rose x1", card.transform.Find("Prize").GetComponent<UILabel>().text);
+            // The pair's row (rank 1) follows bob (723; the toast), and its follow button goes.
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Follow0/ButtonFollow"));
+            Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_286) + Bob + Lang(LanguageKey.LANGUUAGE_KEY_287)), 5));
+            Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Follow0"));
+            Assert.True(Until(() => { lock (log) return log.ToString().Contains("(alice) -> 724 "); }, 5));
         }
     }
 
