@@ -51,14 +51,15 @@ public class ResourceGridContentLabel : ResourceGridReadReceiver
 }
 
 /// <summary>A grid cell's mark (a server row's "new" flag), shown while the cell's entry of the grid's byte list with
-/// this id is not 0.</summary>
+/// this id is not 0; with a value, while it is that value (a club result row's follow button of its rank).</summary>
 public class ResourceGridContentFlag : ResourceGridReadReceiver
 {
     public GameObject mark;
+    public int value;
 
     void Update()
     {
-        if (mark != null) mark.SetActive(content is byte && (byte)content != 0);
+        if (mark != null) mark.SetActive(content is byte && (value == 0 ? (byte)content != 0 : (byte)content == value));
     }
 }
 

@@ -863,9 +863,10 @@ public class RoomTests : IDisposable
             Run(0.2);
             Assert.Equal("Rose x1", card.transform.Find("Prize").GetComponent<UILabel>().text);
             // The pair's row (rank 1) follows bob (723; the toast), and its follow button goes.
-            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Follow0/ButtonFollow"));
+            UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Rows/ItemStatis : 0/Follow0/ButtonFollow"));
             Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_286) + Bob + Lang(LanguageKey.LANGUUAGE_KEY_287)), 5));
-            Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Follow0"));
+            Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Rows/ItemStatis : 0/Follow0"));
+            Assert.Null(GameObject.Find("UI Root (2D)/Camera/Anchor/DanceResult/DanceStatis/Panel/Rows/ItemStatis : 1/Follow1/ButtonFollow"));   // no rank 2
             Assert.True(Until(() => { lock (log) return log.ToString().Contains("(alice) -> 724 "); }, 5));
         }
     }
