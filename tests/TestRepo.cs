@@ -75,6 +75,7 @@ static class TestRepo
         ClearAssets();
         UnityEngine.Host.SceneDir = Path.Combine(Root, "src", "Scenes");
         ModelLocator.getInstance.isLoadingLevel = false;
+        ModelLocator.getInstance.isStrength = false;   // the room's star-force bag a test left open
         MotionMgr.getInstance.loading = false;
         typeof(Preload).GetField("wwwPreload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
