@@ -326,6 +326,11 @@ public class RoomTests : IDisposable
         using (BobJoins(room))
         {
             UICamera.Tap(GameObject.Find(Room + "ButtonSearch"));
+            UICamera.Tap(GameObject.Find(Center + "PanelSearch/ButtonClose"));   // the search closed, the bag opens alone
+            FromMenu("ButtonBag");
+            Assert.True(Until(() => GameObject.Find(Room + "Bag/PanelCabinet").GetComponent<CabinetDlg>().backpackContents.intContents.Count > 0, 5));
+            Assert.Null(GameObject.Find(Center + "PlayerList/PanelSeed"));
+            UICamera.Tap(GameObject.Find(Room + "ButtonSearch"));
             Assert.True(Until(() => GameObject.Find(Center + "PanelSearch/Grid/ItemSearch : 0/Button") != null, 5));
             UICamera.Tap(GameObject.Find(Center + "PanelSearch/Grid/ItemSearch : 0/Button"));
             Assert.True(Until(() => Text(Center + "PanelInfo/LabelNick") == "bob", 5));
