@@ -587,14 +587,24 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => asked() == before + 1 && bag.backpackContents.intContents.Contains(110001), 5));
     }
 
-    // Jobs 71, 83, 85 and 59 from the room's menu: the capsule machines show their prices (2207), the task list its first
-    // task (4001), the achievements popup asks for its data (4301), the mentor panel shows its counts (734).
+    // Jobs 71, 83, 85, 59 and 70 from the room's menu: the capsule machines show their prices (2207) and draw (after the
+    // free capsule one for 100 gold: its card, the server's gold), the task list its first task (4001), the achievements
+    // popup asks for its data (4301), the mentor panel shows its counts (734), the check-in deals the lottery's cards.
     [Fact]
     public void MenuOpensCapsulesTasksAchievementsAndMentor()
     {
         StateRoom room = EnterRoom();
         FromMenu("ButtonNiuDan");
         Assert.True(Until(() => Text(Center + "Balance/PanelNiuDan/CoinNiuDan/LabelCoin2") == "900", 5));
+        NiuDanLogic machine = GameObject.Find(Center + "Balance/PanelNiuDan").GetComponent<NiuDanLogic>();
+        UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonCoinOne"));
+        Assert.True(Until(() => machine.YesFrontOne.activeInHierarchy, 5));
+        UICamera.Tap(machine.YesFrontOne);
+        UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonCoinOne"));
+        Assert.True(Until(() => machine.YesFrontOne.activeInHierarchy, 5));
+        Run(0.5);
+        Assert.NotEqual("", machine.ItemNameFrontOne.text);
+        Assert.Equal(900, UserMgr.getInstance.GCash);
         UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonReturn"));
         FromMenu("ButtonTask");
         Assert.True(Until(() => room.PanelTaskOnline.GetComponent<StateTask>().taskName.stringContents.Count > 0, 5));
@@ -604,6 +614,8 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => GameObject.Find(Center + "PopupParent/PanelAchieve") != null && log.ToString().Contains("-> 4301"), 5));
         FromMenu("ButtonPartner");
         Assert.True(Until(() => room.PanelPartner.activeSelf && Text(Center + "PanelPartner/CanBringTimes") == "1", 5));
+        FromMenu("ButtonCheckIn");
+        Assert.True(Until(() => room.PanelCheckIn.GetComponent<LotteryDlg>().backpackContents.intContents.Count == 5, 5));
     }
 
     // Job 16 from the room's menu: the channel dialog lists the channels (606, 608) with the current one; a row's tap
