@@ -151,6 +151,7 @@ public class NewPlayerTests : IDisposable
     public void NiuDanFirstUseHelpAndLotteryGuideHint()
     {
         InHubAtStep(23);
+        ModelLocator.getInstance.SetByState(24, 0);   // NiuDan's first use, whatever an earlier test opened
         const string Economy = "UI Root (2D)/Camera/Anchor - Center/Economy/";
         Tap(Economy + "ButtonNiuDan");
         Assert.NotNull(GameObject.Find(Economy + "PanelNiuDan/NewPicture"));

@@ -631,10 +631,8 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => machine.YesFrontOne.activeInHierarchy, 5));
         UICamera.Tap(machine.YesFrontOne);
         UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonCoinOne"));
-        Assert.True(Until(() => machine.YesFrontOne.activeInHierarchy, 5));
-        Run(0.5);
+        Assert.True(Until(() => machine.YesFrontOne.activeInHierarchy && UserMgr.getInstance.GCash == 900, 5));   // the server charged 100
         Assert.NotEqual("", machine.ItemNameFrontOne.text);
-        Assert.Equal(900, UserMgr.getInstance.GCash);
         UICamera.Tap(GameObject.Find(Center + "Balance/PanelNiuDan/ButtonReturn"));
         FromMenu("ButtonTask");
         Assert.True(Until(() => room.PanelTaskOnline.GetComponent<StateTask>().taskName.stringContents.Count > 0, 5));
