@@ -242,8 +242,9 @@ namespace GameServer
             new Achievement { Id = 1, Goal = 1, Gold = 50, Progress = a => a.CheckIns.Count },
             new Achievement { Id = 2, Goal = 7, Item = 110101, Progress = a => a.SevenSigned.Count(x => x) },
             new Achievement { Id = 3, Goal = 1, Gold = 50, Progress = a => a.Tasks.Count(t => t.Value == 3) },
-            // a collection (the Achieve table's items): how many of its items the player holds
-            new Achievement { Id = 4, Goal = 2, Gold = 50, Progress = a => new[] { 110001, 110101 }.Count(c => a.Count(c) > 0) },
+            // a collection: how many of its items (the Achieve table's items column) the player holds
+            new Achievement { Id = 4, Goal = 2, Gold = 50, Progress = a => Rows("Achieve.tsv").Where(r => N(r, 0) == 4)
+                .SelectMany(r => r[7].Split(';')).Count(c => a.Count(int.Parse(c)) > 0) },
         };
 
         public byte AchievementState(Account a, Achievement x)
