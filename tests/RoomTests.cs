@@ -318,7 +318,7 @@ public class RoomTests : IDisposable
     }
 
     // Job 60 from the room's search: the profile panel's details open the full profile of the player it shows (the
-    // profile popup: 709, and his social page, 5058).
+    // profile popup: 709, and his social page, 5058); its close button closes it, though the mailbox is shut.
     [Fact]
     public void SearchedPlayersDetailsOpenHisFullProfile()
     {
@@ -336,6 +336,8 @@ public class RoomTests : IDisposable
             Assert.True(Until(() => Text(Center + "PanelInfo/LabelNick") == "bob", 5));
             UICamera.Tap(GameObject.Find(Center + "PanelInfo/ButtonDetail"));
             Assert.True(Until(() => Text(Center + "PanelPlayerInfo/LabelNick") == "bob" && log.ToString().Contains("<- 5058"), 5));
+            UICamera.Tap(GameObject.Find(Center + "PanelInfo/ButtonClose"));
+            Assert.True(Until(() => GameObject.Find(Center + "PanelInfo") == null, 5));
         }
     }
 

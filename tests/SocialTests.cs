@@ -100,8 +100,8 @@ public class SocialTests : IDisposable
         }
     }
 
-    // Logs the game client in as alice and loads the hub; frames run until the login reply has been handled.
-    void EnterHub()
+    // Logs the game client in as alice and loads the hub (or the screen at); frames run until the login reply has been handled.
+    void EnterHub(State at = State.StateCommunityHall)
     {
         UserMgr.getInstance.ReadPatch();
         ClientSocket client = Singleton<ClientSocket>.instance;
@@ -109,7 +109,7 @@ public class SocialTests : IDisposable
         for (int i = 0; i < 300 && !client.IsConnected(); i++) Thread.Sleep(10);
         client.SendMessage(600, 2, "alice", "a1", 0, 0);
         UserMgr.getInstance.UserName = "alice";
-        ModelLocator.getInstance.CurState = State.StateCommunityHall;
+        ModelLocator.getInstance.CurState = at;
         var net = new GameObject("NetControl");   // kept across scenes, as StateUpdate's NetControl is
         net.AddComponent<Msg>();
         UnityEngine.Object.DontDestroyOnLoad(net);
@@ -122,7 +122,7 @@ public class SocialTests : IDisposable
         // this process, whose install another test may have removed.
         Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets", "ttxw"), Singleton<Config>.instance.assetRoot);
         UserMgr.getInstance.SensitiveFilterInit(Msg.instance);
-        Application.LoadLevel("StateCommunityHall");
+        Application.LoadLevel(at.ToString());
         Run(1);
     }
 
@@ -419,16 +419,25 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP2), Toast());
     }
 
-    // Job 49, the operator's notices: the two GM notices the server sends after the login (716) scroll on the hub's bar
-    // one after the other, then its two announcements (822); each text's tween ends in its reset, which lets the next
-    // one scroll, and the bars hide after the last.
+    // Job 49, the operator's notices and the big horn in the lobby: its own bar shows the first GM notice the server sends
+    // after the login (716) and bob's two big-horn lines (738) one after the other, and the loudspeaker bar hides after
+    // the second. Back in the hub, what is still queued scrolls on there: the two announcements (822) in turn; each
+    // text's tween ends in its reset, which lets the next one scroll, and the bars hide after the last.
     [Fact]
     public void GmNoticesAndAnnouncementsScrollInTurn()
     {
-        EnterHub();
-        UILabel gm = Find("Broadcast/GMText").GetComponent<UILabel>(), news = Find("Broadcast/AnnouncementText").GetComponent<UILabel>();
-        foreach (string text in new[] { "Maintenance at midnight", "Double exp tonight" })
-            Assert.True(TestRepo.Until(() => gm.text == text && Find("Broadcast/GMLabel").activeSelf, 60), text);
+        EnterHub(State.StateLobby);
+        bob.Send(737, "one");
+        bob.Send(737, "two");
+        Transform bar = GameObject.Find("UI Root (2D)/Camera/Anchor/Broadcast").transform;
+        UILabel horn = bar.Find("DalabaText").GetComponent<UILabel>();
+        Assert.True(TestRepo.Until(() => bar.Find("GMText").GetComponent<UILabel>().text == "Maintenance at midnight", 60));
+        foreach (string text in new[] { "bob：one", "bob：two" })
+            Assert.True(TestRepo.Until(() => horn.text == text && bar.Find("Banner").gameObject.activeSelf, 60), text);
+        Assert.True(TestRepo.Until(() => !bar.Find("Banner").gameObject.activeSelf && horn.text == "", 60));
+        UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonBack"));
+        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall" && Find("Broadcast/AnnouncementText") != null, 15));
+        UILabel news = Find("Broadcast/AnnouncementText").GetComponent<UILabel>();
         foreach (string text in new[] { "New season", "The rift is open" })
             Assert.True(TestRepo.Until(() => news.text == text && Find("Broadcast/Announcement").activeSelf, 60), text);
         Assert.True(TestRepo.Until(() => !Find("Broadcast/GMLabel").activeSelf && !Find("Broadcast/Announcement").activeSelf && news.text == "", 60));
