@@ -100,7 +100,8 @@ public class SocialTests : IDisposable
         }
     }
 
-    // Logs the game client in as alice and loads the hub (or the screen at); frames run until the login reply has been handled.
+    // Logs the game client in as alice and loads the hub (or the screen at); frames run until the login reply has been
+    // handled.
     void EnterHub(State at = State.StateCommunityHall)
     {
         UserMgr.getInstance.ReadPatch();
