@@ -67,6 +67,7 @@ static class TestRepo
     {
         Singleton<ClientSocket>.instance.Close();
         Singleton<ClientSocket>.instance.still = false;
+        while (Singleton<ClientSocket>.instance.message != null) { }   // a late answer to the last test, such as its balance (814)
         Singleton<AssetManager<UnityEngine.TextAsset>>.instance.UnloadAll();
         Singleton<AssetManager<UnityEngine.AnimationClip>>.instance.UnloadAll();   // a motion load cut off by the last test's end
         UserMgr.getInstance.UserID = UserMgr.getInstance.Password = string.Empty;
