@@ -195,7 +195,7 @@ public class StartJobsTests : IDisposable
         Tap(Planet + "1/Button");
         Assert.Equal(9, GameObject.Find(Row + "8/LabelNum").GetComponent<TweenRoll>().to);
         Tap(Row + "8/Button");
-        Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall"));
+        Assert.True(Until(() => At("StateCommunityHall")));   // a tap while the hub still loads starts no other preload
         Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
 
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");   // back from the channel screen: the login screen
