@@ -123,6 +123,8 @@ public class SocialTests : IDisposable
         // this process, whose install another test may have removed.
         Copy(Path.Combine(TestRepo.Root, "src", "Data", "StreamingAssets", "ttxw"), Singleton<Config>.instance.assetRoot);
         UserMgr.getInstance.SensitiveFilterInit(Msg.instance);
+        // The loading screen's tips (Tips.txt), which the preload shows on the way to another screen.
+        new GameObject("TipsText").AddComponent<TipsText>().importCSVStreamReader(File.ReadAllText(Path.Combine(TestRepo.Root, "src", "Data", "Tips.txt")));
         Application.LoadLevel(at.ToString());
         Run(1);
     }
@@ -422,8 +424,9 @@ public class SocialTests : IDisposable
 
     // Job 49, the operator's notices and the big horn in the lobby: its own bar shows the first GM notice the server sends
     // after the login (716) and bob's two big-horn lines (738) one after the other, and the loudspeaker bar hides after
-    // the second. Back in the hub, what is still queued scrolls on there: the two announcements (822) in turn; each
-    // text's tween ends in its reset, which lets the next one scroll, and the bars hide after the last.
+    // the second. Back in the hub, what is still queued scrolls on there: the second GM notice (in the lobby or here) and
+    // the two announcements (822) in turn; each text's tween ends in its reset, which lets the next one scroll, and the
+    // bars hide after the last.
     [Fact]
     public void GmNoticesAndAnnouncementsScrollInTurn()
     {
@@ -432,16 +435,23 @@ public class SocialTests : IDisposable
         bob.Send(737, "two");
         Transform bar = GameObject.Find("UI Root (2D)/Camera/Anchor/Broadcast").transform;
         UILabel horn = bar.Find("DalabaText").GetComponent<UILabel>();
+        var gmShown = new HashSet<string>();   // the GM notices shown so far, on the lobby's bar or on the hub's
+        Func<bool> gm = () =>
+        {
+            foreach (UILabel l in UnityEngine.Object.FindObjectsOfType(typeof(UILabel))) if (l.name == "GMText") gmShown.Add(l.text);
+            return true;
+        };
         Assert.True(TestRepo.Until(() => bar.Find("GMText").GetComponent<UILabel>().text == "Maintenance at midnight", 60));
         foreach (string text in new[] { "bob：one", "bob：two" })
-            Assert.True(TestRepo.Until(() => horn.text == text && bar.Find("Banner").gameObject.activeSelf, 60), text);
-        Assert.True(TestRepo.Until(() => !bar.Find("Banner").gameObject.activeSelf && horn.text == "", 60));
+            Assert.True(TestRepo.Until(() => gm() && horn.text == text && bar.Find("Banner").gameObject.activeSelf, 60), text);
+        Assert.True(TestRepo.Until(() => gm() && !bar.Find("Banner").gameObject.activeSelf && horn.text == "", 60));
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonBack"));
-        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateCommunityHall" && Find("Broadcast/AnnouncementText") != null, 15));
+        Assert.True(TestRepo.Until(() => gm() && Application.loadedLevelName == "StateCommunityHall" && Find("Broadcast/AnnouncementText") != null, 15));
         UILabel news = Find("Broadcast/AnnouncementText").GetComponent<UILabel>();
         foreach (string text in new[] { "New season", "The rift is open" })
-            Assert.True(TestRepo.Until(() => news.text == text && Find("Broadcast/Announcement").activeSelf, 60), text);
-        Assert.True(TestRepo.Until(() => !Find("Broadcast/GMLabel").activeSelf && !Find("Broadcast/Announcement").activeSelf && news.text == "", 60));
+            Assert.True(TestRepo.Until(() => gm() && news.text == text && Find("Broadcast/Announcement").activeSelf, 60), text);
+        Assert.True(TestRepo.Until(() => gm() && !Find("Broadcast/GMLabel").activeSelf && !Find("Broadcast/Announcement").activeSelf && news.text == "", 60));
+        Assert.Contains("Double exp tonight", gmShown);   // the second GM notice after the first's reset
     }
 
     // Jobs 52, 55, 54: alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which
