@@ -130,7 +130,7 @@ public class RoomTests : IDisposable
         Preload.PreloadScene(State.StateRoom);
         StateRoom room = null;
         Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
-            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "" && !ModelLocator.getInstance.isLoadingLevel, 15));
         return room;
     }
 

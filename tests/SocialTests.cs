@@ -188,7 +188,7 @@ public class SocialTests : IDisposable
         Preload.PreloadScene(State.StateRoom);
         StateRoom room = null;
         Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom"
-            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "" && !ModelLocator.getInstance.isLoadingLevel, 15));
         if (bobToo)
         {
             bob.Send(1000, (byte)1);

@@ -199,7 +199,7 @@ public class StartJobsTests : IDisposable
         Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
 
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");   // back from the channel screen: the login screen
-        Assert.True(Until(() => Application.loadedLevelName == "StateLobbySel" && GameObject.Find(Row + "8") != null, 20));
+        Assert.True(Until(() => At("StateLobbySel") && GameObject.Find(Row + "8") != null, 20));
         Tap("UI Root (2D)/Camera/Anchor/ButtonBack");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
     }
