@@ -46,6 +46,8 @@ public class RoomTests : IDisposable
 
     static void Run(double seconds) { Until(() => false, seconds); }
 
+    string ServerLog() { lock (log) return log.ToString(); }   // the server's output thread appends to it
+
     static ClientSocket Client { get { return Singleton<ClientSocket>.instance; } }
 
     // A second player on the server: a bare connection in the client's frame format (its own counter byte), logged in
@@ -335,7 +337,7 @@ public class RoomTests : IDisposable
             UICamera.Tap(GameObject.Find(Center + "PanelSearch/Grid/ItemSearch : 0/Button"));
             Assert.True(Until(() => Text(Center + "PanelInfo/LabelNick") == "bob", 5));
             UICamera.Tap(GameObject.Find(Center + "PanelInfo/ButtonDetail"));
-            Assert.True(Until(() => Text(Center + "PanelPlayerInfo/LabelNick") == "bob" && log.ToString().Contains("<- 5058"), 5));
+            Assert.True(Until(() => Text(Center + "PanelPlayerInfo/LabelNick") == "bob" && ServerLog().Contains("<- 5058"), 5));
             UICamera.Tap(GameObject.Find(Center + "PanelInfo/ButtonClose"));
             Assert.True(Until(() => GameObject.Find(Center + "PanelInfo") == null, 5));
         }
@@ -537,7 +539,7 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find(Center + "PanelMusic/ButtonBack"));
         Run(0.3);
         Assert.False(room.PanelMusic.activeSelf);
-        Assert.DoesNotContain("<- 727", log.ToString());
+        Assert.DoesNotContain("<- 727", ServerLog());
         room.PanelCharmUp.SetActive(true);
         UICamera.Tap(GameObject.Find(Room + "PanelCharmUp/ButtonOK"));
         Assert.False(room.PanelCharmUp.activeSelf);
@@ -613,7 +615,7 @@ public class RoomTests : IDisposable
         Assert.False(ModelLocator.getInstance.isStrength);
         Assert.False(room.ExtendLobby.activeSelf);
         Assert.Null(GameObject.Find(Center + "PlayerList/PanelSeed"));
-        Func<int> asked = () => log.ToString().Split('\n').Count(l => l.Contains("<- 1902"));
+        Func<int> asked = () => ServerLog().Split('\n').Count(l => l.Contains("<- 1902"));
         int before = asked();
         FromMenu("ButtonTool");
         Assert.True(Until(() => asked() == before + 1 && bag.backpackContents.intContents.Contains(110001), 5));
@@ -641,7 +643,7 @@ public class RoomTests : IDisposable
         UICamera.Tap(GameObject.Find(Center + "PanelTaskOnline/ButtonClose"));
         Assert.False(room.PanelTaskOnline.activeSelf);
         FromMenu("ButtonAch");
-        Assert.True(Until(() => GameObject.Find(Center + "PopupParent/PanelAchieve") != null && log.ToString().Contains("-> 4301"), 5));
+        Assert.True(Until(() => GameObject.Find(Center + "PopupParent/PanelAchieve") != null && ServerLog().Contains("-> 4301"), 5));
         FromMenu("ButtonPartner");
         Assert.True(Until(() => room.PanelPartner.activeSelf && Text(Center + "PanelPartner/CanBringTimes") == "1", 5));
         FromMenu("ButtonCheckIn");
