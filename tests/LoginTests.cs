@@ -289,7 +289,7 @@ public class LoginTests : IDisposable
             ToLoginScreen();
             Assert.False(Singleton<Platform>.instance.IsNoLoginPlatform());
             Tap(Login);
-            Assert.True(Until(() => Application.loadedLevelName == "StateCommunityHall" && !ModelLocator.getInstance.isLoadingLevel));   // a logout while the hub still loads starts no preload
+            Assert.True(Until(() => TestRepo.At("StateCommunityHall")));   // a logout while the hub still loads starts no preload
             new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call("logout");
             Assert.True(Until(() => Application.loadedLevelName == "StateLogin"));
             Assert.Equal(State.StateCommunityHall, ModelLocator.getInstance.PreState);

@@ -131,8 +131,8 @@ public class RoomTests : IDisposable
         Client.still = true;
         Preload.PreloadScene(State.StateRoom);
         StateRoom room = null;
-        Assert.True(Until(() => Application.loadedLevelName == "StateRoom"
-            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "" && !ModelLocator.getInstance.isLoadingLevel, 15));
+        Assert.True(Until(() => TestRepo.At("StateRoom")
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
         return room;
     }
 

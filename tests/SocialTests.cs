@@ -187,8 +187,8 @@ public class SocialTests : IDisposable
         ModelLocator.getInstance.MyCreateRoom = true;
         Preload.PreloadScene(State.StateRoom);
         StateRoom room = null;
-        Assert.True(TestRepo.Until(() => Application.loadedLevelName == "StateRoom"
-            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "" && !ModelLocator.getInstance.isLoadingLevel, 15));
+        Assert.True(TestRepo.Until(() => TestRepo.At("StateRoom")
+            && (room = GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>()) != null && room.RoomName.text != "", 15));
         if (bobToo)
         {
             bob.Send(1000, (byte)1);

@@ -93,25 +93,23 @@ public class StartJobsTests : IDisposable
             foreach (string[] way in ways)
             {
                 Tap("UI Root (2D)/Camera/Anchor/PanelBase/" + way[0]);
-                Assert.True(Until(() => At(way[1]), 20), way[1]);
+                Assert.True(Until(() => TestRepo.At(way[1]), 20), way[1]);
                 Until(() => false, 1);
                 BackAsksToQuit(Notice);
                 Tap(way[2]);
-                Assert.True(Until(() => At("StateCommunityHall"), 20));
+                Assert.True(Until(() => TestRepo.At("StateCommunityHall"), 20));
                 Until(() => false, 1);
             }
             Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnLobby");
-            Assert.True(Until(() => At("StateLobby") && GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonCreate") != null, 20));
+            Assert.True(Until(() => TestRepo.At("StateLobby") && GameObject.Find("UI Root (2D)/Camera/Anchor/ButtonCreate") != null, 20));
             Until(() => false, 1);
             Tap("UI Root (2D)/Camera/Anchor/ButtonCreate");
-            Assert.True(Until(() => At("StateRoom"), 20));
+            Assert.True(Until(() => TestRepo.At("StateRoom"), 20));
             Until(() => false, 1);
             BackAsksToQuit("UI Root (2D)/Camera/Anchor - Center/PanelNotice");
         }
         finally { Application.quitRequested = false; }
     }
-
-    static bool At(string scene) { return Application.loadedLevelName == scene && !ModelLocator.getInstance.isLoadingLevel; }
 
     static void BackAsksToQuit(string notice)
     {
@@ -195,11 +193,11 @@ public class StartJobsTests : IDisposable
         Tap(Planet + "1/Button");
         Assert.Equal(9, GameObject.Find(Row + "8/LabelNum").GetComponent<TweenRoll>().to);
         Tap(Row + "8/Button");
-        Assert.True(Until(() => At("StateCommunityHall")));   // a tap while the hub still loads starts no other preload
+        Assert.True(Until(() => TestRepo.At("StateCommunityHall")));   // a tap while the hub still loads starts no other preload
         Assert.Equal(State.StateLobbySel, ModelLocator.getInstance.PreState);
 
         Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnChannel");   // back from the channel screen: the login screen
-        Assert.True(Until(() => At("StateLobbySel") && GameObject.Find(Row + "8") != null, 20));
+        Assert.True(Until(() => TestRepo.At("StateLobbySel") && GameObject.Find(Row + "8") != null, 20));
         Tap("UI Root (2D)/Camera/Anchor/ButtonBack");
         Assert.True(Until(() => Application.loadedLevelName == "StateLogin" && GameObject.Find(Login) != null));
     }

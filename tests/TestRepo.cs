@@ -102,6 +102,9 @@ static class TestRepo
         return p;
     }
 
+    // The scene is loaded and no longer loading: Preload.PreloadScene ignores a request while a level loads.
+    public static bool At(string scene) { return UnityEngine.Application.loadedLevelName == scene && !ModelLocator.getInstance.isLoadingLevel; }
+
     // Runs frames until done or the time is up; the update's download question is answered OK, as a player would.
     public static bool Until(Func<bool> done, double seconds)
     {
