@@ -134,12 +134,14 @@ public class AnnounceManager : StateManager<AnnounceManager>, ICollectionSinglet
             foreach (KeyValuePair<int, AnnounceDetail> pair in temp)
             {
 
-                _AnnounceInfo.Add(pair.Key, pair.Value);
+                _AnnounceInfo.Add(_AnnounceInfo.Count, pair.Value);
 
             }
 
             //单独加载pic
-            StateUpdate.instance.StartCoroutine(loadBundleAnnouncePic());
+            _curLoadPicIndex = 0;
+            if (_AnnounceInfo.Count > 0)
+                StateUpdate.instance.StartCoroutine(loadBundleAnnouncePic());
 
         }
 
@@ -184,6 +186,7 @@ public class AnnounceManager : StateManager<AnnounceManager>, ICollectionSinglet
                 }
                 AssetBundleRequest request = www.assetBundle.LoadAsync(_AnnounceInfo[_curLoadPicIndex].picName, typeof(UIAtlas));
                 _AnnounceInfo[_curLoadPicIndex].atlas = request.asset as UIAtlas;
+                www.assetBundle.Unload(false);
 
             }
             else
@@ -221,8 +224,6 @@ public class AnnounceManager : StateManager<AnnounceManager>, ICollectionSinglet
     public bool isLoadDownFinish()
     {
         if (_curLoadPicIndex >= _AnnounceInfo.Count){
-            _curLoadPicIndex = 0;
-            StateUpdate.instance.StartCoroutine(loadBundleAnnouncePic());
             return true;
         }
         else
