@@ -195,6 +195,7 @@ public class AssetManager<T> : Singleton<AssetManager<T>> where T : Object
     private IEnumerator LoadAsync(string bundleName, string assetName)
     {
         string name = bundleName + "+" + assetName;
+        Asset entry = _assets[name];
 
         string activityPath = Application.persistentDataPath;
         string relativePath = "/" + folder + "/" + bundleName + ".unity3d";
@@ -212,8 +213,8 @@ public class AssetManager<T> : Singleton<AssetManager<T>> where T : Object
                 {
                     www.assetBundle.LoadAll();
                 }
-                _assets[name].asset = www.assetBundle.mainAsset as T;
-                _assets[name].assetBundle = www.assetBundle;
+                entry.asset = www.assetBundle.mainAsset as T;
+                entry.assetBundle = www.assetBundle;
             }
             else
             {
@@ -221,7 +222,14 @@ public class AssetManager<T> : Singleton<AssetManager<T>> where T : Object
             }
         }
 
-        _assets[name].isDone = true;
+        entry.isDone = true;
+
+        if (entry.assetBundle != null && (!_assets.ContainsKey(name) || _assets[name] != entry))
+        {
+            entry.assetBundle.Unload(!(entry.asset is UIFont));
+            entry.assetBundle = null;
+            entry.asset = null;
+        }
 
         if (SingletonBehaviour<AssetUpdate>.instance != null)
         {
