@@ -128,8 +128,12 @@ public class Attachment : MonoBehaviour
 		}
 		GameObject prefab = Instantiate(asset) as GameObject;
 		AttachmentField childField = prefab.GetComponentInChildren(typeof(AttachmentField)) as AttachmentField;
-		if(attachmentField!=null&&childField!=null)
-		if(attachmentField.GetPoint()!=childField.GetPoint()){
+		if(childField==null||(attachmentField!=null&&attachmentField.GetPoint()!=childField.GetPoint())){
+			Destroy( prefab );
+			if (++_attachmentPoints[_attachmentPoints.Length - 1] == _attachmentPoints.Length - 1)
+			{
+				root.SendMessage("Combine");
+			}
 			yield break;
 		}
 		attachmentField.itemCode = childField!=null?childField.itemCode:attachmentField.itemCode;
@@ -140,7 +144,7 @@ public class Attachment : MonoBehaviour
 		{
 			string temp=prefab.transform.GetChild(i).name;
             string titem = temp.Substring(temp.Length - 3, 3);
-            if (titem == "eft")
+            if (titem == "eft" && boneRoot != null)
 			{
                 if (temp.Substring(0, 3) == "new")
                 {
