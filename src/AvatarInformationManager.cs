@@ -21,9 +21,11 @@ public class AvatarInformationManager : Singleton<AvatarInformationManager>
             this._avatarInformations.Clear();
 
             string[] strs = value.Split('\n');
-            for (int i = 1; i != strs.Length - 1; i++)
+            for (int i = 1; i < strs.Length; i++)
             {
                 string str = strs[i];
+                if (str.Trim().Length == 0)
+                    continue;
                 AvatarInformation avatarInformation = new AvatarInformation();
                 bool isFail = false;
                 int j = 0;
@@ -168,10 +170,15 @@ public class AvatarInformationManager : Singleton<AvatarInformationManager>
             {
                 if (this._itemCodeList.Count == 0)
                 {
+                    string[] partStrs = this.parts.Split(';');
+                    int k = 0;
                     foreach (string itemCode in this.itemCodes.Split(';'))
                     {
                         int value = -1;
-                        if (int.TryParse(itemCode, out value))
+                        int partValue = -1;
+                        bool validPart = k < partStrs.Length && int.TryParse(partStrs[k], out partValue) && partValue > 0;
+                        k++;
+                        if (validPart && int.TryParse(itemCode, out value))
                         {
                             this._itemCodeList.Add(value);
                         }
@@ -242,7 +249,7 @@ public class AvatarInformationManager : Singleton<AvatarInformationManager>
     {
         foreach (AvatarInformation avatarInformation in this._avatarInformations.Values)
         {
-            if (motionName.StartsWith(avatarInformation.motionName) && avatarInformation.isDoubleMotion)
+            if (!string.IsNullOrEmpty(avatarInformation.motionName) && motionName.StartsWith(avatarInformation.motionName) && avatarInformation.isDoubleMotion)
             {
                 return true;
             }
