@@ -186,7 +186,15 @@ public class AvatarPartAnim : MonoBehaviour
         if (asset == null) return;
         attachment = Instantiate(asset) as GameObject;
         var partField = attachment.GetComponentInChildren(typeof(AttachmentField)) as AttachmentField;
-        if (attachmentField.GetPoint() != partField.GetPoint()) return;
+        if (partField == null || attachmentField.GetPoint() != partField.GetPoint())
+        {
+            DestroyImmediate(attachment);
+            if (++_attachmentPoints[_attachmentPoints.Length - 1] == _attachmentPoints.Length - 1)
+            {
+                root.SendMessage("Combine");
+            }
+            return;
+        }
         attachmentField.itemCode = partField.itemCode;
         var oldScale2 = attachment.transform.localScale;
         attachment.transform.parent = transform;
@@ -223,7 +231,7 @@ public class AvatarPartAnim : MonoBehaviour
         attachment.transform.position = boneRoot.transform.position;
         attachment.transform.localEulerAngles = Angles;
 
-        if (boneRootOther == null || string.IsNullOrEmpty(boneNameOther) || attachment == null) return;
+        if (boneRootOther == null || string.IsNullOrEmpty(boneNameOther) || attachmentOther == null) return;
         attachmentOther.transform.parent = boneRootOther.transform;
         attachmentOther.transform.position = boneRootOther.transform.position;
         attachmentOther.transform.localEulerAngles = AnglesOther;
