@@ -35,8 +35,9 @@ public class BinaryDigit
         try
         {
             var result = new Byte[len];
-            Marshal.StructureToPtr(obj, p, true);
+            Marshal.StructureToPtr(obj, p, false);
             Marshal.Copy(p, result, 0, len);
+            Marshal.DestroyStructure(p, obj.GetType());
             return result;
         }
         finally
