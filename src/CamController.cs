@@ -20,7 +20,7 @@ public class CamController : MonoBehaviour {
 	void Start () {
 		m_CamController = this;
 		m_PictureModel = PictureModel.singlen ();
-		deviceName = devices [1].name;
+		deviceName = devices [devices.Length > 1 ? 1 : 0].name;
 		StartCoroutine (getCameraDevice ());
 	}
 
@@ -28,6 +28,7 @@ public class CamController : MonoBehaviour {
 		yield return Application.RequestUserAuthorization(UserAuthorization.WebCam);
 		if(Application.HasUserAuthorization(UserAuthorization.WebCam))
 		{
+			if (tex != null) { tex.Stop(); Destroy(tex); }
 			tex = new WebCamTexture(deviceName, 400, 300, 12);
 			box.GetComponent<UITexture>().mainTexture = tex;
 			tex.Play();
@@ -56,7 +57,7 @@ public class CamController : MonoBehaviour {
 	private void chanceCamera(){
 		tex.Stop ();
 		if (deviceName == devices [0].name) {
-			deviceName = devices [1].name;
+			deviceName = devices [devices.Length > 1 ? 1 : 0].name;
 		} else {
 			deviceName = devices [0].name;
 		}
