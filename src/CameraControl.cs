@@ -37,6 +37,6 @@ public class CameraControl : MonoBehaviour
         // int.Parse throws.
         int currentCam = int.Parse(clipName.Substring(9));
 
-        CameraSwap(3);
+        CameraSwap(currentCam + 1);
     }
 }
