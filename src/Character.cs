@@ -227,7 +227,11 @@ public class Character : MonoBehaviour {
 		
 		SkinnedMeshRenderer c = gameObject.GetComponent(typeof(SkinnedMeshRenderer)) as SkinnedMeshRenderer;
 		
-		c.sharedMesh = new Mesh();
+		if(combinedMesh != null) {
+			Object.Destroy(combinedMesh);
+		}
+		combinedMesh = new Mesh();
+		c.sharedMesh = combinedMesh;
 		// Submeshes stay separate so each keeps its own material slot, and transform matrices are
 		// ignored.
 		c.sharedMesh.CombineMeshes(combines.ToArray(), false, false);
@@ -246,4 +250,6 @@ public class Character : MonoBehaviour {
 	bool	waitingCreateFinished;
 	
 	string motionName;
+	
+	Mesh combinedMesh;
 }
