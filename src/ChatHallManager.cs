@@ -70,7 +70,7 @@ public class ChatHallManager : Singleton<ChatHallManager>, ICollectionSingleton
         chatData.isRead = isRead;
 
         if (chatList.Count <= 0 || chatList[0].index == index)
-            chatList.Add(chatData);
+            chatList.Insert(0, chatData);
 
         CheckAndDelete(index);
 
@@ -226,8 +226,9 @@ public class ChatHallManager : Singleton<ChatHallManager>, ICollectionSingleton
     {
         List<ChatHallData> outHallList = new List<ChatHallData>();
         int i = 0;
+        bool switched = chatList.Count <= 0 || chatList[0].index != index;
         CheckChatList(index);
-        if (index != chatList[0].index)
+        if (switched)
         {
             SqliteManager.instance.UpdateChatInfo(index);
         }
