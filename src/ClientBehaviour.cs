@@ -127,7 +127,7 @@ public class ClientBehaviour : MonoBehaviour
 
         if (_preEventInfos.ContainsKey(protocol))
         {
-            _preEventInfos[protocol].Invoke(message);
+            if (_preEventInfos[protocol] != null) { _preEventInfos[protocol].Invoke(message); }
             _message = message;
         }
     }
@@ -171,7 +171,7 @@ public class ClientBehaviour : MonoBehaviour
         // 立马检查一次并不一定能检查到，添加多一次在等待响应返回后检查请求队列是否包含了检查遗漏的请求
         if (Singleton<ClientSocket>.instance.requestList.Count > 0)
         {
-            StartCoroutine(CheckRequestResponse(new List<int>(Singleton<ClientSocket>.instance.requestList)));
+            StartCoroutine("CheckRequestResponse", new List<int>(Singleton<ClientSocket>.instance.requestList));
         }
 
         // 请求响应必须放在最后，因为请求响应可能需要用到上面维护的集合
@@ -230,6 +230,7 @@ public class ClientBehaviour : MonoBehaviour
     public void AddPreEventHandler(int major, int minor, Message.EventHandler eventHandler)
     {
         Message.EventHandler eventHandlers = null;
+        _preEventInfos.TryGetValue(major + minor, out eventHandlers);
         eventHandlers += eventHandler;
         _preEventInfos[major + minor] = eventHandlers;
     }
@@ -243,6 +244,7 @@ public class ClientBehaviour : MonoBehaviour
     public void AddPostEventHandler(int major, int minor, Message.EventHandler eventHandler)
     {
         Message.EventHandler eventHandlers = null;
+        _postEventInfos.TryGetValue(major + minor, out eventHandlers);
         eventHandlers += eventHandler;
         _postEventInfos[major + minor] = eventHandlers;
     }
