@@ -96,8 +96,10 @@ public abstract class CollectionSingleton<T1, T2, T3> : Singleton<T1>, ICollecti
                     if (indexerInfo != null)
                         indexerInfo.SetValue(information, index, null);
                 }
-                _informations[key] = information;
-                OnInformationHanlder(information);
+                if (OnInformationHanlder(information))
+                {
+                    _informations[key] = information;
+                }
             }
         }
     }
