@@ -78,7 +78,7 @@ public class CollectionSingletonData : MonoBehaviour
             object data = _indexerInfo.GetValue(collectionSingleton, new object[] { _index });
             if (data == null)
                 return;
-            else if (dataField == "Indexer")
+            else if (dataField == "Indexer" && _indexerInfo.CanWrite)
                 _indexerInfo.SetValue(collectionSingleton, value, new object[] { _index });
 
             if (_dataFieldInfo != null)
