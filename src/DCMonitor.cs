@@ -19,6 +19,6 @@ public class DCMonitor
     /// <param name="duration">具体业务花费时间,单位毫秒，比如Duration:10</param>
     public static void addMonitor(string monitorName, string callDesc, bool isSucc, long duration)
     {
-        monitor.CallStatic(monitorName,callDesc,isSucc,duration);
+        monitor.CallStatic("addMonitor",monitorName,callDesc,isSucc,duration);
     }
 }
