@@ -50,7 +50,7 @@ public class DanceControl : EventControl<DanceControl, int>
     public float passTime
 	{
 
-		get{return realTime - startGameTime;}
+		get{ float t = realTime - startGameTime; return t < 0f ? t + 100000f : t; }
 	}
 
     public int preloading
