@@ -18,7 +18,7 @@ public class DanceEffect : MonoBehaviour
     public GameObject[] extraItems;
 
     private EffectData _effectData = new EffectData();
-    void Awake()
+    void OnEnable()
     {
         EventControl<DanceControl, int>.instance.AddEventHanlder(
             DanceEvent.PlayEffect, PlayEffect);
@@ -88,8 +88,8 @@ public class DanceEffect : MonoBehaviour
             GameObject parent = json.ContainsKey("parent_index") ? 
                 (GameObject)args[json["parent_index"].ToInt()] : this.gameObject;
             GameObject effect = json.ContainsKey("layer") ? 
-                LoadEffect(asset, this.gameObject, json["layer"].ToInt()) : 
-                    LoadEffect(asset, this.gameObject);
+                LoadEffect(asset, parent, json["layer"].ToInt()) : 
+                    LoadEffect(asset, parent);
             if(json.ContainsKey("parent_index"))
             {
                 if(json.ContainsKey("offset"))
