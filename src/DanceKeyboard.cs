@@ -60,6 +60,10 @@ public class DanceKeyboard : MonoBehaviour
 
     private void SwitchKeyboard(params object[] args)
     {
+        if (this == null)
+        {
+            return;
+        }
         string data = (string)args[0];
         JsonData json = JsonMapper.ToObject(data);
         bool show = json["show"].ToBoolean();
