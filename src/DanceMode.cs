@@ -383,11 +383,13 @@ public class DanceMode : MonoBehaviour {
     
 	protected virtual void OnBeatStart() {}
 	/// <summary>
-	/// Onlookers skip the state machine, and their m_hasBeat is left as it is.
+	/// Onlookers skip the state machine, but their m_hasBeat is still cleared.
 	/// </summary>
 	protected virtual void OnBeatEnd() {
-		if(_onlooker)
+		if(_onlooker) {
+			m_hasBeat = false;
 			return;
+		}
 
 		// A subclass returning true takes the whole beat-end step over.
 		if(OnBeatEndHandler(m_levelStep)) {}
