@@ -53,6 +53,7 @@ public partial class DanceNotes : EventBehaviour {
 
     List<int> patternSeq = Singleton<DancePathManager>.instance.GetNotesSeq(difficulty);
     Singleton<DanceListManager>.instance.prepareNotes();
+    m_notes.Clear();
 
     for (int i = 0; i < patternSeq.Count; i++) {
       m_notes.Add(Singleton<DanceListManager>.instance.GetNoteByLevel(patternSeq[i]));
@@ -286,6 +287,8 @@ public partial class DanceNotes : EventBehaviour {
     EventControl<DanceControl, int>.instance.RemoveEventHandler(DanceEvent.NoteClick, NoteClick);
     EventControl<DanceControl, int>.instance.RemoveEventHandler(DanceEvent.SpaceClick, SpaceClick);
     EventControl<DanceControl, int>.instance.RemoveEventHandler(DanceEvent.JudgeResult, JudgeResult);
+    EventControl<DanceControl, int>.instance.RemoveEventHandler(DanceEvent.GetNotesReq, OnGetNotesReq);
+    EventControl<DanceControl, int>.instance.RemoveEventHandler(DanceEvent.NextNote, OnNextNote);
   }
 
   void OnNextNote(object[] args) {
