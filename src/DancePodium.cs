@@ -58,7 +58,7 @@ public class DancePodium : MonoBehaviour {
 
     int i = 0;
     foreach (var x in ranks) {
-      var idx = x.Value;
+      var idx = new List<int>(danceRoleGroup.Keys).IndexOf(x.Value);
       if (!danceRoles[idx].enabled) {
         continue;
       }
