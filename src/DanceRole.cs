@@ -475,12 +475,12 @@ public class DanceRole : MonoBehaviour
     /// <returns></returns>
     private string GetPasName(string name)
     {
-        //如果是男的,直接返回动作名称
-        if (_roleData.gender == Gender.Male)
+        //如果不是男的,直接返回动作名称
+        if (_roleData.gender != Gender.Male)
         {
             return name;
         }
-        //如果是女的,返回加了"m_"的名称
+        //如果是男的,返回加了"m_"的名称
         return "m_" + name;
     }
 
@@ -580,6 +580,10 @@ public class DanceRole : MonoBehaviour
 	private IEnumerator delayPlayMotion(string name, float dt, bool loop)
 	{
 		yield return new WaitForSeconds(dt);
+		if (_playerAnimation == null)
+		{
+			yield break;
+		}
 		_playerAnimation.CrossFade(name, _crossFadeTime);
         _playerAnimation.CrossFadeQueued(_motionNames[(int)MotionFlag.ReadyMotion], _crossFadeTime, QueueMode.CompleteOthers);
 		if (!loop)
