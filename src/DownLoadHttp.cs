@@ -251,13 +251,15 @@ public class DownLoadHttp : MonoBehaviour
         (
             () =>
             {
+                Stream httpStream = null;
                 try
                 {
                     HttpWebRequest httpWebRequestFile = (HttpWebRequest)WebRequest.Create(filename);
                     httpWebRequestFile.Method = "HEAD";
-                    long size = httpWebRequestFile.GetResponse().ContentLength;
+                    long size;
+                    using (WebResponse headResponse = httpWebRequestFile.GetResponse()) { size = headResponse.ContentLength; }
 					HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(filename);
-                    Stream httpStream = httpRequest.GetResponse().GetResponseStream();
+                    httpStream = httpRequest.GetResponse().GetResponseStream();
 
                     byte[] buffByte = new byte[256];
                     int result = 0;
@@ -281,6 +283,7 @@ public class DownLoadHttp : MonoBehaviour
                     } while (result > 0);
                     if (filename == httpaddress)
                     {
+                        downloadtimes = 0;
                         download = true;
                         Singleton<LoginLog>.instance.AppendLog(string.Format("Login:{0}:Download Success", filename));
                     }
@@ -338,6 +341,13 @@ public class DownLoadHttp : MonoBehaviour
                     }
                     Singleton<LoginLog>.instance.AppendLog(string.Format("Login:{0}:Download Failure", filename));
                     Singleton<LogManager>.instance.DebugLogException(e);
+                }
+                finally
+                {
+                    if (httpStream != null)
+                    {
+                        httpStream.Close();
+                    }
                 }
             }
         );
@@ -398,13 +408,15 @@ public class DownLoadHttp : MonoBehaviour
         (
             () =>
             {
+                Stream httpStream = null;
                 try
                 {
                     HttpWebRequest httprequestString = (HttpWebRequest)WebRequest.Create(filename);
                     httprequestString.Method = "HEAD";
-                    long size = httprequestString.GetResponse().ContentLength;
+                    long size;
+                    using (WebResponse headResponse = httprequestString.GetResponse()) { size = headResponse.ContentLength; }
 					HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(filename);
-                    Stream httpStream = httpRequest.GetResponse().GetResponseStream();
+                    httpStream = httpRequest.GetResponse().GetResponseStream();
 
                     byte[] buffByte = new byte[256];
                     int result = 0;
@@ -432,6 +444,13 @@ public class DownLoadHttp : MonoBehaviour
                 {
                     Singleton<LogManager>.instance.DebugLogException(e);
                     Singleton<LoginLog>.instance.AppendLog(string.Format("Login:{0}:Download Failure", filename));
+                }
+                finally
+                {
+                    if (httpStream != null)
+                    {
+                        httpStream.Close();
+                    }
                 }
             }
         );
