@@ -120,7 +120,10 @@ public class DrawBoxLine : MonoBehaviour
 
         foreach (var box in PanelBoxCollider.GetComponentsInChildren<BoxCollider>())
         {
-            ListBoxColliders.Add(box);
+            if (box.bounds.center.z + box.bounds.size.z / 2 <= ff)
+            {
+                ListBoxColliders.Add(box);
+            }
         }
     }
 
@@ -348,6 +351,7 @@ public class DrawBoxLine : MonoBehaviour
 
         if (lineMaterial == null)
         {
+            GL.PopMatrix();
             return;
         }
         lineMaterial.SetPass(0);
