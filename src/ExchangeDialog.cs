@@ -234,7 +234,7 @@ public class ExchangeDialog : EventBehaviour
         switch (wr)
         {
             case 0:
-                PromptDlg.getInstance.init(string.Format(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP1], Singleton<ItemInformationManager>.instance[Singleton<VIPManager>.instance.nGifts[(int)UserMgr.getInstance.byVIP]].itemName), new Vector3(0, 90, -250), gameObject, 0, 0, null);
+                PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_REWARD_TIP1] + Singleton<ItemInformationManager>.instance[Singleton<VIPManager>.instance.nGifts[(int)UserMgr.getInstance.byVIP]].itemName, new Vector3(0, 90, -250), gameObject, 0, 0, null);
                 XWVIPButton.Find("Label").GetComponent<UILabel>().text = UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_BUTTON_TIP2];
                 break;
 
