@@ -213,7 +213,7 @@ public class FamilyInformationManager : Singleton<FamilyInformationManager>, ICo
         {
             for(int rank = 1; rank <= _rankFamiliesTemp.Count; rank++)
             {
-                for(int i = 0; i < _familyInformations.Count; i++)
+                for(int i = 0; i < _rankFamiliesTemp.Count; i++)
                 {
                     if(_familyInformations[_rankFamiliesTemp[i]].rank == rank)
                     {
