@@ -154,7 +154,8 @@ public class FamilyManager : Singleton<FamilyManager>, ICollectionSingleton
         {
             if (hasPower)
                 return _announcement;
-            string announ = Singleton<FamilyInformationManager>.instance[myFamily].announcement;
+            var familyInfo = Singleton<FamilyInformationManager>.instance[myFamily];
+            string announ = familyInfo != null ? familyInfo.announcement : null;
             return string.IsNullOrEmpty(announ) ? " " : announ;
         }
         set { _announcement = hasPower ? value : _announcement; }
