@@ -193,7 +193,7 @@ public class FashionShow : MonoBehaviour
 		}
 	}
 	
-	void OnEnabel(){
+	void OnEnable(){
 		if(parts == null || string.IsNullOrEmpty(_motionName)){
 			base.enabled = false;
 		}
