@@ -33,9 +33,10 @@ public class HttpSocket : Singleton<HttpSocket>
                 {
                     var webRequest = (HttpWebRequest)WebRequest.Create(url);
 
-                    var response = webRequest.GetResponse();
+                    using (var response = webRequest.GetResponse())
                     // 解决中文汉字传输不全问题
-                    Stream receiveStream = response.GetResponseStream();
+                    using (Stream receiveStream = response.GetResponseStream())
+                    {
                     int realLen;
                     var tempList = new List<byte>();
                     do
@@ -53,6 +54,7 @@ public class HttpSocket : Singleton<HttpSocket>
 
                     var content = Encoding.UTF8.GetString(tempList.ToArray());
                     onDownloadSuccess(content);
+                    }
                 }
                 catch (Exception exp)
                 {
