@@ -10,7 +10,7 @@ public class IOImageFile : Singleton<IOImageFile> {
 
 	public  static byte[] getImage2BtyeWithPath(string dataPath) {
 		
-		dataPath = "file:///" + Application.persistentDataPath + "/targetPhoto.jpg";
+		if (string.IsNullOrEmpty(dataPath)) dataPath = Application.persistentDataPath + "/targetPhoto.jpg";
 		
 		System.IO.FileStream fs = new System.IO.FileStream(dataPath, FileMode.Open);
 		
