@@ -11,8 +11,8 @@ public class LoginLog : Singleton<LoginLog>
     {
         string log = string.Empty;
 
-        AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil");
-        log = "DeviceName:" + baseJavaClass.CallStatic<string>("GetDeviceName");
+        using (AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil"))
+            log = "DeviceName:" + baseJavaClass.CallStatic<string>("GetDeviceName");
 
         AppendLog(log);
     }
@@ -21,8 +21,8 @@ public class LoginLog : Singleton<LoginLog>
     {
         string log = string.Empty;
 
-        AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil");
-        log = "DeviceVersion:" + baseJavaClass.CallStatic<string>("GetSystemVersion");
+        using (AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil"))
+            log = "DeviceVersion:" + baseJavaClass.CallStatic<string>("GetSystemVersion");
 
         AppendLog(log);
     }
@@ -33,10 +33,12 @@ public class LoginLog : Singleton<LoginLog>
         string temp = string.Empty;
         string[] netTypeAndName = new string[] { "0", string.Empty };
 
-        AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject playerActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil");
-        temp = baseJavaClass.CallStatic<string>("isConnected", playerActivity);
+        using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject playerActivity = playerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil"))
+        {
+            temp = baseJavaClass.CallStatic<string>("isConnected", playerActivity);
+        }
         netTypeAndName = temp.Split('|');
 
         Debug.Log(temp);
@@ -83,9 +85,11 @@ public class LoginLog : Singleton<LoginLog>
         string log_1 = string.Empty;
         string log_2 = string.Empty;
 
-        AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil");
-        log_1 = "DNS:" + baseJavaClass.CallStatic<string>("GetAndroidDNS");
-        log_2 = "IP:" + baseJavaClass.CallStatic<string>("GetAndroidIP");
+        using (AndroidJavaClass baseJavaClass = new AndroidJavaClass("com.unity3d.util.BaseUtil"))
+        {
+            log_1 = "DNS:" + baseJavaClass.CallStatic<string>("GetAndroidDNS");
+            log_2 = "IP:" + baseJavaClass.CallStatic<string>("GetAndroidIP");
+        }
 
         AppendLog(log_1);
         AppendLog(log_2);
