@@ -352,6 +352,7 @@ public class LotteryDlg : EventBehaviour
         if (endTime < 0)
         {
             endTime = 0;
+            getPrizeInfo = false;
             MSG_LOTTERY_REFRESH_PRIZE_REQ(0);
         }
         second = endTime % 60;
@@ -435,7 +436,11 @@ public class LotteryDlg : EventBehaviour
                 materialCode.Add(nMaterials[i]);
                 if (byPrizeType[i] == 0)
                 {
-                    if (byMaterial1Times[i] == -1)   //次数无限
+                    if ((byMaterial1Times[i] == -1) && (byMaterial1Day[i] == -1))
+                    {
+                        materialNum.Add(string.Empty);
+                    }
+                    else if (byMaterial1Times[i] == -1)   //次数无限
                     {
                         materialNum.Add(byMaterial1Day[i] + UserMgr.getInstance.languageReader[LanguageKey.LOTTERY_DLG_LOTTERY_LOAD_PRIZE_INFO_ACK_TIP1]);
                     }
