@@ -77,6 +77,11 @@ public class MailDlg : EventBehaviour
     {
         if (MailList.activeSelf)
         {
+            for (int i = MailGrid.transform.childCount, j = 1; j < i; j++)
+            {
+                DestroyImmediate(MailGrid.transform.GetChild(1).gameObject);
+            }
+            _DiMailInfo.Clear();
             MailList.SetActive(false);
             PopupMask.popupCount--;
         }
