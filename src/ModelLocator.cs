@@ -272,11 +272,13 @@ public class ModelLocator{
 
     public void SendEmail()
     {
-        System.Diagnostics.Process process = new System.Diagnostics.Process();
+        using (System.Diagnostics.Process process = new System.Diagnostics.Process())
+        {
         process.StartInfo.FileName = "C:/Users/jdoe/Downloads/sendEmail-v156-notls/start.bat";
         process.StartInfo.WorkingDirectory = "C:/Users/jdoe/Downloads/sendEmail-v156-notls/";
         process.Start();
         process.WaitForExit();
+        }
     }
 
     public byte ShopType
