@@ -33,6 +33,8 @@ public class NetConnect : MonoBehaviour
     /// </summary>
     public static ArrayList get_MessageDataPoolAL;
     public static ArrayList send_MessageDataPoolAL;
+    private static readonly object getPoolLock = new object();
+    private static readonly object sendPoolLock = new object();
     //new add game object
     GameObject RootUI;
     public static bool isExistGame = false;
@@ -58,21 +60,24 @@ public class NetConnect : MonoBehaviour
     void Update()
     {
         //receive
-        if (get_MessageDataPoolAL != null && get_MessageDataPoolAL.Count != 0)
+        lock (getPoolLock)
         {
-            try
+            if (get_MessageDataPoolAL != null && get_MessageDataPoolAL.Count != 0)
             {
-                // Only the head message is handled each frame, so a burst of N messages takes N
-                // frames to drain.
-                AnalyseData((byte[])get_MessageDataPoolAL[0]);
+                try
+                {
+                    // Only the head message is handled each frame, so a burst of N messages takes N
+                    // frames to drain.
+                    AnalyseData((byte[])get_MessageDataPoolAL[0]);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(e.ToString());
+                }
+                // The removal sits outside the try, so a message whose handling throws is logged and
+                // dropped instead of being retried every frame.
+                get_MessageDataPoolAL.RemoveAt(0);
             }
-            catch (Exception e)
-            {
-                Debug.Log(e.ToString());
-            }
-            // The removal sits outside the try, so a message whose handling throws is logged and
-            // dropped instead of being retried every frame.
-            get_MessageDataPoolAL.RemoveAt(0);
         }
     }
     //网络的连接
@@ -121,17 +126,20 @@ public class NetConnect : MonoBehaviour
         // once IsConnect returns false or the socket is cleared.
         while (mySocket != null && mySocket.IsConnect())
         {
-            if (send_MessageDataPoolAL != null && send_MessageDataPoolAL.Count != 0)
+            lock (sendPoolLock)
             {
-                // Reading index 0 and then removing it keeps first-in first-out order; the send
-                // completes asynchronously and CallBack_Send logs only failures.
-                mySocket.Async_Send((byte[])send_MessageDataPoolAL[0], CallBack_Send);
-                send_MessageDataPoolAL.RemoveAt(0);
+                if (send_MessageDataPoolAL != null && send_MessageDataPoolAL.Count != 0)
+                {
+                    // Reading index 0 and then removing it keeps first-in first-out order; the send
+                    // completes asynchronously and CallBack_Send logs only failures.
+                    mySocket.Async_Send((byte[])send_MessageDataPoolAL[0], CallBack_Send);
+                    send_MessageDataPoolAL.RemoveAt(0);
+                }
             }
             Thread.Sleep(20);
         }
     }
-    void OnDestory()
+    void OnDestroy()
     {
         Disconnect();
     }
@@ -187,29 +195,38 @@ public class NetConnect : MonoBehaviour
         MySocket.MemCpy(temp2, MyDataFormatChange.intToByte(temp2.Length), 0, 4);
         MySocket.MemCpy(temp2, MyDataFormatChange.intToByte(type1), 4, 4);
         MySocket.MemCpy(temp2, message, 20, message.Length);
-        if (get_MessageDataPoolAL == null)
+        lock (getPoolLock)
         {
-            get_MessageDataPoolAL = new ArrayList();
+            if (get_MessageDataPoolAL == null)
+            {
+                get_MessageDataPoolAL = new ArrayList();
+            }
+            get_MessageDataPoolAL.Add(temp2);
         }
-        get_MessageDataPoolAL.Add(temp2);
     }
     private void PutGetMessageToPool(byte[] get_Message)
     {
-        if (get_MessageDataPoolAL == null)
+        lock (getPoolLock)
         {
-            get_MessageDataPoolAL = new ArrayList();
+            if (get_MessageDataPoolAL == null)
+            {
+                get_MessageDataPoolAL = new ArrayList();
+            }
+            get_MessageDataPoolAL.Add(get_Message);
         }
-        get_MessageDataPoolAL.Add(get_Message);
     }
     //发送的数据加入消息池
     public static void PutMessageToPool(int type1, byte[] data)
     {
-        if (send_MessageDataPoolAL == null)
+        lock (sendPoolLock)
         {
-            send_MessageDataPoolAL = new ArrayList();
+            if (send_MessageDataPoolAL == null)
+            {
+                send_MessageDataPoolAL = new ArrayList();
+            }
+            send_MessageDataPoolAL.Add(PackageMyMessage(type1, data));
+            Debug.Log("poolCall:" + send_MessageDataPoolAL.Count);
         }
-        send_MessageDataPoolAL.Add(PackageMyMessage(type1, data));
-        Debug.Log("poolCall:" + send_MessageDataPoolAL.Count);
     }
 
     //包装消息
