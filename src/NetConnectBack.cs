@@ -28,6 +28,8 @@ public class NetConnectBack : MonoBehaviour
     private static Thread thread;
     public static ArrayList get_MessageDataPoolAL;
     public static ArrayList send_MessageDataPoolAL;
+    private static readonly object getPoolLock = new object();
+    private static readonly object sendPoolLock = new object();
     public static bool isExistGame = false;
     //test use
     private string Content;
@@ -48,19 +50,22 @@ public class NetConnectBack : MonoBehaviour
     void Update()
     {
         //receive
-        if (get_MessageDataPoolAL != null && get_MessageDataPoolAL.Count != 0)
+        lock (getPoolLock)
         {
-            try
+            if (get_MessageDataPoolAL != null && get_MessageDataPoolAL.Count != 0)
             {
-                // One message per frame; a throwing parse is logged and the message is still
-                // removed.
-                AnalyseData((byte[])get_MessageDataPoolAL[0]);
+                try
+                {
+                    // One message per frame; a throwing parse is logged and the message is still
+                    // removed.
+                    AnalyseData((byte[])get_MessageDataPoolAL[0]);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log(e.ToString());
+                }
+                get_MessageDataPoolAL.RemoveAt(0);
             }
-            catch (Exception e)
-            {
-                Debug.Log(e.ToString());
-            }
-            get_MessageDataPoolAL.RemoveAt(0);
         }
     }
     //网络的连接
@@ -126,16 +131,23 @@ public class NetConnectBack : MonoBehaviour
         // Polls every 20 ms and exits once the socket reports disconnected.
         while (mySocket != null && mySocket.IsConnect())
         {
-            if (send_MessageDataPoolAL != null && send_MessageDataPoolAL.Count != 0)
+            lock (sendPoolLock)
             {
-                // Head-first removal keeps queued messages in the order they were added.
-                mySocket.Async_Send((byte[])send_MessageDataPoolAL[0], CallBack_Send);
-                send_MessageDataPoolAL.RemoveAt(0);
+                if (send_MessageDataPoolAL != null && send_MessageDataPoolAL.Count != 0)
+                {
+                    // Head-first removal keeps queued messages in the order they were added.
+                    mySocket.Async_Send((byte[])send_MessageDataPoolAL[0], CallBack_Send);
+                    send_MessageDataPoolAL.RemoveAt(0);
+                }
             }
             Thread.Sleep(20);
         }
     }
     void OnDestory()
+    {
+        Disconnect();
+    }
+    void OnDestroy()
     {
         Disconnect();
     }
@@ -181,35 +193,44 @@ public class NetConnectBack : MonoBehaviour
     //接受的数据加入消息池
     public static void PutGetMessageToPool(int type1, byte[] message)
     {
-        // Frame layout: total length at 0–3, type at 4–7, payload from 20, and bytes 8–19 left
-        // zero; a 10-byte message yields 30 bytes whose header says 30.
-        byte[] temp2 = new byte[20 + message.Length];
+        // Frame layout: total length at 0–3, type at 4–7, payload from 12, and bytes 8–11 left
+        // zero; a 10-byte message yields 22 bytes whose header says 22.
+        byte[] temp2 = new byte[12 + message.Length];
         MySocket.MemCpy(temp2, MyDataFormatChange.intToByte(temp2.Length), 0, 4);
         MySocket.MemCpy(temp2, MyDataFormatChange.intToByte(type1), 4, 4);
-        MySocket.MemCpy(temp2, message, 20, message.Length);
-        if (get_MessageDataPoolAL == null)
+        MySocket.MemCpy(temp2, message, 12, message.Length);
+        lock (getPoolLock)
         {
-            get_MessageDataPoolAL = new ArrayList();
+            if (get_MessageDataPoolAL == null)
+            {
+                get_MessageDataPoolAL = new ArrayList();
+            }
+            get_MessageDataPoolAL.Add(temp2);
         }
-        get_MessageDataPoolAL.Add(temp2);
     }
     private void PutGetMessageToPool(byte[] get_Message)
     {
-        if (get_MessageDataPoolAL == null)
+        lock (getPoolLock)
         {
-            get_MessageDataPoolAL = new ArrayList();
+            if (get_MessageDataPoolAL == null)
+            {
+                get_MessageDataPoolAL = new ArrayList();
+            }
+            get_MessageDataPoolAL.Add(get_Message);
         }
-        get_MessageDataPoolAL.Add(get_Message);
     }
     //发送的数据加入消息池
     public static void PutMessageToPool(int type1, byte[] data)
     {
-        if (send_MessageDataPoolAL == null)
+        lock (sendPoolLock)
         {
-            send_MessageDataPoolAL = new ArrayList();
+            if (send_MessageDataPoolAL == null)
+            {
+                send_MessageDataPoolAL = new ArrayList();
+            }
+            send_MessageDataPoolAL.Add(PackageMyMessage(type1, data));
+            Debug.Log("poolCall:" + send_MessageDataPoolAL.Count);
         }
-        send_MessageDataPoolAL.Add(PackageMyMessage(type1, data));
-        Debug.Log("poolCall:" + send_MessageDataPoolAL.Count);
     }
 
     //包装消息
@@ -267,7 +288,7 @@ public class NetConnectBack : MonoBehaviour
         // The payload size is the stated length minus the 12 header bytes.
         byte[] messageData = new byte[allMessageLenth - 12];
         MySocket.MemCpy(messageData, byteMessage, 0, 12, allMessageLenth - 12);
-        Debug.Log("ID1:  " + MessageID1 + "        ID2:  " + MessageID2 + "      dataLength:" + (allMessageLenth - 20));
+        Debug.Log("ID1:  " + MessageID1 + "        ID2:  " + MessageID2 + "      dataLength:" + (allMessageLenth - 12));
         // Dispatch happens only when ID1 is 0: ID2 0 goes to MSG_Analyse_REG and ID2 1 to
         // MSG_Analyse_ONLINE, and any other pair gets only the log line above.
         switch (MessageID1)
