@@ -91,6 +91,7 @@ public class NewMailDlg : EventBehaviour {
 			MailTime.stringContents.Clear();
 			MailNew.byteContents.Clear();
 			MailAttach.byteContents.Clear();
+			MailSelect.byteContents.Clear();
             backpackGridMailList.refreshCount = 0;
 			
 			MailHead.text =  string.Empty;
@@ -210,8 +211,8 @@ public class NewMailDlg : EventBehaviour {
 				attachmentItemcode = nItemCode;
 				attachmentTimesLimit = tiemsLimit;
 				msg.Pop(ref szPromt).Pop(ref uPresentCount);
-				if(_byMailSource == 2)
-				{// 升级礼物-json邮件
+				if(_byMailSource == 2 || (_byMailSource >= 4 && _byMailSource <= 10))
+				{// 升级礼物及其他-json邮件
 					Mode1.SetActive(true);
 					Mode2.SetActive(false);
 					
