@@ -208,6 +208,11 @@ public class NiuDanLogic : EventBehaviour
 
     private float m_realTimeTemp;
 
+    private int passTime
+    {
+        get { return ((int)realTime - (int)StartTime + 100000) % 100000; }
+    }
+
     public GameObject[] _buttonsvip;
 
     private int coinQuanNum = 0;
@@ -347,7 +352,7 @@ public class NiuDanLogic : EventBehaviour
 
         if (type == Type.Coin && kind == Kind.One)
         {
-            if (UserMgr.getInstance.GCash < data.GCash && data.freeGTimes <= 0)
+            if (UserMgr.getInstance.GCash < data.GCash && data.freeGTimes <= 0 && coinQuanNum <= 0)
             {
                 PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP1], new Vector3(0, 90, -50), this.transform.parent.gameObject, -50, 0, null);
                 yield break;
@@ -369,7 +374,7 @@ public class NiuDanLogic : EventBehaviour
         }
         else if (type == Type.Diamond && kind == Kind.One)
         {
-            if (UserMgr.getInstance.MCash < data.MCash && data.nUpdateMTime > 0)
+            if (UserMgr.getInstance.MCash < data.MCash && (data.nUpdateMTime - passTime) > 0 && diamondQuanNum <= 0)
             {
                 PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.NIU_DAN_LOGIC_REQUEST_AGAIN_CALL_BACK_TIP2], new Vector3(0, 90, -50), this.transform.parent.gameObject, -50, 0, null);
                 yield break;
@@ -518,7 +523,7 @@ public class NiuDanLogic : EventBehaviour
 
         if (type == Type.Coin && kind == Kind.One)
         {
-            if (data.freeGTimes <= 0 || (data.nUpdateGTime - (int)realTime + (int)StartTime) > 0)
+            if (data.freeGTimes <= 0 || (data.nUpdateGTime - passTime) > 0)
             {
                 if (coinQuanNum <= 0 && UserMgr.getInstance.GCash < data.GCash)
                 {
@@ -531,7 +536,10 @@ public class NiuDanLogic : EventBehaviour
             niuDanAnim = CoinNiuDan.GetComponent<Animation>();
             ballAnim = CoinBall;
 
-            UserMgr.getInstance.GCash -= data.GCash;
+            if ((data.freeGTimes <= 0 || (data.nUpdateGTime - passTime) > 0) && coinQuanNum <= 0)
+            {
+                UserMgr.getInstance.GCash -= data.GCash;
+            }
         }
         else if (type == Type.Coin && kind == Kind.Ten)
         {
@@ -549,7 +557,7 @@ public class NiuDanLogic : EventBehaviour
         }
         else if (type == Type.Diamond && kind == Kind.One)
         {
-            if ((data.nUpdateMTime - (int)realTime + (int)StartTime) > 0 && diamondQuanNum<=0)
+            if ((data.nUpdateMTime - passTime) > 0 && diamondQuanNum<=0)
             {
                 if (UserMgr.getInstance.MCash < data.MCash)
                 {
@@ -562,7 +570,10 @@ public class NiuDanLogic : EventBehaviour
             niuDanAnim = DiamondNiuDan.GetComponent<Animation>();
             ballAnim = DiamondBall;
 
-            UserMgr.getInstance.MCash -= data.MCash;
+            if ((data.nUpdateMTime - passTime) > 0 && diamondQuanNum <= 0)
+            {
+                UserMgr.getInstance.MCash -= data.MCash;
+            }
         }
         else if (type == Type.Diamond && kind == Kind.Ten)
         {
@@ -750,6 +761,7 @@ public class NiuDanLogic : EventBehaviour
 
     void showNiuDanPanel()
     {
+        StopCoroutine("formatCoinUpdateTime");
         if (data.vipShow == 1) 
         {
             this.CoinNiuDan.SetActive(true);
@@ -761,7 +773,7 @@ public class NiuDanLogic : EventBehaviour
             }
             else
             {
-                StartCoroutine(this.formatCoinUpdateTime());
+                StartCoroutine("formatCoinUpdateTime");
             }
 
             this.DiamondNiuDan.SetActive(true);
@@ -804,7 +816,7 @@ public class NiuDanLogic : EventBehaviour
             }
             else
             {
-                StartCoroutine(this.formatCoinUpdateTime());
+                StartCoroutine("formatCoinUpdateTime");
             }
 
             this.DiamondNiuDan.SetActive(true);
@@ -1190,13 +1202,13 @@ public class NiuDanLogic : EventBehaviour
 
     IEnumerator formatCoinUpdateTime()
     {
-        while ((data.nUpdateGTime - (int)realTime + (int)StartTime) > 0)
+        while ((data.nUpdateGTime - passTime) > 0)
         {
-            this.CoinLabelTime.text = NiuDanLogic.showStringTime((data.nUpdateGTime - (int)realTime + (int)StartTime));
+            this.CoinLabelTime.text = NiuDanLogic.showStringTime((data.nUpdateGTime - passTime));
             yield return 1;
         }
 
-        if ((data.nUpdateGTime - (int)realTime + (int)StartTime) <= 0)
+        if ((data.nUpdateGTime - passTime) <= 0)
         {
             data.freeGTimes++;
             CoinLabelTime.text = this.formatCoinFreeCount();
@@ -1206,13 +1218,13 @@ public class NiuDanLogic : EventBehaviour
 
     IEnumerator formatDiamondUpdateTime()
     {
-        while ((data.nUpdateMTime - (int)realTime + (int)StartTime) > 0)
+        while ((data.nUpdateMTime - passTime) > 0)
         {
-            this.DiamondLabelTime.text = NiuDanLogic.showStringTime((data.nUpdateMTime - (int)realTime + (int)StartTime));
+            this.DiamondLabelTime.text = NiuDanLogic.showStringTime((data.nUpdateMTime - passTime));
             yield return 1;
         }
 
-        if ((data.nUpdateMTime - (int)realTime + (int)StartTime) <= 0)
+        if ((data.nUpdateMTime - passTime) <= 0)
         {
             DiamondLabelTime.text = this.formatDiamondFreeCount();
         }
@@ -1391,6 +1403,7 @@ public class NiuDanLogic : EventBehaviour
         else 
         {
             coinquandiamond.alpha = 0;
+            coinIcon.alpha = 1;
             LabelCoin1.text ="×1";
             Bounds bb = NGUIMath.CalculateRelativeWidgetBounds(coinIcon.gameObject.transform.parent, coinIcon.gameObject.transform, true, false);
         Bounds ba = NGUIMath.CalculateRelativeWidgetBounds(LabelCoin1.gameObject.transform.parent, LabelCoin1.gameObject.transform, true, false);
@@ -1407,6 +1420,7 @@ public class NiuDanLogic : EventBehaviour
         else
         {
             diamondquandiamond.alpha = 0;
+            diamondIcon.alpha = 1;
             LabelDiamond1.text = "×1";
             Bounds bb = NGUIMath.CalculateRelativeWidgetBounds(diamondIcon.gameObject.transform.parent, diamondIcon.gameObject.transform, true, false);
             Bounds ba = NGUIMath.CalculateRelativeWidgetBounds(LabelDiamond1.gameObject.transform.parent, LabelDiamond1.gameObject.transform, true, false);
@@ -1560,8 +1574,9 @@ public class NiuDanLogic : EventBehaviour
                 }
                 else
                 {
-                   go.transform.Find("back").gameObject.GetComponent<UISlicedSprite>().spriteName = "bt右侧栏未选中";
-                   go.transform.Find("wenzi").gameObject.GetComponent<UISlicedSprite>().alpha = 150;
+                   Transform tran = go.transform.parent.Find("button0" + i);
+                   tran.Find("back").gameObject.GetComponent<UISlicedSprite>().spriteName = "bt右侧栏未选中";
+                   tran.Find("wenzi").gameObject.GetComponent<UISlicedSprite>().alpha = 150;
                 }
             }
             else if (go.name == _buttons[i])
