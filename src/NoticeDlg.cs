@@ -126,6 +126,7 @@ public class NoticeDlg : MonoBehaviour
         gameObject.SetActive(false);
 
         showDlgState(NoticeDlgState.STATE_CHOOSE);
+        _functionName = string.Empty;
         _result = 1;
     }
 
@@ -173,6 +174,7 @@ public class NoticeDlg : MonoBehaviour
                 }
                 if (itemText.name == "ButtonOK")
                 {
+                    itemText.gameObject.SetActive(true);
                     itemText.gameObject.transform.localPosition = new Vector3(88.0f, -86, (itemText.gameObject.transform.localPosition).z);
                 }
             }
@@ -187,6 +189,7 @@ public class NoticeDlg : MonoBehaviour
                 }
                 if (itemText.name == "ButtonOK")
                 {
+                    itemText.gameObject.SetActive(true);
                     itemText.gameObject.transform.localPosition = new Vector3(2.74f, -86, (itemText.gameObject.transform.localPosition).z);
                 }
             }
