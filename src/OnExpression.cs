@@ -8,9 +8,9 @@ public class OnExpression : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-        Transform trsVIP = transform.Find("Express/VIP").transform;
-        Transform trsNormal = transform.Find("Express/Normal").transform;
-        Transform trsBack = transform.Find("ExpressionBack").transform;
+        Transform trsVIP = transform.Find("Express/VIP");
+        Transform trsNormal = transform.Find("Express/Normal");
+        Transform trsBack = transform.Find("ExpressionBack");
         float expressionOffect = 15f;
         if (trsVIP != null && trsNormal != null && trsBack != null)
         {
