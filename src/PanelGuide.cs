@@ -27,7 +27,7 @@ public class PanelGuide : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        if (CanClosePop)
+        if (CanClosePop && Input.anyKeyDown)
         {
             CanClosePop = false;
             StartCoroutine(UnShowGuide());
