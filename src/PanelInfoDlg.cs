@@ -77,7 +77,7 @@ public class PanelInfoDlg : MonoBehaviour {
 		if(LabelLv)         LabelLv.text = "Lv." + UserMgr.getInstance.Level;
 		if(LabelGcash)      LabelGcash.text = UserMgr.getInstance.GCash.ToString();
 		if(LabelMcash)      LabelMcash.text = UserMgr.getInstance.MCash.ToString();
-        if (LabelVIPLevel) LabelVIPLevel.text = UserMgr.getInstance.Level.ToString();
+        if (LabelVIPLevel) LabelVIPLevel.text = UserMgr.getInstance.byVIP.ToString();
         if (saVIP) saVIP.namePrefix = "vip" + UserMgr.getInstance.byVIP.ToString();        
         if (LabelVIP2Level) LabelVIP2Level.text = UserMgr.getInstance.nVIPNew.ToString();
 	}

@@ -39,7 +39,7 @@ public class ActivityTests
         {
             EnterHub(s);
             Assert.Equal("Lv.4", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelLv").GetComponent<UILabel>().text);
-            Assert.Equal("4/0", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelVIPLevel").GetComponent<UILabel>().text
+            Assert.Equal("0/0", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelVIPLevel").GetComponent<UILabel>().text
                 + "/" + GameObject.Find("UI Root (2D)/Camera/Anchor/PanelInfo/LabelVIP2Level").GetComponent<UILabel>().text);
         }
     }
