@@ -73,12 +73,14 @@ public class PatchDlg : MonoBehaviour
             lastAddress = Msg.address;
         }
 
-        int lastAddressIndex = 0;
+        int lastAddressIndex = -1;
         bool FirstIn = true;
 
         UserMgr.getInstance.ReadPatch();
 
         StreamReader read = new StreamReader(Application.persistentDataPath + "/patchlist");
+        try
+        {
         int line = int.Parse(read.ReadLine());
 
         List<byte> patchstate = new List<byte>();
@@ -123,11 +125,14 @@ public class PatchDlg : MonoBehaviour
             SwapString(ref id[0], ref id[UserMgr.getInstance.RecommendServer]);
             SwapString(ref name[0], ref name[UserMgr.getInstance.RecommendServer]);
             SwapString(ref ip[0], ref ip[UserMgr.getInstance.RecommendServer]);
-            for (int j = 0; j < 3; j++)
-            {
-                port[0][j] = port[UserMgr.getInstance.RecommendServer][j];
-            }
+            string[] tempPort = port[0];
+            port[0] = port[UserMgr.getInstance.RecommendServer];
+            port[UserMgr.getInstance.RecommendServer] = tempPort;
             SwapString();
+            if (lastAddressIndex == 0)
+                lastAddressIndex = UserMgr.getInstance.RecommendServer;
+            else if (lastAddressIndex == UserMgr.getInstance.RecommendServer)
+                lastAddressIndex = 0;
         }
 
         PatchName.stringContents = patchname;
@@ -140,11 +145,14 @@ public class PatchDlg : MonoBehaviour
         Msg.address  = ip[0];
         Msg.port = int.Parse(port[0][0]);
         Msg.serverID = int.Parse(serverID[0]);
-
+        }
+        finally
+        {
         read.Close();
         read.Dispose();
+        }
 
-        backpackGridPatch.selectionIndex = lastAddressIndex;
+        backpackGridPatch.selectionIndex = Mathf.Max(lastAddressIndex, 0);
         GetCurPatch();
     }
 
