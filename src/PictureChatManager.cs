@@ -75,7 +75,10 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
     {
         get
         {
-            if (_records.ContainsKey(index)) return _records[index];
+            lock (_records)
+            {
+                if (_records.ContainsKey(index)) return _records[index];
+            }
 
             return null;
         }
@@ -83,7 +86,7 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
         {
             if (value == null)
             {
-                _records.Remove(index);
+                lock (_records) _records.Remove(index);
             }
         }
 
@@ -120,23 +123,27 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
         int index = 0;
         // Indexes start at 1, and each new one is one past the largest key. SortedDictionary
         // enumerates in ascending order, so the loop ends on the maximum: keys 1, 2 and 5 give 6.
-        if (_records.Count == 0)
+        Record record = new Record();
+        lock (_records)
         {
-            index = 1;
-        }
-        else
-        {
-            int key = 0;
-            foreach (KeyValuePair<int, Record> c in _records)
+            if (_records.Count == 0)
             {
-                key = c.Key;
+                index = 1;
             }
-            index = ++key;
-        }
+            else
+            {
+                int key = 0;
+                foreach (KeyValuePair<int, Record> c in _records)
+                {
+                    key = c.Key;
+                }
+                index = ++key;
+            }
 
-        // The record exists before the thread starts, so a caller polling the returned index sees
-        // InProgress straight away.
-        _records[index] = new Record();
+            // The record exists before the thread starts, so a caller polling the returned index sees
+            // InProgress straight away.
+            _records[index] = record;
+        }
         // A name containing '$' is sent as its part before the first '$' plus .txt, so path "p"
         // and filename "12$a.png" give "p/12.txt"; other names are used unchanged.
         string savaName = path + "/" + (filename.Contains("$") ? filename.Split(new char[] { '$' })[0] + ".txt" : filename);
@@ -252,14 +259,14 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
                     }
 
                     // State is set back to InProgress so the wait below lasts until
-                    // DownloadFile(index, ...) writes Success or Error to this record.
-                    _records[index].state = RecordState.InProgress;
+                    // DownloadFile(index, ...) writes Success or Error to this record, or the record is removed.
+                    lock (_records) record.state = RecordState.InProgress;
 
                     // The download runs on its own thread while this one waits on the state; the
                     // follow-up message and the temp-file cleanup happen only on Success.
                     DownloadFile(index, filename);
-                    while (_records[index].state == RecordState.InProgress) ;
-                    if (_records[index].state == RecordState.Success)
+                    while (IsWaiting(index, record)) ;
+                    if (record.state == RecordState.Success)
                     {
                         Singleton<ClientSocket>.instance.SendMessage(5000, 32, filename);
                         File.Delete(Singleton<Config>.instance.photoTempPath);
@@ -268,14 +275,15 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
                 }
                 else
                 {
-                    _records[index].state = RecordState.Error;
+                    lock (_records) record.state = RecordState.Error;
                 }
             }
             catch (Exception e)
             {
+                webrequest.Abort();
                 // Any exception during the upload, such as a timeout or a failed connection, ends
                 // as Error and is logged.
-                _records[index].state = RecordState.Error;
+                lock (_records) record.state = RecordState.Error;
 
                 Singleton<LogManager>.instance.DebugLogException(e);
             }
@@ -310,6 +318,7 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
     {
         Thread getFile = new Thread(new ThreadStart(() =>
         {
+            WebResponse response = null;
             try
             {
                 // The check runs before the name is joined into the URL, so a rejected name never
@@ -322,7 +331,8 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
                 // The remote path uses the same '$' mapping as uploads, but the local save below
                 // keeps the original filename.
                 HttpWebRequest webrequest = (HttpWebRequest)HttpWebRequest.Create(_url + "/SaveDir/allIcon/" + (filename.Contains("$") ? filename.Split(new char[] { '$' })[0] + ".txt" : filename));
-                Stream stream = webrequest.GetResponse().GetResponseStream();
+                response = webrequest.GetResponse();
+                Stream stream = response.GetResponseStream();
 
                 List<byte> data = new List<byte>();
                 byte[] buf = new byte[512];
@@ -352,6 +362,10 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
             {
                 Singleton<LogManager>.instance.DebugLogException(e);
             }
+            finally
+            {
+                if (response != null) response.Close();
+            }
         }))
         {
             IsBackground = true
@@ -368,6 +382,7 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
     {
         Thread getFile = new Thread(new ThreadStart(() =>
         {
+            WebResponse response = null;
             try
             {
                 if (!IsPlainFileName(filename))
@@ -376,7 +391,8 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
                 }
 
                 HttpWebRequest webrequest = (HttpWebRequest)HttpWebRequest.Create(_url + "/SaveDir/allIcon/" + (filename.Contains("$") ? filename.Split(new char[] { '$' })[0] + ".txt" : filename));
-                Stream stream = webrequest.GetResponse().GetResponseStream();
+                response = webrequest.GetResponse();
+                Stream stream = response.GetResponseStream();
 
                 List<byte> data = new List<byte>();
                 byte[] buf = new byte[512];
@@ -399,10 +415,13 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
 
                 // The record may have been removed through the indexer in the meantime, so it is
                 // looked up first; a missing record only skips the report.
-                if (_records.ContainsKey(index))
+                lock (_records)
                 {
-                    _records[index].data = data.ToArray();
-                    _records[index].state = RecordState.Success;
+                    if (_records.ContainsKey(index))
+                    {
+                        _records[index].data = data.ToArray();
+                        _records[index].state = RecordState.Success;
+                    }
                 }
 
                 Singleton<IOImageFile>.instance.savePictureByteToFile(data.ToArray(), filename);
@@ -410,11 +429,18 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
             }
             catch (Exception e)
             {
-                if (_records.ContainsKey(index))
+                lock (_records)
                 {
-                    _records[index].state = RecordState.Error;
+                    if (_records.ContainsKey(index))
+                    {
+                        _records[index].state = RecordState.Error;
+                    }
                 }
                 Singleton<LogManager>.instance.DebugLogException(e);
+            }
+            finally
+            {
+                if (response != null) response.Close();
             }
         }))
         {
@@ -429,7 +455,16 @@ public class PictureChatManager : Singleton<PictureChatManager>, ICollectionSing
     /// </summary>
     public byte[] getRecords(int index)
     {
-        return _records[index].data;
+        lock (_records) return _records[index].data;
+    }
+
+    private bool IsWaiting(int index, Record record)
+    {
+        lock (_records)
+        {
+            Record current;
+            return record.state == RecordState.InProgress && _records.TryGetValue(index, out current) && current == record;
+        }
     }
 }
 
