@@ -239,7 +239,7 @@ public class PlayerControl : MonoBehaviour
                 player.GetComponent<Animation>().CrossFade(vipMotion);
                 player.GetComponent<Animation>()[vipMotion].wrapMode = WrapMode.Loop;
                 player.GetComponent<Animation>().clip = player.GetComponent<Animation>().GetClip(vipMotion);
-                StartCoroutine(hideOthers());
+                StartCoroutine("hideOthers");
                 StartCoroutine(showOthers(player.GetComponent<Animation>()[vipMotion].length));
                 vipMotion = string.Empty;
             }
@@ -352,7 +352,10 @@ public class PlayerControl : MonoBehaviour
                     player.GetComponent<Animation>()[animation].wrapMode = WrapMode.Loop;
                 }
             }
-            www.assetBundle.Unload(false);
+            if (www.error == null)
+            {
+                www.assetBundle.Unload(false);
+            }
         }
     }
 
