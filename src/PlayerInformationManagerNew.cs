@@ -318,7 +318,7 @@ public class PlayerInformationManagerNew : Singleton<PlayerInformationManagerNew
 
             AddPlayerInformationFriend(message, (byte)PlayerType.Friend, recordCount);
         }
-        _typeInformations[(byte)playerType].Sort((s1, s2) =>
+        _typeInformations[(byte)PlayerType.Friend].Sort((s1, s2) =>
         {
             int i = _playerInformations[s2].byVIP + (_playerInformations[s2].state == State.Online ? 100 : 0) + (_playerInformations[s2].sex == 2?1000: 0);
             return i.CompareTo(_playerInformations[s1].byVIP + (_playerInformations[s1].state == State.Online ? 100 : 0) + (_playerInformations[s1].sex == 2 ? 1000 : 0));
@@ -336,7 +336,7 @@ public class PlayerInformationManagerNew : Singleton<PlayerInformationManagerNew
         message.Pop(ref recordCount);
 
         AddPlayerInformations(message, (byte)PlayerType.Near, recordCount);
-        _typeInformations[(byte)playerType].Sort((s1, s2) =>{ return _playerInformations[s2].byVIP.CompareTo(_playerInformations[s1].byVIP); });
+        _typeInformations[(byte)PlayerType.Near].Sort((s1, s2) =>{ return _playerInformations[s2].byVIP.CompareTo(_playerInformations[s1].byVIP); });
     }
 
     public void OnXGRecommendListAck(Message message)
@@ -492,8 +492,11 @@ public class PlayerInformationManagerNew : Singleton<PlayerInformationManagerNew
         if (result == 0)
         {
             msg.Pop(ref userindex).Pop(ref nickName).Pop(ref strHeadTime);
-            _playerInformations[nickName].userindex = userindex;
-            _playerInformations[nickName].strHeadTime = strHeadTime;
+            if (_playerInformations.ContainsKey(nickName))
+            {
+                _playerInformations[nickName].userindex = userindex;
+                _playerInformations[nickName].strHeadTime = strHeadTime;
+            }
         }
         else if (result == 1)
         {
