@@ -250,6 +250,7 @@ public class PlayerList : EventBehaviour
 		}
 		PanelPlayerList.SetActive(true);
 		
+		bool allWasChecked = CheckAll != null && CheckAll.isChecked;
 		if(CheckAll != null)
 		{
 			CheckAll.isChecked = true;
@@ -267,7 +268,7 @@ public class PlayerList : EventBehaviour
 		UserMgr.getInstance.isInvite = true;
         PopupMask.popupCount++;
 		
-		if (InviteUserList && CheckAll != null && !CheckAll.isChecked)
+		if (InviteUserList && CheckAll != null && allWasChecked)
 		{
 			ClearGridList();
 			_DiPlayerChannelInfo.Clear();
@@ -564,7 +565,7 @@ public class PlayerList : EventBehaviour
 		}
 		else
 		{
-			yield return null;
+			yield break;
 		}
 		index = int.Parse(temp);
         if (ModelLocator.getInstance.CurState == State.StateGarden)
@@ -1287,25 +1288,29 @@ public class PlayerList : EventBehaviour
 	private void AddFlowerOnPress()
 	{
 		isOnPressAddFlower = true;
-		StartCoroutine(CallBackOnPressAddFlower());
+		StopCoroutine("CallBackOnPressAddFlower");
+		StartCoroutine("CallBackOnPressAddFlower");
 	}
 	
 	private void PlusFlowerOnPress()
 	{
 		isOnPressPlusFlower = true;
-		StartCoroutine(CallBackOnPressPlusFlower());
+		StopCoroutine("CallBackOnPressPlusFlower");
+		StartCoroutine("CallBackOnPressPlusFlower");
 	}
 	
 	private void AddFlowerMOnPress()
 	{
 		isOnPressAddFlowerM = true;
-		StartCoroutine(CallBackOnPressAddFlowerM());
+		StopCoroutine("CallBackOnPressAddFlowerM");
+		StartCoroutine("CallBackOnPressAddFlowerM");
 	}
 	
 	private void PlusFlowerMOnPress()
 	{
 		isOnPressPlusFlowerM = true;
-		StartCoroutine(CallBackOnPressPlusFlowerM());
+		StopCoroutine("CallBackOnPressPlusFlowerM");
+		StartCoroutine("CallBackOnPressPlusFlowerM");
 	}
 	#endregion
 }
