@@ -38,35 +38,36 @@ public class PlayerPhotoFullDlg : EventBehaviour
 		    {
                 int photoW = 0;
                 int photoH = 0;
-                if(www.texture.width > www.texture.height)
+                Texture2D tex = www.texture;
+                if(tex.width > tex.height)
                 {
                     isLandscape = true;
-                    if(Screen.width >= www.texture.width)
+                    if(Screen.width >= tex.width)
                     {
-                        photoW = www.texture.width;
-                        photoH = www.texture.height;
+                        photoW = tex.width;
+                        photoH = tex.height;
                     }
                     else
                     {
                         photoW = Screen.width;
-                        photoH = (int)(Screen.width * (float)((float)www.texture.height / (float)www.texture.width));
+                        photoH = (int)(Screen.width * (float)((float)tex.height / (float)tex.width));
                     }
                 }
                 else
                 {
-                    if(Screen.width >= www.texture.height)
+                    if(Screen.width >= tex.height)
                     {
-                        photoW = www.texture.width;
-                        photoH = www.texture.height;
+                        photoW = tex.width;
+                        photoH = tex.height;
                     }
                     else
                     {
                         photoH = Screen.width;
-                        photoW = (int)(Screen.width * (float)((float)www.texture.height / (float)www.texture.width));
+                        photoW = (int)(Screen.width * (float)((float)tex.width / (float)tex.height));
                     }
                 }
                 photo.transform.localScale = new Vector3(photoW,photoH,1);
-                photo.GetComponent<UITexture>().mainTexture = www.texture;
+                photo.GetComponent<UITexture>().mainTexture = tex;
                 isLoadPhotoFinish = true;
 
                 if(transform.parent.parent.Find("PanelWaiting") != null)
