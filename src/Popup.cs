@@ -25,6 +25,9 @@ public class Popup : ResourceHandler
 	protected Popup _popupParent = null;
 	protected GameObject _popup = null;
 
+	private IEnumerator popupFinishRoutine = null;
+	private MonoBehaviour popupFinishOwner = null;
+
 	private MonoBehaviour activeMonoBehaviour
 	{
 		get
@@ -96,7 +99,11 @@ public class Popup : ResourceHandler
 			Object asset = null;
 			if (resource.dynamicLoading)
 			{
-				if (resource.isLoading)	yield break;
+				if (resource.isLoading)
+				{
+					mIntervalTime = -1;
+					yield break;
+				}
 				while (!resource.bundle.isDone)	yield return 1;
 	 			asset = resource.bundle.resource;
 			}
@@ -105,7 +112,11 @@ public class Popup : ResourceHandler
 				asset = resource.resource;
 			}
 
-			if (asset == null)	yield break;
+			if (asset == null)
+			{
+				mIntervalTime = -1;
+				yield break;
+			}
 
 			parent = parent == null ? (UIPanel.Find(transform) == null ? (transform.parent == null ? gameObject : transform.parent.gameObject) : UIPanel.Find(transform).gameObject) : parent;
 
@@ -131,7 +142,9 @@ public class Popup : ResourceHandler
 			if (_popup.GetComponentInChildren<ClientBehaviour>() != null)
 			{
 				Singleton<ClientSocket>.instance.preparing = true;
-				activeMonoBehaviour.StartCoroutine(PopupFinish());
+				popupFinishOwner = activeMonoBehaviour;
+				popupFinishRoutine = PopupFinish();
+				popupFinishOwner.StartCoroutine(popupFinishRoutine);
 			}
 
 			if (autoClose && touchClose)	activeMonoBehaviour.StartCoroutine(OnUpdate());
@@ -176,7 +189,9 @@ public class Popup : ResourceHandler
 			animation.clip = null;
 		}
 
-		activeMonoBehaviour.StopCoroutine("PopupFinish");
+		if (popupFinishRoutine != null && popupFinishOwner != null)	popupFinishOwner.StopCoroutine(popupFinishRoutine);
+		popupFinishRoutine = null;
+		popupFinishOwner = null;
 		Singleton<ClientSocket>.instance.preparing = false;
 
 		foreach (Popup popup in _popup.GetComponentsInChildren<Popup>())	popup.ClosePopup();
