@@ -40,6 +40,7 @@ public class PopupMask : ResourceHandler {
 	private GameObject _popupMask;
 	private UISprite _maskSprite;
 	private float _localDepth;
+	private bool _closing;
 	
 	/// <summary>
 	/// popup count, plus when use, minus when close
@@ -79,7 +80,7 @@ public class PopupMask : ResourceHandler {
 	}
 	
 	void Awake() {
-		colorTint = colorTint;
+		colorTint = _colorTint;
 		_instance = this;
 	}
 	
@@ -111,6 +112,7 @@ public class PopupMask : ResourceHandler {
 			if (resource != null) {
 				parent = (parent == null)?((UIPanel.Find(transform) == null) ? ((transform.parent == null) ? gameObject : transform.parent.gameObject) : UIPanel.Find(transform).gameObject):parent;
 				_popupMask = Resource.LoadGameObject(resource, parent, true);
+				_closing = false;
 				
 				Vector3 p = _popupMask.transform.localPosition;
 				p.z = localDepth;
@@ -136,9 +138,10 @@ public class PopupMask : ResourceHandler {
 	
 	void ClosePopup() {
 		autoCheckUp = true;
-		if (_popupMask == null) return;
+		if (_popupMask == null || _closing) return;
 		
 		if (animated) {
+			_closing = true;
 			StartCoroutine(CloseAnimation());
 		} else {
 			DestroyImmediate(_popupMask);
@@ -161,5 +164,6 @@ public class PopupMask : ResourceHandler {
 		_maskSprite = null;
 		while (_popupMask != null) yield return 1;
 		if (resource.dynamicLoading) resource.UnloadBundle();
+		_closing = false;
 	}
 }
