@@ -46,7 +46,7 @@ public class Preload : MonoBehaviour
             nPreload = ModelLocator.getInstance._nPreload = 6;
         }
 
-        int nTips = UnityEngine.Random.Range(1, TaskMgr.getInstance._discreteTips.Count);
+        int nTips = UnityEngine.Random.Range(1, TaskMgr.getInstance._discreteTips.Count + 1);
         if (ModelLocator.getInstance.CurState != State.StateLogin)
         {
             if (TaskMgr.getInstance._discreteTips.ContainsKey(nTips))
@@ -145,7 +145,7 @@ public class Preload : MonoBehaviour
             string varation = ModelLocator.getInstance.LoadName;
             string relativePath = Singleton<Config>.instance.stateFolder + varation + ".unity3d";
             string url = CreateAssetURL(relativePath);
-            using (WWW www = new WWW(url))
+            using (www = new WWW(url))
             {
                 yield return www;
 
@@ -159,6 +159,7 @@ public class Preload : MonoBehaviour
                 }
                 state = ModelLocator.getInstance.CurState;
             }
+            www = null;
 
             state = ModelLocator.getInstance.CurState;
         }
@@ -396,6 +397,7 @@ public class Preload : MonoBehaviour
             Singleton<LogManager>.instance.DebugLog(wwwPreload.error);
         }
 
+        wwwPreload.Dispose();
         wwwPreload = null;
         ModelLocator.getInstance.isLoadingLevel = true;
         Application.LoadLevel(Singleton<Config>.instance.statePreload);
@@ -502,6 +504,7 @@ public class Preload : MonoBehaviour
             Singleton<LogManager>.instance.DebugLog(wwwPreload.error);
         }
 
+        wwwPreload.Dispose();
         wwwPreload = null;
         ModelLocator.getInstance.isLoadingLevel = true;
         Application.LoadLevel(Singleton<Config>.instance.statePreload);
