@@ -33,7 +33,7 @@ public class RandNameText : MonoBehaviour {
 			string[] s1 = str.Split('\n'); 
 			for(int i=0;i<s1.Length-1;i++)
 		    { 
-				if(i>1)
+				if(i>1 && s1[i].Trim().Split(',')[0].IndexOf("//")<0)
 				{
 					readLine(s1[i].Trim().Split(','),int.Parse(s1[i].Split(',')[0])); 
 				}
