@@ -14,6 +14,8 @@ public class RiftGameUI : MonoBehaviour
     private int _score { get { return _uiData.score; } set { _uiData.score = value; } }
 
     private UIData _uiData = new UIData();
+
+    private IEnumerator _toScoreRoutine;
     
     private GameObject _othersHeadObject { get { return items[(int)ItemFlag.OthersHead]; } }
     private GameObject _panel { get { return items[(int)ItemFlag.Panel]; } }
@@ -57,7 +59,8 @@ public class RiftGameUI : MonoBehaviour
 
         PlayAnimation(_opening);
 
-        StartCoroutine(ToScore(Singleton<RiftManager>.instance.score, EventControl<DanceControl, int>.instance.realTime, 0.2f, false));
+        _toScoreRoutine = ToScore(Singleton<RiftManager>.instance.score, EventControl<DanceControl, int>.instance.realTime, 0.2f, false);
+        StartCoroutine(_toScoreRoutine);
     }
 
     private void RoleState(object[] args)
@@ -68,8 +71,10 @@ public class RiftGameUI : MonoBehaviour
 
         if (_score != score)
         {
-            StopCoroutine("ToScore");
-            StartCoroutine(ToScore(score, EventControl<DanceControl, int>.instance.realTime, 0.2f));
+            if (_toScoreRoutine != null)
+                StopCoroutine(_toScoreRoutine);
+            _toScoreRoutine = ToScore(score, EventControl<DanceControl, int>.instance.realTime, 0.2f);
+            StartCoroutine(_toScoreRoutine);
             _score = score;
         }
     }
@@ -127,7 +132,10 @@ public class RiftGameUI : MonoBehaviour
         string slot = danceDataJson["slots"][UserMgr.getInstance.UserName].ToString();
         int score = danceDataJson["roles"][slot]["score"].ToInt();
 
-        StartCoroutine(ToScore(score + Singleton<RiftManager>.instance.bonus, EventControl<DanceControl, int>.instance.realTime, duration));
+        if (_toScoreRoutine != null)
+            StopCoroutine(_toScoreRoutine);
+        _toScoreRoutine = ToScore(score + Singleton<RiftManager>.instance.bonus, EventControl<DanceControl, int>.instance.realTime, duration);
+        StartCoroutine(_toScoreRoutine);
 
         danceDataJson["roles"][slot]["score"] = score + Singleton<RiftManager>.instance.bonus;
         EventControl<DanceControl, int>.instance.danceData = danceDataJson.ToJson();
@@ -166,6 +174,7 @@ public class RiftGameUI : MonoBehaviour
             _scoreProgress.sliderValue = NGUIMath.Lerp(from, to, factor);
             if (!unlocked && _scoreProgress.sliderValue > 0.78f)
             {
+                unlocked = true;
                 if (_unlock != null)
                 {
                     _unlock.Play();
