@@ -73,6 +73,7 @@ public class RiftStatis : MonoBehaviour
 
     private void StatisDance(object[] args)
     {
+        if (this == null) return;
         string jsonString = (string)args[0];
         JsonData statisDanceJson = JsonMapper.ToObject(jsonString);
         int result = statisDanceJson["result"].ToInt();
