@@ -39,6 +39,8 @@ public class SaoDangLogic : EventBehaviour
 
     private SpringPosition RecordAnim;//弹簧物理动画
 
+    private int paidCash = 0;//本次扫荡已扣除的钻石
+
     //九九八十一难
     private string[] SaoDangNum = { 
                                       UserMgr.getInstance.languageReader[LanguageKey.SAO_DANG_LOGIC_NUM_1],UserMgr.getInstance.languageReader[LanguageKey.SAO_DANG_LOGIC_NUM_2],
@@ -134,7 +136,7 @@ public class SaoDangLogic : EventBehaviour
                     UILabel exp = ge.gameObject.GetComponentInChildren<UILabel>();
                     exp.text = "+" + result.expList[indexCount - 1].exp;
 
-                    List<ItemModel> list = result.rewardList[result.rewardList.Count - 1];
+                    List<ItemModel> list = result.rewardList[0];
                     //没有item奖励的
                     if (list.Count == 0)
                     {
@@ -216,7 +218,7 @@ public class SaoDangLogic : EventBehaviour
                     }
 
                     Record.SetActive(false);
-                    result.rewardList.RemoveAt(result.rewardList.Count - 1);
+                    result.rewardList.RemoveAt(0);
 
                     if (result.rewardList.Count <= 0)
                     {
@@ -316,7 +318,8 @@ public class SaoDangLogic : EventBehaviour
                 PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.SAO_DANG_LOGIC_START_TIP], new Vector3(0, 90f, -950), NoticeDlg.instance.transform.parent.gameObject, -950);
                 return;
             }
-            UserMgr.getInstance.MCash -= num * money;
+            paidCash = num * money;
+            UserMgr.getInstance.MCash -= paidCash;
         }
 
         Panel_Sure.SetActive(false);
@@ -430,6 +433,12 @@ public class SaoDangLogic : EventBehaviour
         {
             PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.SAO_DANG_LOGIC_CLEAN_START_ACK_TIP3], new Vector3(0, 90f, -950), NoticeDlg.instance.transform.parent.gameObject, -950);
         }
+
+        if (result.nRet != 0)
+        {
+            UserMgr.getInstance.MCash += paidCash;
+        }
+        paidCash = 0;
 
         PopupMask.popupCount = 0;
     }
