@@ -13,6 +13,8 @@ public class SendPictureButtonEven : Singleton<SendPictureButtonEven>
 {
     public GameObject spawnObject;
 
+    private Texture2D lastPic;
+
     ///---------------------
     //将图片数据转换为字节
     private byte[] getImage2BtyeWithPath(string dataPath)
@@ -42,12 +44,17 @@ public class SendPictureButtonEven : Singleton<SendPictureButtonEven>
 
     private void showPic(byte[] imageBtye)
     {
-        // Every call overwrites the same picIco.dat under Application.dataPath, so only the latest
+        // Every call overwrites the same picIco.dat under Application.persistentDataPath, so only the latest
         // picture is kept there.
-        string DEFINE_FILENAME = Application.dataPath + "/Resources/icon/picIco.dat";
+        string DEFINE_FILENAME = Application.persistentDataPath + "/picIco.dat";
         savePictureByteToFile(imageBtye, DEFINE_FILENAME);
         Texture2D pic = showPictureWithFile(DEFINE_FILENAME);
         spawnObject.GetComponent<Renderer>().material.mainTexture = pic;
+        if (lastPic != null)
+        {
+            UnityEngine.Object.Destroy(lastPic);
+        }
+        lastPic = pic;
     }
     private string savePictureByteToFile(byte[] picByte, string Path)
     {
