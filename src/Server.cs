@@ -18,7 +18,8 @@ public class Server : MonoBehaviour {
 
 		SocketAsyncEventArgs e = new SocketAsyncEventArgs();
 		e.Completed += Accept;
-		_server.AcceptAsync(e);
+		if(!_server.AcceptAsync(e))
+			Accept(_server , e);
 	}
 
 	void OnDestroy()
@@ -28,6 +29,10 @@ public class Server : MonoBehaviour {
 
 	void Accept(object sender , SocketAsyncEventArgs e)
 	{
+		if(e.SocketError != SocketError.Success || e.AcceptSocket == null)
+		{
+			return;
+		}
 		_acceptSocket = e.AcceptSocket;
 
 		SocketAsyncEventArgs recieveEventArgs = new SocketAsyncEventArgs();
@@ -35,18 +40,23 @@ public class Server : MonoBehaviour {
 		byte[] buff = new byte[2048];
 		recieveEventArgs.SetBuffer(buff , 0 , buff.Length);
 		recieveEventArgs.Completed += Recieve;
+		recieveEventArgs.UserToken = e.AcceptSocket;
 
 
-		e.AcceptSocket.ReceiveAsync(recieveEventArgs);
+		if(!e.AcceptSocket.ReceiveAsync(recieveEventArgs))
+			Recieve(e.AcceptSocket , recieveEventArgs);
 
 		e.AcceptSocket = null;
-		_server.AcceptAsync(e);
+		if(!_server.AcceptAsync(e))
+			Accept(_server , e);
 	}
 
 	void Recieve(object sender , SocketAsyncEventArgs e)
 	{
+		Socket client = (Socket)e.UserToken;
 		if(e.BytesTransferred <= 0 || e.SocketError != SocketError.Success)
 		{
+			client.Close();
 			return;
 		}
 
@@ -57,8 +67,11 @@ public class Server : MonoBehaviour {
 		sendEventArgs.SetBuffer(sendMessage.message , 0 , sendMessage.message.Length);
 		sendEventArgs.Completed += Send;
 	
-		_acceptSocket.SendAsync(SendAsyncEventArgs(45554));
-		_acceptSocket.SendAsync(SendAsyncEventArgs(4555434));
+		client.SendAsync(SendAsyncEventArgs(45554));
+		client.SendAsync(SendAsyncEventArgs(4555434));
+
+		if(!client.ReceiveAsync(e))
+			Recieve(client , e);
 	}
 
 	void Send(object sender , SocketAsyncEventArgs e)
