@@ -13,7 +13,7 @@ public class SetAvatarEftPos : MonoBehaviour {
 	void Update () {
         if (boneRoot != null && go != null)
         {
-            go.transform.TransformPoint(boneRoot.transform.InverseTransformPoint(boneRoot.transform.GetChild(0).localPosition));
+            go.transform.position = boneRoot.transform.TransformPoint(boneRoot.transform.GetChild(0).localPosition);
         }
 	}
 }
