@@ -294,8 +294,8 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                     }
                     else
                     {
-                        if (( Singleton<ShoppingCartManager>.instance._deductionCurUse.ContainsKey(900006) && Singleton<ShoppingCartManager>.instance._deductionCurUse[900006] == 0 ) ||
-                            ( Singleton<ShoppingCartManager>.instance._deductionCurUse.ContainsKey(900007) && Singleton<ShoppingCartManager>.instance._deductionCurUse[900007] == 0))
+                        if (( !Singleton<ShoppingCartManager>.instance._deductionCurUse.ContainsKey(900006) || Singleton<ShoppingCartManager>.instance._deductionCurUse[900006] == 0 ) &&
+                            ( !Singleton<ShoppingCartManager>.instance._deductionCurUse.ContainsKey(900007) || Singleton<ShoppingCartManager>.instance._deductionCurUse[900007] == 0))
                         {
                             itemValue.Add(UserMgr.getInstance.languageReader[LanguageKey.SHOP_MANAGER_DEDUCTIONS_TIP5]);
                             _isHaveDeduction = false;
@@ -365,13 +365,13 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                                         i1 = canDeduction / 1000;
                                         if (!s)
                                         {
-                                            if (i1 > UserMgr.getInstance.DeductionInformations[900007])
+                                            if (i1 > Singleton<ShoppingCartManager>.instance._deductionCurUse[900007])
                                             {
-                                                itemValue.Add(UserMgr.getInstance.languageReader[LanguageKey.SHOP_MANAGER_DEDUCTIONS_TIP3] + UserMgr.getInstance.DeductionInformations[900007] + UserMgr.getInstance.languageReader[LanguageKey.SHOP_MANAGER_DEDUCTIONS_TIP4] + wManager.itemName);
-                                                selectedDeductionValue.Add(1000 * UserMgr.getInstance.DeductionInformations[900007]);
+                                                itemValue.Add(UserMgr.getInstance.languageReader[LanguageKey.SHOP_MANAGER_DEDUCTIONS_TIP3] + Singleton<ShoppingCartManager>.instance._deductionCurUse[900007] + UserMgr.getInstance.languageReader[LanguageKey.SHOP_MANAGER_DEDUCTIONS_TIP4] + wManager.itemName);
+                                                selectedDeductionValue.Add(1000 * Singleton<ShoppingCartManager>.instance._deductionCurUse[900007]);
 
                                                 cartDeduction.deductionType = allTypeNum + 2;
-                                                cartDeduction.deductionValue = UserMgr.getInstance.DeductionInformations[900007];
+                                                cartDeduction.deductionValue = Singleton<ShoppingCartManager>.instance._deductionCurUse[900007];
 
                                                 Singleton<ShoppingCartManager>.instance._deductionCurUse[900007] = 0;
                                             }
@@ -475,7 +475,7 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                                     if (Singleton<ShoppingCartManager>.instance._deductionCurUse[900006] > 0)
                                     {
                                         ItemInformationManager.ItemInformation mManager = Singleton<ItemInformationManager>.instance[900006];
-                                        if (b || (canDeduction / 10 > lastChangeDeductionValue && deductionValue == 900006))
+                                        if (b || (canDeduction / 10 > lastChangeDeductionValue && Singleton<ShoppingCartManager>.instance._curCartDeduction[itemCode].deductionType == allTypeNum + 1))
                                         {
                                             itemValue.Clear();
                                             selectedDeductionValue.Clear();
@@ -517,7 +517,7 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                                                     {
                                                         if (lastChangeDeductionValue < canDeduction / 10)
                                                         {
-                                                            Singleton<ShoppingCartManager>.instance._deductionCurUse[900006] -= canDeduction / 10 - lastChangeDeductionValue / 10;
+                                                            Singleton<ShoppingCartManager>.instance._deductionCurUse[900006] -= canDeduction / 10 - lastChangeDeductionValue;
                                                         }
                                                         Singleton<ShoppingCartManager>.instance._curCartDeduction[itemCode].deductionValue = canDeduction / 10;
                                                         lastChangeDeductionValue = canDeduction / 10;
@@ -1213,7 +1213,7 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                         }
                         else
                         {
-                            e.Value.deductionValue = mType;
+                            e.Value.deductionValue = mType * 10;
                             mType = 0;
                         }
                     }                                                                            
@@ -1234,14 +1234,14 @@ public class ShoppingCartManager : Singleton<ShoppingCartManager>, ICollectionSi
                     canDeduction = Singleton<ShopInformationManager>.instance[e.Value.selectedProductID].canDeductionValue;
                     if (wType > 0)
                     {
-                        if (wType > (canDeduction / 10))
+                        if (wType > (canDeduction / 1000))
                         {
                             e.Value.deductionValue = canDeduction;
-                            wType -= canDeduction / 10;
+                            wType -= canDeduction / 1000;
                         }
                         else
                         {
-                            e.Value.deductionValue = wType;
+                            e.Value.deductionValue = wType * 1000;
                             wType = 0;
                         }
                     }   

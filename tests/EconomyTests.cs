@@ -954,9 +954,9 @@ public class EconomyTests : IDisposable
         cart.AddProduct(200001, -1, -1);
         cart.initCart();
         Assert.Equal(100, cart[110001].deductionValue);
-        Assert.Equal(5, cart[200001].deductionValue);
-        Assert.Equal("65", cart.allMoneyM_String);        // 50 + 120 - 100 - 5
-        Assert.Equal("-105", cart.allMoneyM_DeductionString);
+        Assert.Equal(50, cart[200001].deductionValue);
+        Assert.Equal("20", cart.allMoneyM_String);        // 50 + 120 - 100 - 5 x 10
+        Assert.Equal("-150", cart.allMoneyM_DeductionString);
     }
 
     // What Buy sends: each product with the coupons its row offers (selectedDeductions, read in cart order as the
