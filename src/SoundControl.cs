@@ -141,7 +141,7 @@ public class SoundControl : MonoBehaviour
 		}
 		Singleton<ClientSocket>.instance.SendMessage(700, 27, new object[]
 		{
-			(byte)this.sound.volume,
+			(byte)Mathf.RoundToInt(this.sound.volume * 100f),
 			UserMgr.getInstance.byForbidInvite
 		});
 	}
@@ -161,7 +161,7 @@ public class SoundControl : MonoBehaviour
 		}
 		Singleton<ClientSocket>.instance.SendMessage(700, 27, new object[]
 		{
-			(byte)this.sound.volume,
+			(byte)Mathf.RoundToInt(this.sound.volume * 100f),
 			UserMgr.getInstance.byForbidInvite
 		});
 	}

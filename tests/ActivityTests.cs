@@ -442,7 +442,7 @@ public class ActivityTests
             Assert.True(panel.transform.Find("ButtonInviteOff").gameObject.activeSelf);
             byte volume = 9, forbid = 0; int res = 9;
             Reply(728).Clear().Pop(ref res).Pop(ref volume).Pop(ref forbid);
-            Assert.Equal(new[] { 0, 0, 1 }, new[] { res, volume, forbid });   // the volume byte is the 0-1 source volume cut
+            Assert.Equal(new[] { 0, 30, 1 }, new[] { res, volume, forbid });   // the volume byte is in hundredths
         }
     }
 
