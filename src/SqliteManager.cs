@@ -84,19 +84,19 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 	
 		string sqlQuery = string.Format("CREATE TABLE userInfo ( UserIndex INTEGER PRIMARY KEY NOT NULL , NickName TEXT NOT NULL ,Vip BLOB NOT NULL, VipNew BLOB NOT NULL)"
 		                                );
-		ExecuteQuery (sqlQuery);
+		ExecuteQuery (sqlQuery).Close();
 	}
 	//创建聊天表
 	protected void CreateChatTable(){
 		string sqlQuery = string.Format("CREATE TABLE chatInfo (ChatType INTEGER NOT NULL,UserIndex INTEGER NOT NULL,SayText TEXT NOT NULL,SayTime TEXT NOT NULL,IsRead INTEGER NOT NULL)" 
 		                                );
-		ExecuteQuery (sqlQuery);
+		ExecuteQuery (sqlQuery).Close();
 	}       
 	//创建送花表
 	protected void CreateFloweTable(){
 		string sqlQuery = string.Format("CREATE TABLE flowerInfo (UserIndex INTEGER NOT NULL, ItemCode INTEGER NOT NULL, SendNumber INTEGER NOT NULL,SendTime TEXT NOT NULL, IsRead INTEGER NOT NULL)"
 		                                );
-		ExecuteQuery (sqlQuery);
+		ExecuteQuery (sqlQuery).Close();
 	}
 	//插入用户表数据
 	protected  void InsertUserInfo(int userIndex,string nickName,byte vip,byte vipNew){
@@ -114,7 +114,7 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 	}
 	//删除聊天内容中最早的一条信息
 	protected void DeleteChatInfo(int index,int userIndex){
-		string sqlQuery = string.Format("Delete  FROM chatInfo where ChatType = {0} AND UserIndex = {1} and SayTime  in (select SayTime From chatInfo WHERE ChatType = {0} AND UserIndex = {1} " +
+		string sqlQuery = string.Format("Delete  FROM chatInfo where ChatType = {0} AND UserIndex = {1} and rowid  in (select rowid From chatInfo WHERE ChatType = {0} AND UserIndex = {1} " +
 				"ORDER BY SayTime ASC,SayTime limit 1)",index,userIndex);
 		SqliteDataReader reader = ExecuteQuery(sqlQuery);
 		reader.Close();
@@ -143,7 +143,7 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 	//删除送花最早的一条
 	protected void DeleteFlowerInfo(int userIndex){
 	
-			string sqlQuery = string.Format("DELETE FROM flowerInfo Where UserIndex = {0} AND SendTime in (SELECT SendTime FROM flowerInfo WHERE UserIndex = {0} ORDER BY SendTime ASC, SendTime limit 1)",userIndex);
+			string sqlQuery = string.Format("DELETE FROM flowerInfo Where UserIndex = {0} AND rowid in (SELECT rowid FROM flowerInfo WHERE UserIndex = {0} ORDER BY SendTime ASC, SendTime limit 1)",userIndex);
 			SqliteDataReader reader = ExecuteQuery(sqlQuery);
 			reader.Close();
 	}
@@ -258,7 +258,7 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 		string sqlQuery = string.Format("SELECT UserIndex FROM flowerInfo ORDER BY SendTime DESC");
 		SqliteDataReader reader = ExecuteQuery(sqlQuery);
 		while(reader.Read()){
-			int UserIndexTemp = reader.GetInt16(reader.GetOrdinal("UserIndex"));
+			int UserIndexTemp = reader.GetInt32(reader.GetOrdinal("UserIndex"));
 			if(tempUserIndex.Contains(UserIndexTemp)==false){
 				tempUserIndex.Add(UserIndexTemp);
 			}
@@ -278,7 +278,7 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 			
 			SendFlowerManager.SendFlower sendFTmp = new SendFlowerManager.SendFlower();
 			
-			sendFTmp.userIndex = reader.GetInt16(reader.GetOrdinal("UserIndex"));
+			sendFTmp.userIndex = reader.GetInt32(reader.GetOrdinal("UserIndex"));
 			sendFTmp.itemCode = reader.GetInt32(reader.GetOrdinal("ItemCode"));
 			sendFTmp.sendNumber = reader.GetInt16(reader.GetOrdinal("SendNumber"));
 			sendFTmp.sendTime= DateTime.Parse(reader.GetString(reader.GetOrdinal("SendTime")));
@@ -371,7 +371,7 @@ public class SqliteManager : Singleton<SqliteManager> ,ICollectionSingleton {
 			userInfo.nickName = reader.GetString(reader.GetOrdinal("NickName"));
 			userInfo.vip = reader.GetByte(reader.GetOrdinal("Vip"));
 			userInfo.vipNew = reader.GetByte(reader.GetOrdinal("VipNew"));
-			int userIndex = reader.GetInt16(reader.GetOrdinal("UserIndex"));
+			int userIndex = reader.GetInt32(reader.GetOrdinal("UserIndex"));
 			if(tmp.ContainsKey(userIndex)==false){
 				tmp.Add(userIndex,userInfo);
 			}
