@@ -479,7 +479,12 @@ public class StateGame : EventBehaviour
 
             if (j > 2)
             {
-                break;
+                for(int cnt = 0; cnt < nDressCnt; ++cnt)
+                {
+                    msg.Pop(ref nItemCode);
+                }
+                msg.Pop(ref byShowTimeActNum);
+                continue;
             }
 
             user.strNick = strNick;
@@ -849,7 +854,7 @@ public class StateGame : EventBehaviour
             yield return new WaitForSeconds(1f);
             ParaseEndUI();
 		}
-        else if(Time.time - m_fOriginTime >= Singleton<MusicInfoManager>.instance.GetSongEndTimeByIndex(ModelLocator.getInstance.SongIndex))
+        else
         {
             ParaseEndUI();
         }
@@ -1102,6 +1107,13 @@ public class StateGame : EventBehaviour
                         return;
                     }
 
+					if(curEftNum < eftNote.Length && curLightNote == eftNote[curEftNum])
+					{
+						PlayNoteEft(m_uBall1[m_nCurBall].spriteName,m_uBall1[m_nCurBall].transform);
+						curEftNum++;
+                        byBeatPCash++;
+					}
+
                     m_uBall1[m_nCurBall].spriteName = "DarkBall";
                     m_uBall2[m_nCurBall].spriteName = "DarkBall";
                     m_nCurBall++;
@@ -1109,7 +1121,7 @@ public class StateGame : EventBehaviour
 
                     BallBtnName1 = string.Empty;
                     BallBtnName2 = string.Empty;
-
+					curLightNote++;
                }
             }
         }
