@@ -34,6 +34,7 @@ public class StateGarden : EventBehaviour
 	private float UpdateTime2;
 	private bool SendUpdateGarden;
 	private byte byHasMore;
+	private bool isFirstFlowerPage;
 	private bool GetFlowerTime;
 	private bool ShowGuideGet;
 	public GridIntContents backpackContentsStudy;
@@ -241,6 +242,7 @@ public class StateGarden : EventBehaviour
 		this.SendUpdateGarden = true;
 		this.m_sMyName = UserMgr.getInstance.UserName;
 		this.byHasMore = 1;
+		this.isFirstFlowerPage = true;
 		Singleton<ClientSocket>.instance.SendMessage(700, 43, new object[0]);
 		Singleton<ClientSocket>.instance.SendMessage(4400, 0, new object[0]);
 		this.PanelWaiting.SetActive(true);
@@ -271,7 +273,7 @@ public class StateGarden : EventBehaviour
 		{
 			this.UpdateTime1 = Time.time;
 		}
-		if (this.realTimeLate + 1f <= this.realTime)
+		if ((this.realTime - this.realTimeLate + 100000f) % 100000f >= 1f)
 		{
 			if (this.timeFlower.Count - 1 != this.m_wNowSlotNum)
 			{
@@ -552,6 +554,10 @@ public class StateGarden : EventBehaviour
 				}
 				list7.Add(text);
 			}
+			else
+			{
+				list7.Add(string.Empty);
+			}
 			text = string.Empty;
 			if (Singleton<BackpackManager>.instance[Singleton<FlowerInfo>.instance[i].nMaterialIDA] == null || Singleton<BackpackManager>.instance[Singleton<FlowerInfo>.instance[i].nMaterialIDB] == null || Singleton<BackpackManager>.instance[Singleton<FlowerInfo>.instance[i].nMaterialIDA].times < Singleton<FlowerInfo>.instance[i].byMaterialNumA || Singleton<BackpackManager>.instance[Singleton<FlowerInfo>.instance[i].nMaterialIDB].times < Singleton<FlowerInfo>.instance[i].byMaterialNumB)
 			{
@@ -603,6 +609,7 @@ public class StateGarden : EventBehaviour
 	private void FlowerInfoReq()
 	{
 		this.byHasMore = 1;
+		this.isFirstFlowerPage = true;
 		Singleton<ClientSocket>.instance.SendMessage(700, 47, new object[0]);
 	}
 	private void MSG_XG_GARDEN_FLOWER_INFO_ACK(Message msg)
@@ -616,8 +623,9 @@ public class StateGarden : EventBehaviour
 		msg.Pop<int>(ref num);
 		this.m_nFlowerNum = num;
 		this.m_nEmptyNum = this.m_wNowSlotNum - this.m_nFlowerNum;
-		if (this.byHasMore == 1)
+		if (this.isFirstFlowerPage)
 		{
+			this.isFirstFlowerPage = false;
 			this.flowerinfos.Clear();
 			this.itemCodesFlower = new List<int>();
 			this.timeFlower = new List<int>();
@@ -655,7 +663,7 @@ public class StateGarden : EventBehaviour
 			{
 				this.flowerinfos.Add((int)this.m_wNowSlotNum, new StateGarden.FlowerInfomation());
 			}
-			this.flowerinfos[(int)this.m_wNowSlotNum].wSlot = key;
+			this.flowerinfos[(int)this.m_wNowSlotNum].wSlot = this.m_wNowSlotNum;
 			this.flowerinfos[(int)this.m_wNowSlotNum].nItemCode = 800000;
 			this.flowerinfos[(int)this.m_wNowSlotNum].nHarvestTime = 0;
 			this.backpackContents.intContents = this.itemCodesFlower;
@@ -969,6 +977,7 @@ public class StateGarden : EventBehaviour
 		BackpackManager.PartType tag = new BackpackManager.PartType();
 		tag.bigType = 1;
 		tag.smallType = 4;
+		this.m_nSeedNum = 0;
 		if (Singleton<BackpackManager>.instance.GetParts(tag) != null)
 		{
 			for (int i = 0; i < Singleton<BackpackManager>.instance.GetParts(tag).Count; i++)
@@ -1138,7 +1147,7 @@ public class StateGarden : EventBehaviour
 		}
 		else if (num == 1)
 		{
-			PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_90], new Vector3(0f, 93f, -250f), this.PanelNotice.transform.parent.gameObject, 0, 0, null);
+			PromptDlg.getInstance.init(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_93], new Vector3(0f, 90f, -250f), this.PanelNotice.transform.parent.gameObject, 0, 0, null);
 		}
 		else if (num == 2)
 		{
@@ -1228,22 +1237,26 @@ public class StateGarden : EventBehaviour
 	private void AddFlowerOnPress()
 	{
 		this.isOnPressAddFlower = true;
-		base.StartCoroutine(this.CallBackOnPressAddFlower());
+		base.StopCoroutine("CallBackOnPressAddFlower");
+		base.StartCoroutine("CallBackOnPressAddFlower");
 	}
 	private void PlusFlowerOnPress()
 	{
 		this.isOnPressPlusFlower = true;
-		base.StartCoroutine(this.CallBackOnPressPlusFlower());
+		base.StopCoroutine("CallBackOnPressPlusFlower");
+		base.StartCoroutine("CallBackOnPressPlusFlower");
 	}
 	private void AddFlowerMOnPress()
 	{
 		this.isOnPressAddFlowerM = true;
-		base.StartCoroutine(this.CallBackOnPressAddFlowerM());
+		base.StopCoroutine("CallBackOnPressAddFlowerM");
+		base.StartCoroutine("CallBackOnPressAddFlowerM");
 	}
 	private void PlusFlowerMOnPress()
 	{
 		this.isOnPressPlusFlowerM = true;
-		base.StartCoroutine(this.CallBackOnPressPlusFlowerM());
+		base.StopCoroutine("CallBackOnPressPlusFlowerM");
+		base.StartCoroutine("CallBackOnPressPlusFlowerM");
 	}
 	private void PlusFlower()
 	{
