@@ -82,7 +82,7 @@ public class StateLobbySel : EventBehaviour
     private void SelectPlant(GameObject go)
     {
         string name = go.transform.parent.name;
-        string id = name.Substring(name.Length - 1);
+        string id = name.Substring(name.LastIndexOf('_') + 1);
         wCurPlant = System.UInt16.Parse(id);
         
         Grid.SendMessage("DestroyChildren");
