@@ -957,7 +957,7 @@ public class StateLogin : EventBehaviour
             UserMgr.getInstance.Main();
             UserMgr.getInstance.MsgCount = 0;
             Singleton<ClientSocket>.instance.SendMessage((MSGCS2G)MSGCS2G.Login, 2, UserMgr.getInstance.UserID, UserMgr.getInstance.Password,
-                UserMgr.getInstance.MVersion, UserMgr.getInstance.SVersion, SystemInfo.deviceUniqueIdentifier);
+                UserMgr.getInstance.MVersion, UserMgr.getInstance.SVersion, Singleton<Platform>.instance.platform.appId, UserMgr.getInstance.UserID, SystemInfo.deviceUniqueIdentifier);
         }
         else
         {
