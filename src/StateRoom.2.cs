@@ -68,12 +68,12 @@ public partial class StateRoom : EventBehaviour {
 				playerControl[i].SendMessage("IsPlayingAnim");
 			}
 
-			if(_DiUser.ContainsKey(i) && _DiUser[i].bySex == 0 && (_DiUser[i].strNick != string.Empty))
+			if(playerControl[i] != null && _DiUser.ContainsKey(i) && _DiUser[i].bySex == 0 && (_DiUser[i].strNick != string.Empty))
 			{
 				string m = ModelLocator.getInstance.GetFemaleMotion(aniNum);
 				playerControl[i].SendMessage("AnimationCrossFade", aniNum);
 			}
-			else if(_DiUser.ContainsKey(i) && _DiUser[i].bySex == 1 && _DiUser[i].strNick != string.Empty)
+			else if(playerControl[i] != null && _DiUser.ContainsKey(i) && _DiUser[i].bySex == 1 && _DiUser[i].strNick != string.Empty)
 			{
 				string m = ModelLocator.getInstance.GetMaleMotion(aniNum);
 				playerControl[i].SendMessage("AnimationCrossFade", aniNum);
@@ -102,13 +102,13 @@ public partial class StateRoom : EventBehaviour {
 		{
 			GameObject obj = GameObject.FindGameObjectWithTag("BGMusic");
 
-			if(Mathf.Approximately(_volume,0f) && audioSource.isPlaying)
+			if(obj != null && Mathf.Approximately(_volume,0f) && audioSource.isPlaying)
 			{
 				_volume = obj.GetComponent<AudioSource>().volume;
 				obj.GetComponent<AudioSource>().volume = 0f;
             }
 
-			else if(!Mathf.Approximately(_volume,0f) && !audioSource.isPlaying)
+			else if(obj != null && !Mathf.Approximately(_volume,0f) && !audioSource.isPlaying)
 			{
 				obj.GetComponent<AudioSource>().volume = _volume;
 				_volume = 0f;
