@@ -662,12 +662,14 @@ public partial class StateRoom : EventBehaviour
                 if (Singleton<VIPManager>.instance.isWaitMotion[UserMgr.getInstance.byVIP] == true)
                 {
                     if (playerControl[byMySlot] != null)
+                    {
                         playerControl[byMySlot].SendMessage("IsPlayingAnim");
 
-                    if (bySex == (byte)ITEM.SEXTYPE.FEMALE)
-                        playerControl[byMySlot].SendMessage("AnimationCrossFade", "VIP_woman");
-                    else
-                        playerControl[byMySlot].SendMessage("AnimationCrossFade", "VIP_man");
+                        if (_lookPlayer[byMySlot].bySex == (byte)ITEM.SEXTYPE.FEMALE)
+                            playerControl[byMySlot].SendMessage("AnimationCrossFade", "VIP_woman");
+                        else
+                            playerControl[byMySlot].SendMessage("AnimationCrossFade", "VIP_man");
+                    }
                 }
 
                 if (Singleton<VIPManager>.instance.isWaitMotion[UserMgr.getInstance.byVIP] == true)
