@@ -77,7 +77,7 @@ public partial class StateRoom : EventBehaviour
         if (byRoomType == 0 || byRoomType == 2)
         {
             nPlayerCount = 9;
-            if (bySlotIndex < 3)
+            if (bySlotIndex < 4)
             {
                 ButtonEnter.SetActive(false);
                 ButtonLookOn.SetActive(true);
