@@ -486,11 +486,11 @@ public partial class StateRoom : EventBehaviour
 
             if (tempList.Count == 0 || UserMgr.getInstance.Level > Singleton<GlobalManager>.instance.musicRandomLimit)
             {
-                songId = Singleton<MusicInfoManager>.instance.GetSongNameByIndex(UnityEngine.Random.Range(0, Singleton<MusicInfoManager>.instance.count - 1));
+                songId = Singleton<MusicInfoManager>.instance.GetSongNameByIndex(UnityEngine.Random.Range(0, Singleton<MusicInfoManager>.instance.count));
             }
             else
             {
-                songId = tempList[UnityEngine.Random.Range(0, tempList.Count - 1)];
+                songId = tempList[UnityEngine.Random.Range(0, tempList.Count)];
             }
         }
         else
@@ -515,11 +515,11 @@ public partial class StateRoom : EventBehaviour
 
                     if (songIdList.Count == 0)
                     {
-                        songId = Singleton<MusicInfoManager>.instance.GetSongNameByIndex(UnityEngine.Random.Range(0, Singleton<MusicInfoManager>.instance.count - 1));
+                        songId = Singleton<MusicInfoManager>.instance.GetSongNameByIndex(UnityEngine.Random.Range(0, Singleton<MusicInfoManager>.instance.count));
                     }
                     else
                     {
-                        songId = songIdList[UnityEngine.Random.Range(0, songIdList.Count - 1)];
+                        songId = songIdList[UnityEngine.Random.Range(0, songIdList.Count)];
                     }
                 }
                 else
@@ -545,7 +545,7 @@ public partial class StateRoom : EventBehaviour
                     songId = GetSongID(ModelLocator.getInstance.SongName);
                 }
                 else
-                    songId = Singleton<MusicInfoManager>.instance.GetSongIdByName(tempList[UnityEngine.Random.Range(1, tempList.Count - 1)]);
+                    songId = Singleton<MusicInfoManager>.instance.GetSongIdByName(tempList[UnityEngine.Random.Range(Singleton<MusicInfoManager>.instance.GetSongIdByName(tempList[0]) == -1 ? 1 : 0, tempList.Count)]);
             }
         }
         data.selectMusicFlag = selectMusicFlag;
