@@ -256,7 +256,7 @@ public partial class StateRoom : EventBehaviour
             DragSceneSelect.transform.localPosition = new Vector3(-250 - 256 * ModelLocator.getInstance.SceneIndex, DragSceneSelect.transform.localPosition.y, DragSceneSelect.transform.localPosition.z);
             DragSceneSelect.GetComponent<UIPanel>().clipRange = new Vector4(0 + 256 * ModelLocator.getInstance.SceneIndex, DragSceneSelect.GetComponent<UIPanel>().clipRange.y, DragSceneSelect.GetComponent<UIPanel>().clipRange.z, DragSceneSelect.GetComponent<UIPanel>().clipRange.w);
             DragModelSelect.transform.localPosition = new Vector3(-250 - 256 * ModelLocator.getInstance.by_SongDifficulty, DragModelSelect.transform.localPosition.y, DragModelSelect.transform.localPosition.z);
-            DragModelSelect.GetComponent<UIPanel>().clipRange = new Vector4(0 + 256 * ModelLocator.getInstance.by_SongDifficulty, DragModelSelect.GetComponent<UIPanel>().clipRange.y, DragModelSelect.GetComponent<UIPanel>().clipRange.z, DragSceneSelect.GetComponent<UIPanel>().clipRange.w);
+            DragModelSelect.GetComponent<UIPanel>().clipRange = new Vector4(0 + 256 * ModelLocator.getInstance.by_SongDifficulty, DragModelSelect.GetComponent<UIPanel>().clipRange.y, DragModelSelect.GetComponent<UIPanel>().clipRange.z, DragModelSelect.GetComponent<UIPanel>().clipRange.w);
             MSG_GX_SONG_STAR_INFO_REQ();
             Singleton<NormalStateManager>.instance.state = this.gameObject;
             PopupMask.popupCount++;
