@@ -88,14 +88,14 @@ public partial class StateRoom : EventBehaviour
             }
             try
             {
+                byte tempStarNum = (byte)m_dictMusicStar[Singleton<MusicInfoManager>.instance.GetSongNameByIndex(index)];
+                int tempStarCount = m_dictMusicNum[Singleton<MusicInfoManager>.instance.GetSongNameByIndex(index)];
                 sSongName.Add(Singleton<MusicInfoManager>.instance.GetSongTitleByIndex(index));
                 sSongBPM.Add(((int)Singleton<MusicInfoManager>.instance.GetSongBPMByIndex(index)).ToString());
                 sSongTime.Add(((int)Singleton<MusicInfoManager>.instance.GetSongEndTimeByIndex(index)).ToString() + UserMgr.getInstance.languageReader[LanguageKey.STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP1]);
                 sCDPicRand.Add("Empty");
                 sCDPic.Add(Singleton<MusicInfoManager>.instance.GetSongCDByIndex(index));
-                byte tempStarNum = (byte)m_dictMusicStar[Singleton<MusicInfoManager>.instance.GetSongNameByIndex(index)];
                 byStar.Add(tempStarNum);
-                int tempStarCount = m_dictMusicNum[Singleton<MusicInfoManager>.instance.GetSongNameByIndex(index)];
 
                 if (tempStarCount > 24)
                 {
@@ -234,6 +234,7 @@ public partial class StateRoom : EventBehaviour
             catch (Exception e)
             {
                 Singleton<LogManager>.instance.DebugLogError(UserMgr.getInstance.languageReader[LanguageKey.STATE_ROOM_GX_SONG_STAR_INFO_ACK_TIP5] + e.Message);
+                index++;
             }
         }
         msg.Pop(out length);
@@ -334,7 +335,7 @@ public partial class StateRoom : EventBehaviour
             HaveGet[2].transform.GetComponentInChildren<UILabel>().text = UserMgr.getInstance.languageReader[LanguageKey.STATE_ROOM_PARSE_GET_BUTTON_TIP1];
             HaveGet[2].isEnabled = false;
         }
-        else if (num >= 60 && byHaveGet[2] == 1)
+        else if (num >= 60)
         {
             if (byHaveGet[0] == 1)
             {
@@ -394,7 +395,6 @@ public partial class StateRoom : EventBehaviour
         if (result == 0)
         {
             msg.Pop(out byGameMode);
-            byGameMode = 1;
         }
         else if (result == 1)
         {
