@@ -561,6 +561,7 @@ public partial class StateRoom : EventBehaviour
 		int nEntertainment = 0;
 
 		msg.Pop(ref dwResult);
+		isFriend = 0;
 		if(dwResult == 0)
 		{
 			byte byVIP = 0;
