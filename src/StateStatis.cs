@@ -247,7 +247,7 @@ public class StateStatis : EventBehaviour {
             msg.Pop(ref byGrade)
                 .Pop(ref m_nMaxCombo);
             foreach (GameObject playerObj in playerControl) {
-                if (playerObj.GetComponent<PlayerControl>().player != null && playerObj.GetComponent<PlayerControl>().player.name == nickName) {
+                if (playerObj != null && playerObj.GetComponent<PlayerControl>().player != null && playerObj.GetComponent<PlayerControl>().player.name == nickName) {
                     sex = playerObj.GetComponent<PlayerControl>().GetSex();
                     break;
                 }
@@ -295,16 +295,16 @@ public class StateStatis : EventBehaviour {
                                    UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_264]);
                     }
 
-                    if (nAddGCash > 0)
-                    {
-                        DCCoin.gain(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_265],
-                                    nAddGCash,
-                                    nAddExp);
-                    }
-
                     if (m_Rank > 0 && m_Rank < 4) {
                         itemlist[m_Rank - 1].transform.gameObject.SetActive(true);
                     }
+                }
+
+                if (nAddGCash > 0)
+                {
+                    DCCoin.gain(UserMgr.getInstance.languageReader[LanguageKey.LANGUUAGE_KEY_265],
+                                nAddGCash,
+                                nAddExp);
                 }
 
                 if (m_nGood > 0) {
@@ -505,6 +505,11 @@ public class StateStatis : EventBehaviour {
                     Grade[1].spriteName = GradeToString(_DiAchievement[0].byGrade);
                     Combo[1].text = _DiAchievement[0].m_nMaxCombo.ToString();
                     iconSpriteInit.checkAndDownImage(_DiAchievement[0].strHeadTime, _DiAchievement[0].userIndex, head[1]);
+                    if (_DiAchievement[1].strNick == UserMgr.getInstance.UserName) {
+                        LoadSoundEffect("you win ");
+                    } else {
+                        LoadSoundEffect("you lose");
+                    }
                 }
             }
         } else if (num == 3) {
