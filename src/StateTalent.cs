@@ -161,7 +161,7 @@ public class StateTalent : EventBehaviour
 
 	IEnumerator sendTalentName()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < 6; i++)
 		{
 			Singleton<ClientSocket>.instance.SendMessage((ushort)Protocol.Event,(ushort)Event.GET_TALENT_REQ ,Singleton<TalentManager>.instance.strTalentName[i]);
 			yield return 3;
