@@ -41,6 +41,7 @@ public class StateTask : EventBehaviour
 	List<byte> _taskLast = new List<byte>();
 	public SortedDictionary<int,byte> _discreteTask = new SortedDictionary<int, byte>();
 	public SortedDictionary<int,Reward> _discreteReward = new SortedDictionary<int, Reward>();
+	private Dictionary<int, SortedDictionary<int,Reward>> _taskRewards = new Dictionary<int, SortedDictionary<int, Reward>>();
 	
 	UIResourceGrid backpackGridTask{
 		get {
@@ -86,8 +87,10 @@ public class StateTask : EventBehaviour
 		backpackGridReward.refreshCount = 0;
 		LabelReward.text = "";
 		_taskID.Clear();
+		_taskLast.Clear();
 		_discreteTask.Clear();
 		_discreteReward.Clear();
+		_taskRewards.Clear();
 		List<string> _taskLevel = new List<string>();
 		List<string> _taskName = new List<string>();
 		List<string> _taskState = new List<string>();
@@ -107,6 +110,7 @@ public class StateTask : EventBehaviour
 			msg.Pop(ref IsFirst);		//活动0 / 主线1
 
 			msg.Pop(ref nSize);			//结构大小
+			SortedDictionary<int,Reward> taskReward = new SortedDictionary<int, Reward>();
 			for(int j=0; j < nSize; j++)
 			{
 				
@@ -121,23 +125,25 @@ public class StateTask : EventBehaviour
 				reward.nItemcode = nItemCode;
 				reward.nTimes = nTimes;
 				reward.nDays = nDays;
-				if(_discreteReward.ContainsKey(j))
+				if(taskReward.ContainsKey(j))
 				{
-					_discreteReward[j] = reward;
+					taskReward[j] = reward;
 				}
 				else
 				{
-					_discreteReward.Add(j,reward);
+					taskReward.Add(j,reward);
 				}
 			}
+			_taskRewards[taskID] = taskReward;
 
-			_taskID.Add(taskID);
 			if(!_discreteTask.ContainsKey(taskID))
 			{
 				_discreteTask.Add(taskID,IsFirst);
 			}
 			if(TaskMgr.getInstance._discreteInfo.ContainsKey(taskID))
 			{
+				_taskID.Add(taskID);
+				_taskLast.Add(nState);
 				_taskLevel.Add("Lv."+TaskMgr.getInstance._discreteInfo[taskID][4]);	
 				_taskName.Add(TaskMgr.getInstance._discreteInfo[taskID][2]);
 				if(nState == 0)
@@ -165,6 +171,10 @@ public class StateTask : EventBehaviour
 					BtnGet.SetActive(false);
 					BtnGetReward.SetActive(false);
 				}
+				else
+				{
+					_taskState.Add("");
+				}
 				
 			}
 			
@@ -174,13 +184,15 @@ public class StateTask : EventBehaviour
 		taskName.stringContents = _taskName;
 		taskState.stringContents = _taskState;
 		
-		backpackGridTask.refreshCount = taskCount;
-		if(taskCount == 0)
+		backpackGridTask.refreshCount = _taskID.Count;
+		if(_taskID.Count == 0)
 		{
 			return ;
 		}
 		Singleton<NormalStateManager>.instance.state = this.gameObject;
 		taskIndex = "0";
+		_discreteReward = _taskRewards[_taskID[0]];
+		SetTaskButtons(_taskLast[0]);
 		LabelContent.text = TaskMgr.getInstance._discreteInfo[_taskID[0]][27];
 		
 
@@ -385,6 +397,9 @@ public class StateTask : EventBehaviour
 		string[] temp = go.transform.parent.name.Split(':');
 		taskIndex = temp[1];
 		string taskNameTemp = (string)taskName[backpackGridTask.IndexOf(go.transform)];
+		_discreteReward = _taskRewards[_taskID[int.Parse(taskIndex)]];
+		backpackGridReward.refreshCount = 0;
+		SetTaskButtons(_taskLast[int.Parse(taskIndex)]);
 
 
 		LabelContent.text = TaskMgr.getInstance._discreteInfo[_taskID[int.Parse(taskIndex)]][26];
@@ -441,6 +456,11 @@ public class StateTask : EventBehaviour
 			backpackGridReward.refreshCount = _discreteReward.Count;
 		}
 
+	}
+	private void SetTaskButtons(byte state)
+	{
+		BtnGet.SetActive(state == 0);
+		BtnGetReward.SetActive(state == 2);
 	}
 	void OpenLevelupEffect()
 	{
