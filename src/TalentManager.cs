@@ -178,9 +178,9 @@ public class TalentManager : Singleton<TalentManager>, ICollectionSingleton
             {
                 // The name is the medal byte padded to two digits, followed by the last digit of
                 // the family level minus one. For example, medal 3 at level 12 gives "03" + 1 =
-                // "031", and a level ending in 0 gives "03-1". The level comes from
+                // "031", and a level ending in 0 gives "039". The level comes from
                 // FamilyManager.GetLevel applied to nFamilyExp.
-                string strMedalICON = bFamilyMedal.ToString().PadLeft(2, '0') + (Singleton<FamilyManager>.instance.GetLevel(nFamilyExp) % 10-1);
+                string strMedalICON = bFamilyMedal.ToString().PadLeft(2, '0') + ((Singleton<FamilyManager>.instance.GetLevel(nFamilyExp) - 1) % 10);
                 return strMedalICON;
             }
         }
