@@ -40,7 +40,7 @@ public class TaskText : MonoBehaviour
 				if (i > 0)
 				{
 					string[] array2 = array[i].Split(',');
-					int index = int.Parse(array[i].Split(',')[0]);
+					int index = (array2[0].IndexOf("//") < 0) ? int.Parse(array2[0]) : 0;
 					readLine(array2, index);
 				}
 			}
