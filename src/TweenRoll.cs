@@ -134,6 +134,7 @@ public class TweenRoll : UITweener
 		set
 		{
 			this.mDelimterDigit = ((value >= 0) ? value : 0);
+			this.mDigitToSprite = 0f;
 		}
 	}
 
