@@ -162,6 +162,7 @@ public class TweenRollPerfectSP : UITweener
         set
         {
             mDelimterDigit = value < 0 ? 0 : value;
+            mDigitToSprite = 0;
         }
     }
 
@@ -249,6 +250,7 @@ public class TweenRollPerfectSP : UITweener
                     {
                         AddSprite(delimterName);
                     }
+                    mSprites[spriteIndex - 1].spriteName = delimterName;
                     mSprites[spriteIndex - 1].gameObject.SetActive(true);
                 }
 
@@ -298,6 +300,11 @@ public class TweenRollPerfectSP : UITweener
         {
             mSprites[displayIndex].spriteName = aweard_sprite[grade];
             mSprites[displayIndex].gameObject.SetActive(true);
+        }
+
+        for (int i = displayIndex + 1; i < mSprites.Count; ++i)
+        {
+            mSprites[i].gameObject.SetActive(false);
         }
 
         if (pivot != Pivot.Right)
@@ -438,7 +445,7 @@ public class TweenRollPerfectSP : UITweener
     {
         get
         {
-            // Computed on first read and then kept. A delimterDigit of 3 gives 4/3, so every third
+            // Computed on first read and kept until delimterDigit is set. A delimterDigit of 3 gives 4/3, so every third
             // digit skips one slot; a delimterDigit of 0 gives 1, with no gaps.
             if (Mathf.Approximately(mDigitToSprite, 0))
             {
