@@ -185,7 +185,7 @@ public class UIAvatarShow : MonoBehaviour {
         if (ModelLocator.getInstance.CurState != State.StateGame)
         {
             int intervalTime = Random.Range(3, 8);
-            if ((int)(Time.time - Duration) == intervalTime)
+            if ((int)(Time.time - Duration) >= intervalTime)
             {
                 ShowHappyFace();
 
@@ -268,6 +268,7 @@ public class UIAvatarShow : MonoBehaviour {
 		float zMin = 0;
 		bool  bFirst = true;
 		Transform parent = avatar.transform.parent;
+		Quaternion currentRotation = avatar.transform.localRotation;
 		
 		foreach (SkinnedMeshRenderer m in avatar.GetComponentsInChildren<SkinnedMeshRenderer>()) {
 			if (m.transform.parent != null && m.transform.parent != avatar.transform)
@@ -291,7 +292,10 @@ public class UIAvatarShow : MonoBehaviour {
 		
 		avatar.transform.parent = parent ;
 		avatar.transform.localPosition = new Vector3(0, -zMin, 0);
-		avatar.transform.localEulerAngles = rotationEulerAngles;
+		if (mAutorotation)
+			avatar.transform.localRotation = currentRotation;
+		else
+			avatar.transform.localEulerAngles = rotationEulerAngles;
 		avatar.transform.localScale = scale;
 	}
 
