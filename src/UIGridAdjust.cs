@@ -42,6 +42,8 @@ public class UIGridAdjust : MonoBehaviour
 		SpringPosition spr = GetComponent<SpringPosition>();
 		if (spr != null && spr.enabled)
 			return;
+		if (children.Count == 0)
+			return;
 		
 		children.Sort((Transform x, Transform y)=>System.Math.Sign(CalculateConstrainOffset(x).magnitude-CalculateConstrainOffset(y).magnitude));
 
