@@ -191,11 +191,12 @@ public class UIResourceGrid : ResourceHandler
 	private int _touchIndex = -1;
 	public int touchIndex
 	{
-		get { return _touchIndex = Mathf.Max(_touchIndex, 0); }
+		get { return Mathf.Max(_touchIndex, 0); }
 		set
 		{
 			if (_touchIndex == value || _cells.Count == 0)	return;
-			value = Mathf.Clamp(value, 0, _cells.Count - 1);
+			value = Mathf.Clamp(value, 0, Mathf.Max(_resourceCount, _cells.Count) - 1);
+			if (!_cells.ContainsKey(value))	return;
 			_currentTouch = _cells[value].GetComponentInChildren<ResourceGridTouch>();
 			_selectionIndex = value;
 			_touchIndex = value;
