@@ -59,6 +59,7 @@ public class UpdateTxt  {
             return null;
         }
         string readstr;
+        arrlist = new ArrayList();
 
         while ((readstr = sr.ReadLine()) != null)
         {
