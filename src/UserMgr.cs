@@ -321,6 +321,8 @@ public class UserMgr
         filename = UnityEngine.Application.persistentDataPath + "/patchlist";
 
         StreamReader sr = new StreamReader(filename);
+        try
+        {
         int nLine = Int32.Parse(sr.ReadLine());
         _patchLine = nLine;
         ModelLocator.getInstance.DebugString = _patchLine.ToString();
@@ -351,9 +353,12 @@ public class UserMgr
         }
 
         testAddress = sr.ReadLine();
-
+        }
+        finally
+        {
 		sr.Close();
         ((System.IO.TextReader)sr).Dispose();
+        }
 	}
 
     public _patchInfo ReadPatchInfo(Int32 x)
@@ -676,6 +681,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
 
@@ -690,6 +696,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = UnityEngine.Application.persistentDataPath;
@@ -702,6 +709,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = Application.persistentDataPath;
@@ -714,6 +722,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = Application.persistentDataPath;
@@ -726,6 +735,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = Application.persistentDataPath;
@@ -738,6 +748,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = Application.persistentDataPath;
@@ -750,6 +761,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
 
         path = Application.persistentDataPath;
@@ -762,6 +774,7 @@ public class UserMgr
         if (!t.Exists)
         {
             sw = t.CreateText();
+            sw.Close();
         }
     }
 
@@ -967,9 +980,10 @@ public class UserMgr
         int i = 0;
         do
         {
-        } while (_Selled[i++] != 0);   // 寻找空的数组索引
+        } while (i < _Selled.Length && _Selled[i++] != 0);   // 寻找空的数组索引
 
-        _Selled[i - 1] = index;
+        if (_Selled[i - 1] == 0)
+            _Selled[i - 1] = index;
     }
 
     public bool HaveSelled(int itemcode) // 是否已经拥有
