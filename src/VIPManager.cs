@@ -237,6 +237,24 @@ public class VIPManager : StateManager<VIPManager>, ICollectionSingleton
 			byte[] buffer = value;
 			int pos = 0;
 			int num = BytesReader.ReadInt32(buffer, ref pos);
+			if (num > byPrice.Length)
+			{
+				System.Array.Resize(ref byPrice, num);
+				System.Array.Resize(ref nGifts, num);
+				System.Array.Resize(ref isChat, num);
+				System.Array.Resize(ref isExpression, num);
+				System.Array.Resize(ref strColor, num);
+				System.Array.Resize(ref isPaid, num);
+				System.Array.Resize(ref strFoothalo, num);
+				System.Array.Resize(ref isListBack, num);
+				System.Array.Resize(ref isRoomIntoMusic, num);
+				System.Array.Resize(ref strHandhalo, num);
+				System.Array.Resize(ref isWaitMotion, num);
+				System.Array.Resize(ref isRoomsListTop, num);
+				System.Array.Resize(ref isVIPRoom, num);
+				System.Array.Resize(ref strLabaBack, num);
+				System.Array.Resize(ref strDes, num);
+			}
 			int innerLength = BytesReader.ReadInt32(buffer, ref pos);
 			byte[] innerBuffer = new byte[innerLength];
 			for (int i = 0; i < innerLength; i++)
