@@ -198,7 +198,7 @@ public class VersionUpdate : MonoBehaviour
     {
         while (wwwVersionStreaming.isDone == false || wwwVersionLocal.isDone == false)
         {
-            if (realTime - _time > timeOutTime)	//타임아웃
+            if ((realTime - _time + 100000f) % 100000f > timeOutTime)	//타임아웃
             {
                 updateStep = -1;
                 Singleton<LogManager>.instance.DebugLogError("Streaming:" + wwwVersionStreaming.isDone);
@@ -319,7 +319,7 @@ public class VersionUpdate : MonoBehaviour
                         do
                         {
                             yield return 1;
-                        } while (downloadState == DownloadState.Request && realTime - time < downloadOutTime);
+                        } while (downloadState == DownloadState.Request && (realTime - time + 100000f) % 100000f < downloadOutTime);
                         while (downloadState == DownloadState.Reading)
                         {
                             yield return 1;
@@ -385,7 +385,7 @@ public class VersionUpdate : MonoBehaviour
             SingletonBehaviour<AssetUpdate>.instance.version = "x";
             Singleton<LogManager>.instance.DebugLogError("Streaming:" + wwwVersionStreaming.error);
             Singleton<LogManager>.instance.DebugLogError("Local:" + wwwVersionLocal.error);
-            Singleton<LogManager>.instance.DebugLogError("Remote:" + wwwVersionRemote.error);
+            Singleton<LogManager>.instance.DebugLogError("Remote:" + (wwwVersionRemote != null ? wwwVersionRemote.error : null));
         }
         else
         {
@@ -494,7 +494,10 @@ public class VersionUpdate : MonoBehaviour
                 var filePath = _unzipDir + "/" + filename;
                 var headRequest = (HttpWebRequest)WebRequest.Create(url);
                 headRequest.Method = "HEAD";
-                contentLengthTable[filename] = headRequest.GetResponse().ContentLength;//HEAD로 요청하기
+                using (var headResponse = headRequest.GetResponse())
+                {
+                    contentLengthTable[filename] = headResponse.ContentLength;//HEAD로 요청하기
+                }
 
                 if (File.Exists(filePath))
                 {
@@ -514,25 +517,27 @@ public class VersionUpdate : MonoBehaviour
                         {
                             var webRequest = (HttpWebRequest)WebRequest.Create(url);
                             webRequest.AddRange((int)fileStream.Length);
-                            var response = webRequest.GetResponse();
-                            var inputStream = response.GetResponseStream();
-                            downloadState = DownloadState.Reading;
-                            updateProgress = fileStream.Length * 1.0f / contentLengthTable[filename];
-                            while (true)
+                            using (var response = webRequest.GetResponse())
+                            using (var inputStream = response.GetResponseStream())
                             {
-                                byte[] array = new byte[1024];
-                                int size = inputStream.Read(array, 0, (int)array.Length);
-                                fileStream.Write(array, 0, size);
-                                updateProgress += size * 1.0f / contentLengthTable[filename];
-                                updateProgress = Mathf.Clamp(updateProgress, 0, 0.99f);
-                                _pieces += 1;
-
-                                if (size <= 0)
+                                downloadState = DownloadState.Reading;
+                                updateProgress = fileStream.Length * 1.0f / contentLengthTable[filename];
+                                while (true)
                                 {
-                                    break;
+                                    byte[] array = new byte[1024];
+                                    int size = inputStream.Read(array, 0, (int)array.Length);
+                                    fileStream.Write(array, 0, size);
+                                    updateProgress += size * 1.0f / contentLengthTable[filename];
+                                    updateProgress = Mathf.Clamp(updateProgress, 0, 0.99f);
+                                    _pieces += 1;
+
+                                    if (size <= 0)
+                                    {
+                                        break;
+                                    }
                                 }
+                                inputStream.Close();
                             }
-                            inputStream.Close();
                         }
                         if (fileStream.Length < contentLengthTable[filename])
                         {
