@@ -166,11 +166,13 @@ public class VoiceChatManager : Singleton<VoiceChatManager>, ICollectionSingleto
             webRequest.ContentType = "multipart/form-data; boundary=" + boundary;
             webRequest.ContentLength = data.Length + headerbytes.Length + beginBoundary.Length;
 
+            Stream stream = null;
+            System.Net.WebResponse webResponse = null;
             try
             {
                 int chunkLength = 512;
                 int offset = 0;
-                Stream stream = webRequest.GetRequestStream();
+                stream = webRequest.GetRequestStream();
                 stream.Write(headerbytes, 0, headerbytes.Length);
                 while (offset != data.Length)
                 {
@@ -180,7 +182,7 @@ public class VoiceChatManager : Singleton<VoiceChatManager>, ICollectionSingleto
                 }
                 stream.Write(beginBoundary, 0, beginBoundary.Length);
                 stream.Close();
-                System.Net.WebResponse webResponse = webRequest.GetResponse();
+                webResponse = webRequest.GetResponse();
                 Stream s = webResponse.GetResponseStream();
                 StreamReader streamReader = new StreamReader(s);
                 var response = streamReader.ReadLine();
@@ -198,15 +200,23 @@ public class VoiceChatManager : Singleton<VoiceChatManager>, ICollectionSingleto
                     }
                    DownloadFile(index, savaName);
                 }
-                else
+                else if (_records.ContainsKey(index))
                 {
                     _records[index].state = RecordState.Error;
                 }
             }
             catch (Exception e)
             {
-                _records[index].state = RecordState.Error;
+                if (_records.ContainsKey(index))
+                {
+                    _records[index].state = RecordState.Error;
+                }
                 Singleton<LogManager>.instance.DebugLogException(e);
+            }
+            finally
+            {
+                if (stream != null) stream.Close();
+                if (webResponse != null) webResponse.Close();
             }
         });
         thread.IsBackground = (true);
@@ -237,10 +247,13 @@ return index;
     {
         new Thread(() =>
         {
+            System.Net.WebResponse webResponse = null;
+            Stream stream = null;
             try
             {
                 System.Net.WebRequest webRequest = System.Net.WebRequest.Create(UserMgr.getInstance.ReadPatchInfo(PatchDlg.PatchIndex).charaddress + "/SaveDir/" + filename); 
-                Stream stream = webRequest.GetResponse().GetResponseStream();
+                webResponse = webRequest.GetResponse();
+                stream = webResponse.GetResponseStream();
                 List<byte> result = new List<byte>();
 
                 byte[] datas = new byte[512];
@@ -270,6 +283,11 @@ return index;
                     _records[index].state = RecordState.Error;
                 }
                 Singleton<LogManager>.instance.DebugLogException(e);
+            }
+            finally
+            {
+                if (stream != null) stream.Close();
+                if (webResponse != null) webResponse.Close();
             }
         }){IsBackground = true}.Start();
     }
