@@ -29,7 +29,7 @@ public class WaitingKit : MonoBehaviour
 			tran.gameObject.layer = LayerMask.NameToLayer ("Water");
 		}
 		
-		StartCoroutine (Show ());
+		StartCoroutine ("Show");
 	}
 		
 
