@@ -74,6 +74,8 @@ public class iconSpriteInit : MonoBehaviour
                 }
 
 
+                Singleton<PictureChatManager>.instance.DownloadFile(netfileName);
+
                 // Whatever ran above, the texture ends up named after the server's file: cached
                 // "7$a.png" and server "7$b.png" delete the old copy and set "7$b.png".
                 go.GetComponent<UIExTexture>().textureName = netfileName;
