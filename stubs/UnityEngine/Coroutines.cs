@@ -31,6 +31,7 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly string method;
+        internal readonly IEnumerator routine;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         object m_Wait;
         float m_ResumeAt;
@@ -41,6 +42,7 @@ namespace UnityEngine
         {
             this.owner = owner;
             this.method = method;
+            this.routine = routine;
             m_Stack.Push(routine);
         }
 

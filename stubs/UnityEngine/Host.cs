@@ -225,6 +225,12 @@ namespace UnityEngine
                 if (ReferenceEquals(co.owner, mb) && (method == null || co.method == method)) co.done = true;
         }
 
+        internal static void StopCoroutine(MonoBehaviour mb, IEnumerator routine)
+        {
+            foreach (Coroutine co in s_Coroutines)
+                if (ReferenceEquals(co.owner, mb) && ReferenceEquals(co.routine, routine)) co.done = true;
+        }
+
         static void RunCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())

@@ -28,6 +28,7 @@ namespace UnityEngine
 
         /// <summary>Stops this behaviour's coroutines made by the method of that name (started by name or as an IEnumerator).</summary>
         public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName); }
+        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutine(this, routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
