@@ -132,7 +132,7 @@ namespace GameServer
             int length = status == 416 ? 0 : Math.Max(0, to - from + 1);
             if (status == 206) head.Append("Content-Range: bytes ").Append(from).Append('-').Append(to).Append('/').Append(body.Length).Append("\r\n");
             head.Append("Content-Length: ").Append(length).Append("\r\n");
-            head.Append("Connection: close\r\n\r\n");
+            head.Append("Connection: close\r\nProxy-Connection: close\r\n\r\n");   // Mono reads the latter on a proxied request
             byte[] h = Encoding.ASCII.GetBytes(head.ToString());
             s.Write(h, 0, h.Length);
             if (req.Method != "HEAD" && length > 0) s.Write(body, from, length);
