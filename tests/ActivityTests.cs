@@ -712,6 +712,22 @@ public class ActivityTests
         Assert.Contains(lines, l => l.sayText == "line 21");
     }
 
+    // Job 30: at the limit of the open chat's list the oldest line goes; the newest is read back last.
+    [Fact]
+    public void OpenChatDropsTheOldestLineAtTheLimit()
+    {
+        ChatHallManager hall = Singleton<ChatHallManager>.instance;
+        int who = new System.Random().Next(20000, 30000);
+        DateTime t0 = DateTime.Now;
+        hall.AddPrivateInfo(who, "bob", 0, 0, "line 0", t0, true);
+        hall.GetChatInfo(who, null, 1);
+        for (int i = 1; i <= ChatHallManager.toplimit; i++)
+            hall.AddPrivateInfo(who, "bob", 0, 0, "line " + i, t0.AddSeconds(i), true);
+        List<ChatHallManager.ChatHallData> lines = hall.GetChatInfo(who, null, ChatHallManager.toplimit);
+        Assert.Equal("line " + ChatHallManager.toplimit, lines[lines.Count - 1].sayText);
+        Assert.Equal("line 2", lines[0].sayText);
+    }
+
     // Job 89: the room menu's counters from ML_MAILSTATE_ACK: 3 mails read "3" on a small ball, 12 open daily tasks
     // "12" on a wide one (scale 37), and the total ball "15".
     [Fact]
