@@ -135,6 +135,36 @@ public class StartTests
         finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
     }
 
+    // Job 1 on a flaky server: the config JSON and then the zip each fail once; the zip is asked again at its own
+    // address (its tries count from the JSON's success), not given up for the backup address (missing here).
+    [Fact]
+    public void ConfigZipIsRetriedAfterTheConfigJsonFailedOnce()
+    {
+        NewGameData();
+        TcpListener server = null;
+        int jsonFails = 1, zipFails = 1;
+        server = Serve(path =>
+        {
+            string cdn = "http://127.0.0.1:" + Port(server) + "/";
+            if (path == "/0/") return jsonFails-- > 0 ? null : Encoding.UTF8.GetBytes("{\"version\":\"1\\r\\n3\",\"serverStatus\":[{\"id\":1,\"per\":60,\"isNew\":1}],\"CDN\":\"x\",\"URL1_1\":\"" + cdn + "\",\"URL2_1\":\"" + cdn + "backup/\"}");
+            if (path == "/dir0/GameConfigZip3.zip") return zipFails-- > 0 ? null : Zip("Exp.bytes", "x");
+            if (path.EndsWith("ServerErorr.txt")) return Encoding.UTF8.GetBytes("en\r\na\r\nb\r\nc\r\n");
+            return null;
+        });
+        try
+        {
+            UserMgr.getInstance.HttpTxt = string.Empty;
+            UserMgr.getInstance.DownLoadConfig = false;
+            DownLoadHttp.onLanguageDownloadFinish = texts => { };
+            new GameObject("http").AddComponent<DownLoadHttp>();
+            RunUntil(() => UserMgr.getInstance.DownLoadConfig);
+
+            Assert.True(UserMgr.getInstance.DownLoadConfig);
+            Assert.True(File.Exists(Application.persistentDataPath + "/GameConfigZip3.zip"));
+        }
+        finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
+    }
+
     // Job 2: a newer asset version in the remote list is downloaded and unzipped (a zip entry leaving the folder is
     // skipped), the update reaches step 4 and AssetUpdate takes the new version.
     [Fact]
