@@ -723,7 +723,7 @@ public class SocialInfoManager : Singleton<SocialInfoManager>, ICollectionSingle
         webrequest.PreAuthenticate = true;
         webrequest.Method = "DELETE";
 
-        webrequest.GetResponse();
+        webrequest.GetResponse().Close();
 
     } 
     
