@@ -243,7 +243,7 @@ public class SocialTests : IDisposable
     // Job 57 from the start (issue 26): alice adds bob, who proposed, as a friend from his proposal mail in the room's
     // newer mailbox (723: KEY_286 bob KEY_287) and refuses him with its refuse button (3004, agree 0); bob, the
     // proposer, finds the refusal in his mail. Job 54: his flowers' mail, read there next, shows the attachment's count
-    // and name.
+    // and name, its own text and its flowers button.
     [Fact]
     public void ProposalIsRefusedAndTheProposerIsTold()
     {
@@ -262,6 +262,8 @@ public class SocialTests : IDisposable
         Assert.Contains("alice-Refused", Text(bob.WaitFor(1801)));
         Tap("PlayerList/PanelNewMail/MailTitle/ItemMail : 1/Button");
         Assert.True(TestRepo.Until(() => Find("PlayerList/PanelNewMail/LabelTimes").GetComponent<UILabel>().text + Find("PlayerList/PanelNewMail/LabelAvatarName").GetComponent<UILabel>().text == "X3Rose", 5));
+        Assert.Equal("bob sent you 3 flowers.", Find("PlayerList/PanelNewMail/Mode1/MailContext1").GetComponent<UILabel>().text);   // its own text and button
+        Assert.True(Find("PlayerList/PanelNewMail/ButtonFlower").activeSelf);
     }
 
     // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
