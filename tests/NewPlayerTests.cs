@@ -83,6 +83,8 @@ public class NewPlayerTests : IDisposable
         ToLoginScreen("--new-player-step 0");
         LogIn();
         Assert.True(Until(() => Application.loadedLevelName == "NewDancer" && GameObject.Find(Guide + "BtnDance") != null));
+        TestRepo.Until(() => false, 0.5);
+        Assert.NotNull(GameObject.Find("UI Root (2D)/Camera/Anchor/PanelGuide/Picture"));   // the arrival picture stays up
         Tap(Guide + "BtnDance");
         Assert.True(Logged("(alice) new-player step 1"));
         Assert.True(Until(() => GameObject.Find(Guide + "BtnHall") != null));

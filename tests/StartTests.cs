@@ -331,4 +331,25 @@ public class StartTests
         }
         finally { Application.quitRequested = false; }
     }
+
+    // Job 9: Cancel on the Back key's notice forgets its ExitGame; the next notice's OK does not quit.
+    [Fact]
+    public void CancelledExitDoesNotQuitOnTheNextNotice()
+    {
+        NewGameData();
+        if (Singleton<Platform>.instance.platform == null)
+            Singleton<Platform>.instance.platform = Singleton<AndroidPlatform>.instance;
+        GameObject panel = NoticePanel(null);
+        panel.GetComponent<NoticeDlg>().ShowNoticeDialog("Quit the game?");
+        panel.SendMessage("SetFunctionName", "ExitGame");
+        panel.SendMessage("Close");
+        panel.GetComponent<NoticeDlg>().ShowNoticeDialog("Done.", NoticeDlgState.STATE_OK_ONLY);
+        Application.quitRequested = false;
+        try
+        {
+            UICamera.Tap(panel.transform.Find("ButtonOK").gameObject);
+            Assert.False(Application.quitRequested);
+        }
+        finally { Application.quitRequested = false; }
+    }
 }
