@@ -749,6 +749,17 @@ public class SocialTests : IDisposable
         Assert.Equal(0, hall.GetChatSimpleList().Single(c => c.chatData.userIndex == who).count);
     }
 
+    // A flower from a player whose user index is past 16 bits is kept and read back (senders, their flowers, users).
+    [Fact]
+    public void FlowerHistoryReadsLargeUserIndexes()
+    {
+        int who = new System.Random().Next(40000, 50000);
+        SqliteManager.instance.InsertFlowerInfo(who, "bob", 0, 0, 300001, 1, DateTime.Now, false);
+        Assert.Contains(who, SqliteManager.instance.GetUserIndexByFT());
+        Assert.Equal(who, SqliteManager.instance.GetAllSendList(who)[0].userIndex);
+        Assert.True(SqliteManager.instance.GetAllUserInfo().ContainsKey(who));
+    }
+
     // Job 56: the newer mailbox (opened in the hub) lists bob's two mails, counts them 2 unread and 0 read, and asks for
     // the first one (1802) and the counters (1812).
     [Fact]
