@@ -617,12 +617,13 @@ public partial class StateRoom : EventBehaviour {
             Singleton<ClientSocket>.instance.SendMessage(1000, 15, new object[] { });//获取魅力值
             Singleton<LookPlayerInformationManager>.instance.AddLookPlayerInformation(0, UserMgr.getInstance.UserName, UserMgr.getInstance.Gender, (ushort)UserMgr.getInstance.Level, 0x01, UserMgr.getInstance._byCharmLevel, UserMgr.getInstance.byVIP);
             if (Singleton<VIPManager>.instance.isWaitMotion[UserMgr.getInstance.byVIP]) {//VIP特效动画
-                if (playerControl[0] != null)
+                if (playerControl[0] != null) {
                     playerControl[0].SendMessage("IsPlayingAnim");
                if(UserMgr.getInstance.Gender ==0)//性别不同的动
                    playerControl[0].SendMessage("AnimationCrossFade", "VIP_woman");
                else
                   playerControl[0].SendMessage("AnimationCrossFade", "VIP_man");
+                }
             }
             if (Singleton<VIPManager>.instance.isRoomIntoMusic[UserMgr.getInstance.byVIP])//进入房间音效
             {
