@@ -670,8 +670,8 @@ public class RoomTests : IDisposable
 
     // Jobs 42 and 45: the classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):
     // <=4 perfect, <=6 cool, <=8 great, <=10 bad, more miss; each grade goes out as a 1208 frame, and the server's
-    // running score (100/80/50/20/0 a note) comes back to the score roll. The room's mode ack always answers the beat
-    // mode, so the speed mode is chosen here as the room's field. Alice has too little energy for a round (5 of 10).
+    // running score (100/80/50/20/0 a note) comes back to the score roll. The speed mode is set here as the room's
+    // field (ModePanelSpeedChoiceStartsTheSpeedRound takes the Mode panel). Alice has too little energy for a round (5 of 10).
     [Fact]
     public void SpeedRoundGradesByBarTime()
     {
@@ -721,6 +721,20 @@ public class RoomTests : IDisposable
         Run(0.5);
         UICamera.Tap(GameObject.Find("UI Root (2D)/Camera/Anchor/StateGame/RelaxBack"));
         Assert.True(Until(() => Application.loadedLevelName == "StateLobby", 15));
+    }
+
+    // Job 42 from the room's Mode panel: the host's Speed button (1221, mode 0) is answered to the room (1222, mode 0),
+    // so the host's start goes to the speed round.
+    [Fact]
+    public void ModePanelSpeedChoiceStartsTheSpeedRound()
+    {
+        StateRoom room = EnterRoom();
+        UICamera.Tap(GameObject.Find(Center + "StateRoom/ButtonMode"));
+        UICamera.Tap(GameObject.Find(Center + "StateRoom/PanelMode/ButtonSpeed"));
+        Assert.True(Until(() => ServerLog().Contains("-> 1222"), 5));
+        Run(0.5);
+        Press(room, "StartGameClick");
+        Assert.True(Until(() => Application.loadedLevelName == "StateGameSpeed", 15));
     }
 
     // Job 43: the beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,
