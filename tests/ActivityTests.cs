@@ -74,7 +74,7 @@ public class ActivityTests
         Assert.Equal("an **** plan", UserMgr.getInstance.filterProcess("an evil plan"));
     }
 
-    // Job 27: the Task table is read by row id, the header line left out (StateTask reads it).
+    // Job 27: the Task table is read by row id, the header line and "//" comment rows left out (StateTask reads it).
     [Fact]
     public void TaskTableIsReadByIdSkippingCommentRows()
     {
@@ -83,6 +83,9 @@ public class ActivityTests
         SortedDictionary<int, string[]> info = TaskMgr.getInstance._discreteInfo;
         Assert.Equal("First check-in", info[2002][2]);
         Assert.Equal("200", info[2002][22]);
+        reader.importCSVStreamReader("id,taskID,name\n// a note,x\n9901,9901,After the note\n");
+        Assert.Equal("After the note", info[9901][2]);
+        info.Remove(9901);
     }
 
     // Job 31: the account name and password written to UserInfo.txt come back.
