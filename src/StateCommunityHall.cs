@@ -17,7 +17,7 @@ public class StateCommunityHall : EventBehaviour
     public PanelInfoDlg PanelInfo;      // the player's header with the avatar icon
     public UILabel DailyTaskList;       // the daily tasks, one line each: condition and state
     public GameObject PanelNotice;      // the hub's notice dialog (toasts of its panels hang under its parent)
-    public SoundControl PanelMusic;     // the settings panel (job 33)
+    public SoundControl PanelMusic;     // the settings panel
     public GameObject PanelVIP;         // the recharge page, which the limited-time pack's pay button opens
 
     void Awake()
