@@ -1,4 +1,4 @@
-// Game-server stand-in: activities (jobs 81-90): monthly check-in, seven-day gift, daily and main tasks, achievements,
+// Game-server stand-in: activities: monthly check-in, seven-day gift, daily and main tasks, achievements,
 // rankings, the talent list and the new-player guide. Layouts are the ones the client's handlers pop (CheckMonthDlg,
 // SevenGiftDlg, DailyTaskManager, StateTask, StateTalent, PanelStarDlg, StateGarden/StateRoom guide handlers); for the
 // parsers of RankManager, AchieveManager and the hub's seven-day info the layout is given at each handler. Result
@@ -284,7 +284,7 @@ namespace GameServer
             s.Send(HandlersSocial.Detail(840, s, State.FindNick(nick)));
         }
 
-        // ---- settings (job 33) ----
+        // ---- settings ----
 
         // 727 XG_SAVECONFIG_REQ: u8 music volume, u8 forbid invitations. 728: i32 0, u8 volume, u8 forbid (as sent;
         //   StateLobbySel applies them)
@@ -296,7 +296,7 @@ namespace GameServer
             s.Send(new Writer(728).I32(0).U8(volume).U8(forbid));
         }
 
-        // ---- store-rating reward (job 91) ----
+        // ---- store-rating reward ----
 
         // 1330 GX_APPSTORE_COMMENT_REWARD_REQ (JumpToComment's "comment now"): -. 1331: i32 flag (0 claimed before;
         //   1 claimed now: CommentReward diamonds given)

@@ -1,4 +1,4 @@
-// Game-server stand-in: social requests (jobs 48-63): room chat and horns, player lists, friends, flowers, mail,
+// Game-server stand-in: social requests: room chat and horns, player lists, friends, flowers, mail,
 // marriage answers, mentor info, profiles and the avatar picture. Reply layouts are the ones the client's handlers pop
 // (RoomChatDlg/StateRoom, CycleText, PlayerList, PlayerInformationManagerNew, MailDlg, PartnerDlg, PicCutController,
 // SocialInfoManager). Result codes other than 0 are the stand-in's own choice among the codes each handler knows.

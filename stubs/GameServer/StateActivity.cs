@@ -275,7 +275,7 @@ namespace GameServer
             return true;
         }
 
-        // --- level and charm rises (job 92): the level follows the exp by the client's table (ModelLocator, its first ten
+        // --- level and charm rises: the level follows the exp by the client's table (ModelLocator, its first ten
         //   levels), the charm level rises with each digit of the charm (0: 1, 1-9: 2, 10-99: 3 ...) ---
         static readonly int[] LevelExp = { 0, 100, 400, 900, 1600, 2500, 3600, 4800, 6100, 7500, 9000 };
 
