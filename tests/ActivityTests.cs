@@ -9,7 +9,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 26-34 and 81-96 (activities, local data, shared UI) through the game's own code, the hub and its screens loaded
+// Activities, local data and shared UI through the game's own code, the hub and its screens loaded
 // from their descriptions against the game-server stand-in (stubs/GameServer, started as a process).
 [Collection("engine")]
 public class ActivityTests
@@ -18,7 +18,7 @@ public class ActivityTests
 
     static string DataFile(string name) { return Path.Combine(TestRepo.Root, "src", "Data", name); }
 
-    // Job 32: level from exp follows the 80-level table; past its end there is no level.
+    // Level from exp follows the 80-level table; past its end there is no level.
     [Fact]
     public void LevelAndExpFollowTheTable()
     {
@@ -31,7 +31,7 @@ public class ActivityTests
         Assert.Equal(0.5f, m.GetExpProgress(2, 250));
     }
 
-    // Job 32: a new account's level follows its exp by that table: 1234 exp, the hub's header shows Lv.4.
+    // A new account's level follows its exp by that table: 1234 exp, the hub's header shows Lv.4.
     [Fact]
     public void NewAccountsLevelFollowsItsExp()
     {
@@ -44,7 +44,7 @@ public class ActivityTests
         }
     }
 
-    // Job 32: one energy point comes back every 6 minutes while below the VIP level's cap, none at the cap.
+    // One energy point comes back every 6 minutes while below the VIP level's cap, none at the cap.
     [Fact]
     public void EnergyRegainsOnePointPerSixMinutesBelowTheVipCap()
     {
@@ -62,7 +62,7 @@ public class ActivityTests
         Assert.Equal(cap, u.byEnergy);
     }
 
-    // Job 29: a listed word is masked, by WordSearch and by UserMgr.filterProcess (chat, mail, loudspeaker).
+    // A listed word is masked, by WordSearch and by UserMgr.filterProcess (chat, mail, loudspeaker).
     [Fact]
     public void SensitiveWordIsMasked()
     {
@@ -74,7 +74,7 @@ public class ActivityTests
         Assert.Equal("an **** plan", UserMgr.getInstance.filterProcess("an evil plan"));
     }
 
-    // Job 27: the Task table is read by row id, the header line and "//" comment rows left out (StateTask reads it).
+    // The Task table is read by row id, the header line and "//" comment rows left out (StateTask reads it).
     [Fact]
     public void TaskTableIsReadByIdSkippingCommentRows()
     {
@@ -88,7 +88,7 @@ public class ActivityTests
         info.Remove(9901);
     }
 
-    // Job 31: the account name and password written to UserInfo.txt come back.
+    // The account name and password written to UserInfo.txt come back.
     [Fact]
     public void UserInfoRoundTripsThroughTheLocalFile()
     {
@@ -135,7 +135,7 @@ public class ActivityTests
         Run(1);
     }
 
-    // Job 86: the ranking opens on the level tab; a tab asks for its first page, and the list asks for the next itself
+    // The ranking opens on the level tab; a tab asks for its first page, and the list asks for the next itself
     // while pages are left (14 accounts: two pages of 10); the rows show place, name and value best first: the rose bob
     // sent p3 (10 charm, as the send panel says) puts him first, the others (no charm) follow by name. The tabs are one
     // radio group (a checked tab stays checked); the skill tab counts the song stars, the spending tab the diamonds paid.
@@ -176,7 +176,7 @@ public class ActivityTests
         }
     }
 
-    // Job 81: the check-in dialog marks the days before today signed and today open; signing today (the server's date,
+    // The check-in dialog marks the days before today signed and today open; signing today (the server's date,
     // the 3rd of March) shows today's reward, marks it taken and puts it in the backpack (the loudspeaker, 900001); a
     // second sign for today is refused with the dialog's tip; another day shows its tip. Its help page opens over the
     // popup mask and closes again, the mask back where it was.
@@ -231,7 +231,7 @@ public class ActivityTests
         throw new TimeoutException("no " + protocol);
     }
 
-    // Jobs 82 and 83: day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
+    // Day 1 of the seven-day gift is signed from its dialog, claiming all seven is refused while six
     // are open; the hub's daily-task list then has "sign the gift" completed, and its claim button gives gold once. Item
     // cells of two gifts show their days or times and, tapped, their item's tip (SevenGift.tsv's contents, sent by 5007).
     [Fact]
@@ -278,7 +278,7 @@ public class ActivityTests
         }
     }
 
-    // Jobs 84 and 92: the hub's task list shows the main line's current task, whose row shows its content and reward;
+    // The hub's task list shows the main line's current task, whose row shows its content and reward;
     // the login task is accepted, done at once, and its reward claimed, which pops the new-feature notice (it opens
     // achievements); the list then shows the next.
     [Fact]
@@ -309,7 +309,7 @@ public class ActivityTests
         }
     }
 
-    // Jobs 88 and 90: six names in last week's talent ranking show the main panel with the talents' details; on the first
+    // Six names in last week's talent ranking show the main panel with the talents' details; on the first
     // visit the help picture shows and guide flag 25 is set; with fewer than six names the list panel shows instead.
     [Fact]
     public void TalentListShowsMainPanelOnlyWithSixNames()
@@ -332,7 +332,7 @@ public class ActivityTests
             }
     }
 
-    // Jobs 82 and 93: re-signing a day asks through the confirm dialog, whose OK calls ReSign<Day>Fun on the gift panel;
+    // Re-signing a day asks through the confirm dialog, whose OK calls ReSign<Day>Fun on the gift panel;
     // the server refuses day 2 (today, not missed) and the refusal shows as a toast, once however often it comes; missed
     // day 1 is signed for the cost the dialog announced (SevenGift.tsv's, sent by 5007), which the gold shows.
     [Fact]
@@ -364,7 +364,7 @@ public class ActivityTests
         }
     }
 
-    // Job 87: the hub's star-fashion button opens the talent screen on its star list (RankType 1), which marks rank 1 with
+    // The hub's star-fashion button opens the talent screen on its star list (RankType 1), which marks rank 1 with
     // the first-place sprites and shows a row each ranked player; its help shows rank 1's reward (Star table: diamonds
     // and a Star Stone); a tap on a row past row 1 of page 0 asks the next page of 50 while pages are left, and shows
     // that row's player.
@@ -397,7 +397,7 @@ public class ActivityTests
         }
     }
 
-    // Job 34: the dance screen's "hide scene" checkbox sets the dance's scene flag; leaving the dance keeps the choice
+    // The dance screen's "hide scene" checkbox sets the dance's scene flag; leaving the dance keeps the choice
     // in UserInfo.txt, and the next dance starts with the scene hidden.
     [Fact]
     public void HiddenDanceSceneIsKeptForTheNextDance()
@@ -425,7 +425,7 @@ public class ActivityTests
         Assert.Equal(1, dance.GetDanceData("scene_flag").ToInt());
     }
 
-    // Job 33: the settings panel's music bar sets the background music's volume; "forbid invitations" sets the flag,
+    // The settings panel's music bar sets the background music's volume; "forbid invitations" sets the flag,
     // swaps the buttons and saves both to the server (727), whose 728 carries them back.
     [Fact]
     public void MusicBarAndInviteSwitchAreApplied()
@@ -449,7 +449,7 @@ public class ActivityTests
         }
     }
 
-    // Job 33: the hub's settings panel shows the login's user id; its bars move when dragged along them (200 wide);
+    // The hub's settings panel shows the login's user id; its bars move when dragged along them (200 wide);
     // closing it keeps both volumes in GameSetting.txt and sends the music's (727), whose answer (728) sets the music.
     // On the Cmge channel it has the forum button, which hands the forum's address to the browser (the engine stand-in
     // only logs it); its update button closes it and asks for the update notes (809 -> 810).
@@ -495,7 +495,7 @@ public class ActivityTests
         }
     }
 
-    // Job 96 (developer tool): the focus frame moves right to the nearest collider in line, wraps round to the far left
+    // The developer tool: the focus frame moves right to the nearest collider in line, wraps round to the far left
     // after the last one, and moves up to the one above.
     [Fact]
     public void FocusFrameMovesToTheNearestColliderAndWraps()
@@ -523,7 +523,7 @@ public class ActivityTests
         Assert.Same(boxes[3], frame.curBoxCollider);
     }
 
-    // Jobs 85 and 95: after checking in, the achievement screen opened on type 1 shows that type's task page with a row
+    // After checking in, the achievement screen opened on type 1 shows that type's task page with a row
     // an achievement, and its reward button claims the completed "check in once" achievement, which is then marked
     // rewarded in its row.
     [Fact]
@@ -557,7 +557,7 @@ public class ActivityTests
         }
     }
 
-    // Job 85: the seven-day achievement rewards a starred dress: the server tells the new star fashion (1513) and the
+    // The seven-day achievement rewards a starred dress: the server tells the new star fashion (1513) and the
     // achievement screen pops the star-fashion gain with the stars won, the rank and the rise from the rank the hub was
     // told on entry (4th after a0, a1 and alice); nothing left, a tap says so.
     [Fact]
@@ -586,7 +586,7 @@ public class ActivityTests
         }
     }
 
-    // Job 85: the type page has a button a type: once the main task is claimed, the second type's button (Achieve type 2)
+    // The type page has a button a type: once the main task is claimed, the second type's button (Achieve type 2)
     // opens that type's page, whose reward button claims "Claim a main task". The third type is a collection (the coat,
     // held, and the dress): its row opens the collection dialog, which its close button closes.
     [Fact]
@@ -636,7 +636,7 @@ public class ActivityTests
         return GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateRoom").GetComponent<StateRoom>();
     }
 
-    // Job 94: my dancer is built from my item codes: the body answers Create (its attachment points), the seat shows it,
+    // My dancer is built from my item codes: the body answers Create (its attachment points), the seat shows it,
     // and the blank wait motions are on its animation.
     [Fact]
     public void RoomDancerIsBuiltWithItsMotions()
@@ -652,7 +652,7 @@ public class ActivityTests
         }
     }
 
-    // Job 92: flowers lift the charm level (a level a digit of the charm: a rose, 10 charm, level 3): the server tells it
+    // Flowers lift the charm level (a level a digit of the charm: a rose, 10 charm, level 3): the server tells it
     // (1021) and the room shows the charm-up effect and keeps the new level.
     [Fact]
     public void FlowerCharmRiseShowsTheCharmUp()
@@ -669,7 +669,7 @@ public class ActivityTests
         }
     }
 
-    // Job 33: the room's settings button opens the volume panel, which shows the user id once (in its clip, as the
+    // The room's settings button opens the volume panel, which shows the user id once (in its clip, as the
     // hub's); closing it keeps the music volume (GameSetting.txt) and sends it with the invitation switch (727), whose
     // answer carries both back. Opened again, its update button closes it and the update panel shows the server's notes
     // (810) until its close button.
@@ -702,7 +702,7 @@ public class ActivityTests
         }
     }
 
-    // Job 30: the SQLite history keeps at most 99 lines of a chat; older lines go first.
+    // The SQLite history keeps at most 99 lines of a chat; older lines go first.
     [Fact]
     public void ChatHistoryKeepsTheNewest99Lines()
     {
@@ -715,7 +715,7 @@ public class ActivityTests
         Assert.Contains(lines, l => l.sayText == "line 21");
     }
 
-    // Job 30: at the limit of the open chat's list the oldest line goes; the newest is read back last.
+    // At the limit of the open chat's list the oldest line goes; the newest is read back last.
     [Fact]
     public void OpenChatDropsTheOldestLineAtTheLimit()
     {
@@ -731,7 +731,7 @@ public class ActivityTests
         Assert.Equal("line 2", lines[0].sayText);
     }
 
-    // Job 89: the room menu's counters from ML_MAILSTATE_ACK: 3 mails read "3" on a small ball, 12 open daily tasks
+    // The room menu's counters from ML_MAILSTATE_ACK: 3 mails read "3" on a small ball, 12 open daily tasks
     // "12" on a wide one (scale 37), and the total ball "15".
     [Fact]
     public void UnreadCountersShowOnTheRoomMenu()
@@ -750,7 +750,7 @@ public class ActivityTests
         }
     }
 
-    // Job 91: "comment now" on the hub's store-rating prompt asks for the reward, which the server gives once.
+    // "comment now" on the hub's store-rating prompt asks for the reward, which the server gives once.
     [Fact]
     public void StoreRatingRewardIsGivenOnce()
     {
@@ -776,7 +776,7 @@ public class ActivityTests
             .GetValue(AssetManager<GameObject>.instance);
     }
 
-    // Job 94: the avatar's attachment points, as Character broadcasts a build, each ask for the bundle of the item worn
+    // The avatar's attachment points, as Character broadcasts a build, each ask for the bundle of the item worn
     // there (AvatarPart/Prefabs/<code>); an empty point asks for nothing and only counts itself done.
     [Fact]
     public void AvatarPointsAskForTheWornItems()
@@ -803,7 +803,7 @@ public class ActivityTests
         Assert.Equal(1, field.parts[20]);
     }
 
-    // Job 95: an item icon is the item table's icon bundle under Avatar2D/ (the icon name before "_"); an item sharing
+    // An item icon is the item table's icon bundle under Avatar2D/ (the icon name before "_"); an item sharing
     // the shown icon loads nothing new, and clearing the name restores the cell's scale.
     [Fact]
     public void ItemIconLoadsTheTablesIconBundle()

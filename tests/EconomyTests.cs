@@ -11,7 +11,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 64-80 (economy): the hub's economy panels (src/Scenes/StateCommunityHall.txt, "# --- economy ---") with the
+// Economy: the hub's economy panels (src/Scenes/StateCommunityHall.txt, "# --- economy ---") with the
 // game client logged in as carol on the game-server stand-in (started as a process); and the shopping-cart rules.
 [Collection("engine")]
 public class EconomyTests : IDisposable
@@ -124,7 +124,7 @@ public class EconomyTests : IDisposable
         return go;
     }
 
-    // Job 74: buying energy: a tap on the bar shows its tips, a second hides them; Add shows the first purchase's price
+    // Buying energy: a tap on the bar shows its tips, a second hides them; Add shows the first purchase's price
     // (Energy.tsv) and the dialog's return closes it; 4820 -> byEnergy from the server
     // (50 + 20), the price taken from MCash, BUYSUCCESS's text. MCash is the balance the hub asked for at its start
     // (700/113 -> 814).
@@ -152,7 +152,7 @@ public class EconomyTests : IDisposable
         Assert.Contains("Energy bought.", Toast());      // the text, not the raw key
     }
 
-    // Job 72: one wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
+    // One wish: the server's info (2211) allows it, the prize ack adds the gold and shows TIP4 + gold + TIP5;
     // the seeded draw makes it a critical wish (x5): the badge is copied and the record shows it with the gold won.
     [Fact]
     public void AWishPaysOutGold()
@@ -168,7 +168,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("500", pool.CoinValueLabel01.text);
     }
 
-    // Job 72, one rule: after one wish 4 are left; the many-wish is announced (2211) as 4 x 10 diamonds, which the
+    // One rule: after one wish 4 are left; the many-wish is announced (2211) as 4 x 10 diamonds, which the
     // client takes, and the server charges the same: the balance it sends (814) is the one shown.
     [Fact]
     public void ManyWishCostsWhatItAnnounces()
@@ -188,7 +188,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(shown, UserMgr.getInstance.MCash);
     }
 
-    // Job 75: a redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
+    // A redeem code typed into the dialog's input gives its item once (NOTICE_1); the second time NOTICE_3.
     [Fact]
     public void RedeemCodeWorksOnce()
     {
@@ -203,7 +203,7 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.EXCHANGE_DIALOG_NOTICE_3], Toast());
     }
 
-    // Job 73: sweeping with tickets: three tickets and 50 energy (the energy panel asks the server) give three runs
+    // Sweeping with tickets: three tickets and 50 energy (the energy panel asks the server) give three runs
     // ("Uses 3 sweep tickets"): gold +150, energy -30. The panel's return is refused while the runs come in (a record
     // a spring's time), then clears the records; the confirm panel's return closes it (the hub's button shows it again).
     [Fact]
@@ -234,7 +234,7 @@ public class EconomyTests : IDisposable
         Assert.False(p.GetComponent<SaoDangLogic>().Panel_Sure.activeSelf);
     }
 
-    // Job 71: the free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
+    // The free gold capsule: 2208 {0,1} after the button animation; the prize ack shows a capsule, the
     // free draw is used up (the server's info says 0 free draws afterwards). Then ten gold capsules (900 gold): ten cards,
     // each prize in the form the client shows it: a worn item for 7 days, a material x1.
     [Fact]
@@ -259,7 +259,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("Star Thread ×1", GameObject.Find(Econ + "PanelNiuDan/FrontTen/Card9/ItemName").GetComponent<UILabel>().text);
     }
 
-    // Job 71's other machines (60 diamonds, --forever-capsules 100295 --economy-seed 24): the diamond help lists the
+    // The other capsule machines (60 diamonds, --forever-capsules 100295 --economy-seed 24): the diamond help lists the
     // diamond pool that 2207 announced (25; tab 3 its quality-3 items), the VIP help the VIP pool (27). After the free
     // capsule one diamond capsule is the Jeans, kept for ever: the special card holds it until its mask is tapped, then
     // the ordinary card shows it; the server charged 10. The VIP machine refuses a non-VIP (result 3's text), and ten
@@ -298,7 +298,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(50, UserMgr.getInstance.MCash);
     }
 
-    // Job 64: the VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
+    // The VIP shop from the hub: the entry is logged on the server (5072 {3}), ShopType 1, and the shop
     // screen loads through Preload with the hub as the screen before, showing the VIP tab's products.
     [Fact]
     public void VipShopIsEnteredFromTheHub()
@@ -313,7 +313,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(new List<int> { 900001 }, GameObject.Find("UI Root (2D)/Camera/Anchor - Center/StateShop").GetComponent<StateShop>().productContents.intContents);
     }
 
-    // Jobs 64 and 65: the normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
+    // The normal shop from the hub lists the tab's products; the coat and the halo go into the cart,
     // the halo with 10 coupons (-100); the coat's days button picks its next product (forever, 50 diamonds); Buy is
     // charged once by the server (1501 0: TIP1, 120 - 100 + 50 diamonds); the dress (800 gold) is bought, a second
     // one is refused for want of gold (TIP3) and the money stays.
@@ -354,7 +354,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(1000 - 800, UserMgr.getInstance.GCash);
     }
 
-    // Job 70: refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
+    // Refreshing the card lottery (2202) costs 100 diamonds on the server; the ack's five cards fill the grid
     // and the dialog takes the 100 from MCash.
     [Fact]
     public void LotteryRefreshCostsDiamonds()
@@ -369,7 +369,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, p.GetComponent<LotteryDlg>().backpackContents.intContents.Count);
     }
 
-    // Job 70: the lottery button opens the dialog, which asks for the five cards (2200); the ticket start shuffles them
+    // The lottery button opens the dialog, which asks for the five cards (2200); the ticket start shuffles them
     // under the mask, which lifts a second after the cards' move; a tap on a card draws (2204):
     // the server's prize is turned up in the tapped card's place (diamonds show as 0, gold as 1, an item as its code),
     // its label shows the prize, and the gold shown after the draw is the server's. The board over the dialog after the
@@ -403,7 +403,7 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log.ToString(), "<- 2200 ").Count);
     }
 
-    // Job 66: the backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
+    // The backpack button opens the panel, which asks the server for the wardrobe (1902): the coupons in it
     // become the cart's DeductionInformations; two quick taps on the coat's cell (a double click) equip it (1904).
     // The tool tab hides the wardrobe and shows the tool panel; the backpack button shows the wardrobe again.
     [Fact]
@@ -426,7 +426,7 @@ public class EconomyTests : IDisposable
         Assert.True(tabs.PanelCabinet.activeSelf && !tabs.PanelTool.activeSelf);
     }
 
-    // Job 95: the backpack's cells show their items' icons: the coat's cell loads the coat's icon bundle (Avatar2D/110001).
+    // The backpack's cells show their items' icons: the coat's cell loads the coat's icon bundle (Avatar2D/110001).
     [Fact]
     public void BackpackCellsShowTheItemsIcons()
     {
@@ -439,7 +439,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("110001", icon.GetChild(0).name);
     }
 
-    // Job 66: the backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
+    // The backpack's quality filter: the quality-3 checkbox leaves the two quality-3 items (Item table), a second
     // tap on it turns the filter off and every item shows again. Beside it, the player's star fashion (none yet).
     [Fact]
     public void BackpackIsFilteredByQuality()
@@ -457,7 +457,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(5, items.intContents.Count);
     }
 
-    // Job 77: the recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
+    // The recharge-VIP level comes from the server's recharge total (4814): never paid is level 0 with
     // "0/10" to level 1; claiming level 1's reward (4816) is refused with REWARD_ACK_TIP2.
     [Fact]
     public void RechargeVipRewardNeedsARecharge()
@@ -470,7 +470,7 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_NEW_GET_RECHARGE_VIP_REWARD_ACK_TIP2], Toast());
     }
 
-    // Job 77: the level pages: the server's levels (4815) start at level 0, as the panel files entry i as level i, so
+    // The level pages: the server's levels (4815) start at level 0, as the panel files entry i as level i, so
     // level 1's page shows its own reward (VIPNew.tsv: 110001); its right arrow slides to level 2's page (its reward and
     // description, VIPNEW_DES_02) and the left back. The page shows level 0, the next level, 10 to go and the progress;
     // the arrows' labels name the levels beside.
@@ -493,7 +493,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("<1:110001:Energy up to 60>2", page());
     }
 
-    // Job 76: a never-paid player picks tier 1 (the tiers' page shows the player's name and the tier's price) and tops
+    // A never-paid player picks tier 1 (the tiers' page shows the player's name and the tier's price) and tops
     // up: the store (StoreKit stand-in, billing) is asked and the waiting panel shows; leaving for the store and coming
     // back hides and shows it as the code does; the store's refusal (purchaseFailed) closes it. Nothing is paid, so the
     // server's VIP info (4800) still says no VIP. The panel's opening read the VIP info into its buttons and asked for
@@ -523,7 +523,7 @@ public class EconomyTests : IDisposable
         lock (log) Assert.DoesNotContain("<- 812", log.ToString());
     }
 
-    // Job 75 on the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
+    // On the UC platform (GAME_PLATFORM=UC:20001: the channel SDK signs its user in): the exchange dialog shows
     // its UC-VIP part; no UC VIP is confirmed here, so the claim button stays behind its popup, and a claim (4810) is
     // refused from the server's state (REWARD_UC_TIP1); the popup's Go opens the VIP panel at its UC page.
     [Fact]
@@ -547,7 +547,7 @@ public class EconomyTests : IDisposable
         finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
     }
 
-    // Job 75, the UC page (GAME_PLATFORM=UC:20001 and a UC VIP as the channel reports it, --new-uc-vip 1): its checkbox
+    // The UC page (GAME_PLATFORM=UC:20001 and a UC VIP as the channel reports it, --new-uc-vip 1): its checkbox
     // opens it; its UC-VIP reward is given (4808 -> 4809 0), its first-pay reward refused, nothing being paid (4812 ->
     // 4813 3).
     [Fact]
@@ -564,7 +564,7 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.PANEL_VIP_UC_FIRST_PAY_REWARD_ACK_TIP4], Toast());
     }
 
-    // Job 75, the exchange dialog of a UC VIP (GAME_PLATFORM=UC:20001, --new-uc-vip 1): the VIP info (4801) shows the
+    // The exchange dialog of a UC VIP (GAME_PLATFORM=UC:20001, --new-uc-vip 1): the VIP info (4801) shows the
     // UC-VIP reward claimable; a tap claims it (4810 -> 4811 0: the UC gift named) and the refreshed info shows it claimed.
     [Fact]
     public void ExchangeDialogUcVipRewardIsClaimedOnce()
@@ -579,7 +579,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("Claimed:False", state(dialog.UCVIPButton));
     }
 
-    // Job 76 (purchase checks): the VIP info comes from the server's state: a player who never paid is no VIP,
+    // Purchase checks: the VIP info comes from the server's state: a player who never paid is no VIP,
     // and the VIP reward claim is refused with REWARD_TIP2.
     [Fact]
     public void VipRewardRefusedWithoutPayment()
@@ -593,7 +593,7 @@ public class EconomyTests : IDisposable
         Assert.Contains("Only VIP players", Toast());
     }
 
-    // Job 78: the room's first-recharge pack: never paid, so the server's 820 says state 0: the recharge button shows,
+    // The room's first-recharge pack: never paid, so the server's 820 says state 0: the recharge button shows,
     // the receive button stays hidden, and the prize (kept for ever) is named with FIRST_PAY_ACK_TIP1.
     [Fact]
     public void FirstPayPackOnTheRoomScreenNeedsAPayment()
@@ -608,7 +608,7 @@ public class EconomyTests : IDisposable
         Assert.Equal("Star Dress" + UserMgr.getInstance.languageReader[LanguageKey.STATE_COMMUNITY_HALL_CHECK_FIRST_PAY_ACK_TIP1], room.PanelFirstPayName[0].text);
     }
 
-    // Job 78, the limited-time pack: on offer (PropleManager holding the pack as the server's data would), the hub's pack
+    // The limited-time pack: on offer (PropleManager holding the pack as the server's data would), the hub's pack
     // button pops it with the count-down to its expiry, the pay button and the prize's name; when the time is up and
     // it was not bought, it asks again (843, 819) and closes itself.
     [Fact]
@@ -634,7 +634,7 @@ public class EconomyTests : IDisposable
         pack.Clear(); pack.state = pack.count = -1; pack.expiredTime = string.Empty;
     }
 
-    // Job 78, the limited-time pack from the server: the hub asks for it (843); the answer (844) fills PropleManager, so
+    // The limited-time pack from the server: the hub asks for it (843); the answer (844) fills PropleManager, so
     // the pack shows the server's prizes, price (digits 3 0) and time left (30 minutes); its pay button closes it and
     // opens the recharge page; nothing is paid, so asked again the server still offers it unbought.
     [Fact]
@@ -673,7 +673,7 @@ public class EconomyTests : IDisposable
         return GameObject.Find(R).GetComponent<StateRoom>();
     }
 
-    // Job 67: the room's star-force button opens the bag in strengthen mode (items 1900, materials 1902); the coat's tap
+    // The room's star-force button opens the bag in strengthen mode (items 1900, materials 1902); the coat's tap
     // hands it to the star-force panel (6 Star Essence of the 2 needed); its gold button forces it (1910): one star more,
     // the materials left shown (change()) and the room's header showing the gold the server holds (814: 1000 - 300).
     [Fact]
@@ -695,7 +695,7 @@ public class EconomyTests : IDisposable
         lock (log) Assert.Contains("-> 1911", log.ToString());
     }
 
-    // Job 79 (GAME_PLATFORM=Mi:20001): a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order
+    // With GAME_PLATFORM=Mi:20001, a channel recharge of VIP tier 1 from the VIP panel: the SDK takes the order
     // (OnRechargeSuccess), RechargeDialog hands it to the server (837), whose answer (838) starts PlatformListener's
     // polling (5064) for the tier's price of the VIP table; the server never confirms a payment, so each answer is
     // "not paid" (RCHG_RES_1), the diamonds stay, and the polling goes on every 5 seconds.
@@ -718,7 +718,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(diamonds, UserMgr.getInstance.MCash);
     }
 
-    // Job 80: a "pay for me" bill arrives as mail (flag 2); reading it and pressing OK pays it (1506): PAYBILL_ACK_TIP2
+    // A "pay for me" bill arrives as mail (flag 2); reading it and pressing OK pays it (1506): PAYBILL_ACK_TIP2
     // and the price leaves carol's diamonds; a second OK is refused as already paid (TIP4).
     [Fact]
     public void BillFromTheMailIsPaidOnce()
@@ -741,7 +741,7 @@ public class EconomyTests : IDisposable
         Assert.Contains(UserMgr.getInstance.languageReader[LanguageKey.MAIL_DLG_SH_PAYBILL_ACK_TIP4], Toast());
     }
 
-    // Job 80 in the room's newer mailbox: the bill shown there is taken only by a VIP whose tier pays (VIP.tsv); carol,
+    // In the room's newer mailbox: the bill shown there is taken only by a VIP whose tier pays (VIP.tsv); carol,
     // no VIP, gets the VIP notice instead, whose OK closes it, and nothing is paid.
     [Fact]
     public void BillInTheRoomsMailboxNeedsAPayingVip()
@@ -759,7 +759,7 @@ public class EconomyTests : IDisposable
         lock (log) Assert.DoesNotContain("(carol) <- 1506", log.ToString());
     }
 
-    // Job 68: the hub's compose button opens the compose screen, which asks for its products (5036); a product's tap
+    // The hub's compose button opens the compose screen, which asks for its products (5036); a product's tap
     // selects it and the dancer tries it on; a condition's tap opens the complete dialog with its text and progress,
     // whose OK asks nothing for a condition without a price (all of them: ComposeInformationManager) and closes it.
     // Claiming before the conditions are done is refused
@@ -809,7 +809,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(ComposeManager.ComposeState.Received, compose[1].state);
     }
 
-    // Job 69: the hub's garden button shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot
+    // The hub's garden button shows the server's pots (743 -> 3 pots, then 747: none planted) and the buy-pot
     // slot (800000). An empty pot's tap opens the flower list, a flower's tap plants it (749); the ripe flower's tap
     // harvests it (790). Tapping the buy-pot slot asks through the notice with the Global table's price; OK buys the
     // pot (759): the diamonds go down by that price and a fourth empty pot appears before the buy-pot slot. The help
@@ -849,7 +849,7 @@ public class EconomyTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 15));
     }
 
-    // Job 69, sending a flower: the planted pot shows its time left (the pot's Time label); the flower bag's rose opens
+    // Sending a flower: the planted pot shows its time left (the pot's Time label); the flower bag's rose opens
     // the sending panel, whose OK opens the player list (bob online); bob's tap sends him the rose (784): "Flowers sent.
     // Charm +10", and the list closes.
     [Fact]
@@ -879,7 +879,7 @@ public class EconomyTests : IDisposable
         }
     }
 
-    // Job 69, the outfit flowers: the flower bag lists the outfit flowers (800006-800008, bigType 1 smallType 4 in the
+    // The outfit flowers: the flower bag lists the outfit flowers (800006-800008, bigType 1 smallType 4 in the
     // item table) apart from the flowers; an outfit's tap opens PanelSendM, whose button puts it on (784 to oneself):
     // "You wear the outfit. Charm +60", and the bag then holds one less.
     [Fact]
@@ -903,7 +903,7 @@ public class EconomyTests : IDisposable
         Assert.Equal(new List<int> { 2 }, garden.seedCountsM.intContents);
     }
 
-    // Job 69 from the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted
+    // From the task list: after the login and check-in tasks, the gardener task (Task.txt jump 3) is accepted
     // from the hub's task panel, which takes the player to the garden.
     [Fact]
     public void GardenTaskLeadsToTheGarden()
@@ -927,7 +927,7 @@ public class EconomyTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateGarden", 15));
     }
 
-    // ---- shopping-cart rules (job 65) ----
+    // ---- shopping-cart rules ----
 
     static void Cart(Dictionary<int, int> coupons)
     {

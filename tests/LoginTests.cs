@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10-25 (server, account and channel; network services) and the start, from the first scene: the Player's part
+// The server, account and channel, the network services and the start, from the first scene: the Player's part
 // (StateUpdate loaded, frames run, taps) against the game-server stand-in started as a process on free ports, with
 // the code's fixed HTTP hosts reaching it as the proxy.
 [Collection("engine")]
@@ -53,7 +53,7 @@ public class LoginTests : IDisposable
             .Any(l => l.gameObject.activeInHierarchy && l.text == text);
     }
 
-    // From StateUpdate to the login screen (jobs 1-3 on the way).
+    // From StateUpdate to the login screen (the config fetch, the update and the screen switch on the way).
     void ToLoginScreen(string serverArgs = "")
     {
         Start(serverArgs);
@@ -72,7 +72,7 @@ public class LoginTests : IDisposable
         Tap(Change + "BtnOK");
     }
 
-    // Jobs 12 and 15: alice logs in with her password; the server's 612 takes her into a channel and to the hub.
+    // Alice logs in with her password; the server's 612 takes her into a channel and to the hub.
     [Fact]
     public void PasswordLoginEntersChannelAndReachesHub()
     {
@@ -83,7 +83,7 @@ public class LoginTests : IDisposable
         Assert.StartsWith("1_", UserMgr.getInstance.userId);
     }
 
-    // Job 12: a wrong password is refused by the server and the login screen shows the notice.
+    // A wrong password is refused by the server and the login screen shows the notice.
     [Fact]
     public void WrongPasswordShowsNotice()
     {
@@ -93,7 +93,7 @@ public class LoginTests : IDisposable
         Assert.Equal("StateLogin", Application.loadedLevelName);
     }
 
-    // Job 12, retry: after "This account does not exist." the old connection's aborted receive must not close the
+    // Retry: after "This account does not exist." the old connection's aborted receive must not close the
     // new one, so the second try logs in with one login request on it.
     [Fact]
     public void RetryAfterRefusalLogsInOnce()
@@ -109,7 +109,7 @@ public class LoginTests : IDisposable
         lock (log) Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log.ToString(), "<- 602 ").Count);
     }
 
-    // Job 12, retry race: the receive still pending on a closed connection completes late (OperationAborted); that
+    // Retry race: the receive still pending on a closed connection completes late (OperationAborted); that
     // completion is the old connection's and leaves the new one open.
     [Fact]
     public void LateReceiveOfClosedConnectionLeavesNewOneOpen()
@@ -139,7 +139,7 @@ public class LoginTests : IDisposable
         listener.Stop();
     }
 
-    // Job 12, connect failure: with the game server down, logging in shows the notice of ServerErorr.txt's fifth line.
+    // Connect failure: with the game server down, logging in shows the notice of ServerErorr.txt's fifth line.
     [Fact]
     public void ConnectFailureShowsServerNotice()
     {
@@ -148,7 +148,7 @@ public class LoginTests : IDisposable
         Assert.True(Until(() => Shows("The game server can't be reached. Please try again later."), 30));
     }
 
-    // Job 9: the phone's Back key on the login screen asks whether to quit.
+    // The phone's Back key on the login screen asks whether to quit.
     [Fact]
     public void BackKeyAsksToQuit()
     {
@@ -158,7 +158,7 @@ public class LoginTests : IDisposable
         Assert.True(Shows(UserMgr.getInstance.languageReader[LanguageKey.STATE_LOGIN_QUIT_TIP]));
     }
 
-    // Job 12, maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
+    // Maintenance: ServerStatus "0" shows the billboard instead of logging in, and OK goes back to the update.
     [Fact]
     public void MaintenanceShowsBillboardAndReturnsToUpdate()
     {
@@ -171,7 +171,7 @@ public class LoginTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateUpdate"));
     }
 
-    // Job 10: the server list comes from the patchlist; the recommended entry is the one connected to.
+    // The server list comes from the patchlist; the recommended entry is the one connected to.
     [Fact]
     public void ServerListGivesTheAddressConnectedTo()
     {
@@ -183,7 +183,7 @@ public class LoginTests : IDisposable
         Assert.Equal(3, UserMgr.getInstance.ServerStatus[1]);
     }
 
-    // Job 10: a tap on the list's second row chooses that server; the login goes there and MyPatch.txt keeps it.
+    // A tap on the list's second row chooses that server; the login goes there and MyPatch.txt keeps it.
     [Fact]
     public void ServerChosenFromListIsLoggedInto()
     {
@@ -203,7 +203,7 @@ public class LoginTests : IDisposable
         finally { PatchDlg.PatchIndex = 0; }   // the process's choice, which Config's update address reads
     }
 
-    // Job 10: the opened list's rows show each server's name, state and new-flag; the recommended server (the least
+    // The opened list's rows show each server's name, state and new-flag; the recommended server (the least
     // busy new one) comes first with its own state. After another row's tap, the recommended-server button takes it
     // again.
     [Fact]
@@ -230,7 +230,7 @@ public class LoginTests : IDisposable
         finally { PatchDlg.PatchIndex = 0; }
     }
 
-    // Job 12: an empty form sends nothing; the prompt asks for the account name and password.
+    // An empty form sends nothing; the prompt asks for the account name and password.
     [Fact]
     public void EmptyLoginFormAsksForNameAndPassword()
     {
@@ -240,7 +240,7 @@ public class LoginTests : IDisposable
         Assert.False(Singleton<ClientSocket>.instance.IsConnected());
     }
 
-    // Job 11: a new account is registered and logged in at once.
+    // A new account is registered and logged in at once.
     [Fact]
     public void RegisterLogsTheNewAccountIn()
     {
@@ -254,7 +254,7 @@ public class LoginTests : IDisposable
         Assert.Equal("secret2", UserMgr.getInstance.Password);
     }
 
-    // Job 13: the channel SDK's sign-in callback only enables the buttons; with no SDK nothing connects by itself.
+    // The channel SDK's sign-in callback only enables the buttons; with no SDK nothing connects by itself.
     [Fact]
     public void SdkSignInCallbackEnablesLoginButNeverLogsIn()
     {
@@ -266,7 +266,7 @@ public class LoginTests : IDisposable
         Assert.False(Singleton<ClientSocket>.instance.IsConnected());
     }
 
-    // Job 14: try play as a guest: the server makes a guest account and seats it; a guest has no new-player step yet,
+    // Try play as a guest: the server makes a guest account and seats it; a guest has no new-player step yet,
     // so the channel reply sends it to the new dancer's screen.
     [Fact]
     public void TryPlayEntersAsGuest()
@@ -278,7 +278,7 @@ public class LoginTests : IDisposable
         Assert.True(Singleton<ClientSocket>.instance.IsConnected());
     }
 
-    // Jobs 13 and 17: with a channel SDK (GAME_PLATFORM=UC:20001) the login screen signs its user in, Start logs in
+    // With a channel SDK (GAME_PLATFORM=UC:20001) the login screen signs its user in, Start logs in
     // with its user id and reaches the hub; the SDK's logout there takes the player back to the login screen.
     [Fact]
     public void SdkLoginReachesHubAndPlatformLogoutReturnsToLogin()
@@ -297,7 +297,7 @@ public class LoginTests : IDisposable
         finally { Environment.SetEnvironmentVariable("GAME_PLATFORM", null); }
     }
 
-    // Job 20: on a slow server, the rank screen's charm tab shows the waiting panel until the page's reply closes it.
+    // On a slow server, the rank screen's charm tab shows the waiting panel until the page's reply closes it.
     [Fact]
     public void WaitingPanelShowsUntilReply()
     {
@@ -316,7 +316,7 @@ public class LoginTests : IDisposable
         Assert.True(Until(() => !waiting.activeSelf, 10));
     }
 
-    // Job 21, time sync: the room's 700/135 request (SynTime) is answered by 700/136 on NetControl, and the offset to
+    // Time sync: the room's 700/135 request (SynTime) is answered by 700/136 on NetControl, and the offset to
     // the server's clock (its date two days on) is kept.
     [Fact]
     public void TimeSyncKeepsServerClockOffset()
@@ -331,7 +331,7 @@ public class LoginTests : IDisposable
         Assert.InRange((long)offset.GetValue(Singleton<TimeUtils>.instance), 2 * 86400000L - 7200000, 2 * 86400000L + 7200000);
     }
 
-    // Job 21: the server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.
+    // The server's keep-alive 150 is answered with 151, and the client sends 617 every 5 seconds.
     [Fact]
     public void KeepAliveAnswersAndHeartbeats()
     {
@@ -359,7 +359,7 @@ public class LoginTests : IDisposable
         listener.Stop();
     }
 
-    // Jobs 19 and 22: the in-game debug server (Server.cs) answers a connected ClientSocket with its own frames.
+    // The in-game debug server (Server.cs) answers a connected ClientSocket with its own frames.
     [Fact]
     public void DebugServerAnswersClientSocket()
     {
@@ -384,7 +384,7 @@ public class LoginTests : IDisposable
         Assert.Equal(45554, value);
     }
 
-    // Job 23: the HTTP text fetch gets the stand-in's ServerStatus through the proxy, and a failure for a closed port.
+    // The HTTP text fetch gets the stand-in's ServerStatus through the proxy, and a failure for a closed port.
     [Fact]
     public void HttpTextFetchReturnsBodyOrFailure()
     {
@@ -398,7 +398,7 @@ public class LoginTests : IDisposable
         Assert.NotNull(error);
     }
 
-    // Job 24: the connect is written to the login log the start scene set up.
+    // The connect is written to the login log the start scene set up.
     [Fact]
     public void LoginLogRecordsTheServerConnect()
     {
@@ -410,7 +410,7 @@ public class LoginTests : IDisposable
         Assert.Contains("] Login Server Success!\r\n", log);
     }
 
-    // Job 25: a spending report goes to the analytics SDK's Java class with its arguments unchanged.
+    // A spending report goes to the analytics SDK's Java class with its arguments unchanged.
     [Fact]
     public void SpendingIsReportedToTheAnalyticsSdk()
     {

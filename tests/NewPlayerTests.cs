@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 14 and 90 and the new player's screens (NewDancer, StateNewPlayer/StatePlayer, the guide steps) from the first
+// Try play, the guide and the new player's screens (NewDancer, StateNewPlayer/StatePlayer, the guide steps) from the first
 // scene (StateUpdate) against the game-server stand-in, whose log shows the steps it keeps; then the rules they rest on.
 [Collection("engine")]
 public class NewPlayerTests : IDisposable
@@ -60,7 +60,7 @@ public class NewPlayerTests : IDisposable
         Tap("UI Root (2D)/Camera/Anchor/PanelChange/BtnOK");
     }
 
-    // Job 14: try play makes a guest, who (with no step yet) takes the new dancer's two guide steps to the hub.
+    // Try play makes a guest, who (with no step yet) takes the new dancer's two guide steps to the hub.
     [Fact]
     public void TryPlayReachesTheHubThroughTheNewDancersGuide()
     {
@@ -107,7 +107,7 @@ public class NewPlayerTests : IDisposable
         Assert.False(ModelLocator.getInstance.isFirstInit);
     }
 
-    // Job 90: at step 9 the hub's mail list shows the guide's hint as it closes; the hint moves the step to 10, and the
+    // At step 9 the hub's mail list shows the guide's hint as it closes; the hint moves the step to 10, and the
     // header hears of the new step: at the force guide's first step (guide id 1) the account button is switched off.
     [Fact]
     public void HubGuideHintMovesTheStepOn()
@@ -126,7 +126,7 @@ public class NewPlayerTests : IDisposable
         Assert.False(GameObject.Find(Center + "ButtonMyInfo").GetComponent<BoxCollider>().enabled);
     }
 
-    // Job 90: at step 45 planting a flower in the garden shows the guide's hint; the hint moves the step to 46. The
+    // At step 45 planting a flower in the garden shows the guide's hint; the hint moves the step to 46. The
     // login screen's teaching button logs in through the form and goes straight to the garden.
     [Fact]
     public void GardenGuideHintMovesTheStepOn()
@@ -147,7 +147,7 @@ public class NewPlayerTests : IDisposable
         Assert.True(Logged("(alice) new-player step 46"));
     }
 
-    // Job 90 in the hub: the first NiuDan visit shows its help picture and the free capsule's hint (a draw hides it);
+    // In the hub: the first NiuDan visit shows its help picture and the free capsule's hint (a draw hides it);
     // at step 23 closing the card lottery shows the guide's hint, which moves the step to 24.
     [Fact]
     public void NiuDanFirstUseHelpAndLotteryGuideHint()

@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 35-46 (rooms, dance rounds, rift): the game client logged in as alice on the game-server stand-in
+// Rooms, dance rounds and the rift: the game client logged in as alice on the game-server stand-in
 // (stubs/GameServer, started as a process), the room and rift scenes loaded from their descriptions.
 [Collection("engine")]
 public class RoomTests : IDisposable
@@ -186,7 +186,7 @@ public class RoomTests : IDisposable
         return go == null ? null : go.GetComponent<UILabel>().text;
     }
 
-    // Jobs 36 and 44: the song panel's strips are dragged to scene 3 and to the club mode; OK sends both, and the
+    // The song panel's strips are dragged to scene 3 and to the club mode; OK sends both, and the
     // server's answers set the room's scene (no longer random) and the club level (2), which leads Start to StateClubGame.
     [Fact]
     public void ScenePickerAndClubModeChooseTheRound()
@@ -211,7 +211,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => ModelLocator.getInstance.LoadName == "StateClubGame", 10));
     }
 
-    // Job 37: alice has 21 song stars: the 20-star prize is taken (toast, the button off with "taken"); asked again,
+    // Alice has 21 song stars: the 20-star prize is taken (toast, the button off with "taken"); asked again,
     // the server refuses it as taken.
     [Fact]
     public void SongStarPrizeIsTakenOnceThenRefused()
@@ -227,7 +227,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_253)), 5));
     }
 
-    // Job 36: the song panel shows alice's star total, and a song row its title, stars, level, BPM and time (the grid's
+    // The song panel shows alice's star total, and a song row its title, stars, level, BPM and time (the grid's
     // lists, found by the row's labels by id).
     [Fact]
     public void SongRowsShowTitleStarsLevelBpmAndTime()
@@ -246,7 +246,7 @@ public class RoomTests : IDisposable
         Assert.StartsWith(music.GetSongEndTimeByIndex(0).ToString(), cell("Time"));
     }
 
-    // Job 39: the host closes and opens seat 3 from the seats list (the seat's markers follow); bob comes in, alice
+    // The host closes and opens seat 3 from the seats list (the seat's markers follow); bob comes in, alice
     // double-taps his avatar: he is sent out (1014) and his seat is cleared on her screen; he may not come back (1001: 4).
     [Fact]
     public void HostClosesAndOpensASeatAndBansAPlayer()
@@ -272,7 +272,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 39: each row of the seats list acts on its own seat (the loader's placeholders are no rows): seat 1's "Close
+    // Each row of the seats list acts on its own seat (the loader's placeholders are no rows): seat 1's "Close
     // seat" closes seat 1 only, so bob comes into seat 2; seat 2's Profile shows his profile (709), its Kick sends him
     // out (1014).
     [Fact]
@@ -296,7 +296,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 40: bob's avatar tapped: his seat's popup (710 answered); its profile opens a profile panel filled with his
+    // Bob's avatar tapped: his seat's popup (710 answered); its profile opens a profile panel filled with his
     // name; its flower asks for the backpack and opens the flower bag.
     [Fact]
     public void AvatarPopupOpensTheProfileAndTheFlowerBag()
@@ -319,7 +319,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 60 from the room's search: the profile panel's details open the full profile of the player it shows (the
+    // From the room's search: the profile panel's details open the full profile of the player it shows (the
     // profile popup: 709, and his social page, 5058); its close button closes it, though the mailbox is shut.
     [Fact]
     public void SearchedPlayersDetailsOpenHisFullProfile()
@@ -343,7 +343,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 40: the popup's Chat opens the room chat with a line to bob, which he gets (1008); its Family invites him
+    // The popup's Chat opens the room chat with a line to bob, which he gets (1008); its Family invites him
     // (5508; alice is in no family: the answer's notice says so).
     [Fact]
     public void AvatarPopupChatsToTheDancerAndInvitesHimToTheFamily()
@@ -366,7 +366,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Jobs 35 and 41: bob leaves (1003): alice's screen clears his seat (name, avatar) and shows it free again.
+    // Bob leaves (1003): alice's screen clears his seat (name, avatar) and shows it free again.
     [Fact]
     public void ALeaverIsClearedFromTheOthersScreens()
     {
@@ -384,7 +384,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 45: a beat round of alice and bob (bob ready, his loading and end sent by him) during a 20% bonus event: no
+    // A beat round of alice and bob (bob ready, his loading and end sent by him) during a 20% bonus event: no
     // results (nor their Back) while the round runs; then they show both rows (names, counts, combo, grade, avatars)
     // and my own lines: the exp and gold won (300 points: 16 and 13, and the event's 3 and 2) and the energy the round
     // took (a sweep run's 10); the extras' buttons open and close their detail lines; alice follows bob from his row
@@ -444,7 +444,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 34: the round's 3D scene is built (Scene3D, after the room's scene); "hide scene" destroys it and marks the
+    // The round's 3D scene is built (Scene3D, after the room's scene); "hide scene" destroys it and marks the
     // round (scene_flag 1), "stop camera" stops the camera's moves; both choices are kept for the next round.
     [Fact]
     public void SceneSwitchHidesTheDanceSceneAndCameraSwitchStopsTheCamera()
@@ -469,7 +469,7 @@ public class RoomTests : IDisposable
         Assert.Equal(1, UserMgr.getInstance._stopCamera);
     }
 
-    // Job 46: three won missions (12004 over the passing score) lead to the chest node, which opens; with both resets
+    // Three won missions (12004 over the passing score) lead to the chest node, which opens; with both resets
     // used, the map's Reset is refused with its toast.
     [Fact]
     public void RiftChestOpensAfterThreeWinsAndAResetIsRefusedWhenNoneIsLeft()
@@ -490,7 +490,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.RIFT_ERR_01)), 2));
     }
 
-    // Job 35: the into reply fills the room name and number and seats alice in slot 0 as the master.
+    // The into reply fills the room name and number and seats alice in slot 0 as the master.
     [Fact]
     public void EnteringARoomShowsItsNameAndSeat()
     {
@@ -501,7 +501,7 @@ public class RoomTests : IDisposable
         Assert.Equal(0, UserMgr.getInstance.MasterSlot);
     }
 
-    // Jobs 36 and 38: the host starts: the song goes out (1200), the server takes it and starts the round (1207 ret 0);
+    // The host starts: the song goes out (1200), the server takes it and starts the round (1207 ret 0);
     // the room's mode is the beat mode, so the next screen is StateGame.
     [Fact]
     public void HostStartPicksASongAndGoesToTheBeatGame()
@@ -513,7 +513,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StatePreLoad", 10));
     }
 
-    // Job 38: ready toggles on the server (1205 for my seat): Cancel is shown.
+    // Ready toggles on the server (1205 for my seat): Cancel is shown.
     [Fact]
     public void ReadyShowsCancel()
     {
@@ -545,7 +545,7 @@ public class RoomTests : IDisposable
         Assert.False(room.PanelCharmUp.activeSelf);
     }
 
-    // Job 37: a song-star prize with too few stars is refused (1220 ret 1).
+    // A song-star prize with too few stars is refused (1220 ret 1).
     [Fact]
     public void SongStarPrizeWithTooFewStarsIsRefused()
     {
@@ -554,7 +554,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_252)), 5));
     }
 
-    // Job 39: switching from dancer to onlooker moves me, the master, to the first onlooker seat (one onlooker shown).
+    // Switching from dancer to onlooker moves me, the master, to the first onlooker seat (one onlooker shown).
     // Bob sits in seat 0 and gets ready; I start and watch the round (not one of its dancers): once the notes start,
     // the round's Back (DanceUI) takes me out of the room (1003) to the lobby.
     [Fact]
@@ -583,7 +583,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 40: a proposal with no one chosen is refused on the spot.
+    // A proposal with no one chosen is refused on the spot.
     [Fact]
     public void ProposalWithoutATargetIsRefused()
     {
@@ -592,7 +592,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Shows(Lang(LanguageKey.LANGUUAGE_KEY_441)), 2));
     }
 
-    // Job 41: to the shop: the room is left (1003) and the shop screen loads with the room as the screen before.
+    // To the shop: the room is left (1003) and the shop screen loads with the room as the screen before.
     [Fact]
     public void GoingToTheShopLeavesTheRoom()
     {
@@ -603,7 +603,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName != "StateRoom", 10));
     }
 
-    // Job 66 from the room's menu: the bag (not in star-force mode) shows the backpack's items (1902); the items' answer
+    // From the room's menu: the bag (not in star-force mode) shows the backpack's items (1902); the items' answer
     // is the bag's, so the flower bag stays shut; the menu closes. The tools open the same bag and ask again.
     [Fact]
     public void MenuBagAndToolsShowTheBackpack()
@@ -621,7 +621,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => asked() == before + 1 && bag.backpackContents.intContents.Contains(110001), 5));
     }
 
-    // Jobs 71, 83, 85, 59 and 70 from the room's menu: the capsule machines show their prices (2207) and draw (after the
+    // From the room's menu: the capsule machines show their prices (2207) and draw (after the
     // free capsule one for 100 gold: its card, the server's gold), the task list its first task (4001), the achievements
     // popup asks for its data (4301), the mentor panel shows its counts (734), the check-in deals the lottery's cards.
     [Fact]
@@ -650,7 +650,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => room.PanelCheckIn.GetComponent<LotteryDlg>().backpackContents.intContents.Count == 5, 5));
     }
 
-    // Job 16 from the room's menu: the channel dialog lists the channels (606, 608) with the current one; a row's tap
+    // From the room's menu: the channel dialog lists the channels (606, 608) with the current one; a row's tap
     // enters that channel (611): the room is left (bob sees alice's seat cleared, 1013) and that channel's hub loads.
     [Fact]
     public void MenuChannelDialogLeavesTheRoomForThatChannelsHub()
@@ -668,7 +668,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Jobs 42 and 45: the classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):
+    // The classic round grades a phrase by the bar time (GetEndTime, as the Bar's timer passes it):
     // <=4 perfect, <=6 cool, <=8 great, <=10 bad, more miss; each grade goes out as a 1208 frame, and the server's
     // running score (100/80/50/20/0 a note) comes back to the score roll. The speed mode is set here as the room's
     // field (ModePanelSpeedChoiceStartsTheSpeedRound takes the Mode panel). Alice has too little energy for a round (5 of 10).
@@ -695,7 +695,7 @@ public class RoomTests : IDisposable
         Until(() => game.GetComponent<StateGame>().ScoreAnim.GetComponent<TweenRoll>().to == 250, 5);
         Assert.Equal(250, game.GetComponent<StateGame>().ScoreAnim.GetComponent<TweenRoll>().to);
 
-        // Job 45: the round's end (the 1210 StateGame sends 5 s before the song ends): 5 s on, the end panel shows the
+        // The round's end (the 1210 StateGame sends 5 s before the song ends): 5 s on, the end panel shows the
         // results (1212, held until then), me first with my score; without energy no gold (the Perfect column) and the
         // energy line's refusal.
         Client.SendMessage(1200, 10);
@@ -710,7 +710,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateRoom", 15));
     }
 
-    // Job 42: the classic round's own Back (GoToLobby, shown while the round runs) leaves the room (1003): the lobby.
+    // The classic round's own Back (GoToLobby, shown while the round runs) leaves the room (1003): the lobby.
     [Fact]
     public void SpeedRoundBackLeavesTheRoomForTheLobby()
     {
@@ -723,7 +723,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateLobby", 15));
     }
 
-    // Job 42 from the room's Mode panel: the host's Speed button (1221, mode 0) is answered to the room (1222, mode 0),
+    // From the room's Mode panel: the host's Speed button (1221, mode 0) is answered to the room (1222, mode 0),
     // so the host's start goes to the speed round.
     [Fact]
     public void ModePanelSpeedChoiceStartsTheSpeedRound()
@@ -737,7 +737,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "StateGameSpeed", 15));
     }
 
-    // Job 43: the beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,
+    // The beat round: the scene's loading done sends 1213; the reply builds the round data (song, start time,
     // my seat); the start banner shows the song and hides at its fade's end; a judged note (DanceMode's JudgeResult)
     // goes out as 1208 and my total comes back into the data.
     [Fact]
@@ -760,7 +760,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => hub.GetDanceData("roles")["0"]["score"].ToInt() == 300, 5));
     }
 
-    // Job 94: in a round my dancer is built from the dancers' body (Prefabs/Dancer), as in the room: an active copy that
+    // In a round my dancer is built from the dancers' body (Prefabs/Dancer), as in the room: an active copy that
     // answers Create with its attachment points.
     [Fact]
     public void RoundDancerIsBuiltWithItsBody()
@@ -774,7 +774,7 @@ public class RoomTests : IDisposable
         Assert.Equal(20, control.player.GetComponentsInChildren<Attachment>().Length);
     }
 
-    // Job 47: sharing to WeChat Moments when WeChat is not there (the ShareSDK stand-in knows no valid platform):
+    // Sharing to WeChat Moments when WeChat is not there (the ShareSDK stand-in knows no valid platform):
     // the notice says so and nothing is shared.
     [Fact]
     public void SharingWithoutWeChatShowsTheNotice()
@@ -786,7 +786,7 @@ public class RoomTests : IDisposable
         Assert.False(ShareSDKManger.getInstance.isShare);
     }
 
-    // Job 47 on the LANRARO_GOOGLE platform: a beat round's results show the Share button; its tap (the button's own
+    // On the LANRARO_GOOGLE platform: a beat round's results show the Share button; its tap (the button's own
     // ShareSDKButton) shares the language table's title, text and picture link (LANGUUAGE_KEY_ASIA_124, 123, 136)
     // through the channel SDK's Facebook share, which its stand-in refuses (its log line).
     [Fact]
@@ -818,7 +818,7 @@ public class RoomTests : IDisposable
         Assert.Contains("channel SDK: Facebook share of LANRARO_GOOGLE: not authorised", seen.ToString());
     }
 
-    // Job 46: the rift map loads (refresh + the three opponents) with its first-visit picture, which closes; a reset
+    // The rift map loads (refresh + the three opponents) with its first-visit picture, which closes; a reset
     // with resets left asks first, with the cost, and goes out on OK; the mission node opens its dialog, whose PK on a
     // mission that can be fought starts the round.
     [Fact]
@@ -851,7 +851,7 @@ public class RoomTests : IDisposable
         Assert.True(Until(() => Application.loadedLevelName == "Shopping Mall", 15));
     }
 
-    // Job 44: a club round of alice and bob (the song's mode 2, as the song panel's mode picker sends it, leads to
+    // A club round of alice and bob (the song's mode 2, as the song panel's mode picker sends it, leads to
     // StateClubGame; bob ready, on a bare connection): my judgement goes out as 1318 and my total comes back (1319); the
     // beats run on (the round's clock set forward) through both shows to my match, where bob chooses me (1320): I tap
     // the approve button over him (1322) and the pair forms; at the end the results list the pair's row and I take a
@@ -904,7 +904,7 @@ public class RoomTests : IDisposable
         }
     }
 
-    // Job 46: a lost mission (12004 below the passing score) leaves it to be fought again with a resurrection; after
+    // A lost mission (12004 below the passing score) leaves it to be fought again with a resurrection; after
     // three resurrections (30 gold each) and losses none is left, and the map's PK refuses with RIFT_PK_01.
     [Fact]
     public void RiftPKWithNoResurrectionLeftIsRefused()

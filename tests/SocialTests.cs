@@ -10,7 +10,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 48-63 (social): the game client (ClientSocket, the hub's social panels) logged in as alice on the game-server
+// Social: the game client (ClientSocket, the hub's social panels) logged in as alice on the game-server
 // stand-in (stubs/GameServer, started as a process), and bob as a plain test client on the same server.
 [Collection("engine")]
 public class SocialTests : IDisposable
@@ -207,7 +207,7 @@ public class SocialTests : IDisposable
         return nick == null ? null : nick.GetComponent<UILabel>().text;
     }
 
-    // Job 51 from the start: each tab of the hub's player list asks for its list and shows a row a player: bob online
+    // From the start: each tab of the hub's player list asks for its list and shows a row a player: bob online
     // (712), nearby (788), recommended (5044) and as a friend request (5022, with the red dot); no friend yet (721).
     [Fact]
     public void PlayerListTabsShowEachList()
@@ -227,7 +227,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 721", ServerLog());
     }
 
-    // Job 51 from the start (issue 26): a tap on bob's row in the hub's list opens the profile dialog with his details (710).
+    // From the start: a tap on bob's row in the hub's list opens the profile dialog with his details (710).
     [Fact]
     public void PlayerListRowOpensTheProfile()
     {
@@ -240,9 +240,9 @@ public class SocialTests : IDisposable
         Assert.Equal("0", Find("PanelPlayerInfo/LabelCharm").GetComponent<UILabel>().text);
     }
 
-    // Job 57 from the start (issue 26): alice adds bob, who proposed, as a friend from his proposal mail in the room's
+    // From the start: alice adds bob, who proposed, as a friend from his proposal mail in the room's
     // newer mailbox (723: KEY_286 bob KEY_287) and refuses him with its refuse button (3004, agree 0); bob, the
-    // proposer, finds the refusal in his mail. Job 54: his flowers' mail, read there next, shows the attachment's count
+    // proposer, finds the refusal in his mail. His flowers' mail, read there next, shows the attachment's count
     // and name, its own text and its flowers button.
     [Fact]
     public void ProposalIsRefusedAndTheProposerIsTold()
@@ -266,8 +266,8 @@ public class SocialTests : IDisposable
         Assert.True(Find("PlayerList/PanelNewMail/ButtonFlower").activeSelf);
     }
 
-    // Job 53 from the start: the master's invite button opens the list of players online (712); a tap on bob's row
-    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail. Job 51 in the room:
+    // From the start: the master's invite button opens the list of players online (712); a tap on bob's row
+    // invites him (782), the answer shows (783: KEY_243) and bob finds the invitation in his mail. In the room:
     // the friends button opens that list again to look players up (bob's row: his profile, which the mailbox's close
     // button closes), the flowers button on the friends alone (721).
     [Fact]
@@ -299,9 +299,9 @@ public class SocialTests : IDisposable
         Assert.True(TestRepo.Until(() => ServerLog().Contains("(alice) <- 721"), 5));
     }
 
-    // Job 52 in the room: bob's friend request is accepted with the avatar popup's add button (723: KEY_286 bob's seat
+    // In the room: bob's friend request is accepted with the avatar popup's add button (723: KEY_286 bob's seat
     // name KEY_287); as a friend he then has the delete button, which removes him (725: KEY_295 ... KEY_296). The
-    // popup is opened as the avatar's tap does (issue 18 wires the tap).
+    // popup is opened as the avatar's tap does.
     [Fact]
     public void FriendRequestAcceptedAndFriendDeleted()
     {
@@ -323,7 +323,7 @@ public class SocialTests : IDisposable
         Assert.True(TestRepo.Until(() => Toast().Contains(L(LanguageKey.LANGUUAGE_KEY_295) + "1_10002" + L(LanguageKey.LANGUUAGE_KEY_296)), 5));
     }
 
-    // Jobs 49 and 54 in the room: with the small-horn switch ticked, the loudspeaker line goes out as the small horn (735)
+    // In the room: with the small-horn switch ticked, the loudspeaker line goes out as the small horn (735)
     // and scrolls for the room (736: KEY_330 alice: text); a line longer than the box's limit is refused (CYCLE_TEXT_TIP1).
     // Bob's big horn queues behind it: with her loudspeaker dialog closed (CloseLabaDlg) the bar goes on, shows his line
     // once hers has passed (its tween's end resets the bar) and hides after it; her loudspeaker button opens the dialog.
@@ -362,7 +362,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 784", ServerLog());
     }
 
-    // Job 48 from the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
+    // From the start: the chat button opens the room's chat panel; a face appends "/12" to its text box; the line
     // sent comes back as 1008 into the panel and over alice's seat, and reaches bob.
     [Fact]
     public void ChatPanelEmoticonAndBubble()
@@ -381,7 +381,7 @@ public class SocialTests : IDisposable
         Assert.Equal("hi/12", Find("StateRoom/BubbleChat0/LabelChat").GetComponent<UILabel>().text);
     }
 
-    // Job 48: a room chat line typed by alice in the hub reaches bob (1007 relayed as 1008 nick, relax, text); once bob
+    // A room chat line typed by alice in the hub reaches bob (1007 relayed as 1008 nick, relax, text); once bob
     // sits in a room his lines reach its members only.
     [Fact]
     public void RoomChatLineReachesTheOtherPlayer()
@@ -402,7 +402,7 @@ public class SocialTests : IDisposable
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) -> 1008").Cast<object>());
     }
 
-    // Jobs 49 and 48 (filter): the big horn goes through UserMgr.filterProcess, every player hears it, the sender
+    // The filter: the big horn goes through UserMgr.filterProcess, every player hears it, the sender
     // gets DALABA_OK (CYCLE_TEXT_TIP3); an empty text is refused before sending (CYCLE_TEXT_TIP2).
     [Fact]
     public void BigHornIsFilteredAndBroadcast()
@@ -424,7 +424,7 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.CYCLE_TEXT_TIP2), Toast());
     }
 
-    // Job 49, the operator's notices and the big horn in the lobby: its own bar shows the first GM notice the server sends
+    // The operator's notices and the big horn in the lobby: its own bar shows the first GM notice the server sends
     // after the login (716) and bob's two big-horn lines (738) one after the other, and the loudspeaker bar hides after
     // the second. Back in the hub, what is still queued scrolls on there: the second GM notice (in the lobby or here) and
     // the two announcements (822) in turn; each text's tween ends in its reset, which lets the next one scroll, and the
@@ -456,7 +456,7 @@ public class SocialTests : IDisposable
         Assert.Contains("Double exp tonight", gmShown);   // the second GM notice after the first's reset
     }
 
-    // Jobs 52, 55, 54: alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which
+    // Alice writes bob a mail from MailDlg; bob adds alice as a friend and sends her flowers, which
     // arrive as a gift mail; alice reads it and takes the attachment (KEY_371), a second take is refused. His friend
     // request, read and closed, is left unanswered.
     [Fact]
@@ -495,7 +495,7 @@ public class SocialTests : IDisposable
         Assert.DoesNotContain("(alice) <- 723", ServerLog());
     }
 
-    // Job 55: alice replies to bob's first mail (to and title filled in), writes him a second mail in the same visit,
+    // Alice replies to bob's first mail (to and title filled in), writes him a second mail in the same visit,
     // deletes one mail after the notice's OK (its row goes) and then all the others (the list is emptied).
     [Fact]
     public void MailIsRepliedWrittenAgainDeletedAndAllDeleted()
@@ -542,7 +542,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) -> 1801 (5 bytes)", ServerLog());   // no mail left
     }
 
-    // Job 52, the answers to adding a friend (PlayerList, in the lobby and the room only): added (KEY_286 bob KEY_287),
+    // The answers to adding a friend (PlayerList, in the lobby and the room only): added (KEY_286 bob KEY_287),
     // already a friend (KEY_289), no such player (KEY_288).
     [Fact]
     public void FriendAddAnswers()
@@ -560,7 +560,7 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_288), Toast());
     }
 
-    // Job 59: the hub's mentor button opens the panel with alice's master (bob, from the server's state); leaving him
+    // The hub's mentor button opens the panel with alice's master (bob, from the server's state); leaving him
     // clears the name (KEY_380), and with no master left the server refuses (KEY_381).
     [Fact]
     public void MentorPanelShowsAndLeavesTheMaster()
@@ -580,7 +580,7 @@ public class SocialTests : IDisposable
         Assert.Contains(L(LanguageKey.LANGUUAGE_KEY_381), Toast());
     }
 
-    // Job 57: bob proposes (3001: result and nick); alice accepts his proposal mail in the hub (MailDlg reads the couple
+    // Bob proposes (3001: result and nick); alice accepts his proposal mail in the hub (MailDlg reads the couple
     // from the title: TIP1, couple state 1); accepting again is refused (TIP3). In a room her newer mailbox shows the
     // marriage mail, whose divorce button ends it (3002, WEDDING_DIVORCE_NOTICE).
     [Fact]
@@ -620,7 +620,7 @@ public class SocialTests : IDisposable
         Assert.Equal(0, UserMgr.getInstance.byCoupleState);
     }
 
-    // Job 58: the player list's family tab asks for alice's family (6): both members are listed from the server's
+    // The player list's family tab asks for alice's family (6): both members are listed from the server's
     // families; inviting a player who is in a family already is refused (5509 res 2).
     [Fact]
     public void FamilyTabListsTheMembers()
@@ -634,7 +634,7 @@ public class SocialTests : IDisposable
         Assert.Equal(2, BitConverter.ToInt32(bob.WaitFor(5509), 0));
     }
 
-    // Jobs 61 and 63: the avatar picture is uploaded to the file server, the client re-downloads it into its icon
+    // The avatar picture is uploaded to the file server, the client re-downloads it into its icon
     // cache and tells the game server (5032), whose answer gives the new head time; bob then sees that name.
     [Fact]
     public void AvatarUploadIsStoredDownloadedAndAnnounced()
@@ -650,7 +650,7 @@ public class SocialTests : IDisposable
         Assert.Contains("10001$1.txt", Text(bob.WaitFor(5035)));
     }
 
-    // Job 60: bob reads alice's profile (709 -> 710 in StateRoom's layout): result 0 and her nick.
+    // Bob reads alice's profile (709 -> 710 in StateRoom's layout): result 0 and her nick.
     [Fact]
     public void ProfileOfAnotherPlayer()
     {
@@ -670,7 +670,7 @@ public class SocialTests : IDisposable
 
     string ServerLog() { lock (log) return log.ToString(); }
 
-    // Job 62: a voice signature recorded for 3.4 s counts 3 s; uploaded as a voice it is fetched back into slot 0 and its
+    // A voice signature recorded for 3.4 s counts 3 s; uploaded as a voice it is fetched back into slot 0 and its
     // length goes to the server (5048), which accepts it (5049: result 0 and the seconds).
     [Fact]
     public void VoiceSignatureIsMeasuredUploadedAndReported()
@@ -689,7 +689,7 @@ public class SocialTests : IDisposable
         Assert.Equal(SocialInfoManager.RecordState.Success, social.GetRecordAudioState(0));
     }
 
-    // Job 58 (no family screen in the code, so the parser alone): a family list in rank order 2, 1 is kept by rank.
+    // Families (no family screen in the code, so the parser alone): a family list in rank order 2, 1 is kept by rank.
     [Fact]
     public void FamilyListIsOrderedByRank()
     {
@@ -704,7 +704,7 @@ public class SocialTests : IDisposable
         Assert.Equal(100, families.FamilyCost);
     }
 
-    // Job 30: a room line and flowers sent are kept (SQLite, through ChatHallManager) as they arrive; on the next visit
+    // A room line and flowers sent are kept (SQLite, through ChatHallManager) as they arrive; on the next visit
     // the room's chat panel shows them again when it opens.
     [Fact]
     public void RoomChatHistoryIsKeptForTheNextVisit()
@@ -760,7 +760,7 @@ public class SocialTests : IDisposable
         Assert.True(SqliteManager.instance.GetAllUserInfo().ContainsKey(who));
     }
 
-    // Job 56: the newer mailbox (opened in the hub) lists bob's two mails, counts them 2 unread and 0 read, and asks for
+    // The newer mailbox (opened in the hub) lists bob's two mails, counts them 2 unread and 0 read, and asks for
     // the first one (1802) and the counters (1812).
     [Fact]
     public void NewMailboxListsAndCountsMails()
@@ -780,7 +780,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) <- 1802", ServerLog());
         Assert.Contains("(alice) <- 1812", ServerLog());
     }
-    // Job 53: inviting myself is refused on the spot (LANGUUAGE_KEY_302); inviting bob, online in the list, sends 782
+    // Inviting myself is refused on the spot (LANGUUAGE_KEY_302); inviting bob, online in the list, sends 782
     // (his nick), which the server answers (783, the outcome type).
     [Fact]
     public void RoomInvitationChecksTheInvitee()
@@ -801,7 +801,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) -> 783 (4 bytes)", ServerLog());
     }
 
-    // Job 62 (album): a photo goes up as its picture and its small copy; once both are stored, the picture's name (the
+    // The album: a photo goes up as its picture and its small copy; once both are stored, the picture's name (the
     // "_s" taken out) goes to the server once (5062 name, 1), which confirms it (5063).
     [Fact]
     public void AlbumPhotoIsAnnouncedOnceBothCopiesAreUp()
@@ -817,7 +817,7 @@ public class SocialTests : IDisposable
         Assert.Contains("(alice) -> 5063", ServerLog());
     }
 
-    // Job 56 (counters): 1813 counts the main tasks to accept or claim as 4007 does, and the daily tasks done but not
+    // The mail-state counters: 1813 counts the main tasks to accept or claim as 4007 does, and the daily tasks done but not
     // received (logging in is done at once); receiving that one takes it off the count.
     [Fact]
     public void MailStateCountsTasksFromTheState()
@@ -833,7 +833,7 @@ public class SocialTests : IDisposable
         Assert.Equal(0, BitConverter.ToInt32(bob.WaitFor(1813), 19));
     }
 
-    // Job 62 from the hub: entering registers the push token (5054); my page's "add photo" puts the picture chosen into
+    // From the hub: entering registers the push token (5054); my page's "add photo" puts the picture chosen into
     // my album (a slot filled, the next one offered), the voice button records a signature; another player asking for
     // my page (5058) gets both.
     [Fact]
@@ -868,7 +868,7 @@ public class SocialTests : IDisposable
         Assert.Contains(social[0].showPhotoURl, page);
     }
 
-    // Job 60 (the panel): PlayerInfo shows the player asked for from the 710 answer (nick, level) and keeps him as
+    // The profile panel: PlayerInfo shows the player asked for from the 710 answer (nick, level) and keeps him as
     // the one its buttons act on.
     [Fact]
     public void ProfilePanelShowsTheAnswer()
@@ -886,7 +886,7 @@ public class SocialTests : IDisposable
         Assert.Equal("bob", UserMgr.getInstance.PlayerInfoName);
     }
 
-    // Job 61 (the device): "take photo" copies the newest picture of the phone's DCIM folder and reports success to the
+    // The device: "take photo" copies the newest picture of the phone's DCIM folder and reports success to the
     // PlatformListener; the cut window loads it, cuts and rotates it, the camera button takes it again, and OK uploads
     // those bytes to the file server.
     [Fact]
@@ -920,7 +920,7 @@ public class SocialTests : IDisposable
         Assert.Equal(2, picture.GetComponent<UITexture>().mainTexture.width);
         UICamera.Tap(Find("PanelPlayerInfo/PanelCutWindow/ButtonOK"));
         Until(() => ServerLog().Contains("(alice) -> 5033"));
-        // Job 63: under her own index (the login reply's user id), and not relayed as a voice message.
+        // Under her own index (the login reply's user id), and not relayed as a voice message.
         Assert.Equal(png, File.ReadAllBytes(Path.Combine(saveDir, "allIcon", "10001.txt")));
         Assert.DoesNotContain("-> 1019", ServerLog());
     }
@@ -938,7 +938,7 @@ public class SocialTests : IDisposable
         Assert.StartsWith("Success", Encoding.UTF8.GetString(web.UploadData("http://127.0.0.1:" + httpPort + "/Default.aspx", body.ToArray())));
     }
 
-    // Job 63: bob's avatar (stored under his index, 5032 with its head time) is fetched into alice's icon cache when her list shows him.
+    // Bob's avatar (stored under his index, 5032 with its head time) is fetched into alice's icon cache when her list shows him.
     [Fact]
     public void OtherPlayersIconComesWithTheList()
     {
@@ -952,7 +952,7 @@ public class SocialTests : IDisposable
         Assert.Equal("bob's face", File.ReadAllText(cached));
     }
 
-    // Job 50 from the start: held, the record button records (the microphone stand-in); released, the message goes into
+    // From the start: held, the record button records (the microphone stand-in); released, the message goes into
     // the room's voice folder and bob hears of it (1019: alice's seat name, the file). His own message, relayed to
     // alice, is fetched and raises the bubble over his seat; a tap on it plays it.
     [Fact]

@@ -7,7 +7,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5, 6, 7, 9 and 16 from the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
+// From the program's start: StateUpdate loaded, frames run, taps, against the game-server stand-in
 // started as a process on free ports (as LoginTests does).
 [Collection("engine")]
 public class StartJobsTests : IDisposable
@@ -43,7 +43,7 @@ public class StartJobsTests : IDisposable
 
     static void Tap(string path) { UICamera.Tap(GameObject.Find(path)); Until(() => false, 0.3); }
 
-    // Job 5: the login screen starts a background song from the table (its silent placeholder bundle from the update)
+    // The login screen starts a background song from the table (its silent placeholder bundle from the update)
     // on the BGMusic source; with music off a newly loaded song is held paused.
     [Fact]
     public void LoginScreenPlaysBackgroundSongAndMusicOffHoldsItPaused()
@@ -63,7 +63,7 @@ public class StartJobsTests : IDisposable
         UserMgr.getInstance.isMusicPlaying = true;
     }
 
-    // Job 5: in the hub, once a song has ended the hub starts the next one (songs of 3 s).
+    // In the hub, once a song has ended the hub starts the next one (songs of 3 s).
     [Fact]
     public void HubPlaysTheNextSongWhenOneEnds()
     {
@@ -74,7 +74,7 @@ public class StartJobsTests : IDisposable
         Assert.True(Until(() => bg.isPlaying && bg.time < 1f, 5));
     }
 
-    // Job 9: Back on the rank, talent, channel and room screens asks whether to quit; Cancel closes the question and
+    // Back on the rank, talent, channel and room screens asks whether to quit; Cancel closes the question and
     // OK reaches that screen's ExitGame (the application quits).
     [Fact]
     public void BackKeyOnRankTalentChannelAndRoomAsksToQuit()
@@ -137,7 +137,7 @@ public class StartJobsTests : IDisposable
         Until(() => false, 1);   // the hub settles before the player leaves it
     }
 
-    // Job 6: the start hands the config zip's announcement table to AnnounceManager, which keeps the shown rows and
+    // The start hands the config zip's announcement table to AnnounceManager, which keeps the shown rows and
     // loads their pictures.
     [Fact]
     public void StartLoadsAnnouncementsFromConfigZip()
@@ -149,7 +149,7 @@ public class StartJobsTests : IDisposable
         Assert.NotNull(announce[0].atlas);
     }
 
-    // Job 7: a config version above the client's asks to download the new version; OK starts the device's download,
+    // A config version above the client's asks to download the new version; OK starts the device's download,
     // whose progress the update panel follows with the login buttons locked; when it is finished OBB.txt is written.
     [Fact]
     public void NewClientVersionDownloadsAndWritesObb()
@@ -167,7 +167,7 @@ public class StartJobsTests : IDisposable
         Assert.Equal(UserMgr.getInstance.ResVersion.ToString(), File.ReadAllText(obb).Trim());
     }
 
-    // Job 16: from the hub, its channel button opens the channel screen, whose grids make a row for each of the server's
+    // From the hub, its channel button opens the channel screen, whose grids make a row for each of the server's
     // planets and of the first planet's channels, with their fullness; a planet with fewer channels shows fewer rows;
     // choosing one goes back to the hub. Its back button returns to the login screen.
     [Fact]

@@ -8,7 +8,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-9 of the start: the config fetch, the asset update, the screen switch through StatePreLoad, bundle loads,
+// The start: the config fetch, the asset update, the screen switch through StatePreLoad, bundle loads,
 // announcements, the lost-connection return to login and the exit confirm, through the game's own code.
 [Collection("engine")]
 public class StartTests
@@ -104,7 +104,7 @@ public class StartTests
         return panel;
     }
 
-    // Job 1: the served config JSON gives the server status and starts the newer config zip's download.
+    // The served config JSON gives the server status and starts the newer config zip's download.
     [Fact]
     public void ConfigFetchParsesServerStatusAndDownloadsConfigZip()
     {
@@ -135,7 +135,7 @@ public class StartTests
         finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
     }
 
-    // Job 1 on a flaky server: the config JSON and then the zip each fail once; the zip is asked again at its own
+    // On a flaky server: the config JSON and then the zip each fail once; the zip is asked again at its own
     // address (its tries count from the JSON's success), not given up for the backup address (missing here).
     [Fact]
     public void ConfigZipIsRetriedAfterTheConfigJsonFailedOnce()
@@ -165,7 +165,7 @@ public class StartTests
         finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
     }
 
-    // Job 2: a newer asset version in the remote list is downloaded and unzipped (a zip entry leaving the folder is
+    // A newer asset version in the remote list is downloaded and unzipped (a zip entry leaving the folder is
     // skipped), the update reaches step 4 and AssetUpdate takes the new version.
     [Fact]
     public void AssetUpdateDownloadsNewerVersionAndReachesStep4()
@@ -203,7 +203,7 @@ public class StartTests
         finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
     }
 
-    // Job 3: a screen change goes through StatePreLoad to the target; a second change asked for meanwhile is dropped.
+    // A screen change goes through StatePreLoad to the target; a second change asked for meanwhile is dropped.
     // The loading screen's mask for the target (AssetUpdate.loadingMasks) is held while it shows and let go after.
     [Fact]
     public void ScreenSwitchGoesThroughStatePreLoad()
@@ -235,7 +235,7 @@ public class StartTests
         Assert.Null(Singleton<AssetManager<UIAtlas>>.instance["StartTestMask"]);
     }
 
-    // Job 4: two loads of one bundle make one request and give both callers the same asset; unloading with both
+    // Two loads of one bundle make one request and give both callers the same asset; unloading with both
     // callbacks frees it.
     [Fact]
     public void BundleLoadedTwiceIsFetchedOnce()
@@ -265,7 +265,7 @@ public class StartTests
         Assert.Null(manager["StartTestBundle"]);
     }
 
-    // Job 6: the announcement CSV keeps the shown rows and StateUpdate hosts the loading of their pictures.
+    // The announcement CSV keeps the shown rows and StateUpdate hosts the loading of their pictures.
     [Fact]
     public void AnnouncementsKeepShownRowsAndLoadTheirPictures()
     {
@@ -287,7 +287,7 @@ public class StartTests
         Assert.True(announce.isLoadFinish);
     }
 
-    // Job 8: with the connection gone outside the login screen, the notice shows and its OK goes back to StateLogin.
+    // With the connection gone outside the login screen, the notice shows and its OK goes back to StateLogin.
     [Fact]
     public void LostConnectionShowsNoticeAndReturnsToLogin()
     {
@@ -312,7 +312,7 @@ public class StartTests
         Assert.Equal("StateLogin", ModelLocator.getInstance.LoadName);
     }
 
-    // Job 9: the Back key's notice names ExitGame; its OK quits the application.
+    // The Back key's notice names ExitGame; its OK quits the application.
     [Fact]
     public void ExitConfirmQuits()
     {
@@ -332,7 +332,7 @@ public class StartTests
         finally { Application.quitRequested = false; }
     }
 
-    // Job 9: Cancel on the Back key's notice forgets its ExitGame; the next notice's OK does not quit.
+    // Cancel on the Back key's notice forgets its ExitGame; the next notice's OK does not quit.
     [Fact]
     public void CancelledExitDoesNotQuitOnTheNextNotice()
     {

@@ -18,7 +18,7 @@ public class UiRulesTests
         return Path.Combine(Path.GetDirectoryName(here), "..", "src", "Data", name);
     }
 
-    // Job 29: the shipped word list, as SensitiveFilter's load callback takes it, masks a listed word in a chat line.
+    // The shipped word list, as SensitiveFilter's load callback takes it, masks a listed word in a chat line.
     [Fact]
     public void FilterProcessMasksAListedWord()
     {
@@ -32,7 +32,7 @@ public class UiRulesTests
         Assert.Equal("clean", UserMgr.getInstance.filterProcess("clean"));
     }
 
-    // Job 48: a VIP's line gets the VIP icon and the nickname colour; the chosen text colour and emoticons follow.
+    // A VIP's line gets the VIP icon and the nickname colour; the chosen text colour and emoticons follow.
     [Fact]
     public void ChatLineOfAVipIsFormatted()
     {
@@ -51,7 +51,7 @@ public class UiRulesTests
         return m.PushEnd().Clear();
     }
 
-    // Job 86: the next page is appended after the rows already shown; a page of another ranking is dropped.
+    // The next page is appended after the rows already shown; a page of another ranking is dropped.
     [Fact]
     public void RankingPagesAreAppended()
     {
@@ -67,7 +67,7 @@ public class UiRulesTests
         Assert.Equal(1, rank.maxPage);
     }
 
-    // Job 95: a row's labels show the entries of the grid's lists that carry their ids (Prefabs/Rank: place 3, name 0,
+    // A row's labels show the entries of the grid's lists that carry their ids (Prefabs/Rank: place 3, name 0,
     // value 1); new lists show at once, and the rows follow the count.
     [Fact]
     public void RowLabelsShowTheGridListsOfTheirIds()
@@ -95,7 +95,7 @@ public class UiRulesTests
         Assert.Equal("carol", text(0, "Name"));
     }
 
-    // Job 95: a grid's resource whose path names no folder, or nothing, keeps the object it loaded (the name check
+    // A grid's resource whose path names no folder, or nothing, keeps the object it loaded (the name check
     // compares the whole file name) instead of failing each frame.
     [Fact]
     public void ResourceWithoutAFolderKeepsItsAsset()
