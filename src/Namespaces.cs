@@ -24,7 +24,7 @@ namespace Code.GameData.Data.TimeTask
     }
 }
 
-// StateRoom.6.cs (also names Common and Audio)
+// StateRoom.SlotsAndPanels.cs (also names Common and Audio)
 namespace Network
 {
     internal enum NETWORK_CMD
@@ -89,8 +89,8 @@ namespace ZalroRo
 }
 
 namespace Protocol { }                // StateLogin.cs, RiftNetwork.cs
-namespace Common { }                  // StateRoom.6.cs
-namespace Audio { }                   // StateRoom.6.cs
+namespace Common { }                  // StateRoom.SlotsAndPanels.cs
+namespace Audio { }                   // StateRoom.SlotsAndPanels.cs
 namespace Common.Localization { }     // MailDlg.cs
 namespace Common.Message { }          // MailDlg.cs
 namespace ShareProtocol { }           // MailDlg.cs

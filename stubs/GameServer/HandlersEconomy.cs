@@ -1,7 +1,7 @@
 // Game-server stand-in: economy requests (shop, backpack, star-force, compose, garden, card lottery, NiuDan, wishing,
 // sweep, energy, redeem codes, the packs, VIP and recharge queries). Replies are laid out as the client's handlers pop
 // them (BackpackManager, PanelStarForce, ComposeManager, StateGarden, LotteryDlg, NiuDanLogic, XuYuanLogic,
-// SaoDangLogic, EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom.8, PropleManager). Money is the account's;
+// SaoDangLogic, EnergyLogic, ExchangeDialog, PanelVIP, PanelVIPNew, StateRoom, PropleManager). Money is the account's;
 // no payment is ever confirmed, so VIP days, recharge totals and the first-pay state only change by the server's own
 // state.
 using System;

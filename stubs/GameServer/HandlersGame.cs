@@ -1,5 +1,5 @@
 // Game-server stand-in: the dance round (GX 1200): song, map and mode choice, ready, start, loading done, the
-// judgements, the end and the results. Replies are laid out as StateRoom.5/.7 (MSG_GX_SELMUSIC_ACK, MSG_GX_SELMAP_ACK,
+// judgements, the end and the results. Replies are laid out as StateRoom (MSG_GX_SELMUSIC_ACK, MSG_GX_SELMAP_ACK,
 // MSG_GX_READY_ACK, MSG_GX_START_ACK, MSG_GX_SONG_STAR_INFO_ACK, MSG_GX_SONG_STAR_PRIZE_ACK, MSG_GX_SELMODE_ACK),
 // StateGame / DanceNetwork (MSG_GX_FINISHLOADING_ACK, MSG_GX_PLAYING_ACK, MSG_GX_END_ACK) and StateStatis
 // (MSG_GX_ALLEND_ACK) pop them.

@@ -1,6 +1,6 @@
 // Game-server stand-in: rooms (RM 1000 and the lobby's room requests): list, create, enter, leave, full room info,
-// seats, ban. Replies are laid out as StateRoom's MSG_INTO_ACK (StateRoom.3.cs), RM_ALLINFO_ACK (StateRoom.4.cs),
-// MSG_RM_SLOTCTRL_ACK / RM_BAN_ACK (StateRoom.6.cs), RM_CHANGE_STATE_ACK (StateRoom.8.cs) and StateGame's
+// seats, ban. Replies are laid out as StateRoom's MSG_INTO_ACK, RM_ALLINFO_ACK,
+// MSG_RM_SLOTCTRL_ACK / RM_BAN_ACK, RM_CHANGE_STATE_ACK and StateGame's
 // MSG_OUTOF_ACK / MSG_RM_OUTOF_BROADCAST_ACK pop them.
 // The room list and create requests (702, 704) come from the lobby screen, whose class is not in src/: their
 // layouts below are this stand-in's own.
