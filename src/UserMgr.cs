@@ -357,7 +357,7 @@ public class UserMgr
         finally
         {
 		sr.Close();
-        ((System.IO.TextReader)sr).Dispose();
+        sr.Dispose();
         }
 	}
 
@@ -395,7 +395,7 @@ public class UserMgr
         _byForbidInvite = byte.Parse(sr.ReadLine());
 
         sr.Close();
-        ((System.IO.TextReader)sr).Dispose();
+        sr.Dispose();
     }
 
     public void WriteGameSetting()
@@ -421,7 +421,7 @@ public class UserMgr
         sw.WriteLine(_bySoundVolume);
         sw.WriteLine((int)_byForbidInvite);
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
 
     public void ReadUserInfo()
@@ -451,7 +451,7 @@ public class UserMgr
         }
 
         sr.Close();
-        ((System.IO.TextReader)sr).Dispose();
+        sr.Dispose();
     }
 
     public void WriteMyPatch()
@@ -477,7 +477,7 @@ public class UserMgr
         sw.WriteLine(Msg.port);
         sw.WriteLine(Msg.serverID);
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
 
     public void ParseMyPatch()
@@ -496,7 +496,7 @@ public class UserMgr
         }
 
         sr.Close();
-        ((System.IO.TextReader)sr).Dispose();
+        sr.Dispose();
 
         if (!_haveaddress)
         {
@@ -522,7 +522,7 @@ public class UserMgr
         }
 
         sr.Close();
-        ((System.IO.TextReader)sr).Dispose();
+        sr.Dispose();
     }
 
     public void WriteWifiSet()
@@ -547,7 +547,7 @@ public class UserMgr
 
 
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
     public void WriteLocalSet()
     {
@@ -571,7 +571,7 @@ public class UserMgr
 
 
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
 
     public bool ReadWifiSet()
@@ -587,7 +587,7 @@ public class UserMgr
             string s = sr.ReadLine();
 
             sr.Close();
-            ((System.IO.TextReader)sr).Dispose();
+            sr.Dispose();
             return true;
         }
 
@@ -607,7 +607,7 @@ public class UserMgr
             string s = sr.ReadLine();
 
             sr.Close();
-            ((System.IO.TextReader)sr).Dispose();
+            sr.Dispose();
             return true;
         }
 
@@ -638,7 +638,7 @@ public class UserMgr
         sw.WriteLine(_stopCamera);
 
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
     public void WriteOBBFile()
     {
@@ -661,7 +661,7 @@ public class UserMgr
 
         sw.WriteLine(_ResVersion);
         sw.Close();
-        ((System.IO.TextWriter)sw).Dispose();
+        sw.Dispose();
     }
 
     public int ReadOBBFile()
