@@ -104,41 +104,11 @@ public class StartTests
         return panel;
     }
 
-    // The served config JSON gives the server status and starts the newer config zip's download.
+    // The served config JSON gives the server status and starts the newer config zip's download. The server is flaky:
+    // the JSON and then the zip each fail once; the zip is asked again at its own address (its tries count from the
+    // JSON's success), not given up for the backup address (missing here).
     [Fact]
     public void ConfigFetchParsesServerStatusAndDownloadsConfigZip()
-    {
-        NewGameData();
-        TcpListener server = null;
-        server = Serve(path =>
-        {
-            string cdn = "http://127.0.0.1:" + Port(server) + "/";
-            if (path == "/0/") return Encoding.UTF8.GetBytes("{\"version\":\"1\\r\\n3\",\"serverStatus\":[{\"id\":1,\"per\":60,\"isNew\":1}],\"CDN\":\"x\",\"URL1_1\":\"" + cdn + "\",\"URL2_1\":\"" + cdn + "\"}");
-            if (path == "/dir0/GameConfigZip3.zip") return Zip("Exp.bytes", "x");
-            if (path.EndsWith("ServerErorr.txt")) return Encoding.UTF8.GetBytes("en\r\na\r\nb\r\nc\r\n");
-            return null;
-        });
-        try
-        {
-            UserMgr.getInstance.HttpTxt = string.Empty;
-            UserMgr.getInstance.DownLoadConfig = false;
-            DownLoadHttp.onLanguageDownloadFinish = texts => { };
-            new GameObject("http").AddComponent<DownLoadHttp>();
-            RunUntil(() => UserMgr.getInstance.DownLoadConfig);
-
-            Assert.Equal(2, UserMgr.getInstance.ServerStatus[0]);
-            Assert.Equal(0, UserMgr.getInstance.RecommendServer);
-            Assert.True(UserMgr.getInstance.isNeedUnzipConfig);
-            Assert.Equal(3, UserMgr.getInstance.ConfigZipVerion);
-            Assert.True(File.Exists(Application.persistentDataPath + "/GameConfigZip3.zip"));
-        }
-        finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
-    }
-
-    // On a flaky server: the config JSON and then the zip each fail once; the zip is asked again at its own
-    // address (its tries count from the JSON's success), not given up for the backup address (missing here).
-    [Fact]
-    public void ConfigZipIsRetriedAfterTheConfigJsonFailedOnce()
     {
         NewGameData();
         TcpListener server = null;
@@ -159,7 +129,10 @@ public class StartTests
             new GameObject("http").AddComponent<DownLoadHttp>();
             RunUntil(() => UserMgr.getInstance.DownLoadConfig);
 
-            Assert.True(UserMgr.getInstance.DownLoadConfig);
+            Assert.Equal(2, UserMgr.getInstance.ServerStatus[0]);
+            Assert.Equal(0, UserMgr.getInstance.RecommendServer);
+            Assert.True(UserMgr.getInstance.isNeedUnzipConfig);
+            Assert.Equal(3, UserMgr.getInstance.ConfigZipVerion);
             Assert.True(File.Exists(Application.persistentDataPath + "/GameConfigZip3.zip"));
         }
         finally { server.Stop(); WebRequest.DefaultWebProxy = null; }
