@@ -98,7 +98,7 @@ public class ClubGameUI : MonoBehaviour {
 	{
 		float time = EventControl<DanceControl, int>.instance.realTime;
 		
-		while((EventControl<DanceControl, int>.instance.realTime - time + 100000f) % 100000f < duration)
+		while(EventControl<DanceControl, int>.instance.TimeSince(time) < duration)
 		{
 			yield return 1;
 		}
@@ -136,7 +136,7 @@ public class ClubGameUI : MonoBehaviour {
 	{
 		float time = EventControl<DanceControl, int>.instance.realTime;
 
-		while((EventControl<DanceControl, int>.instance.realTime - time + 100000f) % 100000f < duration)
+		while(EventControl<DanceControl, int>.instance.TimeSince(time) < duration)
 		{
 			yield return 1;
 		}

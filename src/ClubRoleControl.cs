@@ -694,7 +694,7 @@ public class ClubRoleControl : MonoBehaviour
 	IEnumerator CallBackCoroutine(float duration, CallBack callback)
 	{
 		float tempTime = EventControl<DanceControl, int>.instance.realTime;
-		while ((EventControl<DanceControl, int>.instance.realTime - tempTime + 100000f) % 100000f < duration)
+		while (EventControl<DanceControl, int>.instance.TimeSince(tempTime) < duration)
 		{
 			yield return 1;
 		}

@@ -29,7 +29,7 @@ public class ClubStatis : MonoBehaviour {
 
     private float _time { get { return _statisData.time; } set { _statisData.time = value; } }
 
-    private float _passTime { get { return (EventControl<DanceControl, int>.instance.realTime - _time + 100000f) % 100000f; } }
+    private float _passTime { get { return EventControl<DanceControl, int>.instance.TimeSince(_time); } }
 
     public int remainingTime {
         get {
@@ -119,7 +119,7 @@ public class ClubStatis : MonoBehaviour {
         }
 
         float delayTime = EventControl<DanceControl, int>.instance.realTime;
-        while ((EventControl<DanceControl, int>.instance.realTime - delayTime + 100000f) % 100000f < 1.0f) {
+        while (EventControl<DanceControl, int>.instance.TimeSince(delayTime) < 1.0f) {
             yield return 1;
         }
 
@@ -144,7 +144,7 @@ public class ClubStatis : MonoBehaviour {
         }
 
         delayTime = EventControl<DanceControl, int>.instance.realTime;
-        while ((EventControl<DanceControl, int>.instance.realTime - delayTime + 100000f) % 100000f < 1.0f) {
+        while (EventControl<DanceControl, int>.instance.TimeSince(delayTime) < 1.0f) {
             yield return 1;
         }
 

@@ -50,7 +50,13 @@ public class DanceControl : EventControl<DanceControl, int>
     public float passTime
 	{
 
-		get{ float t = realTime - startGameTime; return t < 0f ? t + 100000f : t; }
+		get{ return TimeSince(startGameTime); }
+	}
+
+    public float TimeSince(float time)
+	{
+		float t = realTime - time;
+		return t < 0f ? t + 100000f : t;
 	}
 
     public int preloading

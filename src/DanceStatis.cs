@@ -181,7 +181,7 @@ public class DanceStatis : MonoBehaviour
 
     void Update()
     {
-        if (_time != 0 && !_onBackClick && (EventControl<DanceControl, int>.instance.realTime - _time + 100000f) % 100000f > 20)
+        if (_time != 0 && !_onBackClick && EventControl<DanceControl, int>.instance.TimeSince(_time) > 20)
         {
             OnBackClick();
         }
@@ -220,7 +220,7 @@ public class DanceStatis : MonoBehaviour
     IEnumerator ShowStatisCoroutine(string json)
     {
         float time = EventControl<DanceControl, int>.instance.realTime;
-        while ((EventControl<DanceControl, int>.instance.realTime - time + 100000f) % 100000f < delayShow)
+        while (EventControl<DanceControl, int>.instance.TimeSince(time) < delayShow)
         {
             yield return 1;
         }

@@ -119,7 +119,7 @@ public class RiftGameUI : MonoBehaviour
     private IEnumerator PlayBonusTween(float delay)
     {
         float time = EventControl<DanceControl, int>.instance.realTime;
-        while (EventControl<DanceControl, int>.instance.realTime - time < delay)
+        while (EventControl<DanceControl, int>.instance.TimeSince(time) < delay)
             yield return 1;
         _success[_success.clip.name].speed = _success.clip.length;
         float duration = _bonus.clip.length - _bonus[_bonus.clip.name].time - 1;
@@ -169,7 +169,7 @@ public class RiftGameUI : MonoBehaviour
         bool unlocked = _scoreProgress.sliderValue > 0.78f;
         while (_scoreProgress.sliderValue < to)
         {
-            float deltaTime = EventControl<DanceControl, int>.instance.realTime - startTime;
+            float deltaTime = EventControl<DanceControl, int>.instance.TimeSince(startTime);
             float factor = Mathf.Clamp01(deltaTime / duration);
             _scoreProgress.sliderValue = NGUIMath.Lerp(from, to, factor);
             if (!unlocked && _scoreProgress.sliderValue > 0.78f)
