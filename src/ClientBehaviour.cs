@@ -166,6 +166,7 @@ public class ClientBehaviour : MonoBehaviour
                     Singleton<ClientSocket>.instance.requestList.Clear();
                 }
             }
+            _message = null;
         }
 
         // 立马检查一次并不一定能检查到，添加多一次在等待响应返回后检查请求队列是否包含了检查遗漏的请求

@@ -233,7 +233,7 @@ public class ClientSocket : Singleton<ClientSocket>
     {
         get
         {
-            return _messageQueue.Count == 0 ? null : _messageQueue.Dequeue();
+            lock (_messageQueue) return _messageQueue.Count == 0 ? null : _messageQueue.Dequeue();
         }
     }
     #endregion
@@ -298,7 +298,7 @@ public class ClientSocket : Singleton<ClientSocket>
     /// <param name="message">消息体</param>
     public void SendMessage(Message message)
     {
-        if (_socket.Connected)
+        if (_socket != null && _socket.Connected)
         {
             while (!canSend) { Thread.Sleep(1); }
             canSend = false;
@@ -329,7 +329,8 @@ public class ClientSocket : Singleton<ClientSocket>
             }
             preparing = false;
             sendAsyncEventArgs.SetBuffer(message.message, 0, message.message.Length);
-            _socket.SendAsync(sendAsyncEventArgs);
+            if (!_socket.SendAsync(sendAsyncEventArgs))
+                SendCompleted(_socket, sendAsyncEventArgs);
         }
     }
 
@@ -529,7 +530,7 @@ public class ClientSocket : Singleton<ClientSocket>
                     }
                     else
                     {
-                        _messageQueue.Enqueue(new Message(_messageLength, msgBuffer));
+                        lock (_messageQueue) _messageQueue.Enqueue(new Message(_messageLength, msgBuffer));
                     }
 
                     _recieveType = RecieveType.Length;
@@ -568,7 +569,8 @@ public class ClientSocket : Singleton<ClientSocket>
         }
         var array = new byte[Math.Min(length - bytesTransferred, 1024)];
         recieveAsyncEventArgs.SetBuffer(array, 0, array.Length);
-        _socket.ReceiveAsync(recieveAsyncEventArgs);
+        if (!_socket.ReceiveAsync(recieveAsyncEventArgs))
+            RecieveCompleted(_socket, recieveAsyncEventArgs);
     }
 
     RecieveType _recieveType;

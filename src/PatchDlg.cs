@@ -107,6 +107,10 @@ public class PatchDlg : MonoBehaviour
             {
                 serverID[i] = patch1[6];
             }
+            else
+            {
+                serverID[i] = "0";
+            }
             if (ip[i].CompareTo(lastAddress) == 0)
                 lastAddressIndex = i;
 

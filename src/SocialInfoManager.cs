@@ -384,6 +384,7 @@ public class SocialInfoManager : Singleton<SocialInfoManager>, ICollectionSingle
         // Non-looping recording from the default device, lengthSec seconds long at 8000 Hz.
         _recording = Microphone.Start(null, false, lengthSec, _frequency);
         _loudness = 0;
+        _lastPosition = 0;
         _lengthSec = lengthSec;
         // Example: 10 s × 8000 = 80000 samples, which RecordEnd uses if the clip has already run
         // to its end.
@@ -547,6 +548,7 @@ public class SocialInfoManager : Singleton<SocialInfoManager>, ICollectionSingle
                     Singleton<LogManager>.instance.DebugLog("file name ==  " + filename);
                     if (!isVoice)//图片传送包
                     {
+                        _recordInformaiton[index].state = RecordState.Success;
                         uploadPhotoCount++;
                         // Example: the first successful photo upload makes the count 1 and sends
                         // nothing; the second makes it 2 and notifies the server.

@@ -66,6 +66,7 @@ public class CoreTests
                 Assert.Equal(0, ret);
                 Assert.Equal(1, flag);
                 client.Close();                   // before the server's end, which the client would also close on
+                client.SendMessage(new Message(600, 2));   // after the close: nothing is sent
             }
         }
         finally
@@ -73,5 +74,24 @@ public class CoreTests
             Singleton<ClientSocket>.instance.Close();
             listener.Stop();
         }
+    }
+
+    // A request waits (the response list) until its answer comes, also when the same answer came before.
+    [Fact]
+    public void RequestWaitsForItsAnswerAfterAnEarlierOne()
+    {
+        TestRepo.FreshClient();
+        ClientSocket client = Singleton<ClientSocket>.instance;
+        new UnityEngine.GameObject("net").AddComponent<ClientBehaviour>().AddPostEventHandler(600, 3, m => { });
+        try
+        {
+            Msg.message = new Message(600, 3);   // the answer, a first time
+            UnityEngine.Host.Frame(1 / 30f);
+            Msg.message = null;
+            client.requestList.Add(602);         // asked again
+            UnityEngine.Host.Frame(1 / 30f);
+            Assert.Contains(603, client.responseList);
+        }
+        finally { client.requestList.Clear(); client.responseList.Clear(); }
     }
 }

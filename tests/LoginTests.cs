@@ -230,6 +230,23 @@ public class LoginTests : IDisposable
         finally { PatchDlg.PatchIndex = 0; }
     }
 
+    // Lines of the patchlist may end before the server id (ReadPatch takes it as 0): a row's tap still chooses its server.
+    [Fact]
+    public void ServerListWithoutServerIdsStillChooses()
+    {
+        ToLoginScreen("--servers \"North,South\" --status 60,60");
+        string list = Application.persistentDataPath + "/patchlist";
+        File.WriteAllLines(list, File.ReadAllLines(list).Select(l => l.Split(';').Length == 7 ? l.Substring(0, l.LastIndexOf(';')) : l));
+        Tap("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb");
+        Run(0.5);
+        try
+        {
+            Tap("UI Root (2D)/Camera/Anchor/PanelPatchList/GridPatch/ItemPatch : 1");
+            Assert.Equal("South", GameObject.Find("UI Root (2D)/Camera/Anchor/PanelBase/BtnWeb/web").GetComponent<UILabel>().text);
+        }
+        finally { PatchDlg.PatchIndex = 0; }
+    }
+
     // An empty form sends nothing; the prompt asks for the account name and password.
     [Fact]
     public void EmptyLoginFormAsksForNameAndPassword()

@@ -813,6 +813,7 @@ public class SocialTests : IDisposable
         Until(() => File.Exists(Path.Combine(saveDir, "SocialDir", "10001", "Album", "p1.jpg")));
         social.Upload_Request(photo, "SocialDir/10001/Album", "p1_s.jpg", null, false);
         Until(() => ServerLog().Contains("(alice) -> 5063"));
+        Assert.Equal(SocialInfoManager.RecordState.Success, social.GetRecordAudioState(0));
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(ServerLog(), @"\(alice\) <- 5062 \(8 bytes\)").Cast<object>());
         Assert.Contains("(alice) -> 5063", ServerLog());
     }
