@@ -257,7 +257,9 @@ public class ClientSocket : Singleton<ClientSocket>
         SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
         socketArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(address), port);
         socketArgs.Completed += new EventHandler<SocketAsyncEventArgs>(ConnectCompleted);
-        return _socket.ConnectAsync(socketArgs);
+        if (_socket.ConnectAsync(socketArgs)) { return true; }
+        ConnectCompleted(_socket, socketArgs);
+        return false;
     }
 
     /// <summary>
@@ -289,7 +291,9 @@ public class ClientSocket : Singleton<ClientSocket>
         socketArgs.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(address), port);
         socketArgs.Completed += new EventHandler<SocketAsyncEventArgs>(ConnectCompletedUntilSuccess);
         Singleton<LoginLog>.instance.AppendLog("ServerIP:" + address);
-        return _socket.ConnectAsync(socketArgs);
+        if (_socket.ConnectAsync(socketArgs)) { return true; }
+        ConnectCompletedUntilSuccess(_socket, socketArgs);
+        return false;
     }
 
     /// <summary>
